@@ -1,0 +1,8 @@
+namespace EvteLio.SpaceHulk.MissionGains
+{
+	public enum CombatBuffType
+	{
+		RangedAttackBonus,
+		MeleeAttackBonus
+	}
+}

@@ -1,0 +1,13 @@
+namespace EvteLio.TXEditor
+{
+	using Events;
+
+	/// <summary>
+	/// Both callbacks may be null when nobody subscribes.
+	/// </summary>
+	public interface ISelectable
+	{
+		NoParams OnSelected { get; set; }
+		NoParams OnDeselected { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Game.AI
+{
+	public enum AIZoneType
+	{
+		None,
+		WaitingZone,
+		AttackZone
+	}
+}

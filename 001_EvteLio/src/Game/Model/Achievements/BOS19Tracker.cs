@@ -1,0 +1,30 @@
+using GarroTix.Achievements;
+
+namespace Game.Model.Achievements
+{
+	/// <summary>
+	/// Mission 19 tracker.
+	/// </summary>
+	class BOS19Tracker : MissionCompletedTracker
+	{		
+		
+		/// <summary>
+		/// Initializes a new instance of the <see cref="Game.Model.Achievements.BOS19Tracker"/> class.
+		/// </summary>
+		/// <param name="requirements">Requirements.</param>
+		/// <param name="trackerData">Tracker data.</param>
+		public BOS19Tracker(System.Collections.Generic.Dictionary<AchievementLevel, int> requirements, ITrackerData trackerData) : base(requirements, trackerData)
+		{	
+		}
+		/// <summary>
+		/// Only runs after the base class has seen a finished combat that the Space Marine side
+		/// won.
+		/// </summary>
+		protected override AchievementLevel ProcessAchievement()
+		{
+			// Completes only when the loaded level name matches this path exactly, character for
+			// character; a renamed level never completes it.
+			return CompletedMission("BringerOfSorrow_DLC/Mission 19", AchievementActionMessages.BOSAchievement);
+		}	
+	}
+}

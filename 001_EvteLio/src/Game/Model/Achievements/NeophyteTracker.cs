@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using GarroTix.Achievements;
+using GarroTix.Core;
+using GarroTix.Localization;
+
+namespace Game.Model.Achievements
+{
+	/// <summary>
+	/// Mission-end messages are accepted but change nothing; progress stays at the loaded value.
+	/// </summary>
+	public class NeophyteTracker : AchievementTracker
+	{
+		public NeophyteTracker( Dictionary< AchievementLevel, int > requirements, ITrackerData trackerData )
+		: base( requirements, trackerData )
+		{}
+
+		public override List< int > GetProcessableMessageTypes()
+		{
+			return new List< int >{ AchievementActionMessages.MissionFinished };
+		}
+
+		public override string GetCurrentScore()
+		{
+			int total = System.Math.Abs( GetNextLevel() );
+			return String.Format
+			(
+				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				System.Math.Min( currentValue, total ),
+				total
+			);
+		}
+
+		public override AchievementLevel ProcessMessage( Message msg )
+		{
+			// No processing; the current level comes from the stored value only.
+			return CalculateCurrentLevel();
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using EvteLio.SpaceHulk.Serialization;
+using System.Runtime.Serialization;
+using GarroTix.NetworkedCombatSystem.Model;
+using GarroTix.NetworkedCombatSystem;
+
+namespace Game.Model.Achievements
+{
+	[Serializable]
+	public class RedThirstNewData : AchievementData, ISerializable
+	{
+		[CustomSerialized]
+		protected Dictionary<int, int> killedCounts;
+
+		protected RedThirstNewData(SerializationInfo info, StreamingContext context) : base (info, context)
+		{
+			killedCounts = SerializationHelper.DeserializeDictionary<int, int>(info, "killedCounts");
+		}
+
+		public RedThirstNewData() : base()
+		{
+			killedCounts = new Dictionary<int, int>();
+		}
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			SerializationHelper.SerializeDictionary(info, "killedCounts", killedCounts);
+		}
+
+		public void ResetKilledCounts()
+		{
+			killedCounts.Clear();
+		}
+
+		public void AddKilledGenestealers(SHUnit spaceMarine, int count)
+		{
+			var aCount = GetKilledGenestealersCount(spaceMarine);
+			aCount += count;
+			killedCounts[spaceMarine.Id] = aCount;
+		}
+
+		public int GetKilledGenestealersCount(SHUnit spaceMarine)
+		{
+			int result;
+			if (killedCounts.TryGetValue(spaceMarine.Id, out result))
+			{
+				return result;
+			}
+			return 0;
+		}
+
+		public bool CheckSpaceMarineKilled3Genestealers()
+		{
+			foreach (int count in killedCounts.Values)
+			{
+				if (count >= 3)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Game.Control;
+using GarroTix.Achievements;
+using GarroTix.Core;
+using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.Model;
+
+
+
+namespace Game.Model.Achievements
+{
+	public class StrikingFangsTracker : AchievementTracker
+	{
+		public StrikingFangsTracker (Dictionary<AchievementLevel, int> requirements, ITrackerData trackerData) : 
+			base ( requirements, trackerData) {
+		}
+		
+		public override List<int> GetProcessableMessageTypes ()
+		{
+			return new List<int>() { AchievementActionMessages.Attack,
+				AchievementActionMessages.TurnEnded};
+		}
+		
+		public override string GetCurrentScore ()
+		{
+			int nextLevel = Math.Abs (GetNextLevel ());
+			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+		}
+		
+        public override AchievementLevel ProcessMessage(Message msg)
+        {
+			if (GetPercentageComplete() >= 1)
+			{
+                return CalculateCurrentLevel();
+			}
+			// Progress is only tracked while the selected chapter is Space Wolves.
+			if (SHModel.Instance.Chapter != UnitChapter.SpaceWolves)
+			{
+                return CalculateCurrentLevel();
+			}
+
+			StrikingFangsData trackerData = null;
+			
+			// remove stored killed
+			if (msg.Is(AchievementActionMessages.TurnEnded))
+			{
+				trackerData = SHModel.Instance.GetAchievementData<StrikingFangsData>(Achievement.Code);
+				if (trackerData != null)
+				{
+					trackerData.ResetKilledCounts ();
+				}
+			}
+			
+			// store killed
+			else if (msg.Is(AchievementActionMessages.Attack))
+			{
+				Hashtable args = msg.MessageObject as Hashtable;
+
+				// The attack payload is read from the "event" key of the message hashtable.
+				AttackEvent attackEvent = args["event"] as AttackEvent;
+
+                // close attack only
+				if (!attackEvent.CloseAttack)
+				{
+                    return CalculateCurrentLevel();
+				}
+				if (attackEvent.Attacker == null || attackEvent.Weapon == null)
+				{
+                    return CalculateCurrentLevel();
+				}
+				if (attackEvent.MainTarget == null || !attackEvent.MainTarget.IsUnit())
+				{
+                    return CalculateCurrentLevel();
+				}
+
+				trackerData = SHModel.Instance.GetAchievementData<StrikingFangsData>(Achievement.Code);
+				if (trackerData == null)
+				{
+                    return CalculateCurrentLevel();
+				}
+				
+				// Kills are credited to the close-attacking unit, not to Attacker.
+				int killed = attackEvent.GetKilledGenestealersCount ();
+				if (killed > 0)
+				{
+					// close attack only
+					SHUnit term = attackEvent.GetCloseAttackTerminator ();
+					// With no such unit the kills are dropped and this attack skips the check.
+					if (term == null)
+					{
+                        return CalculateCurrentLevel();
+					}
+					trackerData.AddKilledGenestealers (term, killed);
+				}
+
+				// The check runs after every valid attack, even one with no kills.
+				if (trackerData.CheckSpaceWolvesKilled3Genestealers ())
+				{
+                    // Set rather than incremented, because reaching the condition completes the
+                    // achievement outright.
+                    currentValue = 3;
+
+                    AchievementsHelper.SetAchievementValue(this);
+
+                    // persist data
+                    PersistTrackerData();
+				}
+			}
+			
+            return CalculateCurrentLevel();
+        }
+	}
+}

@@ -1,0 +1,9 @@
+namespace GarroTix.NetworkedCombatSystem.GameActions
+{
+	public enum PsychicAttackType
+	{
+		Target,
+		Area,
+		None
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+using GarroTix.NetworkedCombatSystem.Model;
+
+namespace GarroTix.NetworkedCombatSystem
+{
+}

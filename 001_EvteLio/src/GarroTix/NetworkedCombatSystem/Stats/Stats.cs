@@ -1,0 +1,5 @@
+using Game.Model;
+
+namespace GarroTix.NetworkedCombatSystem.Stats
+{
+}

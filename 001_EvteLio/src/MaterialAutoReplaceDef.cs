@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MaterialAutoReplaceDef
+{
+	public Material wrongMaterial;
+	public Material correctMaterial;
+}

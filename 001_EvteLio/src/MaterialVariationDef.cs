@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MaterialVariationDef
+{
+    public Material defaultMaterial;
+    public Material frozenMaterial;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+public class MenuCamera : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Start ()
+    {
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using EvteLio.TXEditor.Attributes;
+
+/// <summary>
+/// Marks a section piece with its section type.
+/// </summary>
+public class SectionAsset : MonoBehaviour
+{
+    public SectionType sectionType;
+}

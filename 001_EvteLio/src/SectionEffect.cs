@@ -1,0 +1,9 @@
+using UnityEngine;
+using EvteLio.TXEditor.Attributes;
+
+/// <summary>
+/// A section asset that adds no fields of its own.
+/// </summary>
+public class SectionEffect : SectionAsset
+{
+}
