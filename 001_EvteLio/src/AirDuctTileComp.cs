@@ -1,7 +1,6 @@
 using System.Xml;
 using GarroTix.Core;
 using UnityEngine;
-using EvteLio.Tiles;
 public class AirDuctTileComp : SceneComponent {
     public override XmlNode ToMetaXml( XmlNode node ) {
         // Writes air-duct flags onto the given node and returns null, so nothing new is added.

@@ -67,7 +67,7 @@ public class AssetsManager : MonoBehaviour {
 			}
 		}
 
-		UnityEngine.Object[] assetDataXmls = Resources.LoadAll("data/Assets");
+		UnityEngine.Object[] assetDataXmls = Resources.LoadAll("Data/Assets");
 		for (int i = 0; i < assetDataXmls.Length; i++)
 		{
 			XmlDocument doc = new XmlDocument();

@@ -156,8 +156,9 @@ public class CampaignData
     {
         if(this.DefaultUnlocked)
             return true;
-        // The indexer lookup throws if CampaignUnlocks has no entry for this key.
-        return MissionController.Instance.CampaignUnlocks[this.CampaignKey];
+        // A campaign without an entry in CampaignUnlocks is still locked.
+        bool unlocked;
+        return MissionController.Instance.CampaignUnlocks.TryGetValue(this.CampaignKey, out unlocked) && unlocked;
     }
 
     public uint DlcId 

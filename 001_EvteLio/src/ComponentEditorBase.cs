@@ -5,7 +5,7 @@ using UnityEngine;
 using EvteLio.Helpers;
 using EvteLio.TXEditor;
 using EvteLio.TXEditor.Commands;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 
 public abstract class ComponentEditorBase: MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System.Xml;
 using EvteLio.Helpers;
 using EvteLio.MissionControlSystem;
-using EvteLio.SpaceHulk.Tiles;
 using GarroTix.Core;
 using UnityEngine;
 

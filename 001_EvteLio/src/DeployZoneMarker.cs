@@ -3,7 +3,6 @@ using System.Xml;
 using EvteLio.Helpers;
 using EvteLio.MissionControlSystem;
 using EvteLio.TXEditor;
-using EvteLio.TXEditor.Actions;
 using GarroTix.Core;
 using UnityEngine;
 

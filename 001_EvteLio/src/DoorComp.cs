@@ -6,16 +6,11 @@ using UnityEngine;
 
 using HighlightingSystem;
 
-using EvteLio.SpaceHulk.AI;
 using EvteLio.SpaceHulk.Audio;
-using EvteLio.SpaceHulk.Camera;
 using EvteLio.SpaceHulk.GUI;
-using EvteLio.SpaceHulk.Effects;
 using EvteLio.MissionControlSystem;
-using EvteLio.MissionControlSystem.Components;
 using EvteLio.TXEditor;
-using EvteLio.TXEditor.Events;
-using EvteLio.TXEditor.Extenders;
+using static EvteLio.TXEditor.Events;
 using EvteLio.Helpers;
 
 using GarroTix.Core;
@@ -27,7 +22,7 @@ using GarroTix.NetworkedCombatSystem.Model;
 /// through animation, textures, collider, sound and status icons, and writes that state to level
 /// XML.
 /// </summary>
-public class DoorComp : SceneComponent, IIDObject, IEditableComponent
+public class DoorComp : SceneComponent, GarroTix.IIDObject, IEditableComponent
 {
 	private string openAnim = "DoorOpenAnim";
 	private string jammedAnim = "DoorJammedAnim";
@@ -123,7 +118,7 @@ public class DoorComp : SceneComponent, IIDObject, IEditableComponent
 		if (string.IsNullOrEmpty(ID))
 		{
 			// Only doors without a saved ID get a fresh one, so IDs loaded from a level survive.
-			ID = Manager.IDManager.GenerateUniqueName("Door_");
+			ID = Manager.IDManager.GenerateUniqueName("Door_", true);
 		}
 
 		Manager.IDManager.RegisterObject(this);
@@ -532,7 +527,7 @@ public class DoorComp : SceneComponent, IIDObject, IEditableComponent
 		SHUnit activeUnit = SHTurnController.Instance.GetCurrentUnit();
 		// Fire-target icons apply only on a Space Marine turn; icons still get laid out before
 		// returning.
-		if(activeUnit==null || activeUnit.Faction != UnitFaction.SPACE_MARINES)
+		if(activeUnit==null || activeUnit.Faction != UnitFaction.Faction1)
 		{
 			RearangeStatusIcons();
 			return;

@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 using GarroTix.Core;
-using GarroTix.NetworkedCombatSystem.RuntimeObjects;
 using EvteLio.MissionControlSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
-using GarroTix.NetworkedCombatSystem.Combat;
 
 /// <summary>
 /// Singleton that loads an endless profile, assembles the level document from its pieces and builds
@@ -231,9 +229,9 @@ public class EndlessModeManager
         SHModel.Instance.InitTimer();
         SHModel.Instance.LoadTeams();
         Player mainPlayer = null;
-        foreach (Player player in PlayerManager.Players)
+        foreach (Player player in Combat.PlayerManager.Players)
         {
-            if (player.Faction == UnitFaction.Team0)
+            if (player.Faction == UnitFaction.Faction1)
             {
                 SHModel.Instance.LoadSMUnits(player, profile.SelectNodes("//Profile/Squads/Squad"));
                 if (mainPlayer == null)
@@ -661,7 +659,7 @@ public class EndlessModeManager
 
     private void LoadMissionData()
     {
-        missionData = global::MissionData.CreateFromXml(0, 0, profile.SelectSingleNode("//Profile/Mission"));   
+        missionData = global::MissionData.CreateFromXml(0, 0, profile.SelectSingleNode("//Profile/Mission"), 50);   
     }
 
     private void LoadBridgesData()

@@ -200,7 +200,7 @@ public class EndlessModeModel : ISerializable
 	public void AddPiece(PieceModel model)
 	{
 		model.Place(0, 0) ;
-		model.Rotate(UnitDirections.W) ;
+		model.Rotate(UnitDirections.West) ;
 		pieces.Add(model) ;
 	}
 	
@@ -301,7 +301,7 @@ public class EndlessModeModel : ISerializable
 		int missionTurns = Math.Max(0, SHTurnController.Instance.CurrentTurn - 1) ;
 		this.turnsScore = EndlessModeScore.GetTurnsScore(missionTurns, maxTurns) ;
 		
-		int killsPoint = SHModel.Instance.KilledCount(SHModel.Instance.PlayerManagerInstance.GetPlayerByFaction(UnitFaction.ORK).Id) ;
+		int killsPoint = SHModel.Instance.KilledCount(SHModel.Instance.PlayerManagerInstance.GetPlayerByFaction(UnitFaction.Faction1).Id) ;
 		this.killsScore = EndlessModeScore.GetKillsScore(killsPoint) ;
 		
 		this.terminatorsScore = EndlessModeScore.GetTerminatorsScore(SHModel.Instance.DeployedSMCount, SHModel.Instance.KilledSMCount) ;

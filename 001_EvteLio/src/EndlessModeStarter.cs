@@ -13,7 +13,7 @@ public class EndlessModeStarter : MonoBehaviour
 	
 	private PieceDefinition connectPiece ;
 	private GridModel gridModel ;
-	private UnitDirections direction = UnitDirections.W ;
+	private UnitDirections direction = UnitDirections.West ;
 	private string pieceName = string.Empty ;
 	
 	private Vector2 scrollPos = Vector2.zero ;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvteLio.SpaceHulk.GUI;
-using TXLocalization;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem;
 using UnityEngine ;

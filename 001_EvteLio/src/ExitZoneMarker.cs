@@ -2,15 +2,12 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
-using GarroTix.Debugger;
-using GarroTix.PropertyTraces;
 using GarroTix;
 using EvteLio.Helpers;
-using Core.XMLProcessing;
 using GarroTix.Core;
 using EvteLio.MissionControlSystem;
 using EvteLio.TXEditor;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 
 /// <summary>
 /// Scene marker for an exit zone, with a flag per squad saying whether that squad may use it.
@@ -105,7 +102,6 @@ public class ExitZoneMarker : SceneComponent, IIDObject, IEditableComponent
         ForSquads[1] = XmlHelper.GetAttribute<bool>(data, "squad2");
         ForSquads[2] = XmlHelper.GetAttribute<bool>(data, "squad3");
         ForSquads[3] = XmlHelper.GetAttribute<bool>(data, "squad4");
-        base.FromXml(data);
         zoneEntity = new ZoneEntity(data.Attributes["ID"].Value);
         zoneEntity.FromXml(data);
     }

@@ -51,7 +51,7 @@ public class FileBrowser : MonoBehaviour
 
 		// Set window title
 		TXWindow win = GetComponent<TXWindow>();
-		if (mode == EditorMode.LEVEL_EDITOR)
+		if (mode == EditorMode.Normal)
 		{
 			if (IsLoad)	win.Title = "Load level";
 			else win.Title = "Save level";
@@ -254,7 +254,7 @@ public class FileBrowser : MonoBehaviour
 			// The editor mode is switched before loading, so the file goes to the matching editor.
 			MenuManager.Instance.SetEditorMode(mode);
 
-			if (mode == EditorMode.LEVEL_EDITOR)
+			if (mode == EditorMode.Normal)
 			{
 				SceneManager.Instance.LoadSceneAs(filePath);
 			}

@@ -1,16 +1,15 @@
 using UnityEngine;
 using System.Xml;
 using EvteLio.Helpers;
-using GarroTix.Debugger;
 using GarroTix.Core;
 using EvteLio.TXEditor;
 using System.Collections.Generic;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 
 /// <summary>
 /// Ladder marker that may point to another ladder by ID.
 /// </summary>
-public class LadderMarker : SceneComponent, IIDObject, IEditableComponent
+public class LadderMarker : SceneComponent, GarroTix.IIDObject, IEditableComponent
 {
     public LadderDirection LadderDirection;
     public string ConnectedTo;

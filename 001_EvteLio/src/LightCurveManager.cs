@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using Core.XMLProcessing;
 using EvteLio.Helpers;
 
 /// <summary>

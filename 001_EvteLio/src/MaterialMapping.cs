@@ -51,7 +51,7 @@ public class MaterialMapping : MonoBehaviour {
 			
 			foreach(var variationDef in materialVariationDefinitions) {
 				
-				if(variation == Variation.Default) {
+				if(variation == Variation.Normal) {
 					if(materialName == variationDef.defaultMaterial.name) {
 						return;
 					}

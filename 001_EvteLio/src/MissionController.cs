@@ -169,63 +169,63 @@ public class MissionController
 		string missionKey = mission.MissionKey;
 		switch (missionKey)
 		{
-		case "SinOfDamnation/Intro 1":
+		case "SinOfDamnation_SE/Mission 1":
 			text = num + "_1_0_0_0_0";
 			num3 = 1;
 			break;
-		case "SinOfDamnation/Intro 2":
+		case "SinOfDamnation_SE/Mission 2":
 			text = num + "_1_0_1_0_0";
 			num3 = 2;
 			break;
-		case "SinOfDamnation/Intro 3":
+		case "SinOfDamnation_SE/Mission 3":
 			text = num + "_1_1_1_0_0";
 			num3 = 3;
 			break;
-		case "SinOfDamnation/Mission 1":
+		case "SinOfDamnation_SE/Mission 4":
 			text = num + "_1_1_1_1_0";
 			num3 = 4;
 			break;
-		case "SinOfDamnation/Mission 2":
+		case "SinOfDamnation_SE/Mission 5":
 			text = num + "_1_1_1_2_0";
 			num3 = 5;
 			break;
-		case "SinOfDamnation/Mission 3":
+		case "SinOfDamnation_SE/Mission 6":
 			text = num + "_2_1_1_2_0";
 			num3 = 6;
 			break;
-		case "SinOfDamnation/Mission 4":
+		case "SinOfDamnation_SE/Mission 7":
 			text = num + "_2_1_1_2_1";
 			num3 = 7;
 			break;
-		case "SinOfDamnation/Mission 5":
+		case "SinOfDamnation_SE/Mission 8":
 			text = num + "_2_1_2_2_1";
 			num3 = 8;
 			break;
-		case "SinOfDamnation/Mission 6":
+		case "SinOfDamnation_SE/Mission 9":
 			text = num + "_2_1_2_3_1";
 			num3 = 9;
 			break;
-		case "SinOfDamnation/Mission 7":
+		case "SinOfDamnation_SE/Mission 10":
 			text = num + "_3_1_2_3_1";
 			num3 = 10;
 			break;
-		case "SinOfDamnation/Mission 8":
+		case "SinOfDamnation_SE/Mission 11":
 			text = num + "_3_1_3_3_1";
 			num3 = 11;
 			break;
-		case "SinOfDamnation/Mission 9":
+		case "SinOfDamnation_SE/Mission 12":
 			text = num + "_3_2_3_4_1";
 			num3 = 12;
 			break;
-		case "SinOfDamnation/Mission 10":
+		case "SinOfDamnation_SE/Mission 13":
 			text = num + "_4_3_3_4_1";
 			num3 = 13;
 			break;
-		case "SinOfDamnation/Mission 11":
+		case "SinOfDamnation_SE/Mission 14":
 			text = num + "_4_4_4_4_1";
 			num3 = 14;
 			break;
-		case "SinOfDamnation/Mission 12":
+		case "SinOfDamnation_SE/Mission 15":
 			text = num + "_5_5_5_5_2";
 			num3 = 15;
 			break;

@@ -4,12 +4,11 @@ using System.Xml;
 using EvteLio.MissionControlSystem;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.WorldData;
 using UnityEngine;
 
 public class MissionData
 {
-    private MissionType type = MissionType.Regular;
+    private MissionType type = MissionType.Normal;
 
     private int missionId = -1;
     private int campaignId = -1;
@@ -228,7 +227,7 @@ public class MissionData
 
         // A missing model counts as standard mode, which loads the briefing from a resource file
         // named after the mission key.
-        if (SHModel.Instance == null || SHModel.Instance.CurrentGameMode == GameMode.Standard)
+        if (SHModel.Instance == null || SHModel.Instance.CurrentGameMode == GameMode.Normal)
         {
             string missionBriefFile = PathToDataFiles + "Briefings/" + mission.MissionKey;
             bool isMissionBriefExist = Resources.Load(missionBriefFile) != null;

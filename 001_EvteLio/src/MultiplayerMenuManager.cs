@@ -109,7 +109,7 @@ public class MultiplayerMenuManager : IMessageSubscriber
         // other transitions are then ignored until an action method records a screen again.
         if (currentScreen == null) return;
 
-        if (to == NetworkStates.Connected)
+        if (to == NetworkStates.Ready)
         {
             HandleRequestFinish();
         }
@@ -310,7 +310,7 @@ public class MultiplayerMenuManager : IMessageSubscriber
         NotificationMessage notification)
     {
         // Only process notifications in the main menu
-        if (MultiplayerManager.Instance.State != NetworkStates.MainMenu)
+        if (MultiplayerManager.Instance.State != NetworkStates.Ready)
             return;
 
         SelectMultiplayerSlotScreen slotScreen = currentScreen as
@@ -330,7 +330,7 @@ public class MultiplayerMenuManager : IMessageSubscriber
                 // The notification arguments must hold at least two entries, and the second must
                 // parse as a bool. Otherwise bool.Parse or the indexer throws. Argument 0 is read
                 // as the game id.
-                if (notification.Type == NotificationMessageType.InviteAccepted
+                if (notification.Type == NotificationMessageType.GameStarted
                     && bool.Parse(notification.Arguments[1]))
                 {
                     // The id is kept until the state returns to Connected, which passes it to

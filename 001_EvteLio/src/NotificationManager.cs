@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Animation;
 using UnityEngine;
 using GarroTix.NetworkedCombatSystem.Model;
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Core.XMLProcessing;
 using EvteLio.Helpers;
 using System.Xml;
 

@@ -103,7 +103,7 @@ public class PlayerUnit
 		ret.stats = UnitStatsBase.FromXml(node["Stats"], true);
 		ret.WeaponKitId1 = ret.stats.GetWeaponKit1();
 		ret.WeaponKitId2 = ret.stats.GetWeaponKit2();
-		ret.Gender = Gender.MALE;
+		ret.Gender = Gender.Male;
 		
 		// Genestealer classes and the Broodlord get Country "TYRANID"; every other class gets
 		// "US".
@@ -300,7 +300,7 @@ public class PlayerUnit
 	{         
         string sprite = "ranged_classIcon";
            
-       	if(classID == UnitClassID.Commander)        
+       	if(classID == UnitClassID.Sergeant)        
          	sprite = "commander_classIcon";
             
     	if(classID == UnitClassID.Librarian)
@@ -328,7 +328,7 @@ public class PlayerUnit
 	public static string GetTerminatorPrefixLocalizedText(UnitClassID classID)
 	{
 		string curLocalizedPrefix = "GAME_TEXT_RANKNAME_BROTHER";
-		if(classID == UnitClassID.Commander)
+		if(classID == UnitClassID.Sergeant)
 			curLocalizedPrefix = "GAME_TEXT_RANKNAME_SERGEANT";
 		else if(classID == UnitClassID.Apothecary)
 			curLocalizedPrefix = "GAME_TEXT_RANKNAME_APOTHECARY";
@@ -355,7 +355,7 @@ public class PlayerUnit
 				curLocalizedString = "GAME_TEXT_RANKNAME_LIBRARIAN";
 		}
 		
-		if(classID == UnitClassID.Commander)
+		if(classID == UnitClassID.Sergeant)
 			curLocalizedString = "GAME_TEXT_RANKNAME_SERGEANT";
 		if(classID == UnitClassID.Apothecary)
 			curLocalizedString = "GAME_TEXT_RANKNAME_APOTHECARY";
@@ -423,7 +423,7 @@ public class PlayerUnit
 		head++;
 		if(curChapter == UnitChapter.BloodAngels)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "BA_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -433,7 +433,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.SpaceWolves)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "SW_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -443,7 +443,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.Ultramarines)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "UM_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -453,7 +453,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.ImperialFists)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "IF_H" + head + "_N_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -468,7 +468,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.Salamanders)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "SA_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -478,7 +478,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.DarkAngels)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "DA_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -491,7 +491,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.CrimsonFists)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "CF_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -504,7 +504,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.NovaMarines)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "NM_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -517,7 +517,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.FleshTearers)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "FT_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)
@@ -530,7 +530,7 @@ public class PlayerUnit
 		}
 		else if(curChapter == UnitChapter.AngelsOfRedemption)
 		{
-			if(classID == UnitClassID.Commander)
+			if(classID == UnitClassID.Sergeant)
 				return "AR_H" + head + "_S_portrait";
 			
 			if(classID == UnitClassID.Librarian)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NGUIExt;
 using EvteLio.TXEditor;
 
 /// <summary>

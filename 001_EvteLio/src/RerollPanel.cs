@@ -13,7 +13,7 @@ public class RerollPanel : MonoBehaviour
     /// <summary>
     /// Any button closes the panel; only rerollBtn asks for a command point reroll.
     /// </summary>
-    private void onButtonClicked(EvteLio.SpaceHulk.GUI.Button sender)
+    private void OnButtonClicked(EvteLio.SpaceHulk.GUI.Button sender)
     {
         if (sender.name == "rerollBtn")
         {

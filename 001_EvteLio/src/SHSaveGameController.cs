@@ -6,7 +6,6 @@ using dk.evtelio.sh.data;
 using EvteLio.SpaceHulk.Multiplayer;
 using GarroTix.SaveGameSystem;
 using GarroTix.Core;
-using GarroTix.Core.Achievements;
 
 /// <summary>
 /// Saved xml file format:

@@ -1,10 +1,8 @@
 using UnityEngine;
 using GarroTix;
 using GarroTix.Core;
-using Core.XMLProcessing;
 using EvteLio;
 using EvteLio.Helpers;
-using GarroTix.Debugger;
 using EvteLio.TXEditor;
 
 /// <summary>

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
-using EvteLio.TXEditor.Attributes;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 using EvteLio.Helpers;
 using EvteLio.TXEditor;
 using EvteLio.MissionControlSystem;
@@ -156,12 +155,12 @@ public abstract class SceneComponent : MonoBehaviour, GarroTix.IIDObject
 
     /// <summary>
     /// This maps a yaw angle to a direction by rounding to the nearest quarter turn and reversing
-    /// the order. For example 0 degrees gives 3 and 270 degrees gives 0. It assumes
-    /// NormalizeDegrees returns an angle below 360; an angle near 360 would round to 4 and give -1.
+    /// the order. For example 0 degrees gives 3 and 270 degrees gives 0. An angle near 360
+    /// rounds to a full turn and gives 3 like 0 degrees.
     /// </summary>
     public static GarroTix.NetworkedCombatSystem.UnitDirections RotationToDirection(float rotation)
     {
-        int dir = Mathf.RoundToInt(AngleHelper.NormalizeDegrees(rotation) / 90);
+        int dir = Mathf.RoundToInt(AngleHelper.NormalizeDegrees(rotation) / 90) % 4;
         dir = 3 - dir;
 
         return (GarroTix.NetworkedCombatSystem.UnitDirections)dir;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvteLio.TXEditor.Attributes;
 
 /// <summary>
 /// Marks a section piece with its section type.

@@ -12,14 +12,14 @@ public abstract class SectionAssetManager<T> : MonoBehaviour
 	protected abstract void PopulateSectionAssets();
 
 	/// <summary>
-	/// Creates an empty list for every SectionType except None, then lets the subclass fill them.
+	/// Creates an empty list for every SectionType except Invalid, then lets the subclass fill them.
 	/// </summary>
 	public void Init()
 	{
 		sectionAssets = new Dictionary<SectionType, List<T>>();
 		foreach (SectionType sectionType in Enum.GetValues(typeof(SectionType)))
 		{
-			if (sectionType != SectionType.None)
+			if (sectionType != SectionType.Invalid)
 			{
                 sectionAssets.Add(sectionType, new List<T>());	
 			}
@@ -32,7 +32,7 @@ public abstract class SectionAssetManager<T> : MonoBehaviour
 	public void AddSectionAsset(T asset)
 	{
 		SectionType sectionType = (asset as SectionAsset).sectionType;
-		if (sectionType != SectionType.None)
+		if (sectionType != SectionType.Invalid)
 		{
 			sectionAssets[sectionType].Add(asset);			
 		}
@@ -42,7 +42,7 @@ public abstract class SectionAssetManager<T> : MonoBehaviour
 		}
 	}
 	/// <summary>
-	/// Initialises lazily on first use; returns null for None or any type without a list.
+	/// Initialises lazily on first use; returns null for Invalid or any type without a list.
 	/// </summary>
 	public List<T> GetSectionAssets(SectionType sectionType)
 	{

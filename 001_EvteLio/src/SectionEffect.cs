@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvteLio.TXEditor.Attributes;
 
 /// <summary>
 /// A section asset that adds no fields of its own.

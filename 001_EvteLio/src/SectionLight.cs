@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using EvteLio.TXEditor.Attributes;
 
 /// <summary>
 /// Container for the light and a bool indicating that the light is done with

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvteLio.TXEditor.Attributes;
 
 /// <summary>
 /// Temporary component which stores information thats used for environment

@@ -1,5 +1,4 @@
 using EvteLio.Helpers;
-using EvteLio.Navigation;
 using UnityEngine;
 
 /// <summary>

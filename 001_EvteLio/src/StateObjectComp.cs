@@ -3,15 +3,11 @@ using System;
 using System.Collections;
 using UnityEngine;
 using System.Xml;
-using EvteLio.TXEditor.Attributes;
 using GarroTix;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.Core;
 using System.Collections.Generic;
-using EvteLio.Animations;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.Sound;
-using GarroTix.MusicSystem;
 
 /// <summary>
 /// A scene object with named states, such as a bridge, whose state changes play animations and move
@@ -21,7 +17,7 @@ public class StateObjectComp : SceneComponent, IIDObject
 {
     private string currentState = string.Empty;
 	public string namePrefix = "Bridge";
-    private UnitDirections direction = UnitDirections.NorthWest;
+    private UnitDirections8 direction = UnitDirections8.NW;
 
     [NonSerialized]
     private StateObjectModel _stateObject;
@@ -73,7 +69,7 @@ public class StateObjectComp : SceneComponent, IIDObject
         base.FromXml(data);
 
         this.currentState = data.GetAttribute<string>("currentState", string.Empty);
-        this.direction = data.GetAttribute<UnitDirections>("direction", UnitDirections.NorthWest);
+        this.direction = data.GetAttribute<UnitDirections8>("direction", UnitDirections8.NW);
     }
 
     public static StateObjectComp GetInstance(string id)
@@ -196,7 +192,7 @@ public class StateObjectComp : SceneComponent, IIDObject
 
             unitManager.transform.parent = parent ? this.transform : null;
             // If the unit belongs to the player, play its dodge animation
-			if(parent && unit.Faction == UnitFaction.Player)
+			if(parent && unit.Faction == UnitFaction.Faction1)
 			{
 				unitManager.Animator.Play(AnimationActions.Dodge);
 			}

@@ -1,7 +1,6 @@
 using System.Xml;
 using UnityEngine;
-using EvteLio.TXEditor.Attributes;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 using GarroTix.Core;
 
 public class TileComp : SceneComponent

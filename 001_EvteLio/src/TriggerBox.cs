@@ -101,19 +101,19 @@ public class TriggerBox : MonoBehaviour
 		// Headings with an eastward part play the random sequence and timing instead of an ordered
 		// one.
 		bool random =
-			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.E ||
-			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.ESE ||
-			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.ENE ||
-			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.NNE ||
-			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.SSE;
+			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.East ||
+			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.SE ||
+			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.NE ||
+			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.NE ||
+			dir == GarroTix.NetworkedCombatSystem.UnitDirections8.SE;
 		
-		LightSwitchSequence sequence = entering ? LightSwitchSequence.Forward : LightSwitchSequence.Backward;
+		LightSwitchSequence sequence = entering ? LightSwitchSequence.Ordered : LightSwitchSequence.OrderedReversed;
 		
-		// Units heading straight N or S reverse the order: Backward when entering and Forward when
+		// Units heading straight N or S reverse the order: OrderedReversed when entering and Ordered when
 		// leaving.
-		if (dir == GarroTix.NetworkedCombatSystem.UnitDirections8.N || dir == GarroTix.NetworkedCombatSystem.UnitDirections8.S)
+		if (dir == GarroTix.NetworkedCombatSystem.UnitDirections8.North || dir == GarroTix.NetworkedCombatSystem.UnitDirections8.South)
 		{
-			sequence = entering ? LightSwitchSequence.Backward : LightSwitchSequence.Forward;
+			sequence = entering ? LightSwitchSequence.OrderedReversed : LightSwitchSequence.Ordered;
 		}
 		
 		TurnLightsOnOff(entering, sequence, random, instant);

@@ -1,8 +1,7 @@
-using NGUIExt;
 using UnityEngine;
 using EvteLio.Helpers;
 using EvteLio.TXEditor;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 
 /// <summary>
 /// Background UI manager.

@@ -1,8 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NGUIExt;
-using TXEditor.Framework;
-using EvteLio.TXEditor.Helpers;
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 using UnityEngine;
 
 /// <summary>

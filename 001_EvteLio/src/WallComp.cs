@@ -2,12 +2,10 @@ using System.Xml;
 using GarroTix;
 using GarroTix.Core;
 using UnityEngine;
-using Wintellect;
 using EvteLio.MissionControlSystem;
 using EvteLio.TXEditor;
 using EvteLio.Helpers;
 using System.Xml.Schema;
-using UX;
 
 /// <summary>
 /// Marks which wall of its tile is solid in the meta XML.

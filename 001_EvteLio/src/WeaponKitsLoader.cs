@@ -150,7 +150,7 @@ public class WeaponKitsLoader
 		{
 			// Runs after Stats is parsed, so an Animation without an "action" attribute counts as
 			// ranged when Range is over 1 and as melee otherwise. Range 1 gives melee.
-			var defaultAnimationAction = (weaponKit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1) ? AnimationActions.ActionRangedAttack : AnimationActions.ActionMeleeAttack;
+			var defaultAnimationAction = (weaponKit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1) ? AnimationActions.Attack : AnimationActions.CloseAttack;
 			var animationAction = XmlHelper.GetAttribute<AnimationActions>(animNode, "action", defaultAnimationAction);
 			var wrap = XmlHelper.GetAttribute<WrapMode>(animNode, "wrap", WrapMode.Default);
 			var random = XmlHelper.GetAttribute<int>(animNode, "autoRandom", 0);

@@ -67,7 +67,7 @@ public class ActionResolver : ISerializable
 
         currentAction = action;
 
-        Logging.Log( LogLevel.Strange, "Action: " + action + " ActionSender: " + action.Sender.Id);
+        Logging.Log( LogLevel.DEBUG, "Action: " + action + " ActionSender: " + action.Sender.Id);
   
         if( !Combat.TurnController.PlayerCanGo( action.Sender)   &&  !action.AllowsOtherPlayerTurn())
         {
@@ -94,7 +94,7 @@ public class ActionResolver : ISerializable
      BinaryFormatter binFormat = new BinaryFormatter();
      MemoryStream stream = new MemoryStream();
 
-     binFormat.Serialize( stream, this);
+     binFormat.Serialize( stream, currentAction);
 
      byte[] bytes = stream.ToArray();
      stream.Close();

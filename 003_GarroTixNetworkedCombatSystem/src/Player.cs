@@ -109,7 +109,7 @@ public class Player : ISerializable
    // получить отношение игрока к игроку клиента
    public PlayerRelation GetRelation()
    {
-      if( Combat.CombatType == CombatType.SinglePlayer)
+      if( Combat.CombatType == CombatTypes.Single)
       {
         if( faction == UnitFaction.Faction1)
           return PlayerRelation.Me;
@@ -132,7 +132,7 @@ public class Player : ISerializable
    // Этот игрок относится к группе игроков клиента?
    public bool BelongsToMe()
    {
-      if( Combat.CombatType == CombatType.SinglePlayer)
+      if( Combat.CombatType == CombatTypes.Single)
       {
         return Faction == UnitFaction.Faction1;
       }
@@ -143,7 +143,7 @@ public class Player : ISerializable
    // Этот игрок(любой) контролируется этим клиентом?
    public bool BelongsToMyNetworkClient()
    {
-      if( Combat.CombatType == CombatType.SinglePlayer)
+      if( Combat.CombatType == CombatTypes.Single)
         return true;
 
       if( Controller == UnitControllerType.AI)

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using UnityEngine;
+using GarroTix.NetworkedCombatSystem.Model;
 
 namespace GarroTix.NetworkedCombatSystem {
 

@@ -174,7 +174,7 @@ namespace GarroTix.SaveGameSystem {
 				
 			} catch(Exception ex) {
 				Debug.LogError("Error loading Slots file ! " + ex.Message+" "+ex.StackTrace);
-				Logging.Log(LogLevel.Warning ,"Trying to load backup file");
+				Logging.Log(LogLevel.WARN ,"Trying to load backup file");
 				
 				needToRestoreFromBackup = true;
 			}
@@ -274,7 +274,7 @@ namespace GarroTix.SaveGameSystem {
 			string saveFile = GetSaveFilePath() + ".ft";
 			if(!File.Exists(saveFile)) {
 				// no need to backup a non existing file
-				Logging.Log(LogLevel.Warning ,"Original Slots file does not exist yet. Not making any backup.");
+				Logging.Log(LogLevel.WARN ,"Original Slots file does not exist yet. Not making any backup.");
 				return true;
 			}
 			try {

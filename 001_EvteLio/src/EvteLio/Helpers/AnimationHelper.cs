@@ -29,7 +29,7 @@ namespace EvteLio.Helpers
 			string weaponType = string.Empty;
 			// Terminators pick the clip set by their own close weapon. Any other attacker uses the
 			// defender's weapon, so both units play clips keyed to the Terminator's weapon.
-			if(attackerUnit.Unit.Faction == UnitFaction.TerminatorSquad)
+			if(attackerUnit.Unit.Faction == UnitFaction.Faction1)
 				weaponType = attackerUnit.Unit.GetCloseWeapon().GetShortName();
 			else
 				weaponType = defenderUnit.Unit.GetCloseWeapon().GetShortName();
@@ -141,32 +141,32 @@ namespace EvteLio.Helpers
                 return AnimationDirection.BACK;
             else if (unitDir == TileModel.GetOppositeDirection(targetDir))
                 return AnimationDirection.FRONT;
-            else if (unitDir == UnitDirections.N)
+            else if (unitDir == UnitDirections.North)
             {
-                if (targetDir == UnitDirections.E)
+                if (targetDir == UnitDirections.East)
                     return AnimationDirection.RIGHT;
-                else if (targetDir == UnitDirections.W)
+                else if (targetDir == UnitDirections.West)
                     return AnimationDirection.LEFT;
             }
-            else if (unitDir == UnitDirections.S)
+            else if (unitDir == UnitDirections.South)
             {
-                if (targetDir == UnitDirections.E)
+                if (targetDir == UnitDirections.East)
                     return AnimationDirection.LEFT;
-                else if (targetDir == UnitDirections.W)
+                else if (targetDir == UnitDirections.West)
                     return AnimationDirection.RIGHT;
             }
-            else if (unitDir == UnitDirections.E)
+            else if (unitDir == UnitDirections.East)
             {
-                if (targetDir == UnitDirections.N)
+                if (targetDir == UnitDirections.North)
                     return AnimationDirection.LEFT;
-                else if (targetDir == UnitDirections.S)
+                else if (targetDir == UnitDirections.South)
                     return AnimationDirection.RIGHT;
             }
-            else if (unitDir == UnitDirections.W)
+            else if (unitDir == UnitDirections.West)
             {
-                if (targetDir == UnitDirections.N)
+                if (targetDir == UnitDirections.North)
                     return AnimationDirection.RIGHT;
-                else if (targetDir == UnitDirections.S)
+                else if (targetDir == UnitDirections.South)
                     return AnimationDirection.LEFT;
             }
 
@@ -322,14 +322,14 @@ namespace EvteLio.Helpers
 		/// unit. beforeDoorDestroyTimeScale is the fraction of the swing played before the door
 		/// breaks; with a 2 s swing and 0.6, the break comes at 1.2 s and the rest waits 0.8 s.
 		/// </summary>
-		public static IEnumerator MeleeObjectFight(AttackEvent attackEvent, float beforeDoorDestroyTimeScale)
+		public static IEnumerator MeleeObjectFight(AttackEvent attackEvent, float beforeDoorDestroyTimeScale = 0.6f)
 		{
 
 			UnitManager um = UnitManager.GetInstance(attackEvent.Attacker);
 			um.CloseWeaponField(true);
 
 			// Genestealers are shown before they attack, so the swing is visible to the player.
-			if (um.Unit.Faction == UnitFaction.Genestealers && um.Unit.Visibility != UnitVisibility.Visible)
+			if (um.Unit.Faction == UnitFaction.Faction2 && um.Unit.Visibility != UnitVisibility.Visible)
 				um.SetGenestealerVisibility(UnitVisibility.Visible, false);
 
 			float length = 0f;
@@ -353,7 +353,7 @@ namespace EvteLio.Helpers
 						doorView.PlayDestroy();
 					}
 					yield return new WaitForSeconds(length * (1f - beforeDoorDestroyTimeScale));
-					if (um.Unit.Faction == UnitFaction.TerminatorSquad)
+					if (um.Unit.Faction == UnitFaction.Faction1)
 						VoiceOverAudioManager.Instance.PlayRandomVoiceOver(VoiceOverAudioManager.VoiceOverType.DoorDestroyed);
 				}
 				else
@@ -492,7 +492,7 @@ namespace EvteLio.Helpers
 			yield return new WaitForSeconds(attackerLength / 2f);
 			PlayDeathVoiceOver(defenderUnit);
 
-            if (defenderUnit.Unit.Faction == UnitFaction.Genestealers)
+            if (defenderUnit.Unit.Faction == UnitFaction.Faction2)
                 POVCamera.Instance.ShowMeleeKill();
             else
                 POVCamera.Instance.ShowTerminatorMeleeDeath();
@@ -520,7 +520,7 @@ namespace EvteLio.Helpers
 
 		private static void PlayDeathVoiceOver(UnitManager defeatedUnit)
 		{
-			if (defeatedUnit.Unit.Faction == UnitFaction.Genestealers)
+			if (defeatedUnit.Unit.Faction == UnitFaction.Faction2)
 				VoiceOverAudioManager.Instance.PlayRandomVoiceOver(VoiceOverAudioManager.VoiceOverType.GenestealerKilled);
 			else
 				VoiceOverAudioManager.Instance.PlayRandomVoiceOver(VoiceOverAudioManager.VoiceOverType.TerminatorDeath);
@@ -528,7 +528,7 @@ namespace EvteLio.Helpers
         
 		private static string GetWeaponType(UnitManager attackerUnit)
         {
-			if (attackerUnit.Unit.Faction == UnitFaction.TerminatorSquad)
+			if (attackerUnit.Unit.Faction == UnitFaction.Faction1)
 				return attackerUnit.Unit.GetCloseWeapon().GetWeaponGroup();
 			else
 				return attackerUnit.Unit.GetCloseWeapon().GetShortName();
@@ -631,20 +631,20 @@ namespace EvteLio.Helpers
 			if (unitDir == targetDir)
 				return AttackEvent.AttackEventDirection.Back;
 
-			if (unitDir == UnitDirections.N && targetDir == UnitDirections.S ||
-				unitDir == UnitDirections.E && targetDir == UnitDirections.W ||
-				unitDir == UnitDirections.S && targetDir == UnitDirections.N ||
-				unitDir == UnitDirections.W && targetDir == UnitDirections.E)
+			if (unitDir == UnitDirections.North && targetDir == UnitDirections.South ||
+				unitDir == UnitDirections.East && targetDir == UnitDirections.West ||
+				unitDir == UnitDirections.South && targetDir == UnitDirections.North ||
+				unitDir == UnitDirections.West && targetDir == UnitDirections.East)
 				return AttackEvent.AttackEventDirection.Front;
-			if (unitDir == UnitDirections.N && targetDir == UnitDirections.E ||
-				unitDir == UnitDirections.S && targetDir == UnitDirections.W ||
-				unitDir == UnitDirections.E && targetDir == UnitDirections.S ||
-				unitDir == UnitDirections.W && targetDir == UnitDirections.N)
+			if (unitDir == UnitDirections.North && targetDir == UnitDirections.East ||
+				unitDir == UnitDirections.South && targetDir == UnitDirections.West ||
+				unitDir == UnitDirections.East && targetDir == UnitDirections.South ||
+				unitDir == UnitDirections.West && targetDir == UnitDirections.North)
 				return AttackEvent.AttackEventDirection.Right;
-			if (unitDir == UnitDirections.N && targetDir == UnitDirections.W ||
-				unitDir == UnitDirections.S && targetDir == UnitDirections.E ||
-				unitDir == UnitDirections.E && targetDir == UnitDirections.N ||
-				unitDir == UnitDirections.W && targetDir == UnitDirections.S)
+			if (unitDir == UnitDirections.North && targetDir == UnitDirections.West ||
+				unitDir == UnitDirections.South && targetDir == UnitDirections.East ||
+				unitDir == UnitDirections.East && targetDir == UnitDirections.North ||
+				unitDir == UnitDirections.West && targetDir == UnitDirections.South)
 				return AttackEvent.AttackEventDirection.Left;
 
 			return AttackEvent.AttackEventDirection.Front;

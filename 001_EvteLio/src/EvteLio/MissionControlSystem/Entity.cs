@@ -68,7 +68,7 @@ namespace EvteLio.MissionControlSystem
 				if (_parent != null)
 				{
 					if (_parent.GetChildren().ContainsKey(Name)) {
-						Debug.LW(_parent.GetChildren() + " has already parent! Look in the trigger: " + Name);
+						global::Debug.LW(_parent.GetChildren() + " has already parent! Look in the trigger: " + Name);
 					}	
 					_parent.GetChildren().Add(Name, this);
 				}
@@ -143,7 +143,7 @@ namespace EvteLio.MissionControlSystem
 				}
 			}
 			
-			if (errorOnNonExisting) Debug.LogError(1, "Entity '" + key + "' does not exists at path: " + path);
+			if (errorOnNonExisting) global::Debug.LogError(1, "Entity '" + key + "' does not exists at path: " + path);
 			return null;
 		}
 

@@ -1,7 +1,7 @@
 namespace EvteLio.MissionControlSystem
 {
 	using System.Collections.Generic;
-	using EvteLio.TXEditor.Events;
+	using static EvteLio.TXEditor.Events;
 
 	public interface IExpressionValue {
 		float Value { get; set; }

@@ -1,11 +1,7 @@
 using System;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Weapons;
-using GarroTix.General;
-using EvteLio.TXEditor.Maps;
 using EvteLio.TXEditor.Units;
-using EvteLio.TXEditor.Weapons;
 
 namespace EvteLio.MissionControlSystem
 {

@@ -813,7 +813,7 @@ namespace EvteLio.MissionControlSystem
         {
             if(SHModel.Instance == null)
                 return 0;
-            ArrayList units = SHModel.Instance.GetAliveGameUnits(UnitFaction.SPACEMARINES);
+            ArrayList units = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1);
             // Alive marines are counted if they can extract a sample. IsDead is checked again on
             // each unit as well.
             float count = 0;
@@ -888,7 +888,7 @@ namespace EvteLio.MissionControlSystem
             bool foundUnit = false;
             // Each space marine is counted when it is not free, not dead and conscious. foundUnit
             // records whether any marine at all is deployed, in any state.
-            int count = SHModel.Instance.CountSHUnits(UnitFaction.SPACEMARINES, unit => { if (unit.Deployed) foundUnit = true; return !unit.IsFree() && !unit.IsDead() && unit.Conscious ? 1 : 0; } );
+            int count = SHModel.Instance.CountSHUnits(UnitFaction.Faction1, unit => { if (unit.Deployed) foundUnit = true; return !unit.IsFree() && !unit.IsDead() && unit.Conscious ? 1 : 0; } );
             // With no deployed marine this reports 1, not 0. The end-of-turn defeat trigger below
             // therefore cannot fire before deployment. Once one marine is deployed, the real count
             // is returned, which may be 0.
@@ -897,7 +897,7 @@ namespace EvteLio.MissionControlSystem
         
         private static float KilledCountGetter(EntityValue sender)
         {
-            return SHModel.Instance.GetDeadGameUnits(UnitFaction.SPACEMARINES).Count;
+            return SHModel.Instance.GetDeadGameUnits(UnitFaction.Faction1).Count;
         }
         
         private static float RevivedCountGetter(EntityValue sender)
@@ -907,22 +907,22 @@ namespace EvteLio.MissionControlSystem
         
         private static float DeployedCountGetter(EntityValue sender)
         {
-            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.SPACEMARINES).Count;
+            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.Faction1).Count;
         }
         
         private static float DeployedSergeantsGetter(EntityValue sender)
         {
-            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.SPACEMARINES).FindAll(unit => unit.ClassID == UnitClassID.Sergeant).Count;
+            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.Faction1).FindAll(unit => unit.ClassID == UnitClassID.Sergeant).Count;
         }
         
         private static float DeployedLibrarianGetter(EntityValue sender)
         {
-            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.SPACEMARINES).FindAll(unit => unit.ClassID == UnitClassID.Librarian).Count;
+            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.Faction1).FindAll(unit => unit.ClassID == UnitClassID.Librarian).Count;
         }
         
         private static float DeployedApothecaryGetter(EntityValue sender)
         {
-            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.SPACEMARINES).FindAll(unit => unit.ClassID == UnitClassID.Apothecary).Count;
+            return SHModel.Instance.GetDeployedUnitsByFaction(UnitFaction.Faction1).FindAll(unit => unit.ClassID == UnitClassID.Apothecary).Count;
         }
         
         private static float MarinesHaveMovedGetter(EntityValue sender)
@@ -959,20 +959,20 @@ namespace EvteLio.MissionControlSystem
         {
             // This reports 1 if any alive marine has a non-default class and a positive maximum
             // CP. It is a property of the unit list, not a distance test.
-            return SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.SPACEMARINES).Find(unit => unit.ClassID != default(UnitClassID) && unit.GetMaxCP() > 0) != null ? 1 : 0;
+            return SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1).Find(unit => unit.ClassID != default(UnitClassID) && unit.GetMaxCP() > 0) != null ? 1 : 0;
         }
         
         private static float MarinesAPGetter(EntityValue sender)
         {
             int ap = 0;
             // The AP of all alive marines is summed. With no marines the result is 0.
-            SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.SPACEMARINES).ForEach(unit => ap += unit.AP);
+            SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1).ForEach(unit => ap += unit.AP);
             return ap;
         }
         
         private static float MarinesOverwatchGetter(EntityValue sender)
         {
-            return SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.SPACEMARINES).Find(unit => unit.OverwatchMode) != null ? 1 : 0;
+            return SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1).Find(unit => unit.OverwatchMode) != null ? 1 : 0;
         }
         
         private static float CameraMovedGetter(EntityValue sender)
@@ -982,7 +982,7 @@ namespace EvteLio.MissionControlSystem
         
         private static float FirstMarineHeatGetter(EntityValue sender)
         {
-            List<SHUnit> marines = SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.SPACEMARINES);
+            List<SHUnit> marines = SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1);
             if(marines.Count <= 0)
                 return 0;
             // Only the first alive marine's weapon slot 0 is read. The result depends on the
@@ -1032,20 +1032,20 @@ namespace EvteLio.MissionControlSystem
         {
             // This counts the heavy units that CountSHUnits visits. Any filtering for alive units
             // is left to CountSHUnits.
-            return SHModel.Instance.CountSHUnits(UnitFaction.SPACEMARINES, unit => unit.IsHeavy ? 1 : 0);
+            return SHModel.Instance.CountSHUnits(UnitFaction.Faction1, unit => unit.IsHeavy ? 1 : 0);
         }
         
         private static float HeavyTotalAmmoGetter(EntityValue sender)
         {
             // This sums the ammo of weapon slot 0 over all heavies. A heavy without a weapon in
             // that slot is not guarded against.
-            return SHModel.Instance.CountSHUnits(UnitFaction.SPACEMARINES, unit => unit.IsHeavy ? unit.GetWeapon(0).GetTotalAmmoLeft() : 0);
+            return SHModel.Instance.CountSHUnits(UnitFaction.Faction1, unit => unit.IsHeavy ? unit.GetWeapon(0).GetTotalAmmoLeft() : 0);
         }
         
         private static float HeavyHasObjectGetter(EntityValue sender)
         {
             // The count of heavies carrying an object is reduced to 0 or 1.
-            return SHModel.Instance.CountSHUnits(UnitFaction.SPACEMARINES, unit => (unit.IsHeavy && unit.HasObject()) ? 1 : 0) > 0 ? 1 : 0;
+            return SHModel.Instance.CountSHUnits(UnitFaction.Faction1, unit => (unit.IsHeavy && unit.HasObject()) ? 1 : 0) > 0 ? 1 : 0;
         }
         
         private static float HeavyIsSelected(EntityValue sender)
@@ -1089,7 +1089,7 @@ namespace EvteLio.MissionControlSystem
                 {
                     // Only dead Tyranid units count, and blips are excluded. Without a model the
                     // count is 0.
-                    if (!unit.IsDead() || unit.Faction != UnitFaction.TYRANIDS || unit.ClassID == UnitClassID.Blip)
+                    if (!unit.IsDead() || unit.Faction != UnitFaction.Faction2 || unit.ClassID == UnitClassID.Blip)
                         continue;
                     count++;
                 }
@@ -1268,9 +1268,9 @@ namespace EvteLio.MissionControlSystem
             {
                 // Dead marines and object units are skipped, so a chalice on a dead marine reads
                 // as no carrier alive.
-                if (unit.Faction != UnitFaction.SPACEMARINES || unit.IsDead() || unit.ObjectUnit)
+                if (unit.Faction != UnitFaction.Faction1 || unit.IsDead() || unit.ObjectUnit)
                     continue;
-                SHKit kit = unit.GetItem(WeaponKitID.Chalice.ToString());
+                SHKit kit = unit.GetItem(WeaponKitID.Chalice.ToString()) as SHKit;
                 if(kit != null)
                     return 1;
             }
@@ -1446,9 +1446,9 @@ namespace EvteLio.MissionControlSystem
         {
             foreach (SHUnit unit in SHModel.Instance.Units)
             {
-                if (unit.Faction != UnitFaction.SPACEMARINES || unit.IsDead() || unit.ObjectUnit)
+                if (unit.Faction != UnitFaction.Faction1 || unit.IsDead() || unit.ObjectUnit)
                     continue;
-                SHKit kit = unit.GetItem(WeaponKitID.VitalComponent.ToString());
+                SHKit kit = unit.GetItem(WeaponKitID.VitalComponent.ToString()) as SHKit;
                 if(kit != null)
                     return 1;
             }
@@ -1469,7 +1469,7 @@ namespace EvteLio.MissionControlSystem
             {
                 // Only dead marines that did not exit the map count, so a component that was
                 // carried out is not counted as killed.
-                if (unit.Faction != UnitFaction.SPACEMARINES || !unit.IsDead() || unit.ExitedMap || unit.ObjectUnit)
+                if (unit.Faction != UnitFaction.Faction1 || !unit.IsDead() || unit.ExitedMap || unit.ObjectUnit)
                     continue;
                 if (unit.GetItem(WeaponKitID.VitalComponent.ToString()) != null)
                     count++;

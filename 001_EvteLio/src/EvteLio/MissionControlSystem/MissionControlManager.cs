@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Game.StateMachine.Layers;
 using GarroTix.Core;
 using UnityEngine;
 
@@ -112,7 +111,6 @@ namespace EvteLio.MissionControlSystem
 		{
 
             Instance.InternalInit();
-            Instance.InternalInit();
             // Entity setup runs after the reset so it fills the fresh root dictionary and trigger
             // lists.
             MCMEntityInitialization.Initialize();
@@ -163,10 +161,10 @@ namespace EvteLio.MissionControlSystem
 
 			if (pos<0)
             {
-                // The existence check only runs at Critical log level. Otherwise a missing root
+                // The existence check only runs at ERROR log level. Otherwise a missing root
                 // throws KeyNotFoundException, which the catch logs, and null is returned either
                 // way.
-                if(Debug.GetCategoryLogLevel(DebugType.MissionControl) == LogLevel.Critical && !entityRoot.ContainsKey(path)) {
+                if(Debug.GetCategoryLogLevel(DebugType.MissionControl) == LogLevel.ERROR && !entityRoot.ContainsKey(path)) {
                     Debug.LogError(DebugType.MissionControl,"Entity does not exists at path: "+path);
                     return null;
                 }
@@ -174,7 +172,7 @@ namespace EvteLio.MissionControlSystem
             }
 			else
             {
-                if(Debug.GetCategoryLogLevel(DebugType.MissionControl) == LogLevel.Critical && !entityRoot.ContainsKey(path.Substring(0,pos))) {
+                if(Debug.GetCategoryLogLevel(DebugType.MissionControl) == LogLevel.ERROR && !entityRoot.ContainsKey(path.Substring(0,pos))) {
                     Debug.LogError(DebugType.MissionControl,"Entity does not exists at path: "+path.Substring(0,pos));
                     return null;
                 }

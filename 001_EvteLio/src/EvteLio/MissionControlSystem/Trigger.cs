@@ -106,8 +106,8 @@ namespace EvteLio.MissionControlSystem
 
             if (string.IsNullOrEmpty(luaCondition) == false)
             {
-                // The Lua condition is evaluated even when a built-in condition has already
-                // failed, so its side effects still happen; the && only combines the results.
+                // The Lua condition is evaluated only when every built-in condition passed; the
+                // && skips it otherwise.
                 isBetween = isBetween && GameLuaHandler.Instance.ExecuteCondition(luaCondition);
             }
 

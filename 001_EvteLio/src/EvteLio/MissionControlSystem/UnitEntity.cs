@@ -1,5 +1,3 @@
-using EvteLio.TXEditor.Entities;
-using EvteLio.TXEditor.Props;
 using EvteLio.TXEditor.Units;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
@@ -97,7 +95,7 @@ namespace EvteLio.MissionControlSystem
             {
                 if (Unit.Unconscious)
                 {
-                    Unit.Revive();
+                    Unit.Revive(false);
                 }
             }
             return value;

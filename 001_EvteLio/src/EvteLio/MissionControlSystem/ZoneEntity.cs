@@ -148,12 +148,12 @@ namespace EvteLio.MissionControlSystem
             EntityValue terminatorCount = new EntityValue("TerminatorsCount");
             AddChild(terminatorCount);
             terminatorCount.CustomValueGet =
-                value => this.UnitsInZoneGetter(GarroTix.NetworkedCombatSystem.UnitFaction.Heretics);
+                value => this.UnitsInZoneGetter(GarroTix.NetworkedCombatSystem.UnitFaction.Faction1);
 
             EntityValue genestealerCount = new EntityValue("GenestealerCount");
             AddChild(genestealerCount);
             genestealerCount.CustomValueGet =
-                value => this.UnitsInZoneGetter(GarroTix.NetworkedCombatSystem.UnitFaction.Cult);
+                value => this.UnitsInZoneGetter(GarroTix.NetworkedCombatSystem.UnitFaction.Faction2);
 
             EntityValue flamed = new EntityValue("Flamed");
             AddChild(flamed);
@@ -284,7 +284,7 @@ namespace EvteLio.MissionControlSystem
                 }
 
                 GarroTix.NetworkedCombatSystem.Model.SHUnit unit = tile.Unit;
-                if (unit.Faction == GarroTix.NetworkedCombatSystem.UnitFaction.Heretics && unit.HasObject())
+                if (unit.Faction == GarroTix.NetworkedCombatSystem.UnitFaction.Faction1 && unit.HasObject())
                 {
                     return true;
                 }
@@ -335,7 +335,7 @@ namespace EvteLio.MissionControlSystem
 
            // The event has no attacker or weapon. It is tagged ZoneFlamed so that its handlers can
            // tell a scripted fire from a real attack.
-           GarroTix.NetworkedCombatSystem.AttackEvent resultEvent = new GarroTix.NetworkedCombatSystem.AttackEvent(null, null, null, false);
+           GarroTix.NetworkedCombatSystem.AttackEvent resultEvent = new GarroTix.NetworkedCombatSystem.AttackEvent(null, null, null, false, -1);
             resultEvent.SetSpecialHandled(GarroTix.NetworkedCombatSystem.AttackEvent.SpecialAttackType.ZoneFlamed);
 
             // The whole zone is flamed in one attack, with door destruction disabled.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EvteLio.TXEditor.Events;
+using static EvteLio.TXEditor.Events;
 using UnityEngine;
 
 namespace EvteLio.TXEditor

@@ -1,6 +1,6 @@
 namespace EvteLio.TXEditor
 {
-	using Events;
+	using static Events;
 
 	/// <summary>
 	/// Both callbacks may be null when nobody subscribes.

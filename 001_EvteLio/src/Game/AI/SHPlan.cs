@@ -417,7 +417,7 @@ namespace Game.AI {
             if (AIGlobalData.Instance.DefaultUnitState != AIUnitState.Enraged && this.hasWaitingZones) {
                 List<SHUnit> defensiveUnits = new List<SHUnit>();
                 foreach (SHUnit candidate in SHModel.Instance.Units) {
-                    if (candidate.Faction == UnitFaction.GS) {
+                    if (candidate.Faction == UnitFaction.Faction2) {
                         if (candidate.AIData.State == AIUnitState.Defensive) {
                             if (candidate.ClassID != UnitClassID.Blip) {
                                 if (!candidate.IsDead()) {
@@ -483,7 +483,7 @@ namespace Game.AI {
 
         private void PickMyUnits() {
             this.myUnits.Clear();
-            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.GS).GetEnumerator()) {
+            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction2).GetEnumerator()) {
                 while (enumerator.MoveNext()) {
                     SHUnit unit = enumerator.Current;
                     if (unit.HasMoveOrShootAP) {
@@ -503,7 +503,7 @@ namespace Game.AI {
 
         private void PickEnemyUnits() {
             this.enemyUnits.Clear();
-            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.Marine).GetEnumerator()) {
+            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1).GetEnumerator()) {
                 while (enumerator.MoveNext()) {
                     SHUnit unit = enumerator.Current;
                     if (!unit.ObjectUnit) {
@@ -674,8 +674,8 @@ namespace Game.AI {
             // Stays int.MaxValue when no marine is conscious, so that such units never win the
             // minimum in BuildDistanceMatrix.
             int closest = int.MaxValue;
-            IList<SHUnit> alivePlayingGameUnits = 
-                SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Marine);
+            System.Collections.ArrayList alivePlayingGameUnits = 
+                SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Faction1);
             foreach(SHUnit unit in alivePlayingGameUnits) {
                 if (unit.Unconscious) {
                     continue;

@@ -159,7 +159,7 @@ namespace GarroTix.NetworkedCombatSystem
                     {
                         // Attacker killed the defender: counts only enemy defenders, a blip
                         // counting as its BlipCapacity, any other unit as 1.
-                        return MainTarget.Unit.Faction != UnitFaction.Enemy
+                        return MainTarget.Unit.Faction != UnitFaction.Faction2
                             ? 0
                             : (MainTarget.Unit.ClassID == UnitClassID.Blip ? MainTarget.Unit.BlipCapacity : 1);
                     }
@@ -167,7 +167,7 @@ namespace GarroTix.NetworkedCombatSystem
                     // enemy and blip rule is applied to the attacker.
                     if (MainTarget.Defended)
                     {
-                        return Attacker.Faction != UnitFaction.Enemy
+                        return Attacker.Faction != UnitFaction.Faction2
                             ? 0
                             : (Attacker.ClassID == UnitClassID.Blip ? Attacker.BlipCapacity : 1);
                     }
@@ -181,7 +181,7 @@ namespace GarroTix.NetworkedCombatSystem
             {
                 if (target.IsUnit())
                 {
-                    if(target.Unit.Faction != UnitFaction.Enemy) continue;
+                    if(target.Unit.Faction != UnitFaction.Faction2) continue;
                     if(!target.Killed) continue;                
                     if (target.Unit.ClassID == UnitClassID.Blip)
                     {
@@ -289,7 +289,7 @@ namespace GarroTix.NetworkedCombatSystem
         /// unless the target defended, otherwise the marine target survives unless killed.
         /// </summary>
         public bool CheckTerminatorSurvivesCloseCombat()
-        {   if (Attacker.Faction == UnitFaction.Marine)
+        {   if (Attacker.Faction == UnitFaction.Faction1)
             {
                 return !MainTarget.Defended;
             }
@@ -304,11 +304,11 @@ namespace GarroTix.NetworkedCombatSystem
         /// </summary>
         public SHUnit GetCloseAttackTerminator()
         {
-            if (Attacker.Faction == UnitFaction.Marine)
+            if (Attacker.Faction == UnitFaction.Faction1)
             {
                 return Attacker;
             }
-            else if (MainTarget.IsUnit() && MainTarget.Unit.Faction == UnitFaction.Marine)
+            else if (MainTarget.IsUnit() && MainTarget.Unit.Faction == UnitFaction.Faction1)
             {
                 return MainTarget.Unit;
             }
@@ -426,7 +426,7 @@ namespace GarroTix.NetworkedCombatSystem
         /// Marking an attack special always turns off CloseAttack, so kill counting takes the
         /// per-target path.
         /// </summary>
-        public void SetSpecialHandled(SpecialAttackType type, string handlerClass, string actionClass)
+        public void SetSpecialHandled(SpecialAttackType type, string handlerClass = null, string actionClass = null)
         {
             SpecialType = type;
             HandlerClass = handlerClass;

@@ -42,7 +42,7 @@ namespace GarroTix.NetworkedCombatSystem
 
         public static bool BurnUnit(SHUnit unit, bool fireWallBurn, out AttackEvent attackEvent)
         {
-            attackEvent = new AttackEvent(unit, null, unit.SafeTile, false);
+            attackEvent = new AttackEvent(unit, null, unit.SafeTile, false, -1);
             if (!fireWallBurn)
             {
                 attackEvent.SetMoveBurn();
@@ -200,7 +200,7 @@ namespace GarroTix.NetworkedCombatSystem
         public static int GetHitChanceBlast(SHTileModel blastOrigin, SHTileModel tile, WeaponKitStatsBase.DestroyDoorsMode destroyDoors, ref string calculationText)
         {
             int HitChance = 0;
-            int dist = Mathf.RoundToInt(blastOrigin.PointDistance(tile));
+            int dist = Mathf.RoundToInt((float)blastOrigin.PointDistance(tile));
             // Rounding the point distance keeps malusFactor a whole number. It never goes below 0
             // when dist exceeds BlastPenalty.
             int malusFactor = Math.Max(GameConstants.BlastPenalty - dist, 0);
@@ -260,7 +260,7 @@ namespace GarroTix.NetworkedCombatSystem
             var now = thisUnit != null;
             targetUnit.AttackAngle = now ? targetUnit.SafeTile.GetAngleTo(thisUnit.SafeTile) : 0d;
 
-            if (targetUnit.ProcessDeath())
+            if (targetUnit.ProcessDeath(true))
             {
                 if (targetUnit.ClassID == UnitClassID.Blip)
                 {
@@ -273,7 +273,7 @@ namespace GarroTix.NetworkedCombatSystem
                         thisUnit.Squad.Kills++;
                     }
                 }
-                else if (targetUnit.Faction == UnitFaction.Hostile)
+                else if (targetUnit.Faction == UnitFaction.Faction2)
                 {
                     SHUnit unit = thisUnit;
                     // Kills made by an object, such as a turret, are credited to the unit that
@@ -299,7 +299,7 @@ namespace GarroTix.NetworkedCombatSystem
                         }
                     }
                 }
-                else if (targetUnit.Faction == UnitFaction.Player && !targetUnit.ObjectUnit)
+                else if (targetUnit.Faction == UnitFaction.Faction1 && !targetUnit.ObjectUnit)
                 {
                     if (now)
                     {
@@ -423,7 +423,7 @@ namespace GarroTix.NetworkedCombatSystem
 
             // Each event is marked as the chain's end first. This is cleared below only when a
             // further jump actually happens.
-            attackEvent.SetVolatileEnd();
+            attackEvent.SetVolatileEnd(true);
             if (volatileInfo.VolatileAttacks == 0)
             {
                 // The first link records the chain's direction, so later jumps keep travelling the
@@ -519,7 +519,7 @@ namespace GarroTix.NetworkedCombatSystem
             if (burnFloor)
             {
                 // don't want seeder or dark emanator-h acid maw to override spewer's flaming floor
-                if (attackEvent.SpecialType == AttackEvent.SpecialAttackType.None)
+                if (attackEvent.SpecialType == AttackEvent.SpecialAttackType.Normal)
                 {
                     attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.AcidMaw);
                 }
@@ -808,7 +808,7 @@ namespace GarroTix.NetworkedCombatSystem
         private static SHTileModel GetClosestTarget(SHWeapon weapon, SHTileModel tile, SHUnit thisUnit, UnitDirections8 dir, int range, out int dist)
         {
             dist = 1;
-            if (dir == UnitDirections8.Center)
+            if (dir == UnitDirections8.None)
             {
                 return null;
             }
@@ -836,7 +836,7 @@ namespace GarroTix.NetworkedCombatSystem
                     return null;
                 }
 
-                if (nextTile.IsBlockedForLoS())
+                if (nextTile.IsBlockedForLoS(TileAccessFlags.TestUnits, thisUnit))
                 {
                     return null;
                 }

@@ -59,7 +59,7 @@ namespace GarroTix.NetworkedCombatSystem
       /// </summary>
       public int GetWallLength()
       {
-         if (moveDirection == UnitDirections.Up || moveDirection == UnitDirections.None)
+         if (moveDirection == UnitDirections.South || moveDirection == UnitDirections.None)
          {
             return m;
          }

@@ -21,8 +21,8 @@ namespace GarroTix.NetworkedCombatSystem
 		public SHTileModel tile1;									//left tile
 		public SHTileModel tile2;									//right tile
 
-		public map.MapSide side1;
-		public map.MapSide side2;
+		public UnitDirections side1;
+		public UnitDirections side2;
 		
 		/// <summary>
 		/// Chooses which checks are run for this step.

@@ -31,7 +31,7 @@ namespace GarroTix.NetworkedCombatSystem
 		private GridModel gameGrid = null;
 		
 		private int tileId = -1;
-		private UnitDirections direction = UnitDirections.NE;
+		private UnitDirections direction = UnitDirections.None;
 		private TurnType turn = TurnType.None;
 		private bool freeTurn = false;
 		private int moveCost = 0;
@@ -580,7 +580,7 @@ namespace GarroTix.NetworkedCombatSystem
 				moveCost += 1; // move backwards - make the cost more expensive
 				totalCost += 1;
 			}
-			if (!unitObjectUnit && unit.Faction == UnitFaction.Hero && thisTile.IsLadder(destTile))
+			if (!unitObjectUnit && unit.Faction == UnitFaction.Faction1 && thisTile.IsLadder(destTile))
 			{
 				moveCost += 1; // climbing on ladders
 				totalCost += 1;
@@ -621,7 +621,7 @@ namespace GarroTix.NetworkedCombatSystem
 			{
 				// Heroes can never cross between air duct and floor. Other factions may, but not
 				// diagonally around a corner.
-				if (unit.Faction == UnitFaction.Hero || thisTile.IsCorner(destTile))
+				if (unit.Faction == UnitFaction.Faction1 || thisTile.IsCorner(destTile))
 				{
 					return false;
 				}
@@ -694,7 +694,7 @@ namespace GarroTix.NetworkedCombatSystem
 			bool targetBack;
 			bool targetOkDirection;
 			thisTile.CheckRelation(destTile, direction, out canTurnLeft, out canTurnRight, out targetBack, out targetOkDirection);
-			if (unit.Faction == UnitFaction.Hero)
+			if (unit.Faction == UnitFaction.Faction1)
 			{
 				if (!targetOkDirection)
 				{

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Runtime.Serialization;
+using GarroTix.Core;
 
 namespace GarroTix.NetworkedCombatSystem
 {

@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 
 using GarroTix.NetworkedCombatSystem.Model;
 using Game.Model.Actions;
-using Game.Data;
 
 using GarroTix.Achievements;
 
@@ -177,7 +176,7 @@ namespace GarroTix.NetworkedCombatSystem
 		private bool CanAttack(SHWeapon weapon)
 		{
 			if (weapon == null) return false;
-			if (weapon.DestroyDoors == WeaponKitStatsBase.DestroyDoorsMode.None) return false;
+			if (weapon.DestroyDoors == WeaponKitStatsBase.DestroyDoorsMode.Never) return false;
 			// Sealed doors need a weapon whose DestroyDoors mode is beyond Normal. Opened or
 			// crashed doors are never a target.
 			if (Sealed && weapon.DestroyDoors == WeaponKitStatsBase.DestroyDoorsMode.Normal) return false; // sealed doors require 'damaged' door atack
@@ -190,8 +189,8 @@ namespace GarroTix.NetworkedCombatSystem
 		public bool CanBeAttacked(SHUnit unit, SHWeapon weapon)
 		{
 			if (!CanAttack(weapon)) return false;
-			if (unit.Faction == UnitFaction.Space_Marine && !AttackMarinesAllowed) return false;
-			if (unit.Faction == UnitFaction.Tyranid && !AttackGenestealersAllowed) return false;
+			if (unit.Faction == UnitFaction.Faction1 && !AttackMarinesAllowed) return false;
+			if (unit.Faction == UnitFaction.Faction2 && !AttackGenestealersAllowed) return false;
 			return true;
 		}
 
@@ -213,7 +212,7 @@ namespace GarroTix.NetworkedCombatSystem
 			if (opened && Tile.Flamed) return false;
 			
 			// A sealable door cannot be worked by Tyranids at all.
-			if (sealingAllowed && gameUnit.Faction == UnitFaction.Tyranid) return false;			
+			if (sealingAllowed && gameUnit.Faction == UnitFaction.Faction2) return false;			
 
 			if (unit.IsFree()) return false;			
 			
@@ -249,7 +248,7 @@ namespace GarroTix.NetworkedCombatSystem
 			if (opened && Tile.MoveBlockedByObject) return false;
 			if (opened && Tile.Flamed) return false;
 			
-			if (sealingAllowed && gameUnit.Faction == UnitFaction.Tyranid) return false;			
+			if (sealingAllowed && gameUnit.Faction == UnitFaction.Faction2) return false;			
 
             if (tileId == fromTile.Id) return false; // same tile as unit 
 			
@@ -324,7 +323,7 @@ namespace GarroTix.NetworkedCombatSystem
 			
 			SHUnit unit = SHTurnController.Instance.GetCurrentUnit();
 			
-			if (unit == null || unit.Faction != UnitFaction.Space_Marine) return false;
+			if (unit == null || unit.Faction != UnitFaction.Faction1) return false;
 
 			object h = unit.GetSustainedFireObject();
 			if (h == this) // the userunit has set sustained fire on the door
@@ -342,13 +341,13 @@ namespace GarroTix.NetworkedCombatSystem
 		{
 			// Marines fire overwatch only while the other side is moving. During a marine turn
 			// this never fires.
-			if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Space_Marine) return false; //overwatch only in genestealer turn
+			if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1) return false; //overwatch only in genestealer turn
 			
 			bool processed = false;
 			foreach(SHUnit u in SHModel.Instance.Units)
 			{
 				if (u.ObjectUnit) continue;
-				if (u.Faction == UnitFaction.Tyranid) continue;
+				if (u.Faction == UnitFaction.Faction2) continue;
 				if (u.IsDead()) continue;				
 				if (u.IsFree()) continue;
 				if (!u.OverwatchMode) continue;

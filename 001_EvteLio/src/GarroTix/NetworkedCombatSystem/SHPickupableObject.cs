@@ -157,7 +157,7 @@ namespace GarroTix.NetworkedCombatSystem
 			
 			Gain gain = Gain.GenerateGain(SHModel.Instance.Gains);
 			
-			if (gain.GainType != GainType.Nothing)
+			if (gain.GainType != GainType.Empty)
 			{
 				SHModel.Instance.AddGain(gain);
 			}

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvteLio.MissionControlSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.MVC;
 using UnityEngine;
 
 namespace GarroTix.NetworkedCombatSystem
@@ -36,10 +35,10 @@ namespace GarroTix.NetworkedCombatSystem
         public SHTileModel()
         {
             walls = new List<TileWall>();
-            walls.Add(new TileWall(UnitDirections.LEFT));
-            walls.Add(new TileWall(UnitDirections.TOP));
-            walls.Add(new TileWall(UnitDirections.RIGHT));
-            walls.Add(new TileWall(UnitDirections.BOTTOM));
+            walls.Add(new TileWall(UnitDirections.North));
+            walls.Add(new TileWall(UnitDirections.East));
+            walls.Add(new TileWall(UnitDirections.South));
+            walls.Add(new TileWall(UnitDirections.West));
             meta = new MetaObjectsContainer(this);
         }
 
@@ -261,7 +260,7 @@ namespace GarroTix.NetworkedCombatSystem
 
             // On a marine turn only a visible unit blocks, so hidden units can be walked into. On
             // other turns any occupant blocks.
-            if (testUnits && SHModel.Instance.TurnControllerInstance.GetCurrentPlayer().Faction == UnitFaction.MARINE)
+            if (testUnits && SHModel.Instance.TurnControllerInstance.GetCurrentPlayer().Faction == UnitFaction.Faction1)
             {
                 if (destTile.Unit != null && destTile.Unit.Visibility != UnitVisibility.Hidden)
                 {
@@ -579,7 +578,7 @@ namespace GarroTix.NetworkedCombatSystem
         {
             foreach (var zone in zones)
             {
-                if (zone.AIType != AIZone.None)
+                if (zone.AIType != Game.AI.AIZoneType.None)
                 {
                     return zone;
                 }
@@ -652,7 +651,7 @@ namespace GarroTix.NetworkedCombatSystem
 
             foreach (UnitDirections dir in Enum.GetValues(typeof(UnitDirections)))
             {
-                if (dir == UnitDirections.NONE)
+                if (dir == UnitDirections.None)
                 {
                     continue;
                 }
@@ -808,7 +807,7 @@ namespace GarroTix.NetworkedCombatSystem
             {
                 return false;
             }
-            if (IsAdjacentToUnit(UnitFaction.MARINE))
+            if (IsAdjacentToUnit(UnitFaction.Faction1))
             {
                 return false;
             }
@@ -929,7 +928,7 @@ namespace GarroTix.NetworkedCombatSystem
         /// </summary>
         public static int GetDirectionDifference(UnitDirections dir1, UnitDirections dir2)
         {
-            if (dir1 == UnitDirections.NONE || dir2 == UnitDirections.NONE)
+            if (dir1 == UnitDirections.None || dir2 == UnitDirections.None)
             {
                 throw new Exception("NONE direction passed!");
             }
@@ -1207,16 +1206,16 @@ namespace GarroTix.NetworkedCombatSystem
 
         public static List<UnitDirections> GetPerpDirections(UnitDirections dir)
         {
-            if (dir == UnitDirections.NONE)
+            if (dir == UnitDirections.None)
             {
                 return new List<UnitDirections>();
             }
 
-            if (dir == UnitDirections.LEFT || dir == UnitDirections.RIGHT)
+            if (dir == UnitDirections.North || dir == UnitDirections.South)
             {
-                return new List<UnitDirections> {UnitDirections.TOP, UnitDirections.BOTTOM};
+                return new List<UnitDirections> {UnitDirections.East, UnitDirections.West};
             }
-            return new List<UnitDirections> {UnitDirections.LEFT, UnitDirections.RIGHT};
+            return new List<UnitDirections> {UnitDirections.North, UnitDirections.South};
         }
 
         #endregion
@@ -1487,7 +1486,19 @@ namespace GarroTix.NetworkedCombatSystem
 
         public class SHTileModelComparer : IEqualityComparer<SHTileModel>
         {
-            
+            public bool Equals(SHTileModel x, SHTileModel y)
+            {
+                if (x == null || y == null)
+                {
+                    return x == y;
+                }
+                return x.Id == y.Id;
+            }
+
+            public int GetHashCode(SHTileModel tile)
+            {
+                return tile.Id;
+            }
         }
 
         #endregion
@@ -1516,28 +1527,28 @@ namespace GarroTix.NetworkedCombatSystem
             
             switch (dir)
             {
-                case UnitDirections8.LEFT:
+                case UnitDirections8.North:
                     return model.GetTile(iPos-1, jPos);
                 
-                case UnitDirections8.RIGHT:
+                case UnitDirections8.South:
                     return model.GetTile(iPos+1, jPos);
                 
-                case UnitDirections8.TOP:
+                case UnitDirections8.East:
                     return model.GetTile(iPos, jPos+1);
                 
-                case UnitDirections8.BOTTOM:
+                case UnitDirections8.West:
                     return model.GetTile(iPos, jPos-1);
                 
-                case UnitDirections8.LEFT_TOP:
+                case UnitDirections8.NE:
                     return model.GetTile(iPos-1, jPos+1);
                 
-                case UnitDirections8.LEFT_BOTTOM:
+                case UnitDirections8.NW:
                     return model.GetTile(iPos-1, jPos-1);
                 
-                case UnitDirections8.RIGHT_TOP:
+                case UnitDirections8.SE:
                     return model.GetTile(iPos+1, jPos+1);
                 
-                case UnitDirections8.RIGHT_BOTTOM:
+                case UnitDirections8.SW:
                     return model.GetTile(iPos+1, jPos-1);
                 
                 default:
@@ -1547,7 +1558,7 @@ namespace GarroTix.NetworkedCombatSystem
 
         public SHTileModel GetLeftTile(UnitDirections dir)
         {
-            if (dir == UnitDirections.NONE)
+            if (dir == UnitDirections.None)
             {
                 return this;
             }
@@ -1558,7 +1569,7 @@ namespace GarroTix.NetworkedCombatSystem
 
         public SHTileModel GetRightTile(UnitDirections dir)
         {
-            if (dir == UnitDirections.NONE)
+            if (dir == UnitDirections.None)
             {
                 return this;
             }
@@ -1623,11 +1634,11 @@ namespace GarroTix.NetworkedCombatSystem
         public UnitDirections GetStraightDirection(SHTileModel tile)
         {
             UnitDirections dir = GetDirection(tile);
-            if (dir != UnitDirections.NONE)
+            if (dir != UnitDirections.None)
             {
                 if ((jPos != tile.jPos && iPos != tile.iPos) || (jPos == tile.jPos && iPos == tile.iPos))
                 {
-                    dir = UnitDirections.NONE;
+                    dir = UnitDirections.None;
                 }
             }
 
@@ -1655,7 +1666,7 @@ namespace GarroTix.NetworkedCombatSystem
                 return dir;
             }
 
-            return UnitDirections8.NONE;
+            return UnitDirections8.None;
         }
 
         /// <summary>
@@ -1672,28 +1683,28 @@ namespace GarroTix.NetworkedCombatSystem
                 return false;
             }
 
-            if (dir == UnitDirections.LEFT)
+            if (dir == UnitDirections.North)
             {
                 if (iDif > 0)
                 {
                     return true;
                 }
             }
-            else if (dir == UnitDirections.RIGHT)
+            else if (dir == UnitDirections.South)
             {
                 if (iDif < 0)
                 {
                     return true;
                 }
             }
-            else if (dir == UnitDirections.TOP)
+            else if (dir == UnitDirections.East)
             {
                 if (jDif < 0)
                 {
                     return true;
                 }
             }
-            else if (dir == UnitDirections.BOTTOM)
+            else if (dir == UnitDirections.West)
             {
                 if (jDif > 0)
                 {
@@ -1718,19 +1729,19 @@ namespace GarroTix.NetworkedCombatSystem
             int iDif = destTile.IPos - iPos;
             int jDif = destTile.JPos - jPos;
 
-            if (unitDirection == UnitDirections.LEFT || unitDirection == UnitDirections.RIGHT)
+            if (unitDirection == UnitDirections.North || unitDirection == UnitDirections.South)
             {
                 if (iDif == 0)
                 {
-                    right = (jDif == 1 && unitDirection == UnitDirections.LEFT) || (jDif == -1 && unitDirection == UnitDirections.RIGHT);
+                    right = (jDif == 1 && unitDirection == UnitDirections.North) || (jDif == -1 && unitDirection == UnitDirections.South);
                     return true;
                 }
             }
-            else if (unitDirection == UnitDirections.TOP || unitDirection == UnitDirections.BOTTOM)
+            else if (unitDirection == UnitDirections.East || unitDirection == UnitDirections.West)
             {
                 if (jDif == 0)
                 {
-                    right = (iDif == 1 && unitDirection == UnitDirections.TOP) || (iDif == -1 && unitDirection == UnitDirections.BOTTOM);
+                    right = (iDif == 1 && unitDirection == UnitDirections.East) || (iDif == -1 && unitDirection == UnitDirections.West);
                     return true;
                 }
             }
@@ -1755,7 +1766,7 @@ namespace GarroTix.NetworkedCombatSystem
                 return;
             }
 
-            if (dir == UnitDirections.LEFT)
+            if (dir == UnitDirections.North)
             {
                 if (jDif > 0)
                 {
@@ -1772,7 +1783,7 @@ namespace GarroTix.NetworkedCombatSystem
                     back = iDif > 0;
                 }
             }
-            else if (dir == UnitDirections.RIGHT)
+            else if (dir == UnitDirections.South)
             {
                 if (jDif > 0)
                 {
@@ -1789,7 +1800,7 @@ namespace GarroTix.NetworkedCombatSystem
                     back = iDif < 0;
                 }
             }
-            else if (dir == UnitDirections.BOTTOM)
+            else if (dir == UnitDirections.West)
             {
                 if (iDif < 0)
                 {
@@ -1806,7 +1817,7 @@ namespace GarroTix.NetworkedCombatSystem
                     back = jDif > 0;
                 }
             }
-            else if (dir == UnitDirections.TOP)
+            else if (dir == UnitDirections.East)
             {
                 if (iDif < 0)
                 {
@@ -1887,21 +1898,21 @@ namespace GarroTix.NetworkedCombatSystem
 
         public static int GetWallNumber(UnitDirections dir)
         {
-            if (dir == UnitDirections.LEFT)
+            if (dir == UnitDirections.North)
             {
                 return 0;
             }
-            if (dir == UnitDirections.TOP)
+            if (dir == UnitDirections.East)
             {
                 return 1;
             }
 
-            if (dir == UnitDirections.RIGHT)
+            if (dir == UnitDirections.South)
             {
                 return 2;
             }
 
-            if (dir == UnitDirections.BOTTOM)
+            if (dir == UnitDirections.West)
             {
                 return 3;
             }
@@ -1939,20 +1950,20 @@ namespace GarroTix.NetworkedCombatSystem
         {
             if (wallNumber == 0)
             {
-                return UnitDirections.LEFT;
+                return UnitDirections.North;
             }
 
             if (wallNumber == 1)
             {
-                return UnitDirections.TOP;
+                return UnitDirections.East;
             }
 
             if (wallNumber == 2)
             {
-                return UnitDirections.RIGHT;
+                return UnitDirections.South;
             }
 
-            return UnitDirections.BOTTOM;
+            return UnitDirections.West;
         }
 
         /// <summary>

@@ -60,7 +60,7 @@ namespace GarroTix.NetworkedCombatSystem
 		private int startTurn;
       private int currentTurn;
 
-      private UnitFaction startFaction = UnitFaction.Player1;
+      private UnitFaction startFaction = UnitFaction.Faction1;
       /// <summary>
       /// int.MaxValue means the mission turn is never reached, so GenestealerData.GetSpawn keeps
       /// returning BlipsStart.
@@ -143,7 +143,7 @@ namespace GarroTix.NetworkedCombatSystem
             return;
 
          Player player = GetCurrentPlayer();
-         if(SHModel.Instance.CurrentGameType == GameType.Single && player != null && player.Faction == UnitFaction.Enemy)
+         if(SHModel.Instance.CurrentGameType == GameType.Single && player != null && player.Faction == UnitFaction.Faction2)
          {
 				// The old index is put back so FinishPlayerTurn works with a valid current unit.
 				currentUnitNum = oldUnitNum;
@@ -168,7 +168,7 @@ namespace GarroTix.NetworkedCombatSystem
 
 			// Player1 players with no living units are skipped. Other factions are never skipped,
 			// and the loop stops after one full circuit.
-			while (player.Faction == UnitFaction.Player1 && SHModel.Instance.GetAliveUnitsByPlayer(player).Count == 0)
+			while (player.Faction == UnitFaction.Faction1 && SHModel.Instance.GetAliveUnitsByPlayer(player).Count == 0)
 			{
 				AdvancePlayerNum();
 				player = GetCurrentPlayer();
@@ -273,7 +273,7 @@ namespace GarroTix.NetworkedCombatSystem
 
 		      // An off-board non-Blip enemy is skipped. currentUnitNum is also moved here, which
 		      // shifts the point where the loop stops.
-		      if (newSel.Faction == UnitFaction.Enemy && newSel.ClassID != UnitClassID.Blip && newSel.IsOutOfPlay())
+		      if (newSel.Faction == UnitFaction.Faction2 && newSel.ClassID != UnitClassID.Blip && newSel.IsOutOfPlay())
 		      {	currentUnitNum++;
                   continue;
 		      }
@@ -323,7 +323,7 @@ namespace GarroTix.NetworkedCombatSystem
 		         continue;
 		      }
 
-		      if (newSel.Faction == UnitFaction.Enemy && newSel.ClassID != UnitClassID.Blip && newSel.IsOutOfPlay())
+		      if (newSel.Faction == UnitFaction.Faction2 && newSel.ClassID != UnitClassID.Blip && newSel.IsOutOfPlay())
 		      {	currentUnitNum++;
                   continue;
 		      }
@@ -393,7 +393,7 @@ namespace GarroTix.NetworkedCombatSystem
 	         return false;
 	      }
 
-	      if (u.Faction == UnitFaction.Enemy
+	      if (u.Faction == UnitFaction.Faction2
             && u.ClassID != UnitClassID.Blip && u.IsOutOfPlay())
 	      {
 	         return false;
@@ -426,7 +426,7 @@ namespace GarroTix.NetworkedCombatSystem
                continue;
             }
 
-            if (unit.Faction == UnitFaction.Enemy
+            if (unit.Faction == UnitFaction.Faction2
                && unit.ClassID != UnitClassID.Blip && unit.IsOutOfPlay())
             {
                currentUnitNum++;

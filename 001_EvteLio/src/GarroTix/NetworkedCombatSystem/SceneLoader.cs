@@ -5,8 +5,6 @@ using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.Core;
 using UnityEngine;
 using EnumEx = GarroTix.Core.EnumEx;
-using Debug = global::Debug;
-using TPlane = GarroTix.NetworkedCombatSystem.TacticalPlane;
 using EvteLio.MissionControlSystem;
 
 namespace GarroTix.NetworkedCombatSystem

@@ -33,7 +33,7 @@ namespace GarroTix.NetworkedCombatSystem
         {
             ClientID = XmlHelper.GetAttribute<string>(node, "ID");
             state = XmlHelper.GetAttribute<string>(node, "currentState", string.Empty);
-            direction = XmlHelper.GetAttribute<UnitDirections>(node, "direction", UnitDirections.Random);
+            direction = XmlHelper.GetAttribute<UnitDirections>(node, "direction", UnitDirections.None);
             // The error is logged even though a state may still be filled in from the config
             // further down.
             if (string.IsNullOrEmpty(state))
@@ -175,26 +175,26 @@ namespace GarroTix.NetworkedCombatSystem
         {
             newI = i;
             newJ = j;
-            if ((direction == UnitDirections.Random) || (direction == UnitDirections.N))
+            if ((direction == UnitDirections.None) || (direction == UnitDirections.North))
             {
                 return;
             }
 
-            if (direction == UnitDirections.S)
+            if (direction == UnitDirections.South)
             {
                 newI = j;
                 newJ = -i;
                 return;
             }
 
-            if (direction == UnitDirections.E)
+            if (direction == UnitDirections.East)
             {
                 newI = -j;
                 newJ = i;
                 return;
             }
 
-            if (direction == UnitDirections.W)
+            if (direction == UnitDirections.West)
             {
                 newI = -i;
                 newJ = -j;

@@ -99,7 +99,7 @@ namespace GarroTix.NetworkedCombatSystem
         /// <summary>
         /// A new instance faces SOUTH with zero attacks until set.
         /// </summary>
-        private UnitDirections8 unitDirections8 = UnitDirections8.SOUTH;
+        private UnitDirections8 unitDirections8 = UnitDirections8.South;
 
         public UnitDirections8 TargetDirections8
         {

@@ -31,7 +31,7 @@ namespace GarroTix.NetworkedCombatSystem
 
       // Only deployed, non-object Marine units get the ping and refresh. Any other selection,
       // including a null unit, still finishes the event below.
-      if (Unit != null && Unit.Faction == UnitFaction.Marine && Unit.Deployed && !Unit.ObjectUnit)
+      if (Unit != null && Unit.Faction == UnitFaction.Faction1 && Unit.Deployed && !Unit.ObjectUnit)
       {
         var manager = GameManager.Instance.GetUnitManager(Unit);
 
@@ -44,7 +44,7 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         // Every living Marine is refreshed, not just the selected one.
-        foreach (var unit in GarroTix.NetworkedCombatSystem.Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Marine))
+        foreach (var unit in GarroTix.NetworkedCombatSystem.Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1))
         {
           UnitManager unitManager = UnitManager.GetInstance(unit);
           unitManager.UpdateUnitOnSelection();

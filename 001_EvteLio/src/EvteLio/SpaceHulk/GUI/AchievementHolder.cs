@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using GarroTix.NetworkedCombatSystem.Integration;
-using GarroTix.NetworkedCombatSystem.Integration.Achievements;
 using GarroTix.NetworkedCombatSystem;
 
 namespace EvteLio.SpaceHulk.GUI

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using GarroTix.NetworkedCombatSystem.Helpers;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
 

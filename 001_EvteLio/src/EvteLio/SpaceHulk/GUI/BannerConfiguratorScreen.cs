@@ -240,15 +240,15 @@ namespace EvteLio.SpaceHulk.GUI {
 			else
 			{
 				// A locked part's button is Disabled, so that part cannot be opened for editing.
-				backgroundButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.BACKGROUND) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;	
-				bordersButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.BORDER) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;	
-				poleButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.POLE) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;	
-				lowerLeftButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.LOWER_LEFT) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;
-				lowerCenterButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.LOWER_CENTER) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;
-				lowerRightButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.LOWER_RIGHT) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;
-				mainButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.MAIN) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;
-				mainPatternButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.MAIN_PATTERN) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;
-				topImageButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.TOP) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Disabled;
+				backgroundButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.BACKGROUND) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;	
+				bordersButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.BORDER) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;	
+				poleButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.POLE) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;	
+				lowerLeftButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.LOWER_LEFT) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
+				lowerCenterButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.LOWER_CENTER) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
+				lowerRightButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.LOWER_RIGHT) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
+				mainButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.MAIN) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
+				mainPatternButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.MAIN_PATTERN) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
+				topImageButton.State = PersonalBannerUnlocks.Instance.IsUnlocked(PersonalBannerUnlocks.BannerUnlockCategory.TOP) ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
 			}
 		}
 		

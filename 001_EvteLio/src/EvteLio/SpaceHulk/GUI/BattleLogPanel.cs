@@ -25,7 +25,7 @@ namespace EvteLio.SpaceHulk.GUI
 
             // Outside multiplayer there is no chat, so the chat button is hidden and the log is
             // shown.
-            if (Combat.CombatType != CombatTypes.MultiPlayer)
+            if (Combat.CombatType != CombatTypes.Multiplayer)
             {
                 IngameGUIManager.SetActive(chatButton.gameObject, false);
                 SetModeToLog();
@@ -68,7 +68,7 @@ namespace EvteLio.SpaceHulk.GUI
             IngameGUIManager.SetActive(quitButton.gameObject, false);
 
             // The status loop runs only in multiplayer and stops once the component is disabled.
-            if (Combat.CombatType == CombatTypes.MultiPlayer)
+            if (Combat.CombatType == CombatTypes.Multiplayer)
                 StartCoroutine(UpdateNetworkStatus());
 
             
@@ -149,7 +149,7 @@ namespace EvteLio.SpaceHulk.GUI
             while (enabled)
             {
                 string result = string.Empty;
-                if (Combat.State != CombatState.Playing)
+                if (Combat.State != CombatState.Game)
                 {
                     result = Localizer.GetText("GAME_TEXT_BATTLELOG_GAMEFINISHED");
                     IngameGUIManager.SetActive(quitButton.gameObject, false);

@@ -5,9 +5,6 @@ using EvteLio.Helpers;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Infrastructure;
-using GarroTix.GenericGameSystem.Infrastructure;
-using GarroTix.Multiplayer.Network;
 
 namespace EvteLio.SpaceHulk.GUI
 {
@@ -408,7 +405,7 @@ namespace EvteLio.SpaceHulk.GUI
         /// </summary>
         public void RunBriefing()
         {
-            StartCoroutine(DoRunBriefing());
+            StartCoroutine("DoRunBriefing");
         }
 
         /// <summary>

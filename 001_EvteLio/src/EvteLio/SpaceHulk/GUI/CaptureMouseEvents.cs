@@ -1,7 +1,5 @@
 using System;
-using EvteLio.SpaceHulk.Spaces;
 using UnityEngine;
-using EvteLio.SpaceHulk.Controller;
 
 namespace EvteLio.SpaceHulk.GUI
 {

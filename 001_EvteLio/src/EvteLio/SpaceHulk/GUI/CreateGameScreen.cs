@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Game.Model;
 using Game.Model.DLC;
 using EvteLio.SpaceHulk.Multiplayer;
-using EvteLio.SpaceHulk.Multiplayer.Controllers;
-using EvteLio.SpaceHulk.Multiplayer.Handlers;
 
 using GarroTix;
 using GarroTix.NetworkedCombatSystem;

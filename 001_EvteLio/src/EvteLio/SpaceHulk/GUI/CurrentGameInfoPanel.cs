@@ -24,7 +24,7 @@ namespace EvteLio.SpaceHulk.GUI
 		
 		private string LocalizedFaction( UnitFaction unitFaction)
 		{
-			return unitFaction == UnitFaction.Terminators ? Localizer.GetText( "MENU_TEXT_MP_SLOT_TERMINATORS") : Localizer.GetText( "MENU_TEXT_MP_SLOT_GENESTEALERS");
+			return unitFaction == UnitFaction.Faction1 ? Localizer.GetText( "MENU_TEXT_MP_SLOT_TERMINATORS") : Localizer.GetText( "MENU_TEXT_MP_SLOT_GENESTEALERS");
 		}
 		
 		private string LocalizeCoop( bool coop)
@@ -39,7 +39,7 @@ namespace EvteLio.SpaceHulk.GUI
 		
 		private	UnitFaction OppositeFaction( UnitFaction faction)
 		{
-			return faction == UnitFaction.Terminators ? UnitFaction.Genestealers : UnitFaction.Terminators;
+			return faction == UnitFaction.Faction1 ? UnitFaction.Faction2 : UnitFaction.Faction1;
 		}
 		
 		/// <summary>
@@ -78,8 +78,8 @@ namespace EvteLio.SpaceHulk.GUI
 				// In versus, whoever is not the opponent holds the turn, so the turn faction
 				// follows from the local player's faction.
 				UnitFaction	turnFaction		= gameData.CurrentTurnPlayer == gameData.GetOtherParticipant() ? OppositeFaction( myFaction) : myFaction;
-				label.text += Localizer.GetText( "MENU_TEXT_MP_SLOT_TERMINATORS") + ": " + (myFaction == UnitFaction.Terminators ? myName : enemyName) + "\n";
-				label.text += Localizer.GetText( "MENU_TEXT_MP_SLOT_GENESTEALERS") + ": " + (myFaction != UnitFaction.Terminators ? myName : enemyName) + "\n";
+				label.text += Localizer.GetText( "MENU_TEXT_MP_SLOT_TERMINATORS") + ": " + (myFaction == UnitFaction.Faction1 ? myName : enemyName) + "\n";
+				label.text += Localizer.GetText( "MENU_TEXT_MP_SLOT_GENESTEALERS") + ": " + (myFaction != UnitFaction.Faction1 ? myName : enemyName) + "\n";
 				label.text += Localizer.GetText( "MENU_TEXT_MP_SLOT_CURRENTTURN") + ": " + LocalizedFaction( turnFaction) + "\n";
 			}
 			

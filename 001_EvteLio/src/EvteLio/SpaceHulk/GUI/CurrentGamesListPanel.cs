@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using EvteLio.SpaceHulk.Multiplayer;
 using EvteLio.Helpers;
-using EvteLio.SpaceHulk.Data;
 using GarroTix.NetworkedCombatSystem.Model;
 namespace EvteLio.SpaceHulk.GUI
 {

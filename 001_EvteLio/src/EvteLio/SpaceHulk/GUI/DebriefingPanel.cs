@@ -3,7 +3,6 @@ using System.Collections;
 using EvteLio.SpaceHulk;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.AchievementsSystem;
 using System.Collections.Generic;
 using System;
 using EvteLio.Helpers;
@@ -80,7 +79,7 @@ namespace EvteLio.SpaceHulk.GUI {
                // game never reaches the single player unlock logic.
                if (SHModel.Instance.CurrentGameType == GameType.P2P) {
 
-               } else if (Combat.CombatType == CombatTypes.SinglePlayer) {
+               } else if (Combat.CombatType == CombatTypes.Single) {
                     MissionData currentMission = MissionController.Instance.GetMission(SHModel.Instance.LevelName);
 
                     if (MissionController.Instance.UnlockCampaignBanner(currentMission)) {
@@ -92,10 +91,10 @@ namespace EvteLio.SpaceHulk.GUI {
 
                     // Personal banner parts can only be won on a single player victory by the
                     // Space Marines.
-                    if (Combat.PlayerManager.GetWinner().Faction == UnitFaction.SpaceMarines) {
+                    if (Combat.PlayerManager.GetWinner().Faction == UnitFaction.Faction1) {
                          PersonalBannerUnlockCheck(currentMission);
                     }
-               } else if (Combat.CombatType == CombatTypes.NetworkVS) {
+               } else if (Combat.CombatType == CombatTypes.Multiplayer) {
                }
 
                debriefingPanelBottomRight.gameObject.SetActive(true);
@@ -121,7 +120,7 @@ namespace EvteLio.SpaceHulk.GUI {
 
 
 
-               if (Combat.PlayerManager.GetWinner().Faction == UnitFaction.SpaceMarines) {
+               if (Combat.PlayerManager.GetWinner().Faction == UnitFaction.Faction1) {
                     headingUILabel.text = Localizer.GetText("GAME_TEXT_DEBRIEFING_VICTORY");
                     MusicHandler.Instance.PlayMusic(victoryMusic);
 
@@ -356,7 +355,7 @@ namespace EvteLio.SpaceHulk.GUI {
                nextMissionButton.gameObject.SetActive(false);
 
 
-               Player marinePlayer = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.SpaceMarines);
+               Player marinePlayer = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1);
                Player mePlayer = Combat.PlayerManager.GetMyPlayer();
 
                // The winner is compared to this client's own player object, so each side sees its
@@ -369,7 +368,7 @@ namespace EvteLio.SpaceHulk.GUI {
 
                     // Only the Space Marine side gets the mission caption and debriefing audio. A
                     // Genestealer player is left with an empty caption and no audio.
-                    if (mePlayer.Faction == UnitFaction.SpaceMarines) {
+                    if (mePlayer.Faction == UnitFaction.Faction1) {
                          subCaptionText = SceneManager.Instance.Info.Debriefing.GetWonText();
                          audioPath = SceneManager.Instance.Info.Debriefing.GetWonAudioPath();
                     }
@@ -379,14 +378,14 @@ namespace EvteLio.SpaceHulk.GUI {
                          MusicHandler.Instance.PlayMusic(failureMusic);
                     }
 
-                    if (mePlayer.Faction == UnitFaction.SpaceMarines) {
+                    if (mePlayer.Faction == UnitFaction.Faction1) {
                          subCaptionText = SceneManager.Instance.Info.Debriefing.GetLostText();
                          audioPath = SceneManager.Instance.Info.Debriefing.GetLostAudioPath();
                     }
                }
 
                // Make sure you always see your own statistics
-               if (mePlayer.Faction == UnitFaction.SpaceMarines) {
+               if (mePlayer.Faction == UnitFaction.Faction1) {
                     // statisticsView >>> Terminators
                     statisticsView.Kills.text = string.Empty + SHModel.Instance.KilledGSCount;
 
@@ -445,7 +444,7 @@ namespace EvteLio.SpaceHulk.GUI {
                          MusicHandler.Instance.PlayMusic(victoryMusic);
                     }
 
-                    if (mePlayer.Faction == UnitFaction.SpaceMarines) {
+                    if (mePlayer.Faction == UnitFaction.Faction1) {
                          subCaptionText = SceneManager.Instance.Info.Debriefing.GetWonText();
                          audioPath = SceneManager.Instance.Info.Debriefing.GetWonAudioPath();
                     }
@@ -455,14 +454,14 @@ namespace EvteLio.SpaceHulk.GUI {
                          MusicHandler.Instance.PlayMusic(failureMusic);
                     }
 
-                    if (mePlayer.Faction == UnitFaction.SpaceMarines) {
+                    if (mePlayer.Faction == UnitFaction.Faction1) {
                          subCaptionText = SceneManager.Instance.Info.Debriefing.GetLostText();
                          audioPath = SceneManager.Instance.Info.Debriefing.GetLostAudioPath();
                     }
                }
 
                // Make sure you always see your own statistics
-               if (mePlayer.Faction == UnitFaction.SpaceMarines) {
+               if (mePlayer.Faction == UnitFaction.Faction1) {
                     // statisticsView >>> Terminators
                     statisticsView.Kills.text = string.Empty + SHModel.Instance.KilledCount(mePlayer.Id);
 
@@ -474,7 +473,7 @@ namespace EvteLio.SpaceHulk.GUI {
                     multiplayer.otherPlayerName.text = Localizer.GetText("MENU_TEXT_MP_SLOT_GENESTEALERS");
                } else {
                     // statisticsView >>> Genestealers
-                    int total = SHModel.Instance.GetGameUnitsByFaction(UnitFaction.SpaceMarines).Count;
+                    int total = SHModel.Instance.GetGameUnitsByFaction(UnitFaction.Faction1).Count;
                     statisticsView.Kills.text = string.Empty + SHModel.Instance.KilledSMCount + "/" + total;
                     statisticsView.Survivors.text = Localizer.GetText("GAME_TEXT_DEBRIEFING_SURVIVORS_NA");
 
@@ -491,7 +490,7 @@ namespace EvteLio.SpaceHulk.GUI {
 
                // Coop has only two factions, so the other side is whichever faction this player is
                // not on.
-               UnitFaction otherFaction = myFaction == UnitFaction.SpaceMarines ? UnitFaction.Genestealers : UnitFaction.SpaceMarines;
+               UnitFaction otherFaction = myFaction == UnitFaction.Faction1 ? UnitFaction.Faction2 : UnitFaction.Faction1;
                UpdatePersonalBanners(rightPersonalBanners, otherFaction);
           }
 
@@ -536,9 +535,9 @@ namespace EvteLio.SpaceHulk.GUI {
 
                MusicHandler.Instance.PlayMusic(victoryMusic);
 
-               Player mePlayer = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.SpaceMarines);
+               Player mePlayer = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1);
 
-               if (Combat.PlayerManager.GetWinner().Faction == UnitFaction.SpaceMarines) {
+               if (Combat.PlayerManager.GetWinner().Faction == UnitFaction.Faction1) {
                     headingUILabel.text = Localizer.GetText("GAME_TEXT_DEBRIEFING_VICTORY");
                     
                     statisticsView.Kills.text = string.Empty + SHModel.Instance.KilledGSCount;
@@ -586,7 +585,7 @@ namespace EvteLio.SpaceHulk.GUI {
 
                if (SHModel.Instance.CurrentGameType == GameType.P2P) {
                     SetupHotseatPlayer();
-               } else if (Combat.CombatType == CombatTypes.SinglePlayer) {
+               } else if (Combat.CombatType == CombatTypes.Single) {
                     SetupSinglePlayer();
                } else if (SHModel.Instance.CurrentGameType == GameType.NetworkVS) {
                     SetupMultiplayerVS();

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using EvteLio.SpaceHulk.GamePad;
-using Game.GlobalEvents;
 using Game.Model.Actions;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
@@ -435,7 +434,7 @@ namespace EvteLio.SpaceHulk.GUI
             // Only heroes trigger a unit switch and camera pan, and only when the new unit's
             // deploy zone differs from the one currently selected.
             if (nextUnit != null &&
-                nextUnit.Faction == UnitFaction.Hero &&
+                nextUnit.Faction == UnitFaction.Faction1 &&
                 unit != null &&
                 unit.DeployZone != nextUnit.DeployZone)
             {

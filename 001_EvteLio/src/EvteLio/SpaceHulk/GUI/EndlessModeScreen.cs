@@ -2,12 +2,8 @@ namespace EvteLio.SpaceHulk.GUI
 {
 	using EvteLio;
 	using EvteLio.Helpers;
-	using EvteLio.Engine.FileHandler;
-	using Steamworks;
 
 	using GarroTix.NetworkedCombatSystem.Model;
-	using GarroTix.NetworkedCombatSystem.IO;
-	using GarroTix.NetworkedCombatSystem.IO.XmlSaveObjects;
 	using Vectrosity;
 	
 	using System;

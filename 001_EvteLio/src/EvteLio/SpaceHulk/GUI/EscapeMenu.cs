@@ -170,7 +170,7 @@ namespace EvteLio.SpaceHulk.GUI
 			{
 				if (InGameMenu)
 				{
-				        if (SHModel.Instance.CurrentGameMode == GameMode.Campaign)
+				        if (SHModel.Instance.CurrentGameMode == GameMode.Normal)
 				        {
 				                FadeScreenController.Instance.ExitGame();
 			                }

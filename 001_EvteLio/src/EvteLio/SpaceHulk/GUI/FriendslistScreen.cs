@@ -6,7 +6,6 @@ using GarroTix.Core;
 using EvteLio.Helpers;
 using dk.evtelio.sh;
 using System.Collections;
-using EvteLio.SpaceHulk.Data;
 using GarroTix.NetworkedCombatSystem;
 
 
@@ -46,7 +45,7 @@ namespace EvteLio.SpaceHulk.GUI
         {
             base.OnShowHandler();
 
-            if (MultiplayerManager.Instance.State == MultiplayerData.GameState.None)
+            if (MultiplayerManager.Instance.State == NetworkStates.Ready)
             {
                 MultiplayerMenuManager.Instance.RefreshSlots(this, false);
             }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Controller.ViewObjects;
-using EvteLio.SpaceHulk.Actions.Views;
 using EvteLio.SpaceHulk.CameraSystem;
 using Game;
 using Game.Model.Actions;

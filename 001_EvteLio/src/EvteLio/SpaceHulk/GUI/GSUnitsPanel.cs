@@ -92,7 +92,7 @@ namespace EvteLio.SpaceHulk.GUI
             int nextLurkZoneId = this.currentLurkPlaceTileId;
             int nextIndex = currentIndex;
 
-            ArrayList alienUnits = SHModel.Instance.GetAliveGameUnits(UnitFaction.Enemy);
+            ArrayList alienUnits = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction2);
             // n+1 iterations cover every slot once, including the current one last, so a lone
             // populated group reselects itself; if all slots are empty nothing is selected.
             for (int i = 0; i <= lurkPlaces.Length; i++)
@@ -155,7 +155,7 @@ namespace EvteLio.SpaceHulk.GUI
         /// </summary>
         private SHUnit GetFirstUnitInLurkZone(int lurkZoneId)
         {
-            ArrayList alienUnits = SHModel.Instance.GetAliveGameUnits(UnitFaction.Enemy);
+            ArrayList alienUnits = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction2);
             foreach (SHUnit unit in alienUnits)
             {
                 SHUnit alienUnit = GetActualUnit(unit);
@@ -295,7 +295,7 @@ namespace EvteLio.SpaceHulk.GUI
             // The panel is shown only while the current unit is not yet active for this turn.
             IngameGUIManager.SetActive(this.gameObject, !actualUnit.ActiveForTurn);
 
-            ArrayList alienUnits = SHModel.Instance.GetAliveGameUnits(UnitFaction.Enemy);
+            ArrayList alienUnits = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction2);
             int buttonIndex = 0;
             foreach (SHUnit unit in alienUnits)
             {

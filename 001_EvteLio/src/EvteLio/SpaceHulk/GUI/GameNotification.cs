@@ -1,8 +1,6 @@
 using EvteLio.Helpers;
-using EvteLio.SpaceHulk.SaveGame;
 using UnityEngine;
 using EvteLio.SpaceHulk;
-using EvteLio.SpaceHulk.CampaignEvents.Websites;
 
 namespace EvteLio.SpaceHulk.GUI
 {

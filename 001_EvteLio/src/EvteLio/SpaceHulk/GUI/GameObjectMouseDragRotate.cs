@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarroTix.SaveGame;
 
 namespace EvteLio.SpaceHulk.GUI
 {

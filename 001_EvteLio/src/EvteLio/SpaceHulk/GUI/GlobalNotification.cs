@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Vectrosity;
 using EvteLio.Helpers;
-using EvteLio.SpaceHulk.CampaignEvents;
 using EvteLio.SpaceHulk;
-using EvteLio.SpaceHulk.CampaignEvents.Missions;
 
 namespace EvteLio.SpaceHulk.GUI
 {

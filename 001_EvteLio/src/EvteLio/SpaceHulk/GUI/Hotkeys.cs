@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvteLio.Collections;
 
 namespace EvteLio.SpaceHulk.GUI
 {

@@ -5,7 +5,6 @@ using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem.Model;
 using EvteLio.SpaceHulk.Multiplayer;
 using GarroTix.NetworkedCombatSystem;
-using EvteLio.SpaceHulk.Buildables;
 using EvteLio.Helpers;
 
 namespace EvteLio.SpaceHulk.GUI
@@ -128,7 +127,7 @@ namespace EvteLio.SpaceHulk.GUI
 		/// </summary>
 		private QuitState GetDeleteGameQuit()
 		{
-			if (Combat.CombatType != CombatTypes.Network)
+			if (Combat.CombatType != CombatTypes.Multiplayer)
 				return QuitState.DoesntMatter;
 			if (SHTurnController.Instance.CurrentTurn < 1)
 				return QuitState.DoesntMatter;	// If nobody has played just let anyone exit
@@ -233,7 +232,7 @@ namespace EvteLio.SpaceHulk.GUI
 		/// </summary>
 		private void Resume()
 		{
-			Model.SystemSettings.Instance.SaveOptions();
+			SystemSettings.Instance.SaveOptions();
 			this.gameObject.SetActive(false);
 			IngameGUIManager.Instance.UpdateGUI();
 		}

@@ -1,4 +1,3 @@
-using EvteLio.SpaceHulk.Model;
 using EvteLio.SpaceHulk.Multiplayer;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem;

@@ -5,7 +5,6 @@ using EvteLio.SpaceHulk.Multiplayer;
 using GarroTix.Core;
 using EvteLio.Helpers;
 using dk.evtelio.sh;
-using EvteLio.SpaceHulk.Data;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 
@@ -214,13 +213,13 @@ namespace EvteLio.SpaceHulk.GUI
 
                 fromLabel.text = data.Player.UserName;
 
-                if (data.Player.Faction != UnitFaction.Arbites)
+                if (data.Player.Faction != UnitFaction.Faction1)
                 {
-                    factionLabel.text = SHUnit.GetFactionName(UnitFaction.Arbites);
+                    factionLabel.text = SHUnit.GetFactionName(UnitFaction.Faction1);
                 } 
                 else
                 {
-                    factionLabel.text = SHUnit.GetFactionName(UnitFaction.GenestealerCult);
+                    factionLabel.text = SHUnit.GetFactionName(UnitFaction.Faction2);
                 }
 
 
@@ -235,7 +234,7 @@ namespace EvteLio.SpaceHulk.GUI
         {
             base.OnShowHandler();
             inputState = false;
-            if (MultiplayerManager.Instance.State == MultiplayerData.GameState.None)
+            if (MultiplayerManager.Instance.State == NetworkStates.Ready)
             {
                 MultiplayerMenuManager.Instance.RefreshSlots(this, false);
             }

@@ -1,4 +1,3 @@
-using EvteLio.SpaceHulk.Model;
 using GarroTix.NetworkedCombatSystem;
 using UnityEngine;
 

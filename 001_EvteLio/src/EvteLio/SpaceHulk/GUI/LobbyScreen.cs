@@ -275,7 +275,7 @@ namespace EvteLio.SpaceHulk.GUI {
 			if (PlayerProfile.Instance.NetworkData.UserName == string.Empty) {
 				MultiplayerMenuManager.Instance.SetCurrentScreen(this);
 				HandleLogout();
-			} else if (MultiplayerManager.Instance.State == NetworkStates.LobbyConnect) {
+			} else if (MultiplayerManager.Instance.State == NetworkStates.Ready) {
 				this.ClearScreen();
 				MultiplayerMenuManager.Instance.JoinLobby(this);
 				LobbyManagerUtils.KeepAliveTimerReset();

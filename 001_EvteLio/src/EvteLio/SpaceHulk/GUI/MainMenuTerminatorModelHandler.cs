@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.Lobby;
 
 namespace EvteLio.SpaceHulk.GUI
 {

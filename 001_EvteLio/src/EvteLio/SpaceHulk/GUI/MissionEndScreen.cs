@@ -286,7 +286,7 @@ namespace EvteLio.SpaceHulk.GUI
                     // value1 is XP in story mode and points in endless mode, matching what ShowXP
                     // or ShowPoints put into it.
                     int xpAmount = objectiveStat.value1;
-                    if (SHModel.Instance.CurrentGameMode == GameMode.Story)
+                    if (SHModel.Instance.CurrentGameMode == GameMode.Normal)
                     {
                         objectiveContainer.label2.text = xpAmount + Localizer.GetText("GAME_TEXT_MISSIONENDSCREEN_XP");
                     }
@@ -299,7 +299,7 @@ namespace EvteLio.SpaceHulk.GUI
                     
 
                     //Animate Xp for units if story mode
-                    if (SHModel.Instance.CurrentGameMode == GameMode.Story)
+                    if (SHModel.Instance.CurrentGameMode == GameMode.Normal)
                     {
                         // Every entry in objectiveStatDataList gets a matching key in ShowXP, so
                         // this lookup only holds in story mode where ShowXP filled the list.
@@ -329,7 +329,7 @@ namespace EvteLio.SpaceHulk.GUI
             panel.individualKillsHeader.gameObject.SetActive(false);
 
             yield return YieldForSeconds(1.0f);
-            int totalKills = SHModel.Instance.KilledCount(SHModel.Instance.PlayerManagerInstance.GetPlayerByFaction(UnitFaction.SpaceMarines).Id);
+            int totalKills = SHModel.Instance.KilledCount(SHModel.Instance.PlayerManagerInstance.GetPlayerByFaction(UnitFaction.Faction1).Id);
             panel.totalKillsAmount.text = string.Empty + totalKills;
 
             yield return YieldForSeconds(1.0f);
@@ -837,7 +837,7 @@ namespace EvteLio.SpaceHulk.GUI
                 {
                     // Trigger_GSWin1 is shown as Trigger_GSWin2 whenever space marines are still
                     // alive.
-                    if (failureId == "Trigger_GSWin1" && SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.SpaceMarines).Count > 0)
+                    if (failureId == "Trigger_GSWin1" && SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.Faction1).Count > 0)
                         failureId = "Trigger_GSWin2";
 
                     // The localisation key is built from the upper-cased trigger id.
@@ -869,7 +869,7 @@ namespace EvteLio.SpaceHulk.GUI
 
             if(victoryScreen)
             {
-                if (SHModel.Instance.CurrentGameMode == GameMode.Story)
+                if (SHModel.Instance.CurrentGameMode == GameMode.Normal)
                 {
                     ShowXP();
                 }
@@ -922,7 +922,7 @@ namespace EvteLio.SpaceHulk.GUI
             IngameGUIManager.Instance.EndTurnButton.SetActive(false);
             POVCamera.Instance.enabled = false;
 
-            if (SHModel.Instance.CurrentGameMode == GameMode.Story)
+            if (SHModel.Instance.CurrentGameMode == GameMode.Normal)
             {
                 bonusObjectivesButton.State = MenuButton.ButtonState.Inactive;
                 // Story mode disables the sections with nothing to show; they are skipped by the
@@ -998,7 +998,7 @@ namespace EvteLio.SpaceHulk.GUI
         {
             // Story mode always exits; in endless mode a win continues the run and a loss leaves
             // it.
-            if(SHModel.Instance.CurrentGameMode == GameMode.Story)
+            if(SHModel.Instance.CurrentGameMode == GameMode.Normal)
             {
                 FadeScreenController.Instance.ExitGame();
             }

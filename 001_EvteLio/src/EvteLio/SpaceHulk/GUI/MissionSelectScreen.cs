@@ -1,9 +1,7 @@
-using Steamworks;
 using System.Collections;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
-using UnityExtension;
 using Vectrosity;
 
 namespace EvteLio.SpaceHulk.GUI
@@ -214,7 +212,7 @@ namespace EvteLio.SpaceHulk.GUI
             tooltip.ResetTooltip();
             ResetAllVisualEffects();
 
-            if (storyPanel && StoryPanel.StoryState.Off != storyPanel.State)
+            if (storyPanel && ScreenStates.Out != storyPanel.State)
             {
                 storyPanel.Hide();
             }

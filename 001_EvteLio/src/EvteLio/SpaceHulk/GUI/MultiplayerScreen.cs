@@ -1,6 +1,5 @@
 using UnityEngine;
 using dk.evtelio.sh.data;
-using Game.Model.NetworkMessages.Response;
 
 namespace EvteLio.SpaceHulk.GUI
 {

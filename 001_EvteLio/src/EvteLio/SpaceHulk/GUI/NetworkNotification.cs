@@ -130,7 +130,7 @@ namespace EvteLio.SpaceHulk.GUI
 		}
 
 
-		public static void Show(string description, bool userInterruptable, OnContinueDelegate onContinueHandler)
+		public static void Show(string description, bool userInterruptable = true, OnContinueDelegate onContinueHandler = null)
 		{
 			instance.ShowNotification(description, userInterruptable, onContinueHandler);
 		}

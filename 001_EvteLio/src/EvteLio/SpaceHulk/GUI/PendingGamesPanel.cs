@@ -154,7 +154,7 @@ namespace EvteLio.SpaceHulk.GUI
             int i = 0;
             foreach (PendingGame room in LobbyManagerUtils.PendingGameList)
             {
-                if (this.PendingGamesFilter != PendingGamesFilter.All)
+                if (this.PendingGamesFilter != PendingGamesFilter.None)
                 {
                     // Friends shows only rooms that are not open, Vs shows only versus rooms, and
                     // Coop shows only non-versus rooms.
@@ -175,7 +175,7 @@ namespace EvteLio.SpaceHulk.GUI
                 }
 
                 // Filter out chapters the player does not have
-                if (room.Chapter != (int)Chapter.Blood && !isSWDLC)
+                if (room.Chapter != (int)GarroTix.NetworkedCombatSystem.Model.UnitChapter.BloodAngels && !isSWDLC)
                 {
                     // Without the Space Wolves chapter, only Blood chapter rooms are listed.
                     continue;

@@ -1,4 +1,3 @@
-using EvteLio.SpaceHulk.Input;
 using UnityEngine;
 
 namespace EvteLio.SpaceHulk.GUI

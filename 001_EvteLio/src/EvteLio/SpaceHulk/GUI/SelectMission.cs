@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using EvteLio.Helpers;
-using EvteLio.SpaceHulk.Combat;
 using EvteLio.SpaceHulk.Multiplayer;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;

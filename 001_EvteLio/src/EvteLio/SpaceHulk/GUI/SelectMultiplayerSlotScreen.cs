@@ -117,7 +117,7 @@ namespace EvteLio.SpaceHulk.GUI
             this.inputState = false;
             // Only refreshes when the multiplayer manager is idle; otherwise the slots stay
             // cleared and input stays off.
-            if (MultiplayerManager.Instance.State == MultiplayerMenuManager.State.Inactive)
+            if (MultiplayerManager.Instance.State == NetworkStates.Ready)
             {
                 MultiplayerMenuManager.Instance.RefreshSlots(this, false);
             }
@@ -410,15 +410,15 @@ namespace EvteLio.SpaceHulk.GUI
 
             if (index == 0)
             {
-                selectedFaction = UnitFaction.Unknown;
+                selectedFaction = UnitFaction.None;
             }
             else if (index == 1)
             {
-                selectedFaction = UnitFaction.TerminatorFaction;
+                selectedFaction = UnitFaction.Faction1;
             }
             else if (index == 2)
             {
-                selectedFaction = UnitFaction.GenestealerFaction;
+                selectedFaction = UnitFaction.Faction2;
             }            
         }
 
@@ -477,7 +477,7 @@ namespace EvteLio.SpaceHulk.GUI
             this.middlePanelNewVersus.SetActive(true);
             // The handler call overwrites this with the faction switch's current choice, so
             // Unknown only stays for an index outside 0 to 2.
-            selectedFaction = UnitFaction.Unknown;
+            selectedFaction = UnitFaction.None;
             OnFactionChangedHandler(null);
 
             if(friendData == null)
@@ -517,7 +517,7 @@ namespace EvteLio.SpaceHulk.GUI
         public void OnButtonClicked(MonoBehaviour sender)
         {
             // Every click is ignored while the multiplayer manager is busy.
-            if (MultiplayerManager.Instance.State != MultiplayerMenuManager.State.Inactive)
+            if (MultiplayerManager.Instance.State != NetworkStates.Ready)
                 return;
 
 			if(sender.name == "SelectExistingFriendButton")
@@ -662,7 +662,7 @@ namespace EvteLio.SpaceHulk.GUI
 
                     this.existingGameSlotLabel.text = Localizer.GetText("MENU_TEXT_MP_SLOT_MISSION") + ": " + game.Mission + "\n";
 
-                    if(game.GetMyParticipant().Faction == UnitFaction.TerminatorFaction)
+                    if(game.GetMyParticipant().Faction == UnitFaction.Faction1)
                     {
                         this.existingGameSlotLabel.text +=
                             (Localizer.GetText("MENU_TEXT_MP_SLOT_TERMINATORS") + ": " + Localizer.GetText("MENU_TEXT_MP_SLOT_YOU") + "\n");

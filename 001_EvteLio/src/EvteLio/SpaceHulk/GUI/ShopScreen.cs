@@ -1,5 +1,3 @@
-using EvteLio.SpaceHulk.Input;
-using Solnorix.TruthOfExistence;
 using UnityEngine;
 
 namespace EvteLio.SpaceHulk.GUI

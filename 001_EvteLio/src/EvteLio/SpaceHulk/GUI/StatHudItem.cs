@@ -1,5 +1,4 @@
 using EvteLio.SpaceHulk.View;
-using GarroTix.DataRoot;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;

@@ -4,10 +4,7 @@ using UnityEngine;
 using EvteLio.SpaceHulk.GUI;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.CommandCore;
-using GarroTix.NetworkedCombatSystem.GameInput;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkCore;
 
 namespace EvteLio.SpaceHulk.GUI
 {

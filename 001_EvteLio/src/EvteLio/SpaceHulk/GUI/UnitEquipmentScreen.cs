@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using EvteLio.SpaceHulk.Control;
 using GarroTix.NetworkedCombatSystem;
 using System.Linq;
 using GarroTix.NetworkedCombatSystem.Model;

@@ -8,7 +8,6 @@ namespace EvteLio.SpaceHulk.GUI
     using System.Collections.Generic;
     using GarroTix.Core;
     using GarroTix.NetworkedCombatSystem;
-    using GarroTix.NetworkedCombatSystem.Combat;
     using GarroTix.NetworkedCombatSystem.Model;
     using UnityEngine;
 
@@ -563,7 +562,7 @@ namespace EvteLio.SpaceHulk.GUI
         public static int GetButtonCost(ActionButton button)
         {
             int apCost = 0;
-            SHUnit currentUnit = TurnController.GetCurrentUnit() as SHUnit;
+            SHUnit currentUnit = Combat.TurnController.GetCurrentUnit() as SHUnit;
             if (currentUnit == null)
             {
                 return 0;

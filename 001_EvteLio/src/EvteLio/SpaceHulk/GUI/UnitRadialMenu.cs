@@ -3,11 +3,9 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using org.utopixml.XMLSchema;
 
 using GarroTix.Core;
 using EvteLio;
-using EvteLio.SpaceHulk.Net;
 using EvteLio.MissionControlSystem;
 
 using GarroTix.NetworkedCombatSystem;

@@ -1,11 +1,8 @@
 using EvteLio.SpaceHulk;
-using EvteLio.SpaceHulk.Game;
 using GarroTix;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.CustomLogic;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
-using Debug = GarroTix.NetworkedCombatSystem.Debug;
 
 namespace EvteLio.SpaceHulk.GUI {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
-using Debug = GarroTix.NetworkedCombatSystem.Debug;
 
 namespace EvteLio.SpaceHulk.GUI {
     /// <summary>

@@ -121,9 +121,9 @@ namespace EvteLio.SpaceHulk.GUI
 			SHTileModel safeTile = unit.SafeTile;
 			if (safeTile != null && safeTile.Flamed)
 			{
-				// FlameType.None still counts as ordinary fire when the tile is flamed; other
+				// Normal and Salamander fire count as ordinary fire when the tile is flamed; other
 				// flame types add no status icon.
-				if (safeTile.FlameType == FlameType.None || safeTile.FlameType == FlameType.NormalSalamaders)
+				if (safeTile.FlameType == FlameType.Normal || safeTile.FlameType == FlameType.NormalSalamaders)
 				{
 					list4.Add(SkillDataLoader.Instance.GetSkill("FlamesStatus"));
 				}

@@ -1,5 +1,4 @@
 using Sfs2X.Entities.Data;
-using Debug = UnityEngine.Debug;
 
 namespace EvteLio.SpaceHulk.Multiplayer
 {

@@ -132,7 +132,7 @@ namespace EvteLio.SpaceHulk.Multiplayer
             // The local player's own lines are told apart by comparing the sender id with the
             // local account id.
             BattleLogPanel.Instance.AddChatLine(message.Message,message.Sender.NickName,
-                                                message.SenderId == PlayerProfile.Instance.NetworkData.AccountId ? BattleLogPanel.PlayerColors.Me : BattleLogPanel.PlayerColors.Foe, false);
+                                                message.SenderId == PlayerProfile.Instance.NetworkData.AccountId ? BattleLogPanel.PlayerColors.Me : BattleLogPanel.PlayerColors.Opponent, false);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace EvteLio.SpaceHulk.Multiplayer
 		/// <param name="uri">uri.</param>
 		public WebRequest Create(Uri uri)
 		{
-			return new HttpWebRequest(uri);
+			return WebRequest.CreateHttp(uri);
 		}
 	}
 }

@@ -112,13 +112,13 @@ namespace EvteLio.SpaceHulk.Multiplayer
 		{
 			// The meta fields depend on the combat state: an active game reports whose turn it is,
 			// and a finished or defeated game reports winner and loser. All unused ids are -1.
-			if(Combat.State == CombatState.Active)
+			if(Combat.State == CombatState.Game)
 			{
 				input.PutInt("currentTurnId", DataHelper.ParseInt(SHTurnController.Instance.GetCurrentPlayer().NetworkId));
 				input.PutInt("winnerId", -1);
 				input.PutInt("loserId", -1);
 			}
-			else if(Combat.State == CombatState.Finished || Combat.State == CombatState.Defeated) 
+			else if(Combat.State == CombatState.Finished || Combat.State == CombatState.Draw) 
 			{
 				input.PutInt("currentTurnId", -1);
 				input.PutInt("winnerId", DataHelper.ParseInt(Combat.PlayerManager.GetWinner().NetworkId));				
@@ -134,11 +134,11 @@ namespace EvteLio.SpaceHulk.Multiplayer
 			
 			ISFSArray deadUnitPlayerIds = new SFSArray();
 
-			// Only in co-op are human players of the enemy faction with no living units listed;
+			// Only in co-op are human marine players with no living units listed;
 			// otherwise the array is sent empty.
 			if (SHModel.Instance.CurrentGameType == GameType.NetworkCOOP) {
 				foreach (Player player in Combat.PlayerManager.Players) {
-					if (player.Controller != UnitControllerType.Human || player.Faction != UnitFaction.Enemy) {
+					if (player.Controller != UnitControllerType.Player || player.Faction != UnitFaction.Faction1) {
 						continue;
 					}
 
@@ -262,7 +262,7 @@ namespace EvteLio.SpaceHulk.Multiplayer
 			Combat.NodeId = accountId.ToString();
 
 			Combat.Model = new SHModel();
-			SHModel.Instance.Init(gameData.Mission, gameData.Coop ? GameType.NetworkCOOP : GameType.NetworkPVP, GameMode.Normal, GameDifficulty.Normal, -1, false);
+			SHModel.Instance.Init(gameData.Mission, gameData.Coop ? GameType.NetworkCOOP : GameType.NetworkVS, GameMode.Normal, GameDifficulty.Normal, -1, false);
 			
 			// View updates stay blocked until the first server reply; the ping timer starts from
 			// zero.
@@ -905,7 +905,7 @@ namespace EvteLio.SpaceHulk.Multiplayer
 			
 			// Only the current player's owner, or this node as AI owner, gets control; every other
 			// turn is fetched from the server.
-			if (Combat.State == CombatState.Active)
+			if (Combat.State == CombatState.Game)
 			{
 				Player currentPlayer = SHTurnController.Instance.GetCurrentPlayer();
 				Debug.Log(Debug.Category.Multiplayer, "Game is not finished yet. Current player: " + currentPlayer.Faction + " " + currentPlayer.Name);
@@ -926,7 +926,7 @@ namespace EvteLio.SpaceHulk.Multiplayer
 					SendRequestState(false);
 				}				
 			}
-			else if (Combat.State == CombatState.Finished || Combat.State == CombatState.Defeated)
+			else if (Combat.State == CombatState.Finished || Combat.State == CombatState.Draw)
 			{
 				Debug.Log(Debug.Category.Multiplayer, "Game is finished. Passing controls to client");
 				stateMachine.ApplyTransition(MPGameTransitions.FinishGame);

@@ -1,5 +1,3 @@
-using Game.Controller;
-using Game.UI;
 using UnityEngine;
 
 namespace EvteLio.SpaceHulk.Multiplayer

@@ -1,6 +1,5 @@
 using Sfs2X.Entities.Data;
 using dk.evtelio.sh.data;
-using Debug = UnityEngine.Debug;
 
 namespace EvteLio.SpaceHulk.Multiplayer
 {

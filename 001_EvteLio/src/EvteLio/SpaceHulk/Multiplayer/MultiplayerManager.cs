@@ -275,7 +275,7 @@ namespace EvteLio.SpaceHulk.Multiplayer
 
 			// The disconnect above always happens. The early return only stops later errors from
 			// overwriting the first message, code and state.
-			if (State == NetworkStates.Failure || State == NetworkStates.Disconnected)
+			if (State == NetworkStates.Failure || State == NetworkStates.Ready)
 			{
 				Debug.LW("Got network error in the Failure or Disconnected state: " + error + ". State: " + State);
 				return;

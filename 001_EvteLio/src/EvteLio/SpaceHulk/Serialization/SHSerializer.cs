@@ -3,7 +3,7 @@ using System;
 using System.Runtime.Serialization.Formatters.Binary;
 using Sfs2X.Util;
 using EvteLio.SpaceHulk.Serialization;
-using Manager;
+using static Manager;
 
 namespace EvteLio.SpaceHulk.Serialization
 {

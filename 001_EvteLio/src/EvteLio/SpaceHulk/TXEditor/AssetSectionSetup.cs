@@ -1,7 +1,5 @@
 using System;
 using EvteLio.Helpers;
-using EvteLio.SpaceHulk.Tiles;
-using EvteLio.Tiles;
 using UnityEngine;
 using Core = GarroTix.Core;
 using GarroTix.Core;

@@ -54,7 +54,7 @@ namespace EvteLio.Tests.Weapons
             {
                 ForEachSB(weapon =>
                 {
-                    weapon.Activate(targetDodge: 1.0f, shotDuration: 2.0f, hasAlreadyFired: false, enableAudio: true);
+                    weapon.Activate(delayBefore: 1.0f, fxLength: 2.0f, extendedMode: false, jam: false);
                 });
             }
             if (Input.GetKeyUp("2"))
@@ -162,7 +162,7 @@ namespace EvteLio.Tests.Weapons
             {
                 ForEachCP(weapon =>
                 {
-                    weapon.Activate(targetDodge: 1.4f, shotDuration: 2.0f, tiles: null);
+                    weapon.Activate(delayBefore: 1.4f, fxLength: 2.0f, volatileTargets: null);
                 });
             }
             // CM
@@ -170,7 +170,7 @@ namespace EvteLio.Tests.Weapons
             {
                 ForEachCM(weapon =>
                 {
-                    weapon.Activate(null, targetDodge: 1.4f, shotDuration: 2.0f);
+                    weapon.Activate(null, delayBefore: 1.4f, fxLength: 2.0f);
                 });
             }
             if (Input.GetKeyUp("h"))

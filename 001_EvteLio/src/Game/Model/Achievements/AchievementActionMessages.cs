@@ -26,6 +26,9 @@ namespace Game.Model.Achievements {
         ATAAchievement,
         BOSAchievement,
         CustomizeBanner,
-        CustomizeTerminator
+        CustomizeTerminator,
+        SpaceMarineGainsReward,
+        KeeperOfSecretsReward,
+        RangedWeaponUpgraded
 	}
 }

@@ -1,17 +1,8 @@
 using System;
 using System.Collections;
-using Game.Logic;
-using Game.Logic.Achievements;
-using Game.Logic.Bridges;
 using Game.Model;
 using Game.Model.Achievements;
-using Game.Model.Structures.Doors;
-using Game.Model.Weapons;
-using Game.Network;
-using Game.SaveGameSystem;
-using Game.View;
 using GarroTix.Core;
-using GarroTix.Core.Tools;
 using UnityEngine;
 
 namespace Game.Model.Achievements

@@ -328,7 +328,7 @@ namespace Game.Model.Achievements
                 // tutorial check are applied only while a mission model exists.
                 if ( SHModel.Instance == null )
                 {
-                    if ( WorldModel.Instance.GameDifficulty == GameDifficulty.StorySoft )
+                    if ( WorldModel.Instance.GameDifficulty == GameDifficulty.Easy )
                     {
                         return;
                     }
@@ -356,7 +356,7 @@ namespace Game.Model.Achievements
         /// </summary>
         private static bool GetDifficultyDisablesAchievements()
         {
-            return SHModel.Instance.CurrentGameDifficulty == GameDifficulty.StorySoft || SHModel.Instance.CurrentGameDifficulty == GameDifficulty.Custom;
+            return SHModel.Instance.CurrentGameDifficulty == GameDifficulty.Easy || SHModel.Instance.CurrentGameDifficulty == GameDifficulty.Custom;
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Game.Model.Achievements
 			int maxValue = System.Math.Abs(GetNextLevel());
 			// The current value is clamped to the target, so the score never exceeds the next
 			// level's requirement.
-			return string.Format(Localizer.GetText (""), System.Math.Min (currentValue, maxValue), maxValue); 
+			return string.Format(Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), System.Math.Min (currentValue, maxValue), maxValue); 
 		}
 				
 		/// <summary>

@@ -26,7 +26,7 @@ namespace Game.Model.Achievements
             // A new single-entry list on every call, with the enum value cast to int to fit
             // List<int>. Only the ATA campaign-completed type is included, so completion messages
             // for other campaigns do not reach it.
-            return new List<int>() { (int) AchievementMessageTypes.MissionCompleted_Campaign_ATA };
+            return new List<int>() { (int) AchievementActionMessages.ATAAchievement };
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Control;
 using GarroTix.Achievements;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
@@ -19,8 +18,8 @@ namespace Game.Model.Achievements
 		
 		public override List<int> GetProcessableMessageTypes ()
 		{
-			return new List<int>() { AchievementActionMessages.CPUsed,
-				AchievementActionMessages.MissionFinished};
+			return new List<int>() { (int)AchievementActionMessages.CPUsed,
+				(int)AchievementActionMessages.MissionFinished};
 		}
 		
 		public override string GetCurrentScore ()
@@ -28,7 +27,7 @@ namespace Game.Model.Achievements
 			// Math.Abs keeps the displayed target non-negative; the shown value is capped at it,
 			// so a count of 7 against a target of 5 reads as 5 of 5.
 			int nextLevel = Math.Abs (GetNextLevel ());
-			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+			return String.Format (Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min (currentValue, nextLevel), nextLevel);
 		}
 		
         public override AchievementLevel ProcessMessage(Message msg)
@@ -54,13 +53,13 @@ namespace Game.Model.Achievements
 			else if (msg.Is(AchievementActionMessages.MissionFinished))
 			{
 				// not finished well
-				if (Combat.State != CombatState.END)
+				if (Combat.State != CombatState.Finished)
 				{
                     return CalculateCurrentLevel();
 				}
                 
 				// Loss
-				if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.UNITE_MARINES)
+				if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1)
 				{
                     return CalculateCurrentLevel();
 				}

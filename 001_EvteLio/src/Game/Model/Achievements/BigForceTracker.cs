@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GarroTix.Achievements;
 using GarroTix.Core;
-using GarroTix.Localization;
 
 namespace Game.Model.Achievements
 {
@@ -28,7 +27,7 @@ namespace Game.Model.Achievements
 			int total = System.Math.Abs( GetNextLevel() );
 			return String.Format
 			(
-				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ),
 				System.Math.Min( currentValue, total ),
 				total
 			);

@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.Control;
 using GarroTix.Achievements;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.UI;
 
 namespace Game.Model.Achievements
 {
@@ -18,13 +16,13 @@ namespace Game.Model.Achievements
 		
 		public override List<int> GetProcessableMessageTypes ()
 		{
-			return new List<int>() { AchievementActionMessages.Attack };
+			return new List<int>() { (int)AchievementActionMessages.Attack };
 		}
 		
 		public override string GetCurrentScore ()
 		{
 			int nextLevel = Math.Abs (GetNextLevel ());
-			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+			return String.Format (Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min (currentValue, nextLevel), nextLevel);
 		}
 		
 		public override AchievementLevel ProcessMessage (Message msg)

@@ -20,7 +20,7 @@ namespace Game.Model.Achievements
         {
             // A new single-entry list on every call. The enum is cast to int for List<int>, and
             // only the BOS campaign-completed type is accepted.
-            return new List<int>() { (int) AchievementMessageTypes.MissionCompleted_Campaign_BOS };
+            return new List<int>() { (int) AchievementActionMessages.BOSAchievement };
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Control;
 using GarroTix.Achievements;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
@@ -20,13 +19,13 @@ namespace Game.Model.Achievements
 		
 		public override List<int> GetProcessableMessageTypes ()
 		{
-			return new List<int>() { AchievementActionMessages.MissionFinished};
+			return new List<int>() { (int)AchievementActionMessages.MissionFinished};
 		}
 		
 		public override string GetCurrentScore ()
 		{
 			int nextLevel = Math.Abs (GetNextLevel ());
-			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+			return String.Format (Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min (currentValue, nextLevel), nextLevel);
 		}
 		
         public override AchievementLevel ProcessMessage(Message msg)
@@ -37,13 +36,13 @@ namespace Game.Model.Achievements
 			}
 			
 			// not finished well
-			if (Combat.State != CombatState.END)
+			if (Combat.State != CombatState.Finished)
 			{
                 return CalculateCurrentLevel();
 			}
 			
 			// not won
-            if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.UNITE_MARINES)
+            if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1)
 			{
                 return CalculateCurrentLevel();
 			}

@@ -23,7 +23,7 @@ namespace Game.Model.Achievements
             // 15" even if the count went past it.
             int finalGoal = Math.Abs( GetNextLevel() );
             // Clamps the displayed value to the goal so over-counting never shows more than 100%.
-            return string.Format( Localizer.GetText( String.Empty ), Math.Min( currentValue, finalGoal ), finalGoal );
+            return string.Format( Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ), Math.Min( currentValue, finalGoal ), finalGoal );
         }
 
         public override AchievementLevel ProcessMessage( Message msg )

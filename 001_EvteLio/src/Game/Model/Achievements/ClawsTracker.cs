@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game.Control;
 using GarroTix.Achievements;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
@@ -18,13 +17,13 @@ namespace Game.Model.Achievements
 		
 		public override List<int> GetProcessableMessageTypes ()
 		{
-			return new List<int>() { AchievementActionMessages.CATTransferred };
+			return new List<int>() { (int)AchievementActionMessages.PassObject };
 		}
 		
 		public override string GetCurrentScore ()
 		{
 			int nextLevel = Math.Abs (GetNextLevel ());
-			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+			return String.Format (Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min (currentValue, nextLevel), nextLevel);
 		}
 		
 		public override AchievementLevel ProcessMessage (Message msg)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GarroTix.Achievements;
 using GarroTix.Core;
-using GarroTix.Localization;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 
@@ -21,7 +20,7 @@ namespace Game.Model.Achievements
 
 		public override List< int > GetProcessableMessageTypes()
 		{
-			return new List< int >{ AchievementActionMessages.Attack };
+			return new List< int >{ (int)AchievementActionMessages.Attack };
 		}
 
 		/// <summary>
@@ -33,7 +32,7 @@ namespace Game.Model.Achievements
 			int total = System.Math.Abs( GetNextLevel() );
 			return String.Format
 			(
-				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ),
 				System.Math.Min( currentValue, total ),
 				total
 			);
@@ -50,7 +49,7 @@ namespace Game.Model.Achievements
 			if ( evt.CloseAttack )
 				return CalculateCurrentLevel();
 
-			if ( evt.Attacker == null || evt.Attacker.Faction != UnitFaction.MARINES )
+			if ( evt.Attacker == null || evt.Attacker.Faction != UnitFaction.Faction1 )
 				return CalculateCurrentLevel();
 
 			if

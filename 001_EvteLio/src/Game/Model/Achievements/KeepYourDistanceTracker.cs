@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GarroTix.Achievements;
 using GarroTix.Core;
-using GarroTix.Localization;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 
@@ -21,7 +20,7 @@ namespace Game.Model.Achievements
 
 		public override List< int > GetProcessableMessageTypes()
 		{
-			return new List< int >{ AchievementActionMessages.Attack, AchievementActionMessages.MissionFinished };
+			return new List< int >{ (int)AchievementActionMessages.Attack, (int)AchievementActionMessages.MissionFinished };
 		}
 
 		public override string GetCurrentScore()
@@ -29,7 +28,7 @@ namespace Game.Model.Achievements
 			int total = System.Math.Abs( GetNextLevel() );
 			return String.Format
 			(
-				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ),
 				System.Math.Min( currentValue, total ),
 				total
 			);
@@ -63,7 +62,7 @@ namespace Game.Model.Achievements
 				// nothing.
 				if ( !evt.CloseAttack )
 				{
-					if ( evt.Attacker.Faction == UnitFaction.MARINES )
+					if ( evt.Attacker.Faction == UnitFaction.Faction1 )
 						data.Started = true;
 					return CalculateCurrentLevel();
 				}
@@ -71,17 +70,17 @@ namespace Game.Model.Achievements
 				SHUnit target = evt.MainTarget.Unit;
 				// Fails on any marine melee attack, or on a melee attack against a marine target
 				// that defended.
-				if ( evt.Attacker.Faction == UnitFaction.MARINES || ( target.Faction == UnitFaction.MARINES && evt.MainTarget.IsUnit() && evt.MainTarget.Defended ) )
+				if ( evt.Attacker.Faction == UnitFaction.Faction1 || ( target.Faction == UnitFaction.Faction1 && evt.MainTarget.IsUnit() && evt.MainTarget.Defended ) )
 					data.Failed = true;
 			}
 			else if ( msg.Is( AchievementActionMessages.MissionFinished ) )
 			{
 				// Mission-end messages before the combat has ended, or with a non-marine winner,
 				// leave progress unchanged.
-				if ( Combat.State != CombatState.ENDED )
+				if ( Combat.State != CombatState.Finished )
 					return CalculateCurrentLevel();
 
-				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.MARINES )
+				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1 )
 					return CalculateCurrentLevel();
 
 				data = SHModel.Instance.GetAchievementData< KeepYourDistanceData >( Achievement.Code );

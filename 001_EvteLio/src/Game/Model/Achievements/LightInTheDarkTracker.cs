@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Control;
 using GarroTix.Achievements;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
@@ -20,13 +19,13 @@ namespace Game.Model.Achievements
 		
 		public override List<int> GetProcessableMessageTypes ()
 		{
-			return new List<int>() { AchievementActionMessages.SpaceMarineExtracted };
+			return new List<int>() { (int)AchievementActionMessages.MarineExit };
 		}
 		
 		public override string GetCurrentScore ()
 		{
 			int nextLevel = Math.Abs (GetNextLevel ());
-			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+			return String.Format (Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min (currentValue, nextLevel), nextLevel);
 		}
 		
         public override AchievementLevel ProcessMessage(Message msg)

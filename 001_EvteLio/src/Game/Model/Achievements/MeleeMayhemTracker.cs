@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using GarroTix.Achievements;
 using GarroTix.Core;
-using GarroTix.Localization;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 
@@ -21,7 +20,7 @@ namespace Game.Model.Achievements
 
 		public override List< int > GetProcessableMessageTypes()
 		{
-			return new List< int >{ AchievementActionMessages.Attack, AchievementActionMessages.MissionFinished };
+			return new List< int >{ (int)AchievementActionMessages.Attack, (int)AchievementActionMessages.MissionFinished };
 		}
 
 		public override string GetCurrentScore()
@@ -29,7 +28,7 @@ namespace Game.Model.Achievements
 			int total = System.Math.Abs( GetNextLevel() );
 			return String.Format
 			(
-				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ),
 				System.Math.Min( currentValue, total ),
 				total
 			);
@@ -48,7 +47,7 @@ namespace Game.Model.Achievements
 				AttackEvent evt = table[ "event" ] as AttackEvent;
 				// Non-marine attacks are skipped before any data lookup; a null attacker falls
 				// through to the next check.
-				if ( evt.Attacker != null && evt.Attacker.Faction != UnitFaction.MARINES )
+				if ( evt.Attacker != null && evt.Attacker.Faction != UnitFaction.Faction1 )
 					return CalculateCurrentLevel();
 				if ( evt.Attacker == null || evt.Weapon == null )
 					return CalculateCurrentLevel();
@@ -76,10 +75,10 @@ namespace Game.Model.Achievements
 			}
 			else if ( msg.Is( AchievementActionMessages.MissionFinished ) )
 			{
-				if ( Combat.State != CombatState.ENDED )
+				if ( Combat.State != CombatState.Finished )
 					return CalculateCurrentLevel();
 
-				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.MARINES )
+				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1 )
 					return CalculateCurrentLevel();
 
 				data = SHModel.Instance.GetAchievementData< MeleeMayhemData >( Achievement.Code );

@@ -48,7 +48,7 @@ namespace Game.Model.Achievements
 			int maxValue = System.Math.Abs(GetNextLevel());
 			// The current value is clamped to the target, so the score never reads past it, e.g. 1
 			// of 1.
-			return string.Format(Localizer.GetText (""), System.Math.Min (currentValue, maxValue), maxValue); 
+			return string.Format(Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), System.Math.Min (currentValue, maxValue), maxValue); 
 		}
 				
 		/// <summary>
@@ -65,14 +65,14 @@ namespace Game.Model.Achievements
 			}
 			
 			// Messages that arrive while combat is still running leave progress untouched.
-			if(Combat.State != CombatState.Ended)
+			if(Combat.State != CombatState.Finished)
 			{
 				return CalculateCurrentLevel();
 			}
 			
 			// Only a Space Marine winner counts; any other winning faction leaves progress as it
 			// is.
-			if(Combat.PlayerManager.GetWinner().Faction != UnitFaction.Space_Marine)
+			if(Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1)
 			{
 				return CalculateCurrentLevel();
 			}

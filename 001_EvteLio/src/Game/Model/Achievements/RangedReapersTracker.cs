@@ -16,14 +16,14 @@ namespace Game.Model.Achievements
 		
 		public override List<int> GetProcessableMessageTypes ()
 		{
-			return new List<int>() { AchievementActionMessages.Attack,
-				AchievementActionMessages.TurnEnded};
+			return new List<int>() { (int)AchievementActionMessages.Attack,
+				(int)AchievementActionMessages.TurnEnded};
 		}
 		
 		public override string GetCurrentScore ()
 		{
 			int nextLevel = Math.Abs (GetNextLevel ());
-			return String.Format (Localizer.GetText (""), Math.Min (currentValue, nextLevel), nextLevel);
+			return String.Format (Localizer.GetText ("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min (currentValue, nextLevel), nextLevel);
 		}
 
         public override AchievementLevel ProcessMessage(Message msg)
@@ -71,7 +71,7 @@ namespace Game.Model.Achievements
 					return CalculateCurrentLevel();
 				}
 				// Enemy attacks are ignored, so only marine kills are stored.
-				if (attackEvent.Attacker.Faction != UnitFaction.UNITE_MARINES)
+				if (attackEvent.Attacker.Faction != UnitFaction.Faction1)
 				{
 					return CalculateCurrentLevel();
 				}

@@ -32,7 +32,7 @@ namespace Game.Model.Achievements
             // Math.Abs guards against a negative next-level requirement; the shown value is capped
             // at it, so a score of 3 against a target of 1 reads as 1 of 1.
             int nextLevel = Math.Abs(GetNextLevel());
-            return string.Format(Localizer.GetText(TextID.SEGMENT__SCOREPERCENTAGE__UI, true), Math.Min(currentValue, nextLevel), nextLevel);
+            return string.Format(Localizer.GetText("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min(currentValue, nextLevel), nextLevel);
         }
 
         public override AchievementLevel ProcessMessage(Message msg)
@@ -73,12 +73,12 @@ namespace Game.Model.Achievements
             {
                 // MissionFinished can arrive while combat has not reached FINISH; progress is only
                 // judged on a finished combat.
-                if (Combat.State != CombatState.FINISH)
+                if (Combat.State != CombatState.Finished)
                 {
                     return CalculateCurrentLevel();
                 }
 
-                if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.ALLIES)
+                if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1)
                 {
                     return CalculateCurrentLevel();
                 }

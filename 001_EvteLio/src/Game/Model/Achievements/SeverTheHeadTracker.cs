@@ -21,14 +21,14 @@ namespace Game.Model.Achievements
         {
             return new List<int>
                    {
-                           (int)GameMessages.CbOnResolveAttacked
+                           (int)AchievementActionMessages.Attack
                    };
         }
 
         public override string GetCurrentScore()
         {
             int nextLevel = Math.Abs(GetNextLevel());
-            return string.Format(Localizer.GetText(TextID.SEGMENT__SCOREPERCENTAGE__UI, true), Math.Min(currentValue, nextLevel), nextLevel);
+            return string.Format(Localizer.GetText("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min(currentValue, nextLevel), nextLevel);
         }
 
         public override AchievementLevel ProcessMessage(Message msg)

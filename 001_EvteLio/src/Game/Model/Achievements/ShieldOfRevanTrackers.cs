@@ -26,7 +26,7 @@ namespace Game.Model.Achievements
             // The enum is cast to int because the filter is a List<int>. A new list is built on
             // every call, so a caller that changes the returned list cannot change later results.
             // It holds exactly one entry: the SOR campaign-completed type.
-            return new List<int>() { (int) AchievementMessageTypes.MissionCompleted_Campaign_SOR };
+            return new List<int>() { (int) AchievementActionMessages.SORAchievement };
         }
     }
 

@@ -27,7 +27,7 @@ namespace Game.Model.Achievements
         public override string GetCurrentScore()
         {
             int nextLevel = Math.Abs(GetNextLevel());
-            return string.Format(Localizer.GetText(TextID.SEGMENT__SCOREPERCENTAGE__UI, true), Math.Min(currentValue, nextLevel), nextLevel);
+            return string.Format(Localizer.GetText("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min(currentValue, nextLevel), nextLevel);
         }
 
         public override AchievementLevel ProcessMessage(Message msg)

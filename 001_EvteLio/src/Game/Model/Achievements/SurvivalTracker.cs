@@ -28,7 +28,7 @@ namespace Game.Model.Achievements
         public override string GetCurrentScore()
         {
             int nextLevel = Math.Abs(GetNextLevel());
-            return string.Format(Localizer.GetText(TextID.SEGMENT__SCOREPERCENTAGE__UI, true), Math.Min(currentValue, nextLevel), nextLevel);
+            return string.Format(Localizer.GetText("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min(currentValue, nextLevel), nextLevel);
         }
 
         public override AchievementLevel ProcessMessage(Message msg)
@@ -38,18 +38,18 @@ namespace Game.Model.Achievements
                 return CalculateCurrentLevel();
             }
 
-            if (Combat.State != CombatState.FINISH)
+            if (Combat.State != CombatState.Finished)
             {
                 return CalculateCurrentLevel();
             }
 
-            if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.ALLIES)
+            if (Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1)
             {
                 return CalculateCurrentLevel();
             }
 
             // With 4 or fewer allies alive, the mission does not count.
-            if (SHModel.Instance.GetAliveGameUnits(UnitFaction.ALLIES).Count < 5)
+            if (SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1).Count < 5)
             {
                 return CalculateCurrentLevel();
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GarroTix.Achievements;
 using GarroTix.Core;
-using GarroTix.Localization;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 
@@ -27,7 +26,7 @@ namespace Game.Model.Achievements
 
 		public override List< int > GetProcessableMessageTypes()
 		{
-			return new List< int >{ AchievementActionMessages.MissionFinished };
+			return new List< int >{ (int)AchievementActionMessages.MissionFinished };
 		}
 
 		public override string GetCurrentScore()
@@ -35,7 +34,7 @@ namespace Game.Model.Achievements
 			int total = System.Math.Abs( GetNextLevel() );
 			return String.Format
 			(
-				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ),
 				System.Math.Min( currentValue, total ),
 				total
 			);
@@ -48,13 +47,13 @@ namespace Game.Model.Achievements
 
 			if ( msg.Is( AchievementActionMessages.MissionFinished ) )
 			{
-				if ( Combat.State != CombatState.ENDED )
+				if ( Combat.State != CombatState.Finished )
 					return CalculateCurrentLevel();
 
-				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.MARINES )
+				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1 )
 					return CalculateCurrentLevel();
 
-				int escaped = SHModel.Instance.CountSHUnits( UnitFaction.MARINES, notEscapedCounter );
+				int escaped = SHModel.Instance.CountSHUnits( UnitFaction.Faction1, notEscapedCounter );
 				MissionData mission = MissionController.Instance.GetMission( SHModel.Instance.LevelName );
 				
 				// Exact match is required; a count above or below MinDeploy gives nothing.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GarroTix.Achievements;
 using GarroTix.Core;
-using GarroTix.Localization;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
@@ -27,7 +26,7 @@ namespace Game.Model.Achievements
 
 		public override List< int > GetProcessableMessageTypes()
 		{
-			return new List< int >{ AchievementActionMessages.MissionFinished };
+			return new List< int >{ (int)AchievementActionMessages.MissionFinished };
 		}
 
 		public override string GetCurrentScore()
@@ -35,7 +34,7 @@ namespace Game.Model.Achievements
 			int total = System.Math.Abs( GetNextLevel() );
 			return String.Format
 			(
-				Localizer.GetText( Strings.NAME_ACHIEVEMENT_PROGRESS_VALUE ),
+				Localizer.GetText( "NAME_ACHIEVEMENT_PROGRESS_VALUE" ),
 				System.Math.Min( currentValue, total ),
 				total
 			);
@@ -48,13 +47,13 @@ namespace Game.Model.Achievements
 
 			if ( msg.Is( AchievementActionMessages.MissionFinished ) )
 			{
-				if ( Combat.State != CombatState.ENDED )
+				if ( Combat.State != CombatState.Finished )
 					return CalculateCurrentLevel();
 
-				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.MARINES )
+				if ( Combat.PlayerManager.GetWinner().Faction != UnitFaction.Faction1 )
 					return CalculateCurrentLevel();
 
-				int dead = SHModel.Instance.CountSHUnits( UnitFaction.MARINES, reallyDeadCounter );
+				int dead = SHModel.Instance.CountSHUnits( UnitFaction.Faction1, reallyDeadCounter );
 				// Any really dead marine blocks the award for this mission only; later missions
 				// can still earn it.
 				if ( dead > 0 )

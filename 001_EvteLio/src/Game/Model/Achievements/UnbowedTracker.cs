@@ -21,14 +21,14 @@ namespace Game.Model.Achievements
         {
             return new List<int>
                    {
-                           (int)AchievementActionMessages.MissionCompleted
+                           (int)AchievementActionMessages.MissionFinished
                    };
         }
 
         public override string GetCurrentScore()
         {
             int nextLevel = Math.Abs(GetNextLevel());
-            return string.Format(Localizer.GetText(TextID.SEGMENT__SCOREPERCENTAGE__UI, true), Math.Min(currentValue, nextLevel), nextLevel);
+            return string.Format(Localizer.GetText("NAME_ACHIEVEMENT_PROGRESS_VALUE"), Math.Min(currentValue, nextLevel), nextLevel);
         }
 
         public override AchievementLevel ProcessMessage(Message msg)
@@ -38,7 +38,7 @@ namespace Game.Model.Achievements
                 return CalculateCurrentLevel();
             }
 
-            int teamSize = SHModel.Instance.GetAliveConsciousGameUnits(UnitFaction.ALLIES).Count;
+            int teamSize = SHModel.Instance.GetAliveConsciousGameUnits(UnitFaction.Faction1).Count;
             // Exactly 7 is required; a count of 6 or 8 does not add progress.
             if (teamSize == 7)
             {

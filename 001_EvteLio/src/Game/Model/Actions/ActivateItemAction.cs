@@ -227,7 +227,7 @@ namespace Game.Model.Actions
 
             // An enemy unit that survives its own attack can still trigger overwatch from the
             // other side. Blips are excluded.
-            if (unit.IsDead() == false && unit.Faction == UnitFaction.Enemy && unit.ClassID != UnitClassID.Blip)
+            if (unit.IsDead() == false && unit.Faction == UnitFaction.Faction2 && unit.ClassID != UnitClassID.Blip)
             {
                 List<AttackEvent> hitEvents;
                 unit.CheckOverwatchAttacksOnMe(true, out hitEvents);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
 
@@ -220,7 +219,7 @@ namespace Game.Model.Actions
 
 			if (!unit.CanGo())
 			{
-				ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
+				Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
 				return;
 			}
 
@@ -228,7 +227,7 @@ namespace Game.Model.Actions
 			if (unit.AP < unit.MaxAP)
 			{
 				Debug.LogError("Blip cannot reveal voluntary when it has not the full AP !");
-				ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
+				Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
 				return;
 			}
 
@@ -265,11 +264,11 @@ namespace Game.Model.Actions
 			unit.SetAP(0);
 
 			// in this order
-			TurnController.UnitRemoveAPQueued(unit);
+			Combat.TurnController.UnitRemoveAPQueued(unit);
 			unit.KillUnit();
 			SHModel.Instance.SetPhase(new BlipRevealPhase(unit, blipTile, broodlord));
 
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 		/// <summary>
@@ -305,7 +304,7 @@ namespace Game.Model.Actions
 
 			if (!AreTilesPlaceableVoluntary(unit.SafeTile))
 			{
-				ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
+				Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
 				return;
 			}
 
@@ -333,12 +332,12 @@ namespace Game.Model.Actions
 			unit.SetAP(0);
 
 			// in this order
-			TurnController.UnitRemoveAPQueued(unit);
+			Combat.TurnController.UnitRemoveAPQueued(unit);
 			unit.KillUnit();
 
 			// show the unit hiding - DO IT BEFORE ALL !!!! otherwise the units are already on the map and revealed by marines => crash
-			ActionResolver.ResultEvents.Add(new PoseUnitEvent(unit));
-			ActionResolver.ResultEvents.Add(new BlipRevealedEvent(unit, unit.SafeTile, this.broodlord));
+			Combat.ActionResolver.ResultEvents.Add(new PoseUnitEvent(unit));
+			Combat.ActionResolver.ResultEvents.Add(new BlipRevealedEvent(unit, unit.SafeTile, this.broodlord));
 
 			// put each unit on its tile
 			foreach (Int32 tileId in this.tileIds)
@@ -365,7 +364,7 @@ namespace Game.Model.Actions
 
 				placedUnits.Add(unitToPlace);
 
-				ActionResolver.ResultEvents.Add(new PoseUnitEvent(unitToPlace, tile));
+				Combat.ActionResolver.ResultEvents.Add(new PoseUnitEvent(unitToPlace, tile));
 			}
 		}
 
@@ -376,13 +375,13 @@ namespace Game.Model.Actions
 			// The revealed units keep full AP only when the blip was untouched this turn and the
 			// genestealer side is playing; otherwise they get 0 AP.
 			Boolean thisAPLeft = unit.AP == unit.MaxAP;
-			Boolean localPlayerTurn = TurnController.GetCurrentPlayer().Faction == UnitFaction.Genestealer;
+			Boolean localPlayerTurn = Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction2;
 
 			blipTile.RemoveUnit(unit);
 
 			// show the unit hiding - DO IT BEFORE ALL !!!! otherwise the units are already on the map and revealed by marines => crash
-			ActionResolver.ResultEvents.Add(new PoseUnitEvent(unit));
-			ActionResolver.ResultEvents.Add(new BlipRevealedEvent(unit, blipTile));
+			Combat.ActionResolver.ResultEvents.Add(new PoseUnitEvent(unit));
+			Combat.ActionResolver.ResultEvents.Add(new BlipRevealedEvent(unit, blipTile));
 
 			ArrayList tilesToPlace = GetTilesToPlaceInvoluntary(blipTile, unit.BlipCapacity);
 			ArrayList filteredTilesToPlace = null;
@@ -428,15 +427,15 @@ namespace Game.Model.Actions
 
 				placedUnits.Add(unitToPlace);
 
-				ActionResolver.ResultEvents.Add(new PoseUnitEvent(unitToPlace, tileToPlace));
+				Combat.ActionResolver.ResultEvents.Add(new PoseUnitEvent(unitToPlace, tileToPlace));
 			}
 
 			// Only the active unit of the genestealer turn has queued AP to drop.
-			if (localPlayerTurn && TurnController.GetCurrentUnit() == unit)
+			if (localPlayerTurn && Combat.TurnController.GetCurrentUnit() == unit)
 			{
 				// in this order
 				unit.SetAP(0);
-				TurnController.UnitRemoveAPQueued(unit);
+				Combat.TurnController.UnitRemoveAPQueued(unit);
 			}
 			unit.KillUnit();
 
@@ -448,7 +447,7 @@ namespace Game.Model.Actions
 				placedUnit.CheckOverwatchAttacksOnMe(true, out attackEvents);
 			}
 
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 		/// <summary>
@@ -461,25 +460,25 @@ namespace Game.Model.Actions
 
 			// we take for direction the tile which is the most near from marines but not occupied
 			// we want to not keep directions like 7 or None
-			UnitDirections minDirection = UnitDirections.NONE;
+			UnitDirections minDirection = UnitDirections.None;
 			// Starts above any real distance so the first accessible neighbour always wins.
 			Double minDistance = Int32.MaxValue;
 
 			foreach (UnitDirections direction in Enum.GetValues(typeof(UnitDirections)))
 			{
-				if (direction == UnitDirections.NONE)
+				if (direction == UnitDirections.None)
 				{
 					continue;
 				}
 
 				SHTileModel neighbour = tile.GetTileInDirection(direction);
 
-				if (neighbour == null || !neighbour.IsAccessible(tile))
+				if (neighbour == null || !neighbour.IsAccessible(tile, TileAccessFlags.TestObjects | TileAccessFlags.TestFlame | TileAccessFlags.TestDoors))
 				{
 					continue;
 				}
 
-				Double distance = ActionHelper.Instance.EstimateDistanceToClosestMarine(neighbour);
+				Double distance = ActionHelper.Instance.EstimateDistanceToClosestMarine(neighbour, false);
 
 				if (distance < minDistance)
 				{
@@ -488,7 +487,7 @@ namespace Game.Model.Actions
 				}
 			}
 
-			if (minDirection == UnitDirections.NONE)
+			if (minDirection == UnitDirections.None)
 			{
 				minDirection = GameUnit.RandomDirection;
 			}
@@ -543,7 +542,7 @@ namespace Game.Model.Actions
 			SHTurnController.Instance.SelectUnitQueued(unitsToPlace[0], true);
 
 			// send the global refresh behind the PlaceUnitEvent
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 		public override Boolean IsUndoable() { return true; }
@@ -569,7 +568,7 @@ namespace Game.Model.Actions
 					continue;
 				}
 
-				Double distance = ActionHelper.Instance.EstimateDistanceToClosestMarine(tile);
+				Double distance = ActionHelper.Instance.EstimateDistanceToClosestMarine(tile, false);
 				InvoluntaryTileStructure itf = new InvoluntaryTileStructure(tile, distance);
 				distancedTiles.Add(itf);
 			}

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 namespace Game.Model.Actions {
@@ -22,7 +21,7 @@ namespace Game.Model.Actions {
 		/// The issuing player is the current turn player, while the placed unit belongs to the
 		/// neutral side.
 		/// </summary>
-		public CheatPlaceUnitAction(UnitSHID shid, UnitDirections dir, int capacity, SHTileModel tile, bool armor) : base(TurnController.GetCurrentPlayer().Id) {
+		public CheatPlaceUnitAction(UnitSHID shid, UnitDirections dir, int capacity, SHTileModel tile, bool armor) : base(Combat.TurnController.GetCurrentPlayer().Id) {
 			tileId = tile.Id;
 			SHID = shid;
 			Direction = dir;
@@ -41,23 +40,23 @@ namespace Game.Model.Actions {
 
 		public override void Execute() {
 			SHUnit unit = null;
-			Player player = PlayerManager.GetPlayerByFaction(UnitFaction.NEUTRAL);
+			Player player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.None);
 			unit = SHModel.Instance.AddGameUnit(player, SHID, null);
 			// Only a unit that ended up neutral is forced visible.
-			if (unit.Faction == UnitFaction.NEUTRAL) {
+			if (unit.Faction == UnitFaction.None) {
 				unit.Visibility = UnitVisibility.Visible;
 			}
 			SHTileModel tile = Tile;
 			tile.PoseUnit(unit);
 			// RANDOM is a request, not a facing; it is replaced by a random direction.
-			if (Direction == UnitDirections.RANDOM) {
+			if (Direction == UnitDirections.None) {
 				unit.Direction = GameUnit.RandomDirection;
 			} else {
 				unit.Direction = Direction;
 			}
 
 			unit.Armor = Armor;
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 	}

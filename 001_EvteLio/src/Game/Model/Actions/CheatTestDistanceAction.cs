@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 namespace Game.Model.Actions {
@@ -17,7 +16,7 @@ namespace Game.Model.Actions {
 		/// <summary>
 		/// Only the tile id is stored, and it is resolved again on execution.
 		/// </summary>
-		public CheatTestDistanceAction(SHTileModel tile) : base(TurnController.GetCurrentPlayer().Id) {
+		public CheatTestDistanceAction(SHTileModel tile) : base(Combat.TurnController.GetCurrentPlayer().Id) {
 			tileId = tile.Id;
 		}
 
@@ -27,7 +26,7 @@ namespace Game.Model.Actions {
 
 		public override void Execute() {
 			SHModel.Instance.CurrentTestTile = Tile;
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 	}

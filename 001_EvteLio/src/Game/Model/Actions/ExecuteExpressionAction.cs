@@ -2,12 +2,10 @@ using UnityEngine;
 using System;
 
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using EvteLio.MissionControlSystem;
 using EvteLio.Lua;
 
-using SimpleFramework.Util;
 using System.Runtime.Serialization;
 
 
@@ -59,7 +57,7 @@ namespace Game.Model.Actions
             }
 
             // Added even when the expression failed at run time, since that error is only logged.
-            ActionResolver.ResultEvents.Add(new ActionOKEvent());
+            Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
         }
     }
 }

@@ -5,12 +5,9 @@ using EvteLio.MissionControlSystem;
 using GarroTix.NetworkedCombatSystem;
 using System;
 
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 
-using Game.View;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Genestealer;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
 using System.Runtime.Serialization;
 
@@ -33,7 +30,7 @@ namespace Game.Model.Actions
 		}
 
 		public PlaceUnitAction(bool confirm)
-			: base(TurnController.GetCurrentPlayer().Id)
+			: base(Combat.TurnController.GetCurrentPlayer().Id)
 		{
 			this.confirm = confirm;
 			
@@ -48,7 +45,7 @@ namespace Game.Model.Actions
 		
 	
 		public PlaceUnitAction(GameUnit unit, SHTileModel tile, bool placeImmediately)
-			: base(TurnController.GetCurrentPlayer().Id)
+			: base(Combat.TurnController.GetCurrentPlayer().Id)
 		{
 
 			this.confirm = false;
@@ -70,7 +67,7 @@ namespace Game.Model.Actions
 		}
 
 		public PlaceUnitAction(SHUnit unit)
-			: base(TurnController.GetCurrentPlayer().Id)
+			: base(Combat.TurnController.GetCurrentPlayer().Id)
 		{
 			if (unit != null)
 			{
@@ -128,7 +125,7 @@ namespace Game.Model.Actions
 				else
 				{
 					//	marine red terminators deploy
-					if (TurnController.GetCurrentPlayer().Faction == UnitFaction.Imperium)
+					if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1)
 						TerminatorsDeployFinished(false);
 				}
 			}
@@ -142,7 +139,7 @@ namespace Game.Model.Actions
 			}
 			else if (SHModel.Instance.IsPhase<GamePhase>())
 			{
-				if (SHUnit.Faction == UnitFaction.Imperium)
+				if (SHUnit.Faction == UnitFaction.Faction1)
 				{
 					DeployTerminator(this.SHUnit, this.Tile);
 				}
@@ -157,13 +154,13 @@ namespace Game.Model.Actions
 			}
 			else
 			{
-				ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
+				Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
 			}
 		}
 
 		private void TeleportRandomUnit(Squad squad)
 		{
-			ArrayList unitsarray = SHModel.Instance.GetAliveGameUnits(UnitFaction.Imperium);
+			ArrayList unitsarray = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1);
 
 			List<SHUnit> units = new List<SHUnit>();
 			foreach (SHUnit unit in unitsarray)
@@ -204,7 +201,7 @@ namespace Game.Model.Actions
 				u.Direction = GameUnit.RandomDirection;
 			}
 			
-			ActionResolver.ResultEvents.Add(new TerminatorsSpawnEvent(new List<SHUnit> { u }, true));
+			Combat.ActionResolver.ResultEvents.Add(new TerminatorsSpawnEvent(new List<SHUnit> { u }, true, true));
 		}
 
 		private SHTileModel GetFreeDeployTile()
@@ -236,7 +233,7 @@ namespace Game.Model.Actions
 
 		private void EndTerminatorsDeploy()
 		{
-			ArrayList unitsarray = SHModel.Instance.GetAliveGameUnits(UnitFaction.Imperium);
+			ArrayList unitsarray = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1);
 			List<SHUnit> redTerms = new List<SHUnit>();
 			List<Squad> squadsFootUsed = new List<Squad>();
 			foreach (SHUnit unit in unitsarray)
@@ -296,11 +293,11 @@ namespace Game.Model.Actions
 
 				SHModel.Instance.SetPhase(new GamePhase());
 			}
-			else if (SHModel.Instance.CurrentGameType == GameType.NetworkCOOP && !SHModel.Instance.GetGameUnitsDeployed(TurnController.GetCurrentPlayer().Faction))
+			else if (SHModel.Instance.CurrentGameType == GameType.NetworkCOOP && !SHModel.Instance.GetGameUnitsDeployed(Combat.TurnController.GetCurrentPlayer().Faction))
 			{
 				//	didn't finish deploy yet
-				Squad nextSquad = GetNextPlayerSquad( TurnController.GetCurrentPlayer() );
-				ActionResolver.ResultEvents.Add(new SquadChangedEvent(nextSquad.Id));
+				Squad nextSquad = GetNextPlayerSquad( Combat.TurnController.GetCurrentPlayer() );
+				Combat.ActionResolver.ResultEvents.Add(new SquadChangedEvent(nextSquad.Id));
 
 				SHModel.Instance.SetPhase(new PlaceUnitsPhase(nextSquad));
 				SHTurnController.Instance.EndTurn();
@@ -308,7 +305,7 @@ namespace Game.Model.Actions
 			else
 			{
 				//	marine red terminators deploy
-				if (TurnController.GetCurrentPlayer().Faction == UnitFaction.Imperium)
+				if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1)
 					TerminatorsDeployFinished(false);
 			}
 
@@ -316,7 +313,7 @@ namespace Game.Model.Actions
 			List<SHTileModel> ungDiscTiles = SHModel.Instance.GetAllUndiscoveredTiles();
 			ActionHelper.CheckTilesInUnitsDistance(unitsarray, ungDiscTiles, SHModel.DiscoverTile);
 
-			ActionResolver.ResultEvents.Add(new TerminatorsSpawnEvent(redTerms, false));
+			Combat.ActionResolver.ResultEvents.Add(new TerminatorsSpawnEvent(redTerms, false, false));
 		}
 
 		private Squad GetNextPlayerSquad( Player currentPlayer)
@@ -349,7 +346,7 @@ namespace Game.Model.Actions
 					SHTurnController.Instance.EndTurn();
 				else
 				{
-					SHTurnController.Instance.StartFaction = UnitFaction.Genestealer;
+					SHTurnController.Instance.StartFaction = UnitFaction.Faction2;
 					SHTurnController.Instance.StartTurn = 1;
 
 					SHModel.Instance.GSTurnStarts();
@@ -477,7 +474,7 @@ namespace Game.Model.Actions
 				tile.UnitToDeploy.TileToDeploy = null;
 				tile.UnitToDeploy = null;
 
-				ActionResolver.ResultEvents.Add(new DeployPositionPlacedEvent(tile, false, true));
+				Combat.ActionResolver.ResultEvents.Add(new DeployPositionPlacedEvent(tile, false, true));
 
 				return;
 			}
@@ -534,7 +531,7 @@ namespace Game.Model.Actions
 
 			bool allDeployed = SHModel.Instance.AllTerminatorsDeployed();
 
-			ActionResolver.ResultEvents.Add(new DeployPositionPlacedEvent(tile, allDeployed));
+			Combat.ActionResolver.ResultEvents.Add(new DeployPositionPlacedEvent(tile, allDeployed));
 		}
 
 		private void InitialPlace()
@@ -555,7 +552,7 @@ namespace Game.Model.Actions
 			{
 				SHModel.Instance.SetPhase(new GamePhase());
 
-				ActionResolver.ResultEvents.Add(new PlaceUnitOkEvent(TurnController.GetCurrentPlayer(), true));
+				Combat.ActionResolver.ResultEvents.Add(new PlaceUnitOkEvent(Combat.TurnController.GetCurrentPlayer(), true));
 
 				return;
 			}
@@ -598,7 +595,7 @@ namespace Game.Model.Actions
 				}
 			}
 
-			ActionResolver.ResultEvents.Add(new PlaceUnitOkEvent(unit.OwnerPlayer, unit, enoughUnits, randomBlipPlaced));
+			Combat.ActionResolver.ResultEvents.Add(new PlaceUnitOkEvent(unit.OwnerPlayer, unit, enoughUnits, randomBlipPlaced));
 		}
 
 		public override bool IsService()
@@ -676,7 +673,7 @@ namespace Game.Model.Actions
 					// and ends the genestealer turn before the game phase.
 					if (phase.Start)
 					{
-						SHTurnController.Instance.MissionTurn = PlayerManager.Players.Count;
+						SHTurnController.Instance.MissionTurn = Combat.PlayerManager.Players.Count;
 						SHTurnController.Instance.EndTurn();
 					}
 
@@ -684,7 +681,7 @@ namespace Game.Model.Actions
 				}
 
 				PlaceUnitOkEvent ev = new PlaceUnitOkEvent(gs.OwnerPlayer, gs, allPlaced);
-				ActionResolver.ResultEvents.Add(ev);
+				Combat.ActionResolver.ResultEvents.Add(ev);
 			}
 		}
 
@@ -718,7 +715,7 @@ namespace Game.Model.Actions
 			List<SHTileModel> ungDiscTiles = SHModel.Instance.GetAllUndiscoveredTiles();
 			ActionHelper.CheckTilesDistance(tile, ungDiscTiles, unit.PerceptionRange, SHModel.DiscoverTile);
 
-			ActionResolver.ResultEvents.Add(new TerminatorsSpawnEvent(new List<SHUnit>() { unit }, false, true));
+			Combat.ActionResolver.ResultEvents.Add(new TerminatorsSpawnEvent(new List<SHUnit>() { unit }, false, true));
 		}
 
 		private void DeployTerminator(SHUnit unit, SHTileModel tile)
@@ -770,7 +767,7 @@ namespace Game.Model.Actions
 			// Object units are not counted among deployed marines.
 			if (!unit.ObjectUnit)
 			{
-				if (unit.Faction == UnitFaction.Imperium)
+				if (unit.Faction == UnitFaction.Faction1)
 				{
 					SHModel.Instance.DeployedSMCount ++;
 				}
@@ -784,7 +781,7 @@ namespace Game.Model.Actions
 			// A unit that must lurk is refused with an event and spends no AP.
 			if (unit.MustLurk)
 			{
-				ActionResolver.ResultEvents.Add(new UnitMustLurkEvent());
+				Combat.ActionResolver.ResultEvents.Add(new UnitMustLurkEvent());
 
 				return;
 			}
@@ -813,8 +810,8 @@ namespace Game.Model.Actions
 			tile.PoseUnit(unit);
 
 
-			ActionResolver.ResultEvents.Add(new PlaceUnitOkEvent(unit.OwnerPlayer, unit, true));
-			ActionResolver.ResultEvents.Add(new PoseUnitEvent(unit, tile));
+			Combat.ActionResolver.ResultEvents.Add(new PlaceUnitOkEvent(unit.OwnerPlayer, unit, true));
+			Combat.ActionResolver.ResultEvents.Add(new PoseUnitEvent(unit, tile));
 
 			SHModel.Instance.CheckInvoluntaryRevealing();
 			SHModel.Instance.CheckInvoluntaryHiddenGSRevealing();
@@ -828,7 +825,7 @@ namespace Game.Model.Actions
 
 			// Only a living, human-controlled non-blip entering manually moves to the
 			// enter-from-lurk phase, which a later confirm action ends.
-			if (manual && !unit.IsDead() && unit.Controller == UnitControllerType.Human && unit.ClassID != UnitClassID.Blip)
+			if (manual && !unit.IsDead() && unit.Controller == UnitControllerType.Player && unit.ClassID != UnitClassID.Blip)
 			{
 				SHModel.Instance.SetPhase(new EnterFromLurkZonePhase(this.SHUnit));
 			}
@@ -838,7 +835,7 @@ namespace Game.Model.Actions
 		{
 			SHModel.Instance.SetPhase(new GamePhase());
 			
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 	}
 }

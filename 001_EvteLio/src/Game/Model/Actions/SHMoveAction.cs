@@ -188,7 +188,7 @@ namespace Game.Model.Actions
         
         private void CheckExit(SHUnit unit)
         {
-            if (unit.Faction != UnitFaction.Feds)
+            if (unit.Faction != UnitFaction.Faction1)
                 return;
             if (unit.ObjectUnit || unit.IsFree())
                 return;
@@ -214,7 +214,7 @@ namespace Game.Model.Actions
 
                 SHModel.Instance.TryAutoUnjam(false);
 
-                if (this.unit.Faction == UnitFaction.Feds && this.unit.HasFreeShot())
+                if (this.unit.Faction == UnitFaction.Faction1 && this.unit.HasFreeShot())
                 {
                     ActivateItemAction.ProcessFreeShot(this.unit, true);
                 }
@@ -241,7 +241,7 @@ namespace Game.Model.Actions
 
             // Dio units start each move hidden; the LoS and perception checks below raise
             // visibility again per node.
-            if (unit.Faction == UnitFaction.Dio)
+            if (unit.Faction == UnitFaction.Faction2)
             {
                 unit.Visibility = UnitVisibility.Hidden;
             }
@@ -260,7 +260,7 @@ namespace Game.Model.Actions
 
                 // Dio may turn head after being spotted (visible). 
                 // We accept only one head turning attempt for a move
-                bool doFreeTurnBeforeMove = (unit.Faction == UnitFaction.Dio &&
+                bool doFreeTurnBeforeMove = (unit.Faction == UnitFaction.Faction2 &&
                                             moveNode.OpenDoor == false &&
                                             moveNode.Turn != TurnType.None &&
                                             moveNode.Turn != TurnType.Turn180 &&
@@ -319,7 +319,7 @@ namespace Game.Model.Actions
                         break;
                     }
 
-                    if (unit.Faction == UnitFaction.Feds && unit.HasFreeShot())
+                    if (unit.Faction == UnitFaction.Faction1 && unit.HasFreeShot())
                     {
                         AttackEvent attack = ActivateItemAction.ProcessFreeShot(unit, false);
                         moveNode.FreeShotAfterTurn = attack;
@@ -404,7 +404,7 @@ namespace Game.Model.Actions
                     bool diedInFlame = unit.CheckMovingToFlamingTile(out crashed, out attack);
                     bool mineExploded = false;
 
-                    if (unit.Faction == UnitFaction.Dio)
+                    if (unit.Faction == UnitFaction.Faction2)
                     {
                         // The first armed, living, placed proximity mine within range sets the
                         // explosion flag; the blast itself is not resolved here.
@@ -457,7 +457,7 @@ namespace Game.Model.Actions
                     SHUnit pickedObject;
                     // An object unit carried onto a tile with a Feds unit may be picked up by that
                     // unit, which ends the move.
-                    bool picked = !node.IsEmpty() && node.Unit.Faction == UnitFaction.Feds && CheckPickObject(node.Unit, node, out pickedObject);
+                    bool picked = !node.IsEmpty() && node.Unit.Faction == UnitFaction.Faction1 && CheckPickObject(node.Unit, node, out pickedObject);
                     
                     if (picked)
                     {
@@ -467,7 +467,7 @@ namespace Game.Model.Actions
                 }
 
 
-                if (unit.Faction == UnitFaction.Feds && unit.HasFreeShot())
+                if (unit.Faction == UnitFaction.Faction1 && unit.HasFreeShot())
                 {
                     AttackEvent freeShotAttack = ActivateItemAction.ProcessFreeShot(unit, false);
                     moveNode.FreeShotAfterMove = freeShotAttack;
@@ -475,7 +475,7 @@ namespace Game.Model.Actions
             }
 
             // Free shots last only for the move, so Feds lose any unused one when it ends.
-            if (unit.Faction == UnitFaction.Feds)
+            if (unit.Faction == UnitFaction.Faction1)
             {
                 unit.ResetFreeShot();
             }
@@ -487,7 +487,7 @@ namespace Game.Model.Actions
 
         private void CheckTarantulaSentryGunTurn(GamePathNode node)
         {
-            if (unit.Faction != UnitFaction.Dio)
+            if (unit.Faction != UnitFaction.Faction2)
                 return;
 
             SHTileModel nodeTile = node.Tile;
@@ -509,7 +509,7 @@ namespace Game.Model.Actions
         {
             bool attackHappened = false;
             List<AttackEvent> attackEvents = null;
-            if (unit.Faction == UnitFaction.Dio && unit.ClassID != UnitClassID.Blip)
+            if (unit.Faction == UnitFaction.Faction2 && unit.ClassID != UnitClassID.Blip)
             {
                 attackHappened = unit.CheckOverwatchAttacksOnMe(false, out attackEvents);
             }
@@ -531,7 +531,7 @@ namespace Game.Model.Actions
 
         private void CheckTerminatorLoS(GamePathNode node)
         {
-            if (unit.Faction == UnitFaction.Dio)
+            if (unit.Faction == UnitFaction.Faction2)
             {
                 var terminatorLoS = unit.CheckTerminatorLoSOnMe(node.Tile);
                 // Reset to Hidden first, so the node only records Visible when a terminator sees
@@ -548,7 +548,7 @@ namespace Game.Model.Actions
         private void CheckTerminatorPerception(GamePathNode node)
         {
             // Perception only takes a hidden unit to Noted; it never lowers Visible.
-            if (unit.Faction == UnitFaction.Dio && unit.Visibility == UnitVisibility.Hidden)
+            if (unit.Faction == UnitFaction.Faction2 && unit.Visibility == UnitVisibility.Hidden)
             {
                 var terminatorPerception = ActionHelper.InMarinesPerception(node.Tile);
 
@@ -562,7 +562,7 @@ namespace Game.Model.Actions
 
         private void CheckDoorsDiscovered(GamePathNode node, List<SHTileModel> undiscoveredTiles)
         {
-            if (unit.Faction == UnitFaction.Feds)
+            if (unit.Faction == UnitFaction.Faction1)
             {
                 ActionHelper.CheckTilesDistance(node.Tile, undiscoveredTiles, unit.PerceptionRange, SHModel.DiscoverTile);
             }
@@ -600,7 +600,7 @@ namespace Game.Model.Actions
         {
             pickedObject = null;
 
-            if (picker.Faction != UnitFaction.Feds)
+            if (picker.Faction != UnitFaction.Faction1)
                 return false;
 
             if (picker.ObjectUnit)

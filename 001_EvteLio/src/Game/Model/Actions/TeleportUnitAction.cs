@@ -1,11 +1,7 @@
 using System;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Manager;
-using GarroTix.UserLogin;
 using UnityEngine;
-using UnityScheme;
 using System.Runtime.Serialization;
 
 namespace Game.Model.Actions
@@ -62,12 +58,12 @@ namespace Game.Model.Actions
 			unit.SafeTile.RemoveUnit(unit);
 
 			Tile.PoseUnit(unit);
-			unit.Direction = Direction == UnitDirections.Max ? GameUnit.RandomDirection : Direction;
+			unit.Direction = Direction == UnitDirections.None ? GameUnit.RandomDirection : Direction;
 			// The reveal checks run after the unit has moved and its facing is set, so they see
 			// the final position and direction.
 			SHModel.Instance.CheckInvoluntaryRevealing();
 			SHModel.Instance.CheckInvoluntaryHiddenGSRevealing();
-			ActionResolver.ResultEvents.Add(new TeleportUnitEvent(unit, unit.Direction));
+			Combat.ActionResolver.ResultEvents.Add(new TeleportUnitEvent(unit, unit.Direction));
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Game;
-using Game.Controller;
 using Game.Model;
 
 namespace Game.Model.DLC

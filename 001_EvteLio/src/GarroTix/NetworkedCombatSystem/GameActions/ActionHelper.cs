@@ -3,15 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GarroTix;
-using GarroTix.DataStructures;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.WinCondition;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using EvteLio.MissionControlSystem;
-using XNode;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
-using FullInspector;
 using Game.AI;
 
 namespace GarroTix.NetworkedCombatSystem.GameActions
@@ -45,7 +40,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
         /// </summary>
         public double EstimateDistanceToClosestMarine(SHTileModel tile, bool aiMode)
         {
-            if (SHModel.Instance.GetAliveConsciousGameUnits(UnitFaction.Marine).Count == 0)
+            if (SHModel.Instance.GetAliveConsciousGameUnits(UnitFaction.Faction1).Count == 0)
             {
                 // Int32.MaxValue stays above the Int16.MaxValue "unreachable" value, so callers
                 // can tell "no marine left" from "no marine reachable".
@@ -74,7 +69,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             {
                 marines = new List<SHUnit>();
 
-				foreach (SHUnit enemy in SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.Marine))
+				foreach (SHUnit enemy in SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.Faction1))
 				{
 					marines.Add(enemy);
 				}
@@ -350,7 +345,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 
             foreach (SHUnit marine in units)
             {
-                if (marine.Faction != UnitFaction.Marine)
+                if (marine.Faction != UnitFaction.Faction1)
                 {
                     continue;
                 }
@@ -401,7 +396,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
         public Dictionary<int, SHTileModel> GetMarinesLosTiles(SHUnit ignoreUnit)
         {
             Dictionary<int, SHTileModel> marinesLosTiles = new Dictionary<int, SHTileModel>();
-            ArrayList marines = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Marine);
+            ArrayList marines = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Faction1);
 
             foreach (SHUnit marine in marines)
             {
@@ -426,7 +421,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             // Results are shared across all targets of one marine, since rays from the same start
             // tile repeat the same steps.
             Dictionary<int, bool> cache = new Dictionary<int, bool>();
-            ArrayList marines = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Marine);
+            ArrayList marines = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Faction1);
 
             foreach (SHUnit marine in marines)
             {

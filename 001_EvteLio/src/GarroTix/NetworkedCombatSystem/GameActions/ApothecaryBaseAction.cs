@@ -89,7 +89,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             List<SHUnit> unitsAffected = new List<SHUnit>();
             // Despite the loop variable name, this goes over living Player faction units, so the
             // caster is included when it is in that faction. Range is inclusive.
-            foreach (SHUnit enemy in SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Player))
+            foreach (SHUnit enemy in SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1))
             {
                 if (unit.SafeTile.Distance(enemy.SafeTile) <= range)
                 {

@@ -96,7 +96,7 @@ public class BloodBoilAction : BaseAction, ISerializable
 		SHTileModel tile = SHModel.Instance.GetTile(tileId);
 
 		AttackEvent attackEvent = new AttackEvent(unit, null, tile, false, -1);
-		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(Game.View.BloodBoilEventSubview), GetType().Name);
+		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(BloodBoilEventSubview), GetType().Name);
 
 		PerformAreaAttack(attackEvent, tile);
 

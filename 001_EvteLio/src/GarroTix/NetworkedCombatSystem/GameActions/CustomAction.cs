@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using EvteLio.MissionControlSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 namespace GarroTix.NetworkedCombatSystem.GameActions
@@ -63,7 +62,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 
 			zone.ExecuteAction();
 
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 		public override Boolean IsUndoable() { return true; }

@@ -37,7 +37,7 @@ public class DarkAngelsStormAction : BaseAction, ISerializable
 	/// Callers set this in the constructor. Execute treats any value other than PA_TARGET as the
 	/// area mode.
 	/// </summary>
-	private PsychicAttackType attack = PsychicAttackType.PA_TARGET; //must be assigned during constructor!
+	private PsychicAttackType attack = PsychicAttackType.Target; //must be assigned during constructor!
 
 	/// <summary>
 	/// Skill data is cached per type and is not serialized. It is reloaded on first use after
@@ -107,7 +107,7 @@ public class DarkAngelsStormAction : BaseAction, ISerializable
 	{
 		if(_skillData == null)
 		{
-			_skillData = SkillDataLoader.Instance.GetSkill(nameof(SkillID.FuryOfTheSalamander));
+			_skillData = SkillDataLoader.Instance.GetSkill(nameof(SkillID.DarkAngelsStorm));
 		}
 		return _skillData;
 	}
@@ -153,12 +153,12 @@ public class DarkAngelsStormAction : BaseAction, ISerializable
 
 		SHTileModel tile = SHModel.Instance.GetTile(tileId);
 		AttackEvent attackEvent = new AttackEvent(unit, null, tile, false, -1);
-		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(Game.View.DarkAngelsStormEventSubview), GetType().Name);
+		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(DarkAngelsStormEventSubview), GetType().Name);
 
 		// The mode is stored on the event so the view can tell the two modes apart.
 		attackEvent.SetPsychicType(attack);
 
-		if(attack == PsychicAttackType.PA_TARGET)
+		if(attack == PsychicAttackType.Target)
 		{
 			PerformTargetAttack(attackEvent, tile);
 		}

@@ -79,7 +79,7 @@ public class FuryOfSalamandersAction : BaseAction, ISerializable
 		}
 		SHTileModel tile = SHModel.Instance.GetTile(tileId);
 		AttackEvent attackEvent = new AttackEvent(unit, null, tile, false, -1);
-		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(Game.View.FuryOfSalamandersEventSubview), GetType().Name);
+		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(FuryOfSalamandersEventSubview), GetType().Name);
 
 		// The cone depends on the caster's current direction, so the same target tile can give
 		// different areas.

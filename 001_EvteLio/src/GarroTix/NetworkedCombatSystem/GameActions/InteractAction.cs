@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 namespace GarroTix.NetworkedCombatSystem.GameActions
@@ -52,7 +51,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 
 			unit.RemoveAP(objectUnit.InteractiveLogic.GetCost());
 
-			ActionResolver.ResultEvents.Add(new ActionOKEvent());
+			Combat.ActionResolver.ResultEvents.Add(new ActionOKEvent());
 		}
 
 		public override Boolean IsUndoable() { return true; }

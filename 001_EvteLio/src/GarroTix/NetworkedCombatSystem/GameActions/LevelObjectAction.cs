@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 namespace GarroTix.NetworkedCombatSystem.GameActions
@@ -56,7 +55,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 				door.CheckOverwatchAttacksOnMe();
 			}
 
-			if (shUnit != null && shUnit.Faction == UnitFaction.Genestealer && shUnit.ClassID != UnitClassID.Blip)
+			if (shUnit != null && shUnit.Faction == UnitFaction.Faction2 && shUnit.ClassID != UnitClassID.Blip)
 			{
 				List<AttackEvent> attackEvents;
 				shUnit.CheckOverwatchAttacksOnMe(true, out attackEvents);
@@ -114,7 +113,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 			{
 				global::Debug.LogError("Object usage was impossible: " + obj.Id + " " + obj);
 
-				ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
+				Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
 				// A failed use adds an illegal event and costs no AP; Execute still runs AfterUsed
 				// afterwards.
 				return; // do not remove AP if the action is illegal
@@ -133,7 +132,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 				}
 			}
 
-			ActionResolver.ResultEvents.Add(new ObjectUsedEvent(unit, obj, duringMovement, involuntaryRevealingHappened));
+			Combat.ActionResolver.ResultEvents.Add(new ObjectUsedEvent(unit, obj, duringMovement, involuntaryRevealingHappened));
 
 			// The model is told after the event is queued, so the used-object event comes ahead of
 			// anything this call adds.

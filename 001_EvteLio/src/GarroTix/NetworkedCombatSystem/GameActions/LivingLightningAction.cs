@@ -41,7 +41,7 @@ public class LivingLightningAction : BaseAction, ISerializable
 	/// </summary>
 	private SHUnit FindNextTarget(SHUnit target, List<SHUnit> hitTargets)
 	{
-		ArrayList units = SHModel.Instance.GetAliveGameUnits(UnitFaction.Genestealers);
+		ArrayList units = SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction2);
 
 		SHUnit nearestUnit = null;
 		int distance = int.MaxValue;
@@ -101,7 +101,7 @@ public class LivingLightningAction : BaseAction, ISerializable
 
 		SHTileModel tile = SHModel.Instance.GetTile(tileId);
 		AttackEvent attackEvent = new AttackEvent(unit, null, tile, false, -1);
-		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(Game.View.LivingLightningEventSubview), GetType().Name);
+		attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, nameof(LivingLightningEventSubview), GetType().Name);
 
 		SHUnit firstTarget = tile.Unit;
 

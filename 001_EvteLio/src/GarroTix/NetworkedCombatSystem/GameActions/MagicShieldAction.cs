@@ -74,7 +74,7 @@ public class MagicShieldAction : BaseAction, ISerializable
 		int protection = GetSkillData().Protection;
 		List<SHUnit> affectedUnits = new List<SHUnit>();
 
-		foreach(SHUnit u in SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.SpaceMarine))
+		foreach(SHUnit u in SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1))
 		{
 			// Range is inclusive: a unit exactly at range distance is shielded.
 			if(unit.SafeTile.Distance(u.SafeTile) > range) continue;

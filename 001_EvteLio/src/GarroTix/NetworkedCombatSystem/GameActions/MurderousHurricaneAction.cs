@@ -47,14 +47,14 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             int roll, testResult;
             if (targetUnit.FailedWillpowerTest(TargetTestPenalty, out roll, out testResult))
             {
-                AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, targetUnit);
+                AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, targetUnit, false);
             }
             else
             {
                 // A Blip that passes is still added as a target but is never frozen.
                 if (targetUnit.ClassID != UnitClassID.Blip)
                     targetUnit.SetFrozen(); // freeze (before adding to list, so that the target appears frozen in the swift attack message)
-                attackEvent.AddTarget(targetUnit);
+                attackEvent.AddTarget(targetUnit, false);
             }
         }
 
@@ -83,13 +83,13 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
                 int roll, testResult;
                 if (areaUnit.FailedWillpowerTest(TargetTestPenalty, out roll, out testResult))
                 {
-                    AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, areaUnit);
+                    AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, areaUnit, false);
                 }
                 else
                 {
                     if (areaUnit.ClassID != UnitClassID.Blip)
                         areaUnit.SetFrozen(); // freeze (before adding to list, so that the target appears frozen in the swift attack message)
-                    attackEvent.AddTarget(areaUnit);
+                    attackEvent.AddTarget(areaUnit, false);
                 }
             }
 
@@ -131,7 +131,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             SHTileModel targetTile = SHModel.Instance.GetTile(tileId);
             AttackEvent attackEvent = new AttackEvent(srcUnit, null, targetTile, false, -1);
             attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, "MurderousHurricaneEventSubview", GetType().Name);
-            if (attack == PsychicAttackType.Default)
+            if (attack == PsychicAttackType.Target)
                 PerformTargetAttack(attackEvent, targetTile);
             else
                 PerformAreaAttack(attackEvent, targetTile);

@@ -76,12 +76,12 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 			// The extra side and back steps are tried only from the start tile, after the normal
 			// search. They replace a node found by the normal search only when their score is
 			// lower.
-			if (unit != null && unit.Faction == UnitFaction.GS && unit.ClassID != UnitClassID.Blip)
+			if (unit != null && unit.Faction == UnitFaction.Faction2 && unit.ClassID != UnitClassID.Blip)
 			{
 				SearchGS(startNode);
 			}
 
-			if (unit != null && unit.Faction == UnitFaction.SM)
+			if (unit != null && unit.Faction == UnitFaction.Faction1)
 			{
 			    SearchSM(startNode);
 			}

@@ -49,7 +49,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             srcUnit.PsiPowerUsed = true;
             // Every living player unit within PrescienceRange gains 1 AP. The librarian counts
             // too, being at distance 0 from itself.
-            foreach (SHUnit unit in SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Player))
+            foreach (SHUnit unit in SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1))
             {
                 if (srcUnit.SafeTile.Distance(unit.SafeTile) <= GameConstants.PrescienceRange)
                     unit.AddAP(1);

@@ -50,11 +50,11 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             int roll, testResult;
             if (targetUnit.FailedWillpowerTest(TargetTestPenalty, out roll, out testResult))
             {
-                AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, targetUnit);
+                AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, targetUnit, false);
             }
             else
             {
-                attackEvent.AddTarget(targetUnit);
+                attackEvent.AddTarget(targetUnit, false);
             }
         }
 
@@ -84,11 +84,11 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
                 int roll, testResult;
                 if (areaUnit.FailedWillpowerTest(AreaTestPenalty, out roll, out testResult))
                 {
-                    AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, areaUnit);
+                    AttackHelper.KillUnit(attackEvent, attackEvent.Attacker, areaUnit, false);
                 }
                 else
                 {
-                    attackEvent.AddTarget(areaUnit);
+                    attackEvent.AddTarget(areaUnit, false);
                 }
             }
 
@@ -131,7 +131,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             AttackEvent attackEvent = new AttackEvent(srcUnit, null, targetTile, false, -1);
             attackEvent.SetSpecialHandled(AttackEvent.SpecialAttackType.Psychic, "PsychicStormEventSubview", GetType().Name);
 
-            if (attack == PsychicAttackType.Default)
+            if (attack == PsychicAttackType.Target)
                 PerformTargetAttack(attackEvent, targetTile);
             else
                 PerformAreaAttack(attackEvent, targetTile);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 
 
 namespace GarroTix.NetworkedCombatSystem.GameActions

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 
 
 namespace GarroTix.NetworkedCombatSystem.GameActions
@@ -47,7 +46,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             if (!unit.Unconscious)
             {
                 global::Debug.LogError("Attempt to revive a conscious unit: " + unit.Dump());
-                ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
+                Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
                 return;
             }
 
@@ -57,7 +56,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             currentUnit.RemoveAP(APCost);
             unit.Revive(true);
 
-            ActionResolver.ResultEvents.Add(new UnitRevivedEvent(unit));
+            Combat.ActionResolver.ResultEvents.Add(new UnitRevivedEvent(unit));
         }
 
         public override bool IsUndoable()

@@ -1,5 +1,4 @@
 using System;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
 using System.Runtime.Serialization;
@@ -16,7 +15,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
         }
 
         public SelectDeploySquadAction(int squadId)
-            : base(TurnController.GetCurrentUnit().OwnerId)
+            : base(Combat.TurnController.GetCurrentUnit().OwnerId)
         {
             this.squadId = squadId;
         }
@@ -31,7 +30,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             }
             Squad squad = SHModel.Instance.Squads[squadId];
             phase.Squad = squad;
-            ActionResolver.ResultEvents.Add(new SquadChangedEvent(squadId));
+            Combat.ActionResolver.ResultEvents.Add(new SquadChangedEvent(squadId));
         }
 
         public override bool IsService()

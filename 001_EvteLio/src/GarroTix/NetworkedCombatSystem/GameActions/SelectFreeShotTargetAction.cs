@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 using System;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 namespace GarroTix.NetworkedCombatSystem.GameActions
 {
     [Serializable]

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 
 
 namespace GarroTix.NetworkedCombatSystem.GameActions
@@ -49,7 +48,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
         public override void Execute()
         {
             SHUnit unit = this.SHUnit;
-            Player player = TurnController.GetCurrentPlayer();
+            Player player = Combat.TurnController.GetCurrentPlayer();
 
             // Dead units, units of another faction and unconscious units are all rejected with
             // ActionIllegalEvent, checked in that order.

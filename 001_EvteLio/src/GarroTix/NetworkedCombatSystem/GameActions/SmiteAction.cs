@@ -1,15 +1,9 @@
 using System;
 using Game.Model.Achievements;
-using GarroTix.Model.Manager;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat.Shooting;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Manager;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
-using GarroTix.UserLogin;
 using UnityEngine;
-using UnityScheme;
-using GarroTix.NetworkedCombatSystem.Combat;
 using System.Runtime.Serialization;
 
 namespace GarroTix.NetworkedCombatSystem.GameActions

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Manager;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
 using System.Runtime.Serialization;
 using Game.Model.Actions;
@@ -93,14 +91,14 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 					resultEvents.Add(new ActionIllegalEvent());
 					return;
 				}
-				if (unit.Faction == UnitFaction.Marines)
+				if (unit.Faction == UnitFaction.Faction1)
 				{
 					SHModel.Instance.marinesHaveTurned = true;
 				}
 				TurnUnitAction.PerformTurn(unit, turnType, true);
 
 				// A free shot armed by PerformTurn is fired at once here, then cleared.
-				if (unit.Faction == UnitFaction.Marines)
+				if (unit.Faction == UnitFaction.Faction1)
 				{
 					if (unit.HasFreeShot())
 					{
@@ -112,7 +110,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 				//because of that, when they turn there is always this msg that can't be redirected to complementary client. That
 				//msg handles the checkings for blips. when you turn, a root message is sent and in that way if Marine has overwatch
 				//and you blip turn, any overwatch shot will appear like secondary event of the turn.
-				if ((unit.Faction) == (UnitFaction.Blips) && (unit.ClassID != UnitClassID.Blip))
+				if ((unit.Faction) == (UnitFaction.Faction2) && (unit.ClassID != UnitClassID.Blip))
 				{
 					List<AttackEvent> attacks;
 					// Only the attack side effects matter here; the list of attacks is not used.
@@ -152,7 +150,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 			}
 			if (putEvent)
 			{
-				ActionResolver.ResultEvents.Add(new TurnUnitEvent(unit, turnType, oldDir, unit.Direction));
+				Combat.ActionResolver.ResultEvents.Add(new TurnUnitEvent(unit, turnType, oldDir, unit.Direction));
 			}
 			if (!closeAttack)
 			{
@@ -161,7 +159,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 
 			// Only a marine turning can reveal hidden units, because its field of view has
 			// changed.
-			if (unit.Faction == UnitFaction.Marines)
+			if (unit.Faction == UnitFaction.Faction1)
 			{
 				SHModel.Instance.CheckInvoluntaryRevealing();
 				SHModel.Instance.CheckInvoluntaryHiddenGSRevealing();
@@ -184,13 +182,13 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 				return TurnType.None;
 			}
 
-			if (dir1 == UnitDirections.Down)
+			if (dir1 == UnitDirections.North)
 			{
-				if (dir2 == UnitDirections.Right)
+				if (dir2 == UnitDirections.East)
 				{
 					return TurnType.Right;
 				}
-				else if (dir2 == UnitDirections.Left)
+				else if (dir2 == UnitDirections.West)
 				{
 					return TurnType.Left;
 				}
@@ -199,13 +197,13 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 					return TurnType.Turn180;
 				}
 			}
-			else if (dir1 == UnitDirections.Up)
+			else if (dir1 == UnitDirections.South)
 			{
-				if (dir2 == UnitDirections.Left)
+				if (dir2 == UnitDirections.West)
 				{
 					return TurnType.Right;
 				}
-				else if (dir2 == UnitDirections.Right)
+				else if (dir2 == UnitDirections.East)
 				{
 					return TurnType.Left;
 				}
@@ -214,13 +212,13 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 					return TurnType.Turn180;
 				}
 			}
-			else if (dir1 == UnitDirections.Left)
+			else if (dir1 == UnitDirections.West)
 			{
-				if (dir2 == UnitDirections.Down)
+				if (dir2 == UnitDirections.North)
 				{
 					return TurnType.Right;
 				}
-				else if (dir2 == UnitDirections.Up)
+				else if (dir2 == UnitDirections.South)
 				{
 					return TurnType.Left;
 				}
@@ -229,13 +227,13 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 					return TurnType.Turn180;
 				}
 			}
-			else if (dir1 == UnitDirections.Right)
+			else if (dir1 == UnitDirections.East)
 			{
-				if (dir2 == UnitDirections.Up)
+				if (dir2 == UnitDirections.South)
 				{
 					return TurnType.Right;
 				}
-				else if (dir2 == UnitDirections.Down)
+				else if (dir2 == UnitDirections.North)
 				{
 					return TurnType.Left;
 				}

@@ -2,7 +2,6 @@ using System;
 using Game.Model.Achievements;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Manager;
 using System.Runtime.Serialization;
 
 namespace GarroTix.NetworkedCombatSystem.GameActions

@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SmartFox2X.Requests;
-using SmartFox2X.Entities;
+using Sfs2X.Requests;
+using Sfs2X.Entities;
 
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
@@ -11,7 +11,6 @@ using EvteLio.MissionControlSystem;
 using EvteLio.SpaceHulk;
 using EvteLio.SpaceHulk.Multiplayer;
 using EvteLio.SpaceHulk.GUI;
-using EvteLio.SpaceHulk.ActionViews;
 
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem.GameActions;

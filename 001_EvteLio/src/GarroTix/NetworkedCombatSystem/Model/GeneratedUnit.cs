@@ -425,7 +425,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
                     SetStatValue(UnitStatsBase.XP, newExperience);
                     SkillPoints += GameConstants.StatPointsPerLevelUp;
 
-                    GarroTix.Game.Model.Achievements.AchievementsHelper.SendUnitRankIncreaseMessage(this);
+                    Game.Model.Achievements.AchievementsHelper.SendUnitRankIncreaseMessage(this);
 
                     // The break keeps leftover XP from rolling past the final level; the XP left
                     // at that point is stored by the assignment after the loop.

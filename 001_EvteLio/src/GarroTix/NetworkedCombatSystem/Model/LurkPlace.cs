@@ -135,7 +135,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             // Range is MustLurkMarineRange minus one, so with a range of 4 the search reaches
             // three steps from the entry point.
             PathHelper.Instance.SearchForTiles(EntryPoint, null,
-                 MustLurkMarineRange - 1, UnitDirections.BothForward,
+                 MustLurkMarineRange - 1, UnitDirections.None,
                  false, null, out nodes);
 
             foreach (var node in nodes.Values)
@@ -224,7 +224,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             // Each unit of the opposing faction counts if it is alive, not free and on a tile
             // whose distance, floored, is below MustLurkMarineRange: a distance of 3.9 floors to 3
             // and counts, while 4.0 does not.
-            SHModel.Instance.ForeachSHUnit(UnitFaction.Eldar, unit =>
+            SHModel.Instance.ForeachSHUnit(UnitFaction.Faction1, unit =>
             {
                 if (unit.IsDead())
                 {
@@ -241,7 +241,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
                     return;
                 }
 
-                if (Mathf.FloorToInt(unit.SafeTile.PointDistance(EntryPoint)) >= MustLurkMarineRange)
+                if (Mathf.FloorToInt((float)unit.SafeTile.PointDistance(EntryPoint)) >= MustLurkMarineRange)
                 {
                     return;
                 }

@@ -12,10 +12,8 @@ using Game.AI;
 using System.Globalization;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
-using GarroTix.NetworkedCombatSystem.Multiplayer;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Stats;
-using GarroTix.NetworkedCombatSystem.SaveGameSystem;
 using Game.Model.Achievements;
 using EvteLio.SpaceHulk.GUI;
 using EvteLio.SpaceHulk.Multiplayer;
@@ -406,18 +404,18 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			this.slotNum = slotNum;
 			if ((CurrentGameType == GameType.Single) || (CurrentGameType == GameType.P2P))
 			{
-				combatType = CombatTypes.Local;
+				combatType = CombatTypes.Single;
 			}
 			else
 			{
-				combatType = CombatTypes.Network;
+				combatType = CombatTypes.Multiplayer;
 			}
 			
 			// Chapter, serialized instances and initial data are set up only on the first call;
 			// later calls reload only the level and non-serialized data.
 			if (firstInit)
 			{
-				if (Combat.CombatType == CombatTypes.Network)
+				if (Combat.CombatType == CombatTypes.Multiplayer)
 				{
 					chapter = MPGameManager.Instance.GameData.Chapter;
 				}
@@ -433,7 +431,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			
 			CreateNonSerializedInstances();
 
-			if (CurrentGameMode == GameMode.Story)
+			if (CurrentGameMode == GameMode.Normal)
 			{
 				LoadLevel(levelFilename);
 			}
@@ -460,7 +458,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				firstInit = false;
 				CreateSerializedInstances();
 
-				if (CurrentGameMode == GameMode.Story)
+				if (CurrentGameMode == GameMode.Normal)
 				{
 					LoadInitialData();
 				}
@@ -488,14 +486,14 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			SHUnit unit = null;
 			if (playerUnit.ClassID == UnitClassID.Object)
 			{
-				var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Space_Marines);
+				var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1);
 				unit = AddObjectUnit(player, shid);
 			}
 			else if (playerUnit.ClassID == UnitClassID.Blip ||
 				GenestealerHelper.IsGenestealer(playerUnit.ClassID) ||
 				playerUnit.ClassID == UnitClassID.Broodlord)
 			{
-				var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers);
+				var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2);
 				unit = AddGameUnit(player, shid, null);
 				if(playerUnit.ClassID == UnitClassID.Blip)
 				{
@@ -504,7 +502,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			}
 			else
 			{
-				var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Space_Marines);
+				var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1);
 				unit = AddGameUnit(player, shid, null);
 			}
 			
@@ -519,7 +517,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				tile.PoseUnit(unit);
 			}
 			
-			if (unit.Faction == UnitFaction.Genestealers && !unit.ObjectUnit
+			if (unit.Faction == UnitFaction.Faction2 && !unit.ObjectUnit
 				// Tile under our free standing trooper enters its perception
 			    && !ActionHelper.InMarinesPerception(tile))
 			{
@@ -542,12 +540,12 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			unit.UniqueId = uniqueId;
 			unit.InitGeneratedUnit(generatedUnit);
 
-			if(unit.UniqueId == String.Empty && pl.Faction == UnitFaction.Space_Marines)
+			if(unit.UniqueId == String.Empty && pl.Faction == UnitFaction.Faction1)
 			{
 				Debug.LW("Adding unit with empty unique id: " + shid);
 			}
 
-			if (pl.Faction == UnitFaction.Genestealers)
+			if (pl.Faction == UnitFaction.Faction2)
 			{
 				unit.Name = GenestealerHelper.GenerateTyranidName(unit.GetPlayerUnit());
 			}
@@ -633,14 +631,14 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		
 		public static UnitFaction GetOppositeFaction(UnitFaction faction)
 		{
-			if(faction == UnitFaction.Human) return UnitFaction.Human;
+			if(faction == UnitFaction.None) return UnitFaction.None;
 			
-			return faction == UnitFaction.Space_Marines ? UnitFaction.Genestealers : UnitFaction.Space_Marines;
+			return faction == UnitFaction.Faction1 ? UnitFaction.Faction2 : UnitFaction.Faction1;
 		}
 		
 		public SHUnit AddBroodlord(SHUnit blip)
 		{
-			var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers);
+			var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2);
 			bool armor;
 			var shid = GenestealerHelper.GenerateBroodlord(out armor);
 			var unit = AddGameUnit(player, shid, blip);
@@ -662,7 +660,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		
 		private SHUnit AddGSUnit(SHUnit blip, GenestealerType genestealerType)
 		{
-			var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers);
+			var player = Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2);
 			var unit = AddGameUnit(player, genestealerType.shid, blip);
 			unit.Armor = genestealerType.armor;
 			unit.Visibility = UnitVisibility.Hidden;
@@ -701,7 +699,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			CreateNonSerializedInstances();
 			// Restore some contents that haven't been serialized
-			if (CurrentGameMode == GameMode.Story)
+			if (CurrentGameMode == GameMode.Normal)
 			{
 				LoadLevel(levelName);
 			}
@@ -712,7 +710,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			
 			// The mission control marine entities are not saved, so they are rebuilt from the
 			// loaded units.
-			ForeachSHUnit(UnitFaction.Space_Marines,
+			ForeachSHUnit(UnitFaction.Faction1,
 				delegate(SHUnit unit)
 				{
 					Manager.MissionControlManager.SpaceMarines.AddChild(new GameUnitEntity(unit.SHID, unit.UniqueId));
@@ -752,7 +750,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			Player spacemarines = null;
 			foreach (var player in Combat.PlayerManager.Players)
 			{
-				if (player.Faction == UnitFaction.Space_Marines)
+				if (player.Faction == UnitFaction.Faction1)
 				{
 					// Load space marines
 					XmlNodeList squadsData = LevelStorage.Instance.GetSquads();
@@ -782,7 +780,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		private void InitAI()
 		{
 			// Generality is key here.
-			if (Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers).Controller == UnitControllerType.AI)
+			if (Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2).Controller == UnitControllerType.AI)
 			{
 				GameAIManager.Instance.Init();
 			}
@@ -790,7 +788,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 
 		private void InitState()
 		{
-			State = CombatState.Regular;
+			State = CombatState.Game;
 			CalculateEndlessModeData();
 			InitTerminatorsDeploy();
 			Debug.Log(DebugChannels.Load, "Initializing turn controller.");
@@ -847,7 +845,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				int counter = 0;
 				foreach(PlayerData part in MPGameManager.Instance.GameData.Participants)
 				{
-					if(part.Faction == UnitFaction.Genestealers)
+					if(part.Faction == UnitFaction.Faction2)
 					{
 						networkIdFaction2 = part.Id.ToString(CultureInfo.InvariantCulture);
 						continue;
@@ -858,7 +856,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 					list.Add(new Player(counter, 
 				                    "Space Marines " + ++counter, 
 				                    part.Faction,
-				                    UnitControllerType.Human,
+				                    UnitControllerType.Player,
 				                    "marine",
 				                    part.Id.ToString(CultureInfo.InvariantCulture)));
 				}
@@ -866,8 +864,8 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				Debug.LW("LoadTeams - AI: " + MPGameManager.Instance.GameData.AI + " chapter: " + MPGameManager.Instance.GameData.Chapter);
 				var genestealers = new Player(counter++,
 				                              "Tyranids", 
-				                              UnitFaction.Genestealers,
-				                              MPGameManager.Instance.GameData.AI ? UnitControllerType.AI : UnitControllerType.Human,
+				                              UnitFaction.Faction2,
+				                              MPGameManager.Instance.GameData.AI ? UnitControllerType.AI : UnitControllerType.Player,
 				                              "genestealer",
 				                              networkIdFaction2);
 				list.Add(genestealers);
@@ -876,13 +874,13 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				// Outside co-op, ids are fixed: marines 0 and genestealers 1. Solo games give the
 				// genestealers to the AI.
-				var spacemarines = new Player(0, "Space Marines", UnitFaction.Space_Marines, UnitControllerType.Human, "marine", networkIdFaction1);
+				var spacemarines = new Player(0, "Space Marines", UnitFaction.Faction1, UnitControllerType.Player, "marine", networkIdFaction1);
 				list.Add(spacemarines);
 				
 				var genestealers = new Player(1, 
 				                              "Tyranids", 
-				                              UnitFaction.Genestealers, 
-				                              CurrentGameType == GameType.Single ? UnitControllerType.AI : UnitControllerType.Human,
+				                              UnitFaction.Faction2, 
+				                              CurrentGameType == GameType.Single ? UnitControllerType.AI : UnitControllerType.Player,
 				                              "genestealer",
 				                              networkIdFaction2);
 				list.Add(genestealers);
@@ -894,13 +892,13 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		private void LoadNetworkIds(out string faction1NetworkId, out string faction2NetworkId)
 		{
 			faction1NetworkId = faction2NetworkId = string.Empty;
-			if (Combat.CombatType == CombatTypes.Local)
+			if (Combat.CombatType == CombatTypes.Single)
 			{
 				return;
 			}
 			
-			faction1NetworkId = MPGameManager.Instance.GameData.GetParticipant(UnitFaction.Space_Marines).Id.ToString(CultureInfo.InvariantCulture);
-			PlayerData part = MPGameManager.Instance.GameData.GetParticipant(UnitFaction.Genestealers);
+			faction1NetworkId = MPGameManager.Instance.GameData.GetParticipant(UnitFaction.Faction1).Id.ToString(CultureInfo.InvariantCulture);
+			PlayerData part = MPGameManager.Instance.GameData.GetParticipant(UnitFaction.Faction2);
 			if (part != null)
 			{
 				faction2NetworkId = part.Id.ToString(CultureInfo.InvariantCulture);
@@ -941,7 +939,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				
 				XmlNodeList unitNodes = squadNode.SelectNodes("Unit");
 				int units = unitNodes.Count;
-				if (CurrentGameMode == GameMode.Story)
+				if (CurrentGameMode == GameMode.Normal)
 				{
 					// The layout index is replaced only after this squad has been created with the
 					// original index; it affects which layout row the units are read from, not the
@@ -1250,7 +1248,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		
 		public bool AlwaysHit(SHUnit thisUnit)
 		{
-			if (thisUnit.Faction != UnitFaction.Space_Marines)
+			if (thisUnit.Faction != UnitFaction.Faction1)
 			{
 				return false;
 			}
@@ -1269,7 +1267,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			if (!IsPhase<PlaceUnitsPhase>()) return false;
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction == UnitFaction.Genestealers) continue;
+				if (unit.Faction == UnitFaction.Faction2) continue;
 				if (unit.ObjectUnit) continue;
 				if (unit.IsDead()) continue;
 				// Units that are not free are already on the board, so they need no deploy tile.
@@ -1466,7 +1464,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				if (!unit.IsFree()) continue;
 				if (unit.ObjectUnit) continue;
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (unit.Squad.DelayedDeployMode) continue;
 				if (!unit.IsDead() && unit.TileToDeploy == null)
 				{
@@ -1484,7 +1482,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				if (!unit.IsFree()) continue;
 				if (unit.ObjectUnit) continue;
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (unit.Squad.DelayedDeployMode) continue;
 				if (unit.IsDead()) continue;
 				if (unit.TileToDeploy != null) continue;
@@ -1498,7 +1496,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (!unit.ExitedMap) continue;
 				
 				var item = unit.GetMissionItem();
@@ -1525,7 +1523,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			int counter = 0;
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (!unit.ExitedMap) continue;
 
 				var item = unit.GetMissionItem();
@@ -1551,7 +1549,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (!unit.ExitedMap) continue;
 				if (!unit.ExtractedSample) continue;
 				
@@ -1565,7 +1563,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (unit.IsReallyDead()) continue;
 				if (!unit.ExtractedSample) continue;
 				return true;
@@ -1601,7 +1599,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines)
+				if (unit.Faction != UnitFaction.Faction1)
 				{
 					continue;
 				}
@@ -1631,7 +1629,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			
 			foreach (SHUnit unit in ObjectUnits)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines)
+				if (unit.Faction != UnitFaction.Faction1)
 				{
 					continue;
 				}
@@ -1697,7 +1695,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			foreach (SHUnit unit in Units)
 			{
 				if ((unit.IsDead())
-				    || (unit.Faction == UnitFaction.Space_Marines)
+				    || (unit.Faction == UnitFaction.Faction1)
 				    || (unit.ClassID == UnitClassID.Blip))
 				{
 					continue;
@@ -1715,7 +1713,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			var units = new List<SHUnit>();
 			foreach (SHUnit unit in Units)
 			{
-				if (unit.Faction != UnitFaction.Genestealers)
+				if (unit.Faction != UnitFaction.Faction2)
 				{
 					continue;
 				}
@@ -1735,7 +1733,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			var units = new List<SHUnit>();
 			foreach (SHUnit unit in Units)
 			{
-				if (unit.Faction != UnitFaction.Genestealers)
+				if (unit.Faction != UnitFaction.Faction2)
 				{
 					continue;
 				}
@@ -1754,7 +1752,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			foreach (SHUnit unit in Units)
 			{
-				if (unit.Faction != UnitFaction.Genestealers)
+				if (unit.Faction != UnitFaction.Faction2)
 				{
 					continue;
 				}
@@ -1785,7 +1783,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			foreach (Player player in Combat.PlayerManager.Players)
 			{
-				if (player.Controller == UnitControllerType.Human)
+				if (player.Controller == UnitControllerType.Player)
 				{
 					return player;
 				}
@@ -1878,7 +1876,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				if (unit.ClassID != UnitClassID.Blip) continue;
 				if (unit.IsDead()) continue;
 				if (unit.IsFree()) continue;
-				if (unit.Faction != UnitFaction.Genestealers) continue;
+				if (unit.Faction != UnitFaction.Faction2) continue;
 				list.Add(unit);
 			}
 
@@ -1910,7 +1908,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				if (unit.Faction != faction) continue;
 				// Free genestealers still count as playing, because unplaced ones are waiting to
 				// enter; free marines do not.
-				if (unit.IsFree() && unit.Faction == UnitFaction.Space_Marines) continue;
+				if (unit.IsFree() && unit.Faction == UnitFaction.Faction1) continue;
 				if (unit.ObjectUnit) continue;
 				if (unit.IsOutOfPlay()) continue;
 				if (unit.Squad != null && unit.Squad.DelayedDeployMode) continue;
@@ -1993,7 +1991,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			var list = new List<SHUnit>();
 			foreach (SHUnit unit in units)
 			{
-				if ((unit.Faction == UnitFaction.Space_Marines) && unit.Revived)
+				if ((unit.Faction == UnitFaction.Faction1) && unit.Revived)
 				{
 					list.Add(unit);
 				}
@@ -2088,14 +2086,14 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		public Player GetCurrentOrNonAIPlayer()
 		{
 			var player = Combat.TurnController.GetCurrentPlayer();
-			if (player.Controller == UnitControllerType.Human)
+			if (player.Controller == UnitControllerType.Player)
 			{
 				return player;
 			}
 
 			foreach (var p in Combat.PlayerManager.Players)
 			{
-				if (p.Controller == UnitControllerType.Human)
+				if (p.Controller == UnitControllerType.Player)
 				{
 					return p;
 				}
@@ -2340,7 +2338,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			}
 			
 			SHUnit unit = Combat.ActionResolver.CurrentAction.Unit as SHUnit;
-			UnitFaction unitFaction = unit != null ? unit.Faction : UnitFaction.Human;
+			UnitFaction unitFaction = unit != null ? unit.Faction : UnitFaction.None;
 			bool turnAction = Combat.ActionResolver.CurrentAction is TurnUnitAction;
 			bool moveAction = Combat.ActionResolver.CurrentAction is SHMoveAction;
 			ActivateItemAction activateAction = Combat.ActionResolver.CurrentAction as ActivateItemAction;
@@ -2352,14 +2350,14 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				// Free turns are reset on every other action, while moves and turns reset them at
 				// the end. Activating an item keeps the free shot.
 				unit.ResetFreeTurn();
-				if (activateAction == null && unit.Faction == UnitFaction.Space_Marines)
+				if (activateAction == null && unit.Faction == UnitFaction.Faction1)
 				{
 					unit.ResetFreeShot();
 				}
 			}
 			
 			// Taking a move or turn action reveals all hidden genestealer units in the LoS.
-			if (unitFaction == UnitFaction.Space_Marines)
+			if (unitFaction == UnitFaction.Faction1)
 			{
 				if (turnAction || moveAction)
 				{
@@ -2394,7 +2392,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			// Reset of sustained fire.
 			if ((activateAction == null) || ((activateAction.GetUnitItemAsWeapon() != null) && (activateAction.GetUnitItemAsWeapon().Range == 1)))
 			{
-				if (unit != null && !unit.IsDead() && (unit.Faction == UnitFaction.Space_Marines))
+				if (unit != null && !unit.IsDead() && (unit.Faction == UnitFaction.Faction1))
 				{
 					if (moveAction && !unit.PermanentSustainedFire)
 					{
@@ -2412,7 +2410,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				}
 			}
 			
-			if (unit != null && unit.Faction == UnitFaction.Genestealers)
+			if (unit != null && unit.Faction == UnitFaction.Faction2)
 			{
 				if (unit.Controller == UnitControllerType.AI)
 				{
@@ -2485,7 +2483,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			UnitFaction currentFaction = SHTurnController.Instance.GetCurrentPlayer().Faction;
 			bool selectUnitAction = Combat.ActionResolver.CurrentAction is SelectUnitAction;
 			var moveAction = Combat.ActionResolver.CurrentAction as SHMoveAction;
-			if (currentFaction == UnitFaction.Genestealers
+			if (currentFaction == UnitFaction.Faction2
 			    && !selectUnitAction
 			    && moveAction == null)
 			{
@@ -2502,7 +2500,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				if (moveAction == null || !moveAction.HasAttack())
 				{
-					if (currentFaction == UnitFaction.Space_Marines
+					if (currentFaction == UnitFaction.Faction1
 					    && IsPhase<GamePhase>())
 					{
 						SHUnit currentUnit = SHTurnController.Instance.GetCurrentUnit();
@@ -2526,7 +2524,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				}
 			}
 
-			if (currentFaction == UnitFaction.Genestealers)
+			if (currentFaction == UnitFaction.Faction2)
 			{
 				// Genestealer attacks and item uses can expose hidden genestealers to marine
 				// sight.
@@ -2594,7 +2592,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			bool sth = false;
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Genestealers)
+				if (unit.Faction != UnitFaction.Faction2)
 				{
 					continue;
 				}
@@ -2640,7 +2638,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				AchievementsHelper.SendTurnEndedMessage();
 			}
 			
-			if (newPlayer.Faction == UnitFaction.Space_Marines
+			if (newPlayer.Faction == UnitFaction.Faction1
 			    && SHTurnController.Instance.TurnsCount >= SHTurnController.Instance.MissionTurn)
 			{
 				if (SHTurnController.Instance.TurnsCount >= SHTurnController.Instance.MissionTurn)
@@ -2666,12 +2664,12 @@ namespace GarroTix.NetworkedCombatSystem.Model
 					}
 				}
 			}
-			else if (newPlayer.Faction == UnitFaction.Genestealers 
+			else if (newPlayer.Faction == UnitFaction.Faction2 
 			         && SHTurnController.Instance.TurnsCount >= SHTurnController.Instance.MissionTurn)
 			{
 				GSTurnStarts();
 			}
-			else if (newPlayer.Faction == UnitFaction.Genestealers)
+			else if (newPlayer.Faction == UnitFaction.Faction2)
 			{
 				GSCommonPrepare();
 			}
@@ -2719,7 +2717,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		public int GetGenestealersLeft()
 		{
 			int count = 0;
-			var ggUnits = GetAliveGameUnits(UnitFaction.Genestealers);
+			var ggUnits = GetAliveGameUnits(UnitFaction.Faction2);
 			foreach (SHUnit unit in ggUnits)
 			{
 				if (unit.ClassID == UnitClassID.Blip)
@@ -2782,7 +2780,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             List<SHUnit> sh_units = new List<SHUnit>();
             foreach (SHUnit unit in this.units)
             {
-                if ((unit.GeneratedUnit != null) && (unit.Faction == UnitFaction.Space_Marines))
+                if ((unit.GeneratedUnit != null) && (unit.Faction == UnitFaction.Faction1))
                 {
                     sh_units.Add(unit);
                     EndMissionUnitStatsData unitdata = new EndMissionUnitStatsData();
@@ -2900,7 +2898,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			int squadCount = Instance.ActiveSquads.Count;
 			if (squadCount == 1)
 			{
-				if (CurrentGameMode == GameMode.Story)
+				if (CurrentGameMode == GameMode.Normal)
 				{
 					squadIndex = WorldModel.Instance.CurrentCampaign.InGameSquadIndex;
 				}
@@ -2929,7 +2927,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 						// no one here.
 						GameDifficultyReinforcementsType reinforcementsLevel = GameDifficultyReinforcementsType.ReviveTroops;
 						
-						if(CurrentGameDifficulty == GameDifficulty.Adeptus)
+						if(CurrentGameDifficulty == GameDifficulty.Easy)
 						{
 							reinforcementsLevel = GameDifficultyReinforcementsType.ReviveTroops;
 						}
@@ -2947,7 +2945,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 							reinforcementsLevel = WorldModel.Instance.GameDifficultyReinforcementsType;
 						}
 						
-						if(reinforcementsLevel == GameDifficultyReinforcementsType.Casualties)
+						if(reinforcementsLevel == GameDifficultyReinforcementsType.ReviveTroops)
 						{
 							continue;
 						}
@@ -3124,7 +3122,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			int wokenCount = 0;
 			int wokenAttackCount = 0;
-			foreach (SHUnit unit in GetAliveGameUnits(UnitFaction.Genestealers))
+			foreach (SHUnit unit in GetAliveGameUnits(UnitFaction.Faction2))
 			{
 				if (unit.Frozen)
 				{
@@ -3180,7 +3178,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			if (!UnitsPlaced) return false;
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Space_Marines) continue;
+				if (unit.Faction != UnitFaction.Faction1) continue;
 				if (!unit.IsDead()) return false; 
 				// A marine that exited the map also counts as dead, but its presence means the
 				// marines did not all die, so there is no defeat.
@@ -3201,7 +3199,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			
 			foreach (SHUnit unit in units)
 			{
-				if (unit.Faction != UnitFaction.Genestealers) continue;
+				if (unit.Faction != UnitFaction.Faction2) continue;
 				
 				if (!unit.IsDead())
 				{
@@ -3231,7 +3229,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 
         public void ApplyRevokedState(int revokedId)
         {
-			this.State = CombatState.Revoked;
+			this.State = CombatState.Finished;
             this.revoked = true;
             Player p = Combat.PlayerManager.GetPlayerByNetworkId(revokedId.ToString(CultureInfo.InvariantCulture));
             // Human-faction players map to themselves in GetOppositeFaction, so with a Human
@@ -3243,14 +3241,14 @@ namespace GarroTix.NetworkedCombatSystem.Model
 
 		private void CheckGameOverBySMDead()
 		{
-			// Even a genestealer win is stored as CombatState.Victory; the winner is recorded on
+			// Even a genestealer win is stored as CombatState.Finished; the winner is recorded on
 			// the player manager.
 			bool v = CheckAllMarinesDead();
 			if (v)
 			{
-				State = CombatState.Victory;
-				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers));
-				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Space_Marines));
+				State = CombatState.Finished;
+				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2));
+				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1));
 			}
 		}
 
@@ -3259,9 +3257,9 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			bool v = CheckAllGenestealersDead();
 			if (v)
 			{
-				State = CombatState.Victory;
-				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Space_Marines));
-				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers));
+				State = CombatState.Finished;
+				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1));
+				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2));
 			}
 		}
 
@@ -3269,26 +3267,26 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			// Each check runs only while the state is still Regular, so the first winner found
 			// wins. Marine wipe-out beats genestealer wipe-out, and both beat trigger results.
-			if (Combat.State != CombatState.Regular)
+			if (Combat.State != CombatState.Game)
 			{
 				return;
 			}
 
 			CheckGameOverBySMDead();
 
-			if (Combat.State == CombatState.Regular)
+			if (Combat.State == CombatState.Game)
 			{
 				CheckGameOverByGSDead();
 			}
 			
-			if (Combat.State == CombatState.Regular)
+			if (Combat.State == CombatState.Game)
 			{
 				CheckTriggersFinishConditions();
 			}
 			
 			// Revoked or other ended states are never reported here; only draw and victory send
 			// messages.
-			if (Combat.State == CombatState.Draw || Combat.State == CombatState.Victory)
+			if (Combat.State == CombatState.Draw || Combat.State == CombatState.Finished)
 			{
 				SendGameOverMessages();
 			}
@@ -3300,17 +3298,17 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				Debug.Log(DebugChannels.GameState, "SM won (trigger)");
 				
-				State = CombatState.Victory;
-				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Space_Marines));
-				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers));
+				State = CombatState.Finished;
+				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1));
+				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2));
 			}
 			else if (Manager.MissionControlManager.GameWinState == MissionControlManager.GameWinStates.Tyranids)
 			{
 				Debug.Log(DebugChannels.GameState, "GS won (trigger)");
 				
-				State = CombatState.Victory;
-				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Genestealers));
-				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Space_Marines));
+				State = CombatState.Finished;
+				Combat.PlayerManager.SetPlayerWon(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction2));
+				Combat.PlayerManager.SetPlayerLost(Combat.PlayerManager.GetPlayerByFaction(UnitFaction.Faction1));
 			}
 		}
 		
@@ -3322,16 +3320,16 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				MessageBroker.Instance.SendMessage(SystemQueues.StatMessages, this, StatMessages.MissionDraw);
 			}
-			else if (Combat.State == CombatState.Victory)
+			else if (Combat.State == CombatState.Finished)
 			{
 				Player winner = Combat.PlayerManager.GetWinner();
-				if (winner.Faction == UnitFaction.Space_Marines)
+				if (winner.Faction == UnitFaction.Faction1)
 				{
 					if (CurrentGameMode == GameMode.Endless)
 					{
 						EndlessModel.CalculateMissionScore();
 					}
-					if (Combat.CombatType == CombatTypes.Local)
+					if (Combat.CombatType == CombatTypes.Single)
 					{
 						MessageBroker.Instance.SendMessage(SystemQueues.StatMessages, this, StatMessages.MissionWon, winner);
 					}
@@ -3342,7 +3340,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				}
 				else
 				{
-					if (Combat.CombatType == CombatTypes.Local)
+					if (Combat.CombatType == CombatTypes.Single)
 					{
 						MessageBroker.Instance.SendMessage(SystemQueues.StatMessages, this, StatMessages.MissionLost, winner);
 					}
@@ -3360,7 +3358,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			{
 				// Extraction counters advance only for placed, living, conscious marines that are
 				// extracting.
-				if (unit.IsFree() || unit.IsDead() || !unit.Conscious || unit.ObjectUnit || unit.Faction != UnitFaction.Space_Marines || !unit.ExtractingSample)
+				if (unit.IsFree() || unit.IsDead() || !unit.Conscious || unit.ObjectUnit || unit.Faction != UnitFaction.Faction1 || !unit.ExtractingSample)
 				{
 					continue;
 				}
@@ -3373,7 +3371,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			foreach (SHUnit unit in units)
 			{
-				if (unit.IsFree() || unit.IsDead() || !unit.Conscious || unit.ObjectUnit || unit.Faction != UnitFaction.Space_Marines || !unit.CanExtractSample() || unit.ExtractingSample || unit.ExtractedSample)
+				if (unit.IsFree() || unit.IsDead() || !unit.Conscious || unit.ObjectUnit || unit.Faction != UnitFaction.Faction1 || !unit.CanExtractSample() || unit.ExtractingSample || unit.ExtractedSample)
 				{
 					continue;
 				}
@@ -3395,7 +3393,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				return;
 			}
 			
-			if (currentUnit.IsFree() || currentUnit.IsDead() || !currentUnit.Conscious || currentUnit.ObjectUnit || currentUnit.Faction != UnitFaction.Space_Marines || !currentUnit.ExtractingSample)
+			if (currentUnit.IsFree() || currentUnit.IsDead() || !currentUnit.Conscious || currentUnit.ObjectUnit || currentUnit.Faction != UnitFaction.Faction1 || !currentUnit.ExtractingSample)
 			{
 				return;
 			}
@@ -3468,7 +3466,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 
 		private void GenerateCommandPoints()
 		{
-			ArrayList spacemarines = GetAliveUnitsForFaction(UnitFaction.Space_Marines);
+			ArrayList spacemarines = GetAliveUnitsForFaction(UnitFaction.Faction1);
 			foreach (SHUnit unit in spacemarines)
 			{
 				unit.RegenerateCP();
@@ -3535,7 +3533,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				unit.ResetHook();
 				unit.ResetActiveForTurn();
 				
-				if (!unit.IsDead() && unit.Faction == UnitFaction.Space_Marines)
+				if (!unit.IsDead() && unit.Faction == UnitFaction.Faction1)
 				{
 					unit.ResetOverheat();
 					unit.ResetAutoUnjam();
@@ -3543,7 +3541,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 					unit.PsiPowerUsed = false;
 				}
 
-				if (unit.Faction == UnitFaction.Genestealers && unit.Frozen)
+				if (unit.Faction == UnitFaction.Faction2 && unit.Frozen)
 				{
 					unit.SetUnfrozen();
 				}
@@ -3557,7 +3555,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			
 			foreach (SHUnit unit in units)
 			{
-				if (unit.IsDead() || unit.Faction != UnitFaction.Space_Marines)
+				if (unit.IsDead() || unit.Faction != UnitFaction.Faction1)
 				{
 					continue;
 				}
@@ -3632,7 +3630,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				{
 					continue;
 				}
-				if (unit.Faction != UnitFaction.Genestealers)
+				if (unit.Faction != UnitFaction.Faction2)
 				{
 					continue;
 				}

@@ -5,12 +5,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using GarroTix.Core;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Stats;
 using GarroTix.NetworkedCombatSystem;
-using EvteLio.GameModel;
-using EvteLio.SpaceHulk.Context.Missions.Save;
 using EvteLio.SpaceHulk.MissionGains;
 
 namespace GarroTix.NetworkedCombatSystem.Model
@@ -58,7 +55,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         private bool frozen = false;
         private bool suppressed = false;
         private int tendrilledTurns = 0;
-        private UnitVisibility visibility = UnitVisibility.None;
+        private UnitVisibility visibility = UnitVisibility.Visible;
         private bool shieldOfSanguinius;
         private int magicShieldToughness;
         private int autoUnjam;
@@ -229,7 +226,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         public int GetCloseAttackBonus()
         {
             int bonus = 0;
-            if (Faction == UnitFaction.Terminators && SHModel.Instance.Chapter == UnitChapter.SpaceWolves)
+            if (Faction == UnitFaction.Faction1 && SHModel.Instance.Chapter == UnitChapter.SpaceWolves)
                 bonus++;
             if (ClassID == UnitClassID.Sergeant || ClassID == UnitClassID.Librarian)
                 bonus++;
@@ -286,7 +283,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             {
                 SHTileModel safeTile = SafeTile;
                 if (lastTileId == -1 || safeTile == null)
-                    return UnitDirections8.OneEighty;
+                    return UnitDirections8.None;
                 SHTileModel lastTile = SHModel.Instance.GetTile(lastTileId);
                 return lastTile.GetDirection8(safeTile);
             }
@@ -421,7 +418,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         {
             get
             {
-                if (Faction == UnitFaction.Terminators && !IsFree() && !IsDead())
+                if (Faction == UnitFaction.Faction1 && !IsFree() && !IsDead())
                 {
                     SHWeapon wp = GetWeapon(0);
                     if (wp == null || wp.Range <= 1)
@@ -444,7 +441,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             get
             {
                 int diffBonus = 0;
-                if (Faction == UnitFaction.Terminators)
+                if (Faction == UnitFaction.Faction1)
                 {
                     if (SHModel.Instance.CurrentGameDifficulty == GameDifficulty.Easy)
                         diffBonus = GameConstants.EasyAPBonus;
@@ -484,7 +481,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
                     return 0;
                 if (Unconscious)
                     return 0;
-                if (Faction == UnitFaction.Terminators && !ObjectUnit)
+                if (Faction == UnitFaction.Faction1 && !ObjectUnit)
                 {
                     return PersonalAP + Math.Max(0, CP);
                 }
@@ -634,7 +631,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             foreach (SHUnit unit in SHModel.Instance.Units)
             {
                 if (unit.IsDead() || unit.IsFree() || unit.Unconscious ||
-                    unit.Faction != UnitFaction.Terminators || unit.GeneratedUnit == null)
+                    unit.Faction != UnitFaction.Faction1 || unit.GeneratedUnit == null)
                     continue;
 
                 if (unit.ClassID == UnitClassID.Sergeant)
@@ -667,7 +664,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             get
             {
                 int diffBonus = 0;
-                if (Faction == UnitFaction.Terminators)
+                if (Faction == UnitFaction.Faction1)
                 {
                     if (SHModel.Instance.CurrentGameDifficulty == GameDifficulty.Easy)
                         diffBonus = GameConstants.EasyCTHBonus;
@@ -841,7 +838,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             if (SelectedWeapon != null)
             {
                 if (!ActionManager.Instance.IsActionAvailable<ActivateItemActionView>(SelectedWeapon, selectedExtendedMode) ||
-                    SelectedWeapon.GetTemplateId() != WeaponKitTemplateID.Ranged ||
+                    SelectedWeapon.GetTemplateId() != FireTemplateId.None ||
                     WeaponKitHelper.IsCycloneMissileLauncher(SelectedWeapon.Id))
                 {
                     ResetSelectedWeapon(null, false);
@@ -859,7 +856,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             {
                 if (!AttackHelper.ShotAllowed(this, tile, SelectedWeapon.RangeMin, SelectedWeapon.Range,
                                               SelectedWeapon.AirDuctAttack, SelectedWeapon) ||
-                    SelectedWeapon.GetTemplateId() != WeaponKitTemplateID.Ranged ||
+                    SelectedWeapon.GetTemplateId() != FireTemplateId.None ||
                     WeaponKitHelper.IsCycloneMissileLauncher(SelectedWeapon.Id))
                 {
                     ResetSelectedWeapon(tile, true);
@@ -892,7 +889,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             {
                 revived = true;
                 SkipTurn = true;
-                if (Faction == UnitFaction.Terminators)
+                if (Faction == UnitFaction.Faction1)
                 {
                     Game.Model.Achievements.AchievementsHelper.SendMarineAwokenMessage(this);
                 }
@@ -1040,11 +1037,11 @@ namespace GarroTix.NetworkedCombatSystem.Model
                 if (Tendrilled)
                     value = value/2;
             }
-            else if (statName == UnitStatsBase.Agility && faction == UnitFaction.Terminators && SHModel.Instance.LevelName == "Tutorial/Intro 1")
+            else if (statName == UnitStatsBase.Agility && faction == UnitFaction.Faction1 && SHModel.Instance.LevelName == "Tutorial/Intro 1")
             {
                 return 3;
             }
-            else if (statName == UnitStatsBase.Agility && faction == UnitFaction.Terminators && SHModel.Instance.LevelName == "Tutorial/Intro 2")
+            else if (statName == UnitStatsBase.Agility && faction == UnitFaction.Faction1 && SHModel.Instance.LevelName == "Tutorial/Intro 2")
             {
                 return 4;
             }
@@ -1108,7 +1105,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
                 return;
             overwatchMode = !guard;
             guardMode = guard;
-            ActionResolver.ResultEvents.Add(new OverwatchModeSwitchedEvent(this, overwatchMode, guardMode,
+            Combat.ActionResolver.ResultEvents.Add(new OverwatchModeSwitchedEvent(this, overwatchMode, guardMode,
                                                                            false, false, false));
         }
 
@@ -1120,7 +1117,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         {
             if (!overwatchMode && !guardMode)
                 return;
-            ActionResolver.ResultEvents.Add(new OverwatchModeSwitchedEvent(this, false, false, overwatchMode, guardMode,
+            Combat.ActionResolver.ResultEvents.Add(new OverwatchModeSwitchedEvent(this, false, false, overwatchMode, guardMode,
                                                                            playAsync));
             overwatchMode = false;
             guardMode = false;
@@ -1167,9 +1164,9 @@ namespace GarroTix.NetworkedCombatSystem.Model
         public bool CheckOverwatchAttacksOnMe(bool sendEvents, out List<AttackEvent> overwatchEvents)
         {
             overwatchEvents = new List<AttackEvent>();
-            if (TurnController.GetCurrentPlayer().Faction == UnitFaction.Terminators)
+            if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1)
                 return false;
-            if (Faction == UnitFaction.Terminators)
+            if (Faction == UnitFaction.Faction1)
                 return false;
             if (ClassID == UnitClassID.Blip)
                 return false;
@@ -1216,9 +1213,9 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public bool CheckTerminatorLoSOnMe(SHTileModel tile)
         {
-            if (TurnController.GetCurrentPlayer().Faction == UnitFaction.Terminators)
+            if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1)
                 return false;
-            if (faction != UnitFaction.Aliens)
+            if (faction != UnitFaction.Faction2)
                 return false;
 
             bool foundOverwatch = false;
@@ -1232,7 +1229,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
                     ((SHUnit) unit).SHID == UnitSHID.TarantulaSentryGun || ((SHUnit) unit).SHID == UnitSHID.TarantulaSentryGunHigh));
             foreach (SHUnit pl in plUnits)
             {
-                if (pl.faction != UnitFaction.Terminators)
+                if (pl.faction != UnitFaction.Faction1)
                     continue;
                 if (pl.IsDead())
                     continue;
@@ -1306,7 +1303,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         {
             unit = null;
             door = null;
-            if (!tile.IsEmpty() && tile.Unit.Faction == UnitFaction.Aliens)
+            if (!tile.IsEmpty() && tile.Unit.Faction == UnitFaction.Faction2)
             {
                 if (tile.Unit.ClassID != UnitClassID.Blip || tile.Unit.Dormant)
                 {
@@ -1367,7 +1364,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         public bool TryAutoUnjam(bool duringMovement)
         {
             bool jammed = false;
-            if (SHTurnController.Instance.GetCurrentPlayer().Faction != UnitFaction.Aliens)
+            if (SHTurnController.Instance.GetCurrentPlayer().Faction != UnitFaction.Faction2)
                 return false;
             if (autoUnjam == 1)
             {
@@ -1446,7 +1443,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public bool IsOutOfPlay()
         {
-            if (Faction != UnitFaction.Aliens)
+            if (Faction != UnitFaction.Faction2)
                 return false;
             if (IsFree() && LurkPlace == null)
                 return true;
@@ -1846,12 +1843,12 @@ namespace GarroTix.NetworkedCombatSystem.Model
                 return false;
             // tile.Unit is read when the tile isn't empty, so this assumes an occupied non-empty
             // tile.
-            return tile.IsEmpty() || (Faction == UnitFaction.Terminators && tile.Unit.visibility == UnitVisibility.Hidden);
+            return tile.IsEmpty() || (Faction == UnitFaction.Faction1 && tile.Unit.visibility == UnitVisibility.Hidden);
         }
 
         public bool CanDoFreeShot()
         {
-            return faction == UnitFaction.Terminators && HasMoveCombineWeapon();
+            return faction == UnitFaction.Faction1 && HasMoveCombineWeapon();
         }
 
         public SHWeapon GetFreeShotWeapon()
@@ -1970,7 +1967,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 
         public bool CanDoFreeTurn()
         {
-            return faction == UnitFaction.Aliens && !(ClassID == UnitClassID.Blip);
+            return faction == UnitFaction.Faction2 && !(ClassID == UnitClassID.Blip);
         }
 
         public void SetFreeTurn()
@@ -1991,7 +1988,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public void RemoveAPForTurn(TurnType turnType, bool beforeMove)
         {
-            if (Faction == UnitFaction.Terminators)
+            if (Faction == UnitFaction.Faction1)
             {
                 if (turnType == TurnType.Turn180)
                 {
@@ -2023,7 +2020,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 
         public override void RemoveAP(int val)
         {
-            if (Faction == UnitFaction.Terminators)
+            if (Faction == UnitFaction.Faction1)
             {
                 MarineRemoveAP(val);
             }
@@ -2040,7 +2037,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         private void UseFreeTurn()
         {
             hasFreeTurn = false;
-            TurnController.UnitRemoveAPQueued(this);
+            Combat.TurnController.UnitRemoveAPQueued(this);
         }
 
         public bool HasMoveOrShootAP
@@ -2112,7 +2109,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public bool CanExtractSample()
         {
-            if (Faction != UnitFaction.Terminators)
+            if (Faction != UnitFaction.Faction1)
                 return false;
             if (ObjectUnit)
                 return false;
@@ -2127,7 +2124,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
                 return;
             extractingSample = true;
             turnsLeftToExtract = 1;
-            ActionResolver.ResultEvents.Add(new ExtractionSwitchEvent(this, true));
+            Combat.ActionResolver.ResultEvents.Add(new ExtractionSwitchEvent(this, true));
             SHModel.Instance.GameLogMessage(string.Format(Localizer.GetText("GAME_TEXT_SHUNIT_EXTRACTING_STARTSAMPLE"),LocalizedName));
         }
 
@@ -2136,7 +2133,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             if (!extractingSample)
                 return;
             extractingSample = false;
-            ActionResolver.ResultEvents.Add(new ExtractionSwitchEvent(this, false));
+            Combat.ActionResolver.ResultEvents.Add(new ExtractionSwitchEvent(this, false));
             SHModel.Instance.GameLogMessage(string.Format(Localizer.GetText("GAME_TEXT_SHUNIT_EXTRACTING_STOPSAMPLE"), LocalizedName));
         }
 
@@ -2154,7 +2151,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             {
                 extractedSample = true;
                 extractingSample = false;
-                ActionResolver.ResultEvents.Add(new ExtractionSuccessEvent(this));
+                Combat.ActionResolver.ResultEvents.Add(new ExtractionSuccessEvent(this));
                 SHModel.Instance.GameLogMessage(string.Format(Localizer.GetText("GAME_TEXT_SHUNIT_EXTRACTING_DECREASESAMPLE"),LocalizedName));
             }
         }
@@ -2187,7 +2184,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             {
                 ProcessDeath(false);
                 SHModel.Instance.GameLogMessage(string.Format(Localizer.GetText("GAME_TEXT_SHUNIT_EXTRACTING_EXITMISSION"), LocalizedName));
-                if (Faction == UnitFaction.Terminators)
+                if (Faction == UnitFaction.Faction1)
                 {
                     Game.Model.Achievements.AchievementsHelper.SendMarineExitMessage(this);
                 }
@@ -2206,12 +2203,12 @@ namespace GarroTix.NetworkedCombatSystem.Model
         public override bool ProcessDeath(bool finishTurn)
         {
             bool proc = base.ProcessDeath(finishTurn);
-            if (SHModel.Instance.CurrentGameType == GameType.NetworkCOOP && Faction == UnitFaction.Terminators && !ObjectUnit)
+            if (SHModel.Instance.CurrentGameType == GameType.NetworkCOOP && Faction == UnitFaction.Faction1 && !ObjectUnit)
             {
                 Squad squad = Squad;
                 if (squad.GetAliveUnits().Count == 0)
                 {
-                    TurnController.EndTurn();
+                    Combat.TurnController.EndTurn();
                 }
             }
             if (proc)
@@ -2223,8 +2220,8 @@ namespace GarroTix.NetworkedCombatSystem.Model
             }
             // A Terminator dying during the alien turn in single player resets the plan's distance
             // cache.
-            if (SHModel.Instance.CurrentGameType == GameType.Single && Faction == UnitFaction.Terminators &&
-                SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Aliens)
+            if (SHModel.Instance.CurrentGameType == GameType.Single && Faction == UnitFaction.Faction1 &&
+                SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Faction2)
             {
                 if (SHPlan.Instance != null)
                     SHPlan.Instance.ResetDistanceCache();
@@ -2285,7 +2282,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             // clamps it to zero when read.
             if (OverwatchMode)
                 ap -= GameConstants.OverwatchAPCost;
-            if (faction == UnitFaction.Terminators && SHModel.Instance.Cheats.DevilCommander)
+            if (faction == UnitFaction.Faction1 && SHModel.Instance.Cheats.DevilCommander)
             {
                 ap = 666;
             }
@@ -2295,9 +2292,9 @@ namespace GarroTix.NetworkedCombatSystem.Model
         {
             switch (faction)
             {
-                case UnitFaction.Terminators:
+                case UnitFaction.Faction1:
                     return Localizer.GetText("GAME_TEXT_SHUNIT_FACTION_TERMINATORS");
-                case UnitFaction.Aliens:
+                case UnitFaction.Faction2:
                     return Localizer.GetText("GAME_TEXT_SHUNIT_FACTION_GENESTEALERS");
                 default:
                     return Localizer.GetText("GAME_TEXT_SHUNIT_FACTION_RANDOM");
@@ -2320,7 +2317,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         public bool NoAimPenaltyWhenMoving { get { return skillStats.GetBoolValue(SkillDataStatsBase.NoAimPenaltyWhenMoving); } }
         public bool PermanentSustainedFire { get { return skillStats.GetBoolValue(SkillDataStatsBase.PermanentSustainedFire); } }
         public bool AllyMoralityBoost { get { return skillStats.GetBoolValue(SkillDataStatsBase.AllyMoralityBoost); } }
-        public bool FireProof { get { return SHModel.Instance.Chapter == UnitChapter.Salamanders && Faction == UnitFaction.Terminators || skillStats.GetBoolValue(SkillDataStatsBase.FireProof); } }
+        public bool FireProof { get { return SHModel.Instance.Chapter == UnitChapter.Salamanders && Faction == UnitFaction.Faction1 || skillStats.GetBoolValue(SkillDataStatsBase.FireProof); } }
         public bool AcidProof { get { return skillStats.GetBoolValue(SkillDataStatsBase.AcidProof); } }
         public bool PerceiveEnemyTypes { get { return skillStats.GetBoolValue(SkillDataStatsBase.PerceiveEnemyTypes); } }
         public bool BreachDoors { get { return skillStats.GetBoolValue(SkillDataStatsBase.BreachDoors); } }
@@ -2423,7 +2420,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public void UpdateGains(List<Gain> gains)
         {
-            if (gains == null || faction != UnitFaction.Terminators || ObjectUnit)
+            if (gains == null || faction != UnitFaction.Faction1 || ObjectUnit)
                 return; // has no effect
 
             foreach (Gain gain in gains)

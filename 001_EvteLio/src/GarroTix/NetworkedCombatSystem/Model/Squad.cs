@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 
-using EvteLio.TXEditor.Tiles;
 using EvteLio.TXEditor.Units;
 
 using GarroTix.NetworkedCombatSystem;

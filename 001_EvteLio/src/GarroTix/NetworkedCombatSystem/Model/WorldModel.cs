@@ -400,7 +400,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
             
             // Only these four classes get random looks; other classes keep whatever body, head and
             // adornment they already have.
-            if ((generatedUnit.PlayerUnit.ClassID == UnitClassID.Tactical)           ||
+            if ((generatedUnit.PlayerUnit.ClassID == UnitClassID.Sergeant)           ||
                  generatedUnit.PlayerUnit.ClassID == UnitClassID.HeavyMarine         ||
                  generatedUnit.PlayerUnit.ClassID == UnitClassID.MeleeMarine         ||
                  generatedUnit.PlayerUnit.ClassID == UnitClassID.RangedMarine)

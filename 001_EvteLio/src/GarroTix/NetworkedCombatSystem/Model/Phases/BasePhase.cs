@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 namespace GarroTix.NetworkedCombatSystem.Model.Phases {

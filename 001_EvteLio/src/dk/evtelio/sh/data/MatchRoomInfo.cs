@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using dk.evtelio.sh.data.log;
 using System.Collections.Generic;
 using Sfs2X.Entities.Data;
 using Sfs2X.Protocol.Serialization;

@@ -1,0 +1,26 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the GUI controllers: the screen shown, whether it is idle or switching screens, and the
+/// camera the GUI is drawn with.
+/// </summary>
+public class GUIController : MonoBehaviour
+{
+	public enum States
+	{
+		Idle,
+		Switching
+	}
+
+	/// <summary>
+	/// Widgets take input only while the controller is Idle.
+	/// </summary>
+	public States State { get; set; }
+
+	/// <summary>
+	/// Widgets take input only while the screen they belong to is the current one.
+	/// </summary>
+	public GUIScreens CurrentScreen { get; set; }
+
+	public Camera GUICamera;
+}

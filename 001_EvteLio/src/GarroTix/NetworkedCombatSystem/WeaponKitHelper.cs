@@ -1,0 +1,143 @@
+using System;
+
+namespace GarroTix.NetworkedCombatSystem
+{
+    /// <summary>
+    /// Groups of weapon kits, told by their ids (WeaponKitID names; a group's modifications share
+    /// the base name, e.g. StormBolterMod1), and the hand a weapon is carried in.
+    /// </summary>
+    public static class WeaponKitHelper
+    {
+        private static bool Is(string weaponId, params WeaponKitID[] groups)
+        {
+            if (string.IsNullOrEmpty(weaponId))
+            {
+                return false;
+            }
+            foreach (WeaponKitID group in groups)
+            {
+                if (weaponId.StartsWith(group.ToString(), StringComparison.Ordinal))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public static bool IsAssaultCannon(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.AssaultCannon);
+        }
+
+        public static bool IsPlasmaCannon(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.PlasmaCannon);
+        }
+
+        /// <summary>
+        /// Storm bolters, bolters, the bolter part of combi weapons and the sentry guns' heavy
+        /// bolters.
+        /// </summary>
+        public static bool IsBolter(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.StormBolter, WeaponKitID.Bolter, WeaponKitID.CombiMeltaBolter,
+                      WeaponKitID.CombiPlasmaBolter, WeaponKitID.CombiFlamerBolter, WeaponKitID.TarantulaHeavyBolter);
+        }
+
+        public static bool IsCycloneMissileLauncher(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.CycloneMissileLauncherFrag, WeaponKitID.CycloneMissileLauncherKrak,
+                      WeaponKitID.CycloneMissileLauncherFragKrak, WeaponKitID.CycloneMissileLauncherKrakHalf);
+        }
+
+        public static bool HasCycloneFragMissile(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.CycloneMissileLauncherFrag, WeaponKitID.CycloneMissileLauncherFragKrak);
+        }
+
+        public static bool IsHeavyFlamer(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.HeavyFlamer);
+        }
+
+        /// <summary>
+        /// Heavy flamers and combi flamers.
+        /// </summary>
+        public static bool IsFlamingWeapon(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.HeavyFlamer, WeaponKitID.CombiFlamerBolter);
+        }
+
+        public static bool IsMelta(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.CombiMeltaBolter);
+        }
+
+        public static bool IsPlasma(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.CombiPlasmaBolter, WeaponKitID.PlasmaCannon);
+        }
+
+        public static bool IsTarantulaSentryGun(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.TarantulaSentryGun);
+        }
+
+        public static bool IsSword(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.PowerSword, WeaponKitID.ForceSword, WeaponKitID.FrostSword);
+        }
+
+        public static bool IsAxe(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.ForceAxe, WeaponKitID.FrostAxe);
+        }
+
+        public static bool IsHammer(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.ThunderHammer);
+        }
+
+        public static bool IsClaws(string weaponId)
+        {
+            return Is(weaponId, WeaponKitID.LightningClaws, WeaponKitID.WolfClaw);
+        }
+
+        public static bool IsFeederTendrils(string weaponId)
+        {
+            return weaponId == WeaponKitID.FeederTendrils.ToString();
+        }
+
+        /// <summary>
+        /// Missile launchers go on the shoulders.
+        /// </summary>
+        public static bool IsShoulderWeapon(string weaponId)
+        {
+            return IsCycloneMissileLauncher(weaponId);
+        }
+
+        /// <summary>
+        /// The right hand carries the ranged weapon.
+        /// </summary>
+        public static bool IsRightHandWeapon(string weaponId)
+        {
+            WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
+            return kit != null && kit.Type == WeaponKitsLoader.WeaponType && !IsShoulderWeapon(weaponId)
+                && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1;
+        }
+
+        /// <summary>
+        /// The left hand carries the close combat weapon or the shield.
+        /// </summary>
+        public static bool IsLeftHandWeapon(string weaponId)
+        {
+            WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
+            if (kit == null)
+            {
+                return false;
+            }
+            return kit.Type == WeaponKitsLoader.ShieldType
+                || (kit.Type == WeaponKitsLoader.WeaponType && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) == 1);
+        }
+    }
+}
