@@ -3,7 +3,6 @@ using Game.Model.Actions;
 using System.Collections;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 

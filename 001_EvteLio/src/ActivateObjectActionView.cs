@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvteLio.SpaceHulk.GUI;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 

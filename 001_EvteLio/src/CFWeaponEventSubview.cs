@@ -1,6 +1,5 @@
 using System.Collections;
 using EvteLio.Helpers;
-using EvteLio.TinyTactics;
 using GarroTix.Core;
 using UnityEngine;
 using GarroTix.NetworkedCombatSystem;

@@ -3,9 +3,6 @@ using UnityEngine;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using EvteLio.SpaceHulk.Audio;
-using EvteLio.Scripts.Audio;
-using EvteLio.Scripts.Audio.Cache;
-using EvteLio.Scripts.Managers;
 
 /// <summary>
 /// Plasma shot that recolours itself to the chosen plasma colour, then moves along the first target

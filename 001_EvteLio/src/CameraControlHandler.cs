@@ -36,7 +36,9 @@ public enum CameraEventMessages
     AssaultCannonOverwatch,
     VeryCloseKill,
     DiagonalKill,
-    EnterStrategicCam
+    EnterStrategicCam,
+    PreQueueModelExecution,
+    PostQueueModelExecution
 }
 
 /// <summary>

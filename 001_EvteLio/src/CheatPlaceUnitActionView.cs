@@ -1,10 +1,6 @@
 using System.Collections;
-using EvteLio.SpaceHulk.GUI.RangeSelected;
 using Game.Model.Actions;
-using Game.View.Actions;
-using EvteLio.Bridge;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;

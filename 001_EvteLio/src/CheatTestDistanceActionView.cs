@@ -1,9 +1,6 @@
 using System.Collections;
-using EvteLio.SpaceHulk.GUI.RangeSelected;
 using Game.Model.Actions;
-using Game.View.Actions;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using EvteLio.SpaceHulk.GUI;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using EvteLio.MissionControlSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
+using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using EvteLio.SpaceHulk.GUI;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 /// <summary>

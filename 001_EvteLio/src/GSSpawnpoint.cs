@@ -1,12 +1,10 @@
 using UnityEngine;
 using System.Xml;
 using EvteLio.Helpers;
-using GarroTix.Debugger;
 using GarroTix.Core;
 using EvteLio.TXEditor;
 using EvteLio.MissionControlSystem;
-using EvteLio.TXEditor.Events;
-using Core.XMLProcessing;
+using static EvteLio.TXEditor.Events;
 
 /// <summary>
 /// AI spawn point that writes its entity and fixed spawn rules to the metadata XML.

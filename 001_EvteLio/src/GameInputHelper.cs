@@ -149,7 +149,7 @@ public class GameInputHelper {
 		if (type == TileClickType.Down){
 			downTile = clickedTile;
 			return;
-		}else if (type == TileClickType.Up && clickedTile != downTile){
+		}else if (type == TileClickType.Click && clickedTile != downTile){
 			// You can't start from one tile and end with another.
 			this.EmptyClick(mb, type);
 			return;

@@ -1,6 +1,4 @@
-using EvteLio.SpaceHulk.GUI.RangeSelected;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 

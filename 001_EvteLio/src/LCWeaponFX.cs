@@ -1,5 +1,4 @@
 using System.Collections;
-using EvteLio.Scripts.Managers;
 using GarroTix.NetworkedCombatSystem;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 
 using EvteLio.SpaceHulk.GUI;

@@ -8,7 +8,6 @@ using Vectrosity;
 using GarroTix.NetworkedCombatSystem.Model;
 
 using Game;
-using SpaceHulk.Game.Helpers;
 
 public class MoveOKEventView : EventView
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
-using Assets.Scripts;
 using EvteLio.SpaceHulk.GUI;
 
 /// <summary>

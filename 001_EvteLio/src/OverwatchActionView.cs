@@ -4,12 +4,10 @@ using System.Collections;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 
 using EvteLio.SpaceHulk.GUI;
 using Game.Model.Actions;
-using Game.Model.Gateway.Modifiers;
 
 /// <summary>
 /// Immediate action that turns overwatch on or off for the current unit.

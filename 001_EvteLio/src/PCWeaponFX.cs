@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using EvteLio.SpaceHulk.Audio;
-using EvteLio.Scripts.Audio;
-using EvteLio.Scripts.Managers;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 
 using EvteLio.SpaceHulk.GUI;

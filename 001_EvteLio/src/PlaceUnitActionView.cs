@@ -4,16 +4,11 @@ using System.Collections.Generic;
 using UnityEngine;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
-using GarroTix.NetworkedCombatSystem.Model.Actions;
-using GarroTix.NetworkedCombatSystem.Model.GameEvent;
-using GarroTix.NetworkedCombatSystem.Model.GameEvent.Events;
 using EvteLio.MissionControlSystem;
 using EvteLio.SpaceHulk.GUI;
-using EvteLio.SpaceHulk.AI;
 
 /// <summary>
 /// Deployment view for marine squads in the placement, game and blip reveal phases, and for blips

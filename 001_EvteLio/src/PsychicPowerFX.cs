@@ -1,6 +1,4 @@
 using EvteLio.SpaceHulk.Audio;
-using EvteLio.Scripts.Audio;
-using EvteLio.Scripts.Audio.Cache;
 using UnityEngine;
 
 /// <summary>

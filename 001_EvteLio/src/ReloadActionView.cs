@@ -1,10 +1,8 @@
 using System.Collections;
 using UnityEngine;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Actions;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
 
 public class ReloadActionView: ActionView {

@@ -1,8 +1,6 @@
 using System;
 using GarroTix.NetworkedCombatSystem.Model;
 using EvteLio.SpaceHulk.Audio;
-using EvteLio.Scripts.Audio;
-using EvteLio.Scripts.Audio.Cache;
 using System.Collections;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml;
 using EvteLio.Helpers;
-using GarroTix.Debugger;
 
 /// <summary>
 /// Player spawn point; its metadata carries the player spawn type and Faction1.

@@ -5,8 +5,6 @@ using UnityEngine;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Model.Actions;
-using GarroTix.NetworkedCombatSystem.Combat;
 
 public class SelectUnitActionView: ActionView {
 

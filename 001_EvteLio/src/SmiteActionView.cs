@@ -4,8 +4,6 @@ using UnityEngine;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
-using GarroTix.NetworkedCombatSystem.Model.Actions;
 
 public class SmiteActionView: ActionView {
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using GarroTix.NetworkedCombatSystem;
 using Game.Model.Actions;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem;
-using GarroTix.PlayerManagementSystem.Commands;
 
 /// <summary>
 /// Shows one armoured model and switches its parts on and off from a TerminatorViewConfiguration;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.PlayerManagementSystem.Commands;
 
 using GarroTix.NetworkedCombatSystem;
 

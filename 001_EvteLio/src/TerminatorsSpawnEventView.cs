@@ -1,7 +1,6 @@
 using System.Collections;
 using EvteLio.SpaceHulk.CameraSystem;
 using EvteLio.SpaceHulk.GUI;
-using EvteLio.SpaceHulk.GUI.CommonGUI;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;

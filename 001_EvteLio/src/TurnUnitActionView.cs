@@ -3,7 +3,6 @@ using UnityEngine;
 
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using Game.Model.Actions;

@@ -1,5 +1,3 @@
-using EvteLio.SpaceHulk.Threading;
-using EvteLio.SpaceHulk.SteamClient;
 using System.Collections;
 using System.Collections.Generic;
 using GarroTix.NetworkedCombatSystem.Model;

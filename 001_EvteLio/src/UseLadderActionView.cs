@@ -5,10 +5,7 @@ using Game.Model.Actions;
 
 using GarroTix.NetworkedCombatSystem.Model;
 using GarroTix.NetworkedCombatSystem.GameActions;
-using GarroTix.NetworkedCombatSystem.Combat;
 using GarroTix.NetworkedCombatSystem.Model.Phases;
-using GarroTix.NetworkedCombatSystem.UnityClient;
-using GarroTix.NetworkedCombatSystem.Resources;
 
 public class UseLadderActionView : ActionView
 {

@@ -14,7 +14,8 @@ namespace UnityEngine
 	/// <summary>The engine's log, written to the console (standard error).</summary>
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
+		/// <summary>A release player: false.</summary>
+		public static bool isDebugBuild { get { return false; } }
 		/// <summary>Set false to silence Log (warnings and errors still print).</summary>
 		public static bool logEnabled = true;
 		public static event Action<string, string, LogType> messageLogged;

@@ -47,4 +47,81 @@ namespace GarroTix.NetworkedCombatSystem
 		/// </summary>
 		float YOffset { get; }
 	}
+
+	/// <summary>
+	/// The view of one grid tile: where objects stand on it and which highlight state it shows in
+	/// each group (see Grid.SetGroupState).
+	/// </summary>
+	public class GridTile : MonoBehaviour
+	{
+		private Grid grid;
+		private TileModel model;
+		private System.Collections.Generic.Dictionary<string, string> states = new System.Collections.Generic.Dictionary<string, string>();
+		private System.Collections.Generic.Dictionary<string, Vector3> stateDirs = new System.Collections.Generic.Dictionary<string, Vector3>();
+
+		public void Init(Grid ownerGrid, TileModel tileModel)
+		{
+			grid = ownerGrid;
+			model = tileModel;
+		}
+
+		public Grid Grid { get { return grid; } }
+
+		public TileModel Model { get { return model; } }
+
+		public int IPos { get { return model.IPos; } }
+
+		public int JPos { get { return model.JPos; } }
+
+		public int GetId()
+		{
+			return model.Id;
+		}
+
+		/// <summary>
+		/// Centre of the tile on the floor.
+		/// </summary>
+		public Vector3 GetWorldCenter()
+		{
+			return grid.GetTileCenter(model.IPos, model.JPos);
+		}
+
+		/// <summary>
+		/// Where an object standing on the tile is put: the floor centre.
+		/// </summary>
+		public Vector3 GetObjectPosition()
+		{
+			return GetWorldCenter();
+		}
+
+		/// <summary>
+		/// Stands the object on the tile and tells the grid.
+		/// </summary>
+		public void PoseObject(GameObject obj)
+		{
+			obj.transform.position = GetObjectPosition();
+			grid.ObjectPosedToTile(this, obj);
+		}
+
+		/// <summary>
+		/// The state the tile shows in the group; null when it is not in the group.
+		/// </summary>
+		public string GetState(string group)
+		{
+			string state;
+			return states.TryGetValue(group, out state) ? state : null;
+		}
+
+		public void SetState(string group, string state, Vector3 dir)
+		{
+			states[group] = state;
+			stateDirs[group] = dir;
+		}
+
+		public void ClearState(string group)
+		{
+			states.Remove(group);
+			stateDirs.Remove(group);
+		}
+	}
 }

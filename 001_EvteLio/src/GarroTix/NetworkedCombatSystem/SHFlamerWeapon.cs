@@ -57,7 +57,7 @@ namespace GarroTix.NetworkedCombatSystem
       ArrayList affectedTiles = GetAffectedTiles(tile);
 
       AttackEvent attackEvent = new AttackEvent(unit, this, tile, false, -1);
-      Combat.ActionResolver.ResultEvents.Add(attackEvent);
+      result = new List<AttackEvent> { attackEvent };
       SHModel.Instance.GameLogMessage("[ffffff]"+Localizer.GetText("GAME_TEXT_SHFLAMER_ATTACK")+"[-]\n  "+Localizer.GetText("GAME_TEXT_SHFLAMER_PLUSTWO"));
 
       List<SHTileModel> affected = new List<SHTileModel>();

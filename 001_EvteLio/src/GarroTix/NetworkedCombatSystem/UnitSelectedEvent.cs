@@ -44,7 +44,7 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         // Every living Marine is refreshed, not just the selected one.
-        foreach (var unit in GarroTix.NetworkedCombatSystem.Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1))
+        foreach (GameUnit unit in GarroTix.NetworkedCombatSystem.Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1))
         {
           UnitManager unitManager = UnitManager.GetInstance(unit);
           unitManager.UpdateUnitOnSelection();

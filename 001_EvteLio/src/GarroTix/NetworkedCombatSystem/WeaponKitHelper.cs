@@ -61,21 +61,32 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         /// <summary>
-        /// Heavy flamers and combi flamers.
+        /// Weapons that fire flame (their items are SHFlamerWeapons): heavy flamers and the flamer
+        /// of a combi flamer.
         /// </summary>
         public static bool IsFlamingWeapon(string weaponId)
         {
-            return Is(weaponId, WeaponKitID.HeavyFlamer, WeaponKitID.CombiFlamerBolter);
+            WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
+            return kit != null && kit.ItemClass == typeof(SHFlamerWeapon).Name;
         }
 
+        /// <summary>
+        /// Weapons firing the melta template (the melta of a combi melta).
+        /// </summary>
         public static bool IsMelta(string weaponId)
         {
-            return Is(weaponId, WeaponKitID.CombiMeltaBolter);
+            WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
+            return kit != null && (FireTemplateId)kit.GetBaseValue(WeaponKitStatsBase.TemplateId) == FireTemplateId.Melta;
         }
 
+        /// <summary>
+        /// Plasma weapons are the volatile ones: plasma cannons and the plasma gun of a combi
+        /// plasma.
+        /// </summary>
         public static bool IsPlasma(string weaponId)
         {
-            return Is(weaponId, WeaponKitID.CombiPlasmaBolter, WeaponKitID.PlasmaCannon);
+            WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
+            return kit != null && kit.Stats.GetBoolValue(WeaponKitStatsBase.Volatile);
         }
 
         public static bool IsTarantulaSentryGun(string weaponId)

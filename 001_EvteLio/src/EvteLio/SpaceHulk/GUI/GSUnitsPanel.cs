@@ -221,7 +221,7 @@ namespace EvteLio.SpaceHulk.GUI
 
         private void UpdateLurkZone()
         {
-            Debug.Log(4, "UpdateLurkZone - UpdateLurkZone");
+            global::Debug.Log(4, "UpdateLurkZone - UpdateLurkZone");
             if (currentLurkPlaceTileId == -1)
             {
                 this.headingLabel.text = Localizer.GetText("GAME_TEXT_UNITPANEL_GS_ACTIVE");
@@ -229,7 +229,7 @@ namespace EvteLio.SpaceHulk.GUI
             }
             else
             {
-                Debug.Log(4, "UpdateLurkZone - start");
+                global::Debug.Log(4, "UpdateLurkZone - start");
                 IngameGUIManager.SetActive(this.lurkZoneSelector, true);
                 LurkPlace[] lurkPlaces = new LurkPlace[SHModel.Instance.GenestealerData.LurkPlaces.Count];
                 SHModel.Instance.GenestealerData.LurkPlaces.Values.CopyTo(lurkPlaces, 0);

@@ -367,7 +367,7 @@ namespace EvteLio.SpaceHulk.GUI
         /// </summary>
         public bool OnHandle(GUIMessages message)
         {
-            Debug.LW("UnitPanel OnHandle");
+            global::Debug.LW("UnitPanel OnHandle");
             return false;
         }
 

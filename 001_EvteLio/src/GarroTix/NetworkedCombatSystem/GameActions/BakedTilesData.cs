@@ -178,6 +178,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
                     else
                     {
                         Debug.LogError("BakedTilesData:Load => BakedTileData error or empty: " + path);
+                        return false;
                     }
 
                     // Read indexes
@@ -205,6 +206,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
             catch (Exception ex)
             {
                 Debug.LogError("BakedTilesData:Load => " + levelName + ": " + ex.ToString());
+                tileDistances = null;
                 return false;
             }
 

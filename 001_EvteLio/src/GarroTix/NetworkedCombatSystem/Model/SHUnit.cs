@@ -261,6 +261,14 @@ namespace GarroTix.NetworkedCombatSystem.Model
             set { attackAngle = value; }
         }
 
+        /// <summary>
+        /// The facing as an angle in degrees (East 0, South 90, West 180, North 270).
+        /// </summary>
+        public float Angle
+        {
+            get { return (float)TileModel.GetDirectionAngle(Direction); }
+        }
+
         private int lastTileId = -1;
         /// <summary>
         /// Saves the previous tile id before the base assigns the new one, as long as the unit was

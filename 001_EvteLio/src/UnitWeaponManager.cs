@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.Model;
+
+/// <summary>
+/// The weapon models a unit carries (UnitManager.WeaponManager): one object per weapon item,
+/// mounted on the hand nodes of the unit's model, with the weapon's effect component (its
+/// "XXWeaponFX", XX being the kit's short name) that the event subviews drive.
+/// </summary>
+public class UnitWeaponManager : MonoBehaviour
+{
+	public static readonly string RightHandMountNode = "RightHandMountNode";
+	public static readonly string LeftHandMountNode = "LeftHandMountNode";
+	public static readonly string TopMountNode = "TopMountNode";
+
+	private readonly Dictionary<SHWeapon, GameObject> weapons = new Dictionary<SHWeapon, GameObject>();
+
+	// flesh hooks that were stretched to a target by EnableFleshHook
+	private readonly List<GameObject> dynamicFleshHooks = new List<GameObject>();
+
+	/// <summary>
+	/// Mounts the weapons of the unit the UnitManager on this object shows: hand 0 right, hand 1
+	/// left, any other item on top.
+	/// </summary>
+	public void Init()
+	{
+		UnitManager um = GetComponent<UnitManager>();
+		if (um == null || um.Unit == null)
+			return;
+		SHUnit unit = um.Unit;
+		UnitChapter chapter = SHModel.Instance != null ? SHModel.Instance.Chapter : UnitChapter.None;
+		foreach (SHWeapon weapon in unit.GetItems<SHWeapon>())
+		{
+			if (weapons.ContainsKey(weapon))
+				continue;
+			string node = TopMountNode;
+			if (weapon == unit.GetWeapon(0))
+				node = RightHandMountNode;
+			else if (weapon == unit.GetWeapon(1))
+				node = LeftHandMountNode;
+			Transform mount = FindChildRecursively(transform, node);
+			GameObject go = InstantiateWeaponPrefab(weapon.Id, mount != null ? mount : transform, chapter);
+			if (go != null)
+				weapons[weapon] = go;
+		}
+	}
+
+	/// <summary>
+	/// The model of the weapon kit under the mount node: the chapter's own prefab when the kit
+	/// has one, else "Weapons/&lt;id&gt;" (a blank object when the art is missing). The model
+	/// gets the kit's effect component when its prefab lacks one. Null for an unknown kit.
+	/// </summary>
+	public static GameObject InstantiateWeaponPrefab(string weaponId, Transform mountNode, UnitChapter chapter)
+	{
+		WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
+		if (kit == null)
+			return null;
+
+		string prefabName;
+		if (kit.AdditionalPrefabs == null || !kit.AdditionalPrefabs.TryGetValue(chapter, out prefabName))
+			prefabName = kit.Id;
+
+		GameObject go = null;
+		UnityEngine.Object prefab = Resources.Load("Weapons/" + prefabName);
+		if (prefab != null)
+			go = Instantiate(prefab) as GameObject;
+		if (go == null)
+			go = new GameObject();
+		go.name = kit.Id;
+		go.transform.parent = mountNode;
+		go.transform.localPosition = Vector3.zero;
+		go.transform.localRotation = Quaternion.identity;
+
+		Type fxType = string.IsNullOrEmpty(kit.ShortName) ? null : Type.GetType(kit.ShortName + "WeaponFX");
+		if (fxType != null && typeof(Component).IsAssignableFrom(fxType) && go.GetComponentInChildren(fxType) == null)
+			go.AddComponent(fxType);
+		return go;
+	}
+
+	/// <summary>
+	/// The effect component of the given type on the weapon's model; null when the unit does not
+	/// carry the weapon or its model has no such component.
+	/// </summary>
+	public T GetWeaponFX<T>(SHWeapon weapon) where T : Component
+	{
+		GameObject go = GetWeaponObject(weapon);
+		return go != null ? go.GetComponentInChildren<T>(true) : null;
+	}
+
+	/// <summary>
+	/// Every effect component of the type on the weapon's model (both claws of a pair).
+	/// </summary>
+	public List<T> GetAllWeaponFX<T>(SHWeapon weapon) where T : Component
+	{
+		GameObject go = GetWeaponObject(weapon);
+		return go != null ? new List<T>(go.GetComponentsInChildren<T>(true)) : new List<T>();
+	}
+
+	public GameObject GetWeaponObject(SHWeapon weapon)
+	{
+		if (weapon == null)
+			return null;
+		GameObject go;
+		if (weapons.TryGetValue(weapon, out go))
+			return go;
+		// the item may be a copy of the one mounted (a loaded game): match it by id
+		foreach (KeyValuePair<SHWeapon, GameObject> pair in weapons)
+		{
+			if (pair.Key.Id == weapon.Id)
+				return pair.Value;
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Shoots the flesh hooks hookDistance tiles forward; a hit keeps them stretched to the target
+	/// until DisableDynamicFleshHooks.
+	/// </summary>
+	public void EnableFleshHook(int hookDistance, bool hit)
+	{
+		float scale = GameManager.Instance != null ? GameManager.Instance.Grid.scale : 2.0f;
+		GameObject hook = new GameObject("FleshHook");
+		hook.transform.parent = transform;
+		hook.transform.localPosition = Vector3.zero;
+		hook.transform.localRotation = Quaternion.identity;
+		hook.transform.localScale = new Vector3(1, 1, Mathf.Max(hookDistance, 0) * scale);
+		if (hit)
+			dynamicFleshHooks.Add(hook);
+		else
+			Destroy(hook, 0.5f);
+	}
+
+	public void DisableDynamicFleshHooks()
+	{
+		foreach (GameObject hook in dynamicFleshHooks)
+		{
+			if (hook != null)
+				Destroy(hook);
+		}
+		dynamicFleshHooks.Clear();
+	}
+
+	private static Transform FindChildRecursively(Transform parent, string name)
+	{
+		foreach (Transform child in parent)
+		{
+			if (child.name == name)
+				return child;
+			Transform found = FindChildRecursively(child, name);
+			if (found != null)
+				return found;
+		}
+		return null;
+	}
+}
