@@ -80,7 +80,7 @@ public class ACWeaponEventSubview : ActivateItemEventSubview
 				continue;
 
 			targetsSync++;
-			if (target.Killed && target.IsUnit() && target.Unit.Faction == UnitFaction.GENESTEALER)
+			if (target.Killed && target.IsUnit() && target.Unit.Faction == UnitFaction.Faction2)
 				targetsKilled++;
 			// The count is raised before the coroutine starts, so a target that finishes at once
 			// cannot end the wait early.
@@ -135,7 +135,7 @@ public class ACWeaponEventSubview : ActivateItemEventSubview
 	{
 		if (target.IsUnit())
 		{
-			bool targetFaction1 = target.Unit.Faction == UnitFaction.TERMINATOR;
+			bool targetFaction1 = target.Unit.Faction == UnitFaction.Faction1;
 			UnitManager targetUM = UnitManager.GetInstance(target.Unit);
 
 			if (target.Killed)
@@ -157,9 +157,9 @@ public class ACWeaponEventSubview : ActivateItemEventSubview
 			{
 				// Only stealthed non-terminator survivors play a hit or miss reaction; visible
 				// ones get nothing here.
-				if (!targetFaction1 && target.Unit.Visibility == UnitVisibility.Stealth)
+				if (!targetFaction1 && target.Unit.Visibility == UnitVisibility.Noted)
 				{
-					AnimationActions animation = target.Wounded ? AnimationActions.Los_Hit_Light : AnimationActions.Los_Miss;
+					AnimationActions animation = target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
 					targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow);
 					targetUM.Animator.CrossFadeQueued(AnimationActions.Los_Idle, 0.4f, QueueMode.CompleteOthers);
 					targetUM.Animator.SkipDefaultIdle();

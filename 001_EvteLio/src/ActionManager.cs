@@ -109,8 +109,6 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 	{
 		if (restrictedActions.ContainsKey(actionViewType.Name))
 			return false;
-		if (Combat.TurnController == null || Combat.TurnController.GetCurrentUnit() == null)
-			return false;
 		return FindActionView(actionViewType).IsAvaliable(args);
 	}
 
@@ -186,7 +184,7 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 		if (defaultType == null)
 			return;
 		ActionView view = FindActionView(defaultType);
-		if (view.IsAvaliable())
+		if (IsAvaliable(defaultType))
 		{
 			SelectView(view, new object[0]);
 		}
@@ -304,6 +302,14 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 	}
 
 	/// <summary>
+	/// The player cancels what the current view is doing (a click on the HUD's background).
+	/// </summary>
+	public void CancelCurrentAction()
+	{
+		ProcessEmptyClick();
+	}
+
+	/// <summary>
 	/// The click is refused: the confirmation goes and the refusal is shown.
 	/// </summary>
 	public void RefuseAction()
@@ -327,6 +333,8 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 		{
 			StateManager.SetState(GameStates.UserInput);
 			RefuseAction();
+			if (currentActionView != null && currentActionView.IsImmediate())
+				SelectDefaultAction();
 		}
 	}
 

@@ -5,12 +5,12 @@ using GarroTix.NetworkedCombatSystem.Model;
 
 /// <summary>
 /// Shows the use of a weapon, kit or power: EventManager.GetSubview gives the one instance of each
-/// subclass (a weapon kit names its own as ViewClass). AnimateAttack plays an attack event and
+/// subclass (a component on the EventManager's object) (a weapon kit names its own as ViewClass). AnimateAttack plays an attack event and
 /// reports it finished; ConfirmationTileChanged previews what a target tile would be hit with.
 /// This base plays a plain attack: the attacker's attack clip, the targets' reactions a fifth
 /// into it, then idle.
 /// </summary>
-public class ActivateItemEventSubview
+public class ActivateItemEventSubview : MonoBehaviour
 {
 	public virtual IEnumerator AnimateAttack(AttackEvent attackEvent)
 	{

@@ -98,7 +98,7 @@ public class AlignManager : MonoBehaviour
 
     public void OpenScreen(GUIScreens scr)
     {
-        if (scr == GUIScreens.Undefined) return;
+        if (scr == GUIScreens.None) return;
 
         // A missing key yields null, so a screen is stored once and repeated opens are ignored.
         if (openScreens[scr] == null)
@@ -109,7 +109,7 @@ public class AlignManager : MonoBehaviour
 
     public void CloseScreen(GUIScreens scr)
     {
-        if (scr == GUIScreens.Undefined) return;
+        if (scr == GUIScreens.None) return;
 
         openScreens.Remove(scr);
     }

@@ -207,6 +207,9 @@ namespace EvteLio.SpaceHulk.View
 				anim.Play(name);
 				state = anim[name];
 			}
+			// the descriptor's wrap mode (idles loop) is set on the clip it names
+			if (ChoosenVariant <= 0)
+				descriptor.GetAnimationState(anim, AnimationDirection.NONE);
 			state.speed = speed;
 			if (fadeLength > 0f)
 				anim.CrossFade(name, fadeLength);

@@ -35,7 +35,7 @@ public class ApothecaryBaseActionView : ActionView
 		}
 		// Only Apothecary units of the Mission faction with an unused psi power and at least 1 psi
 		// point pass.
-		if (currentUnit.Faction != UnitFaction.Mission)
+		if (currentUnit.Faction != UnitFaction.Faction1)
 		{
 			return false;
 		}

@@ -32,7 +32,7 @@ public class ApothecaryPoisonActionView : ActionView
 		{
 			return false;
 		}
-		if (currentUnit.Faction != UnitFaction.Mission)
+		if (currentUnit.Faction != UnitFaction.Faction1)
 		{
 			return false;
 		}

@@ -75,7 +75,7 @@ public class ApothecaryPoisonEventSubview : ActivateItemEventSubview
 		else
 		{
 			float length = 0f;
-			AnimationActions animation = target.Wounded ? AnimationActions.Los_Hit_Light : AnimationActions.Los_Miss;
+			AnimationActions animation = target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
 			length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
 
 			yield return new WaitForSeconds(length);

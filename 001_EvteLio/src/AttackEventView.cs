@@ -34,7 +34,7 @@ public class AttackEventView : EventView
 		// Object units may attack without a weapon; then the weapon kit is looked up by the
 		// object's id instead.
 		bool objectAttacker = attackEvent.Attacker != null && attackEvent.Attacker.ObjectUnit;
-		if (attackEvent.Attacker != null && attackEvent.Attacker.Faction == UnitFaction.GenestealerCult)
+		if (attackEvent.Attacker != null && attackEvent.Attacker.Faction == UnitFaction.Faction2)
 		{
 			UnitManager um = UnitManager.GetInstance(attackEvent.Attacker);
 			if (attackEvent.MainTarget != null && attackEvent.MainTarget.IsUnit())
@@ -116,7 +116,7 @@ public class AttackEventView : EventView
 			
 			if (attackEvent.Attacker != null &&
 				!attackEvent.CloseAttack &&
-				attackEvent.SpecialType == AttackEvent.SpecialAttackType.None &&
+				attackEvent.SpecialType == AttackEvent.SpecialAttackType.Normal &&
 				attackEvent.MainTarget != null &&
 				!attackEvent.MainTarget.IsOnLadder() &&
 				attackEvent.SpecialType != AttackEvent.SpecialAttackType.FeederTendrils &&
@@ -128,7 +128,7 @@ public class AttackEventView : EventView
 				{
 					UnitManager attackerUM = UnitManager.GetInstance(attackEvent.Attacker);
 					// Space Marines turn only the upper body; other factions turn the whole model.
-					if (attackerUM.Unit.Faction == UnitFaction.SpaceMarines)
+					if (attackerUM.Unit.Faction == UnitFaction.Faction1)
 					{
 						EventManager.Instance.StartCoroutine(attackerUM.SmoothUpperbodyTurnBeforeAttack(attackEvent.TargetTile));
 					}
@@ -170,7 +170,7 @@ public class AttackEventView : EventView
 			{
 				foreach (AttackTarget attackTarget in attackEvent.Targets)
 				{
-					if (attackTarget.Unit != null && attackTarget.Unit.Faction == UnitFaction.GenestealerCult)
+					if (attackTarget.Unit != null && attackTarget.Unit.Faction == UnitFaction.Faction2)
 					{
 						UnitManager um = UnitManager.GetInstance(attackTarget.Unit);
 						um.UpdateVisiblity();
@@ -180,13 +180,13 @@ public class AttackEventView : EventView
 
 		}
 		bool objectAttacker = attackEvent.Attacker != null && attackEvent.Attacker.ObjectUnit;
-		if (!attackEvent.CloseAttack && attackEvent.Attacker != null && attackEvent.Attacker.Faction == UnitFaction.SpaceMarines && !attackEvent.Attacker.IsDead())
+		if (!attackEvent.CloseAttack && attackEvent.Attacker != null && attackEvent.Attacker.Faction == UnitFaction.Faction1 && !attackEvent.Attacker.IsDead())
 		{
 			// The upper body is turned back only after the first part of a volatile chain,
 			// matching the turn made before the attack.
 			if (!attackEvent.Volatile || attackEvent.VolatileStart)
 			{
-				if (attackEvent.SpecialType == AttackEvent.SpecialAttackType.None && !objectAttacker)
+				if (attackEvent.SpecialType == AttackEvent.SpecialAttackType.Normal && !objectAttacker)
 				{
 					UnitManager attacker = UnitManager.GetInstance(attackEvent.Attacker);
 					yield return EventManager.Instance.StartCoroutine(attacker.SmoothUpperbodyTurnAfterAttack());
@@ -230,7 +230,7 @@ public class AttackEventView : EventView
 			if (targetUM != null)
 			{
 				targetUM.OnDeathAnimation();
-				if (attackerUnit.Faction == UnitFaction.GenestealerCult) 
+				if (attackerUnit.Faction == UnitFaction.Faction2) 
 				{
 					if (attackerUnit.ClassID == UnitClassID.GenestealerAcidMaw)
 					{
@@ -263,7 +263,7 @@ public class AttackEventView : EventView
 			if (((attackEvent.MainTarget.Killed && targetUnit == defenderUnit) || (attackEvent.MainTarget.Defended && targetUnit == attackerUnit)))
 			{
 				targetUM.OnDeathAnimation();		
-				if (targetUnit.Faction == UnitFaction.GenestealerCult) 
+				if (targetUnit.Faction == UnitFaction.Faction2) 
 				{
 					if (targetUnit.ClassID == UnitClassID.GenestealerAcidMaw)
 					{
@@ -285,7 +285,7 @@ public class AttackEventView : EventView
 				// Animation is turned off so idle does not override the death pose.
 				targetUM.Animator.Animate = false;				
 				targetUM.OnDeathAnimation();
-				if (targetUnit.Faction == UnitFaction.GenestealerCult) 
+				if (targetUnit.Faction == UnitFaction.Faction2) 
 				{
 					if (targetUnit.ClassID == UnitClassID.GenestealerAcidMaw)
 					{

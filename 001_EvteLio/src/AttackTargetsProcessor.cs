@@ -34,7 +34,7 @@ public class AttackTargetsProcessor
 		if (visibleMainTarget && attackEvent.MainTarget != null)
 		{
 			SHUnit targetUnit = attackEvent.MainTarget.Unit;
-			if (targetUnit != null && targetUnit.Faction == UnitFaction.GENESTEALER)
+			if (targetUnit != null && targetUnit.Faction == UnitFaction.Faction2)
 			{
 				UnitManager mainTargetUM = UnitManager.GetInstance(targetUnit);
 
@@ -61,7 +61,7 @@ public class AttackTargetsProcessor
 					continue;
 
 				targetsSync++;
-				if (target.Killed && target.Unit.Faction == UnitFaction.GENESTEALER)
+				if (target.Killed && target.Unit.Faction == UnitFaction.Faction2)
 					TargetsKilled++;
 				EventManager.Instance.StartCoroutine(ProcessTarget(attackEvent.Attacker, target, attackEvent.Weapon.Id));
 			}
@@ -96,7 +96,7 @@ public class AttackTargetsProcessor
 	private IEnumerator ProcessTarget(SHUnit attacker, AttackTarget target, string weaponId)
 	{
 		UnitManager targetUM = UnitManager.GetInstance(target.Unit);
-		bool targetFaction2 = target.Unit.Faction == UnitFaction.GENESTEALER;
+		bool targetFaction2 = target.Unit.Faction == UnitFaction.Faction2;
 
 		float length = 0f;
 
@@ -139,9 +139,9 @@ public class AttackTargetsProcessor
 		else
 		{
 			// The target is not dead
-			if (targetFaction2 && target.Unit.Visibility == UnitVisibility.Stealth)
+			if (targetFaction2 && target.Unit.Visibility == UnitVisibility.Noted)
 			{
-				AnimationActions animation = target.Wounded ? AnimationActions.Los_Hit_Light : AnimationActions.Los_Miss;
+				AnimationActions animation = target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
 				length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
 				targetUM.Animator.AnimateIdleQueued(0.4f, QueueMode.CompleteOthers);
 				targetUM.Animator.SkipDefaultIdle();

@@ -108,10 +108,10 @@ public class AutoFireHandler : MonoBehaviour
 				MissFX(attackEvent.TargetTile);
 			}
 
-			if (mainTarget.Unit.Visibility == SHVisibility.Enemy)
+			if (mainTarget.Unit.Visibility == UnitVisibility.Visible)
 			{
 				UnitManager unit = UnitManager.GetInstance(mainTarget.Unit);
-				AnimationActions unitAnimation = mainTarget.Wounded ? AnimationActions.HitLow_Front : AnimationActions.DodgeLeft;
+				AnimationActions unitAnimation = mainTarget.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
 				// Visible enemies flinch on a wound or dodge on a miss, then return to idle.
 				unit.Animator.CrossFadeQueued(unitAnimation, 0.2f, QueueMode.PlayNow);
 				unit.Animator.CrossFadeQueued(AnimationActions.Los_Idle, 0.4f, QueueMode.CompleteOthers);

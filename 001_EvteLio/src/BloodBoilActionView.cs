@@ -40,7 +40,7 @@ public class BloodBoilActionView : ActionView
             if (!tile.IsEmpty())
             {
                 //blood boil is purely an area attack
-                if (tile.Unit.Faction == UnitFaction.Marines)
+                if (tile.Unit.Faction == UnitFaction.Faction1)
                 {
                     continue;
                 }
@@ -63,7 +63,7 @@ public class BloodBoilActionView : ActionView
         if (unit == null)
             return false;
 
-        if (unit.Faction != UnitFaction.Marines)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
 
         if (unit.ClassID != UnitClassID.Librarian)

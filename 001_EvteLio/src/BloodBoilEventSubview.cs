@@ -71,7 +71,7 @@ public class BloodBoilEventSubview : ActivateItemEventSubview {
             yield return 1;
         }
 
-        AttackFinished(attackEvent);
+        AttackEventView.AttackFinished(attackEvent);
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ public class BloodBoilEventSubview : ActivateItemEventSubview {
         // A unit that is already dead but not reported as killed by this attack still plays the
         // death sequence, but without the boil effect.
         bool killedByAcidMaw = !target.Killed && target.Unit.IsDead();
-        bool faction1 = targetUM.Unit.Faction == UnitFaction.SM;
+        bool faction1 = targetUM.Unit.Faction == UnitFaction.Faction1;
         
         if (!killedByAcidMaw) {
             InstantiateHelper.InstantiatePrefabLimited(ViewManager.Instance.bloodBoilGSPrefab, 2.7f, target.Unit.SafeTile);
@@ -106,8 +106,8 @@ public class BloodBoilEventSubview : ActivateItemEventSubview {
 
             // Space marine deaths play a death clip and hold for its length. Other units get the
             // boil effect and then a delayed explosion hit.
-            if (target.Unit.Faction == UnitFaction.SM) {
-                float length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.DeathByPSI : AnimationActions.DeathByPSI_Tyranid, 0, 0.2f).length;
+            if (target.Unit.Faction == UnitFaction.Faction1) {
+                float length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.DeathByPSI : AnimationActions.DeathByPSI, 0, 0.2f).length;
                 targetUM.Animator.Animate = false;
                 targetUM.OnDeathAnimation();
                 yield return new WaitForSeconds(length);
@@ -128,7 +128,7 @@ public class BloodBoilEventSubview : ActivateItemEventSubview {
             // Space marines and dormant units do not react when they survive.
             if (!faction1 && !targetUM.Unit.Dormant) {
                 float length = 0;
-                AnimationActions animation = (target.Wounded ? AnimationActions.Wound : AnimationActions.Defend);
+                AnimationActions animation = (target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge);
                 length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
                 targetUM.Animator.AnimateIdleQueued(0.4f, QueueMode.CompleteOthers);
                 targetUM.Animator.SkipDefaultIdle();

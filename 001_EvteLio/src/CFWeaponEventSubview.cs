@@ -22,7 +22,7 @@ public class CFWeaponEventSubview : ActivateItemEventSubview {
             yield return EventManager.Instance.StartCoroutine(AnimationHelper.MeleeObjectFight(attackEvent, scale));
         } else {
             yield return EventManager.Instance.StartCoroutine(AnimationHelper.MeleeFightFull(attackEvent));
-            yield return EventManager.Instance.StartCoroutine(AttackMeleeFinished(attackEvent));
+            yield return EventManager.Instance.StartCoroutine(AttackEventView.AttackMeleeFinished(attackEvent));
         }
         // Sent on both branches, so every event processed here reports that it has finished.
         MessageBroker.Instance.SendMessage(CombatViewQueues.Default, this, CombatViewMessages.EventProcessingFinished, attackEvent);

@@ -59,7 +59,7 @@ public class CMLWeaponEventSubview : ActivateItemEventSubview {
 
             // Incremented before the coroutine starts, so the count cannot reach zero early.
             targetsSync++;
-            if(target.Killed && target.IsUnit() && target.Unit.Faction == UnitFaction.GS) {
+            if(target.Killed && target.IsUnit() && target.Unit.Faction == UnitFaction.Faction2) {
                 targetsKilled++;
             }
             EventManager.Instance.StartCoroutine(ProcessTarget(target));
@@ -75,7 +75,7 @@ public class CMLWeaponEventSubview : ActivateItemEventSubview {
         while (targetsSync > 0) {
             yield return 1;
         }
-        AttackFinished(attackEvent);
+        AttackEventView.AttackFinished(attackEvent);
     }
     
     /// <summary>
@@ -88,7 +88,7 @@ public class CMLWeaponEventSubview : ActivateItemEventSubview {
             UnitManager targetUM = UnitManager.GetInstance(target.Unit);
         
             if (target.Killed) {
-                if(target.Unit.Faction == UnitFaction.GS) {
+                if(target.Unit.Faction == UnitFaction.Faction2) {
                     Hashtable data = new Hashtable();
                     data[GenestealerHitHandler.ExplosionAttack] = true;
                     targetUM.Hit(null, null, data);
@@ -104,9 +104,9 @@ public class CMLWeaponEventSubview : ActivateItemEventSubview {
             } else {
                 // Only visible genestealers react to surviving the blast. Other survivors just
                 // decrement the counter.
-                if(target.Unit.Faction == UnitFaction.GS &&  target.Unit.Visibility == UnitVisibility.Visible) {
+                if(target.Unit.Faction == UnitFaction.Faction2 &&  target.Unit.Visibility == UnitVisibility.Visible) {
                     float length = 0;
-                    AnimationActions animation = (target.Wounded ? AnimationActions.Wound : AnimationActions.Defend);
+                    AnimationActions animation = (target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge);
                     length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
                     targetUM.Animator.AnimateIdleQueued(0.4f, QueueMode.CompleteOthers);
                     targetUM.Animator.SkipDefaultIdle();

@@ -40,7 +40,7 @@ public class CMWeaponEventSubview : ActivateItemEventSubview {
             }
 
             targetsSync++;
-            if(target.Killed && target.IsUnit() && target.Unit.Faction == UnitFaction.GS) {
+            if(target.Killed && target.IsUnit() && target.Unit.Faction == UnitFaction.Faction2) {
                 targetsKilled++;
             }
             EventManager.Instance.StartCoroutine(ProcessTarget(target));
@@ -56,7 +56,7 @@ public class CMWeaponEventSubview : ActivateItemEventSubview {
             yield return 1;
         }
 
-        AttackFinished(attackEvent);
+        AttackEventView.AttackFinished(attackEvent);
     }
     
     /// <summary>
@@ -67,7 +67,7 @@ public class CMWeaponEventSubview : ActivateItemEventSubview {
             UnitManager targetUM = UnitManager.GetInstance(target.Unit);
         
             if (target.Killed) {
-                if(target.Unit.Faction == UnitFaction.GS) {
+                if(target.Unit.Faction == UnitFaction.Faction2) {
                     Hashtable data = new Hashtable();
                     data[GenestealerHitHandler.ExplosionAttack] = true;
                     targetUM.Hit(null, null, data);
@@ -81,9 +81,9 @@ public class CMWeaponEventSubview : ActivateItemEventSubview {
                 }
             } else {
                 // Only visible genestealers react to surviving the hit.
-                if(target.Unit.Faction == UnitFaction.GS &&  target.Unit.Visibility == UnitVisibility.Visible) {
+                if(target.Unit.Faction == UnitFaction.Faction2 &&  target.Unit.Visibility == UnitVisibility.Visible) {
                     float length = 0;
-                    AnimationActions animation = (target.Wounded ? AnimationActions.Wound : AnimationActions.Defend);
+                    AnimationActions animation = (target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge);
                     length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
                     targetUM.Animator.AnimateIdleQueued(0.4f, QueueMode.CompleteOthers);
                     targetUM.Animator.SkipDefaultIdle();

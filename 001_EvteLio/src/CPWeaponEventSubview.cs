@@ -50,7 +50,7 @@ public class CPWeaponEventSubview : ActivateItemEventSubview {
             ProcessMalfunction(um, fx, attackEvent);
             yield return new WaitForSeconds(4f);
         }
-        AttackFinished(attackEvent);
+        AttackEventView.AttackFinished(attackEvent);
     }
 
     /// <summary>
@@ -72,7 +72,7 @@ public class CPWeaponEventSubview : ActivateItemEventSubview {
             UnitManager targetUM = UnitManager.GetInstance(target.Unit);
 
             if (target.Killed) {
-                if (target.Unit.Faction == UnitFaction.GS){
+                if (target.Unit.Faction == UnitFaction.Faction2){
                     // Blips are killed with no animation.
                     if(target.Unit.ClassID != UnitClassID.Blip) {
                         targetUM.Animator.CrossFade(AnimationActions.DeathBySB);
@@ -90,13 +90,13 @@ public class CPWeaponEventSubview : ActivateItemEventSubview {
                     targetUM.OnDeathAnimation();   
                 }
             } else {
-                if(target.Unit.Faction == UnitFaction.GS) {
+                if(target.Unit.Faction == UnitFaction.Faction2) {
                     if(target.Unit.ClassID != UnitClassID.Blip) {
                         if(!target.Unit.Dormant) {
                             // Surviving genestealers react only when the volatile sequence ends
                             // with this event.
                             if(volatileEnd) {
-                                AnimationActions animation = (target.Wounded ? AnimationActions.Wound : AnimationActions.Defend);
+                                AnimationActions animation = (target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge);
                                 targetUM.Animator.CrossFade(animation);
                                 targetUM.Animator.CrossFadeQueued(AnimationActions.Los_Idle, 0.4f, QueueMode.CompleteOthers);
                                 targetUM.Animator.SkipDefaultIdle();

@@ -84,17 +84,17 @@ public class CameraManager : MonoBehaviour, IMessageSubscriber {
     public void OnMessage(string queueName, Message message) {
         if ( message.Is(InputManagerMessages.Pan) ) {
             // All camera input is ignored unless combat is running.
-            if ( Combat.State != CombatState.RUNNING ) return;
+            if ( Combat.State != CombatState.Game ) return;
             CameraMoved = true;
             Vector2 moveDelta = (Vector2)message.MessageObject;
             // Player pans are applied immediately rather than eased.
             PanCamera(moveDelta, CameraInputSender.PLAYER_INPUT);
         } else if ( message.Is(InputManagerMessages.PanTo) ) {
-            if ( Combat.State != CombatState.RUNNING ) return;
+            if ( Combat.State != CombatState.Game ) return;
             Vector3 targetPos = (Vector3)message.MessageObject;
             PanTo(targetPos, true);
         } else if ( message.Is(InputManagerMessages.Zoom) ) {
-            if ( Combat.State != CombatState.RUNNING ) return;
+            if ( Combat.State != CombatState.Game ) return;
             float zoomValue = (float)message.MessageObject;
             // Zoom is eased, not immediate.
             GetCurrentCamera().Zoom(zoomValue, false);
@@ -185,12 +185,12 @@ public class CameraManager : MonoBehaviour, IMessageSubscriber {
     /// </summary>
     /// <param name="rotateLeft">if true, rotate world left. if false, rotate world right.</param>
     public void RotateCamera(bool rotateLeft) {
-        if ( Combat.State != CombatState.RUNNING ) {
+        if ( Combat.State != CombatState.Game ) {
             return;
         }
         Player currentPlayer = Combat.TurnController.GetCurrentPlayer();
         // Only a user-controlled player may rotate the camera.
-        if ( currentPlayer.Controller != UnitControllerType.USER ) {
+        if ( currentPlayer.Controller != UnitControllerType.Player ) {
             return;
         }
         // A positive rotationAngle rotates left and a negative one rotates right, 90 degrees per

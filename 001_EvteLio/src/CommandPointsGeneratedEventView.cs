@@ -20,7 +20,7 @@ public class CommandPointsGeneratedEventView : EventView
         evt = e as CommandPointsGeneratedEvent;
         // In P2P both sides share one screen, so the notice shows there; otherwise it shows only
         // to the Space Marine player.
-        if (SHModel.Instance.CurrentGameType == GameType.P2P || PlayerManager.GetMyPlayer().Faction == UnitFaction.SpaceMarines)
+        if (SHModel.Instance.CurrentGameType == GameType.P2P || Combat.PlayerManager.GetMyPlayer().Faction == UnitFaction.Faction1)
         {
             IngameGUIManager.Instance.ShowNotification(Localizer.GetText("GAME_TEXT_COMMANDPOINTS"), 
                 string.Format(Localizer.GetText("GAME_TEXT_COMMANDPOINTS_SERGEANTREROLLEDCP"), evt.CP), true);

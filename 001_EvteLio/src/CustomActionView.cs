@@ -27,7 +27,7 @@ public class CustomActionView : ActionView
     {
         this.zone = null;
         SHUnit unit = TurnController.GetCurrentUnit() as SHUnit;
-        if (unit == null || unit.Faction == UnitFaction.Alien)
+        if (unit == null || unit.Faction == UnitFaction.Faction2)
         {
             //Lows no pueden usar objetos.
             return false;

@@ -45,7 +45,7 @@ public class DarkAngelsStormActionView : ActionView
             // Considering psychic attack type...
             switch (attack)
             {
-                case PsychicAttackType.Single:
+                case PsychicAttackType.Target:
                     if (tile.IsEmpty()) continue;
 
                     SHUnit unitTile = tile.Unit;
@@ -62,7 +62,7 @@ public class DarkAngelsStormActionView : ActionView
                     //Dark Angels Storm is purely an area attack
                     if (!tile.IsEmpty())
                     {
-                        if (tile.Unit.Faction == UnitFaction.Marines)
+                        if (tile.Unit.Faction == UnitFaction.Faction1)
                         {
                             continue;
                         }
@@ -87,7 +87,7 @@ public class DarkAngelsStormActionView : ActionView
         if (unit == null)
             return false;
 
-        if (unit.Faction != UnitFaction.Marines)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
 
         if (unit.ClassID != UnitClassID.Librarian)

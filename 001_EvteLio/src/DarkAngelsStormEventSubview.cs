@@ -62,7 +62,7 @@ public class DarkAngelsStormEventSubview : ActivateItemEventSubview {
     /// </summary>
     private IEnumerator ProcessTarget(AttackEvent evt, AttackTarget target){
         UnitManager targetUM = UnitManager.GetInstance(target.Unit);
-        UnityEngine.GameObject fx = Instantiate(evt.PsychicType == PsychicStormType.MindWorms ? ViewManager.Instance.mindWormPrefab : ViewManager.Instance.hellFirePrefab) as UnityEngine.GameObject;
+        UnityEngine.GameObject fx = Instantiate(evt.PsychicType == GameActions.PsychicAttackType.Target ? ViewManager.Instance.mindWormPrefab : ViewManager.Instance.hellFirePrefab) as UnityEngine.GameObject;
         fx.transform.position = targetUM.transform.position;
 
         // Counts as killed by acid maw when the event does not mark the target killed but the unit
@@ -70,7 +70,7 @@ public class DarkAngelsStormEventSubview : ActivateItemEventSubview {
         bool killedByAcidMaw = !target.Killed && target.Unit.IsDead();
         bool faction1 = targetUM.Unit.Faction == UnitFaction.Faction1;
         float wait = 0;
-        if(evt.PsychicType == PsychicStormType.MindWorms){
+        if(evt.PsychicType == GameActions.PsychicAttackType.Target){
             // Mind worms resolve later and more spread out (2.0–2.5 s) than hellfire (1.0–1.6 s),
             // so targets do not react in lockstep.
             wait = 2f + UnityEngine.Random.value * 0.5f;
@@ -92,11 +92,11 @@ public class DarkAngelsStormEventSubview : ActivateItemEventSubview {
             }
             // Default wait when the hit handler plays the death instead of a timed clip here.
             float l = 0.2f;
-            if(evt.PsychicType == PsychicStormType.MindWorms && !faction1){
+            if(evt.PsychicType == GameActions.PsychicAttackType.Target && !faction1){
                 var overrideData = new Hashtable(){ { GenestealerHitHandler.ExplosionAttack, true } };
                 targetUM.Hit(null, null, overrideData);
             }else{
-                l = targetUM.Animator.CrossFade(faction1 ? AnimationActions.BiomassDeath : AnimationActions.KillByHellFire).length;
+                l = targetUM.Animator.CrossFade(faction1 ? AnimationActions.DeathByHF : AnimationActions.DeathByHF).length;
                 targetUM.Animator.Animate = false;
                 targetUM.OnDeathAnimation();
             }
@@ -112,7 +112,7 @@ public class DarkAngelsStormEventSubview : ActivateItemEventSubview {
             // Dormant units play no reaction clip; only the effect is cleaned up.
             if (!targetUM.Unit.Dormant) {
                 float length = 0;
-                AnimationActions animation = target.Wounded ? AnimationActions.Wounded : AnimationActions.Attack02;
+                AnimationActions animation = target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
                 length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, UnityEngine.QueueMode.PlayNow).length;
                 targetUM.Animator.AnimateIdleQueued(0.4f, UnityEngine.QueueMode.CompleteOthers);
                 targetUM.Animator.SkipDefaultIdle();
@@ -127,7 +127,7 @@ public class DarkAngelsStormEventSubview : ActivateItemEventSubview {
     public override void ConfirmationTileChanged(SHUnitItem selectedUnitItem, System.Collections.ArrayList usableTiles, SHTileModel targetTile) {
         // With no usable tiles the preview shows no affected area and the restricted template.
         System.Collections.ArrayList affectedTiles = usableTiles.Count > 0 ? GameActions.PsychicStormAction.GetAreaTiles(targetTile) : new System.Collections.ArrayList();
-        FireTemplateId templateId = usableTiles.Count > 0 ? FireTemplateId.FA_PsiArea : FireTemplateId.Restricted;
+        FireTemplateId templateId = usableTiles.Count > 0 ? FireTemplateId.PsychichStormArea : FireTemplateId.None;
         ViewManager.Instance.SelectPsiAreaRange(targetTile, affectedTiles, templateId);
     }
 }

@@ -493,7 +493,7 @@ public class EndlessModeBuilder
     /// </summary>
     private void UpdateStateLists(PieceModel connectedModel, ModulesGroup connectedGroup)
     {
-        if (connectedModel.Definition.PieceType == PieceType.Module)
+        if (connectedModel.Definition.PieceType == PieceType.Normal)
         {
             if (connectedGroup.Exclusive)
             {
@@ -578,7 +578,7 @@ public class EndlessModeBuilder
                 finalEndCap = group.FinalEndCap;
                 safeEndCap = group.SafeEndCap;
             }
-            else if(group.PieceType == PieceType.Module)
+            else if(group.PieceType == PieceType.Normal)
             {
                 moduleGroups[group.Id] = group;
             }

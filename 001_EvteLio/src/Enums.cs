@@ -193,7 +193,8 @@ public enum LightShaftsShadowmapMode
 public enum LightState
 {
 	On,
-	Off
+	Off,
+	Broken
 };
 
 public enum LightSwitchSequence

@@ -280,9 +280,11 @@ public class EventManager : MonoBehaviour, IMessageSubscriber
 	private ActivateItemEventSubview GetSubview(Type type)
 	{
 		ActivateItemEventSubview subview;
-		if (!subviews.TryGetValue(type, out subview))
+		if (!subviews.TryGetValue(type, out subview) || subview == null)
 		{
-			subview = Activator.CreateInstance(type) as ActivateItemEventSubview;
+			subview = gameObject.GetComponent(type) as ActivateItemEventSubview;
+			if (subview == null)
+				subview = gameObject.AddComponent(type) as ActivateItemEventSubview;
 			subviews[type] = subview;
 		}
 		return subview;

@@ -19,9 +19,9 @@ public abstract class EventView
 	/// </returns>
 	public static EventView CreateInstance(String weaponId)
 	{
-		// Builds "<Namespace>.<id>EventView"; with id "MoveOK" it resolves MoveOKEventView. An
-		// unknown id yields a null type and Activator then throws.
-		string subviewClassName = typeof(EventView).Namespace + "." + weaponId + Postfix;
+		// Builds "<id>EventView" (the views are global types); with id "MoveOK" it resolves
+		// MoveOKEventView. An unknown id yields a null type and Activator then throws.
+		string subviewClassName = weaponId + Postfix;
 
 		Type type = Type.GetType(subviewClassName);
 

@@ -54,7 +54,7 @@ public class ForceBarrierActionView : ActionView
         if (unit == null)
             return false;
 
-        if (unit.Faction != UnitFaction.Marines)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
 
         if (unit.ClassID != UnitClassID.Librarian)

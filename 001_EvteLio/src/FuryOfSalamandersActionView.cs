@@ -34,7 +34,7 @@ public class FuryOfSalamandersActionView : ActionView
         if (unit == null)
             return false;
 
-        if (unit.Faction != UnitFaction.Marines)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
 
         if (unit.ClassID != UnitClassID.Librarian)

@@ -115,7 +115,7 @@ public class GSMoveHandler : MonoBehaviour
     /// </summary>
     private MoveCommand GetMoveCommand(ArrayList nodes, List<GamePathNode> moveNodes, ref int i)
     {
-        UnitDirections dir = UnitDirections.NONE;
+        UnitDirections dir = UnitDirections.None;
         while (i < nodes.Count)
         {            
             var node = (GamePathNode) nodes[i];
@@ -176,7 +176,7 @@ public class GSMoveHandler : MonoBehaviour
                 return null;
             }
         }
-        if(dir == UnitDirections.NONE)
+        if(dir == UnitDirections.None)
         {
             Debug.LogError("Last direction is none ! Should not happen by design !");
         }
@@ -573,7 +573,7 @@ public class GSMoveHandler : MonoBehaviour
         // at speed 2 gives 5.12.
         ms *= animSpeed;
         // Genestealers starting in an air duct crawl at run speed instead.
-        if (CurrentTile.IsAirDuct && unit.ClassID.IsGenestealer())
+        if (CurrentTile.IsAirDuct && GenestealerHelper.IsGenestealer(unit.ClassID))
         {
             ms = runSpeed * animSpeed;
             walking = false;
@@ -600,7 +600,7 @@ public class GSMoveHandler : MonoBehaviour
     private void CheckSwitchAnimation(SHTileModel fromTile, SHTileModel toTile)
     {
         var unit = unitManager.Unit;
-        if (!unit.ClassID.IsGenestealer())
+        if (!GenestealerHelper.IsGenestealer(unit.ClassID))
         {
             return;
         }
@@ -766,7 +766,7 @@ public class GSMoveHandler : MonoBehaviour
         private readonly bool ladder;
         private readonly GamePathNode fromNode;
         private readonly GamePathNode toNode;
-        private readonly UnitDirections directionBefore = UnitDirections.NONE;
+        private readonly UnitDirections directionBefore = UnitDirections.None;
         private bool diagonal;
         private bool backMove;
         private bool left;

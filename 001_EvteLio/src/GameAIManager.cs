@@ -76,7 +76,7 @@ public class GameAIManager
 		
         Player player = GarroTix.NetworkedCombatSystem.Combat.TurnController.GetCurrentPlayer();
 
-        if (!AIGlobalData.Instance.AIEnabled || GarroTix.NetworkedCombatSystem.Combat.State != CombatState.ACTION) {
+        if (!AIGlobalData.Instance.AIEnabled || GarroTix.NetworkedCombatSystem.Combat.State != CombatState.Game) {
             return;
         }
 
@@ -149,7 +149,7 @@ public class GameAIManager
 		
 		foreach (UnitManager unitMan in GameManager.Instance.UnitManagers) {
 			// Genestealer units with a pending async event are excluded from planning.
-			if (unitMan.AsyncEvent != null && unitMan.Unit.Faction == UnitFaction.GENESTEALER) { 
+			if (unitMan.AsyncEvent != null && unitMan.Unit.Faction == UnitFaction.Faction2) { 
                 plan.AddSkipUnit(unitMan.Unit);
 			}
 		}
@@ -174,7 +174,7 @@ public class GameAIManager
 		
 		aiHandler.ClearDecision();
 		
-		if (decision.Type == Decision.DecisionType.ACTIONS && decision.Actions.Count > 0) {
+		if (decision.Type == DecisionType.Action && decision.Actions.Count > 0) {
 			// Perform actions in decision
 			AIGlobalData.Instance.ProcessedActions = new List<IAction>(decision.Actions);
 	        ProcessNextAction();

@@ -114,7 +114,6 @@ public class GameManager : MonoBehaviour
 		else
 			Debug.LogError("No scene in the level " + model.LevelName);
 
-		GameAIManager.Instance.Init();
 		TotalUpdate();
 
 		if (LevelLoadingController.IsShown())
@@ -156,12 +155,12 @@ public class GameManager : MonoBehaviour
 		List<SHUnit> units = new List<SHUnit>();
 		foreach (GameUnit unit in SHModel.Instance.Units)
 		{
-			if (unit is SHUnit)
+			if (unit is SHUnit && !UnitManager.IsDestroyed(unit))
 				units.Add((SHUnit)unit);
 		}
 		foreach (SHUnit unit in SHModel.Instance.ObjectUnits)
 		{
-			if (!units.Contains(unit))
+			if (!units.Contains(unit) && !UnitManager.IsDestroyed(unit))
 				units.Add(unit);
 		}
 		return units;

@@ -186,9 +186,9 @@ public class HFWeaponEventSubview : ActivateItemEventSubview {
             targetUM.Animator.Animate = false;
             targetUM.OnDeathAnimation();
             yield return new WaitForSeconds(l);
-        } else if (!skipDodgeAnimation && targetUM.Unit.Faction == UnitFaction.Alien && targetUM.Unit.Visibility == UnitVisibility.Visible) {
+        } else if (!skipDodgeAnimation && targetUM.Unit.Faction == UnitFaction.Faction2 && targetUM.Unit.Visibility == UnitVisibility.Visible) {
             float length = 0;
-            AnimationActions animation = target.Wounded ? AnimationActions.Wounded : AnimationActions.Attack02;
+            AnimationActions animation = target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
             length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, UnityEngine.QueueMode.PlayNow).length;
             targetUM.Animator.AnimateIdleQueued(0.4f, UnityEngine.QueueMode.CompleteOthers);
             targetUM.Animator.SkipDefaultIdle();

@@ -189,7 +189,7 @@ public class IOSInput : IInput
         gameInput = StateManager.State == GameStates.UserInput &&
                     CameraManager.Instance.CurrentCameraType == CameraType.OVERVIEW;
         wholeInput = InputManager.Instance.ControlsEnabled &&
-                     (CameraManager.Instance.CurrentCameraType == CameraType.CHARACTER ||
+                     (CameraManager.Instance.CurrentCameraType == CameraType.OVERVIEW ||
                       CameraManager.Instance.CurrentCameraType == CameraType.STRATEGIC);
 
         touches = GetActiveTouches();
@@ -340,7 +340,7 @@ public class IOSInput : IInput
             else
                 stateMachine.ApplyTransition(InputTransitions.Touch1Pan);
         }
-        else if (touches.Count == 2 && CameraManager.Instance.CurrentCameraType == CameraType.CHARACTER)
+        else if (touches.Count == 2 && CameraManager.Instance.CurrentCameraType == CameraType.OVERVIEW)
             stateMachine.ApplyTransition(InputTransitions.Touch2Swipe);
         else
             stateMachine.ApplyTransition(InputTransitions.Invalidate);
@@ -375,7 +375,7 @@ public class IOSInput : IInput
             }
         }
         // touch 2
-        else if (touches.Count == 2 && CameraManager.Instance.CurrentCameraType == CameraType.CHARACTER)
+        else if (touches.Count == 2 && CameraManager.Instance.CurrentCameraType == CameraType.OVERVIEW)
         {
             stateMachine.ApplyTransition(InputTransitions.SwipeStart);
         }
@@ -418,7 +418,7 @@ public class IOSInput : IInput
             Vector2 dir = -touches[0].deltaPosition;
             MessageBroker.Instance.SendMessage(InputManagerQueues.Default, this, InputManagerMessages.Pan, dir);
         }
-        else if (touches.Count == 2 && CameraManager.Instance.CurrentCameraType == CameraType.CHARACTER)
+        else if (touches.Count == 2 && CameraManager.Instance.CurrentCameraType == CameraType.OVERVIEW)
         {
             stateMachine.ApplyTransition(InputTransitions.PanSwipe);
         }
@@ -428,7 +428,7 @@ public class IOSInput : IInput
 
     void ProcessSwipeState()
     {
-        if (!wholeInput || CameraManager.Instance.CurrentCameraType != CameraType.CHARACTER)
+        if (!wholeInput || CameraManager.Instance.CurrentCameraType != CameraType.OVERVIEW)
         {
             stateMachine.ApplyTransition(InputTransitions.Invalidate);
             return;
@@ -454,7 +454,7 @@ public class IOSInput : IInput
 
     void ProcessZoomState()
     {
-        if (!wholeInput || CameraManager.Instance.CurrentCameraType != CameraType.CHARACTER)
+        if (!wholeInput || CameraManager.Instance.CurrentCameraType != CameraType.OVERVIEW)
         {
             stateMachine.ApplyTransition(InputTransitions.Invalidate);
             return;

@@ -6,12 +6,6 @@ using GarroTix.NetworkedCombatSystem;
 /// <summary>
 /// hold external input to implement chosen handling
 /// </summary>
-interface IInput
-{
-    void UpdateInput();
-    void LateUpdateInput();
-}
-
 /// <summary>
 /// Message queue names shared by the input handlers and their listeners.
 /// </summary>
@@ -88,7 +82,7 @@ public class InputManager : MonoBehaviour
     {
         // Input is polled only while combat is running; gestures in progress simply pause in their
         // current state.
-        if (Combat.State != CombatState.RUNNING)
+        if (Combat.State != CombatState.Game)
             return;
 
         if (inputReceiver == null)
@@ -102,7 +96,7 @@ public class InputManager : MonoBehaviour
 
     private void LateUpdate()
     {
-        if (Combat.State != CombatState.RUNNING)
+        if (Combat.State != CombatState.Game)
             return;
 
         if (inputReceiver == null)

@@ -23,7 +23,7 @@ public class InteractActionView : ActionView
         InteractiveObject = null;
         SHUnit unit = TurnController.GetCurrentUnit() as SHUnit;
         // Aliens and units for which IsFree() holds cannot interact.
-        if (unit == null || unit.Faction == UnitFaction.Alien || unit.IsFree())
+        if (unit == null || unit.Faction == UnitFaction.Faction2 || unit.IsFree())
         {
             //Lows no pueden usar objetos.
             return false;

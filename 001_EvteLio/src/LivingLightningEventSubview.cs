@@ -84,7 +84,7 @@ public class LivingLightningEventSubview : ActivateItemEventSubview{
             Object.Destroy(fx, 2);
 
             if (target.Unit.ClassID != UnitClassID.Blip) {
-                var length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.KilledByAMC : AnimationActions.DeathByPsyAM, 0, 0.2f).length;
+                var length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.DeathByPSI : AnimationActions.DeathByPSI, 0, 0.2f).length;
                 targetUM.Animator.Animate = false;
                 targetUM.OnDeathAnimation();
                 yield return new WaitForSeconds(length);
@@ -108,7 +108,7 @@ public class LivingLightningEventSubview : ActivateItemEventSubview{
             Object.Destroy(fx, 2);
             if (target.Unit.ClassID != UnitClassID.Blip && !target.Unit.Dormant) {
                 var length = 0f;
-                var animation = target.Wounded ? AnimationActions.MeleeHitPerson : AnimationActions.SuperPsyDodge;
+                var animation = target.Wounded ? AnimationActions.WoundBySB : AnimationActions.Dodge;
                 length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
 
                 targetUM.Animator.AnimateIdleQueued();

@@ -107,7 +107,7 @@ public class LurkZoneObject : MonoBehaviour
 	public void UpdateInfo(LurkPlace place)
 	{
 		Quaternion rotation = Quaternion.identity;
-		if (place.Entity.Direction == UnitDirections.UP)
+		if (place.Entity.Direction == UnitDirections.None)
 		{
 			// Only an UP direction uses the entity's own rotation; every other direction maps to a
 			// fixed angle.
@@ -142,7 +142,7 @@ public class LurkZoneObject : MonoBehaviour
 			// localScale returns a copy, so Set here does not change the blip's scale.
 			myBlip.transform.localScale.Set(blipsCount, blipsCount, blipsCount);
 
-			if (player.Faction == UnitFaction.GENESTEALER && player.Controller == UnitControllerType.LOCAL)
+			if (player.Faction == UnitFaction.Faction2 && player.Controller == UnitControllerType.Player)
 			{
 				if (SHModel.Instance.CurrentGameType == GameType.P2P || player.BelongsToMe())
 				{

@@ -22,7 +22,7 @@ public class MagicShieldActionView : ActionView
         SHUnit unit = SHTurnController.Instance.GetCurrentUnit();
         if (unit == null)
             return false;
-        if (unit.Faction != UnitFaction.TerminatorOrder)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
         if (unit.ClassID != UnitClassID.Librarian)
             return false;

@@ -131,7 +131,7 @@ public class MoveActionView: ActionView
       if (!unit.TUTORIAL_DisableMovement)
         AddMoveTiles(unit, moveTiles);
     
-      if(unit.Faction == UnitFaction.BlackTide)
+      if(unit.Faction == UnitFaction.Faction1)
       {
         SHWeapon weapon = unit.GetWeapon(0);
         //gun_storm_bolter_basic 99% не юзабельно для aoo
@@ -160,11 +160,11 @@ public class MoveActionView: ActionView
           ActivateItemActionView.AddBattleTiles(unit, weapon, usableTiles, fireTiles, false, battleTiles);
         }
         
-        foreach (SHUnit enemy in SHModel.Instance.GetGameUnitsByFaction(UnitFaction.UCM))
+        foreach (SHUnit enemy in SHModel.Instance.GetGameUnitsByFaction(UnitFaction.Faction2))
         {
           if (enemy.IsDead()) continue;
           
-          if (enemy.Visibility != VisibilityType.Visible) continue;
+          if (enemy.Visibility != UnitVisibility.Visible) continue;
           
           // Visible enemies that cannot be attacked still become usable, so hovering them shows
           // their info instead of an attack.
@@ -190,7 +190,7 @@ public class MoveActionView: ActionView
           }
         }
       }
-      else if (unit.Faction == UnitFaction.UCM && unit.ClassID != UnitClassID.Blip)
+      else if (unit.Faction == UnitFaction.Faction2 && unit.ClassID != UnitClassID.Blip)
       {
         ActivateItemActionView.AddBattleTiles(unit, unit.GetWeapon(0), usableTiles, fireTiles, false, battleTiles);
       }
@@ -230,7 +230,7 @@ public class MoveActionView: ActionView
       if (obj.name.StartsWith("lurk_"))
       {
         // Only UCM picks an ambush zone, and only during the game phase.
-        if(SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.UCM
+        if(SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Faction2
           && SHModel.Instance.IsPhase<GarroTix.NetworkedCombatSystem.Model.Phases.GamePhase>())
         {
           int zone = DataHelper.ParseInt(obj.name.Split('_')[1]);
@@ -280,7 +280,7 @@ public class MoveActionView: ActionView
   public override bool CanUseSceneObject(GameObject sceneObject)
   {
     if (!sceneObject.name.StartsWith("lurk_")) return false;
-    if (TurnController.GetCurrentPlayer().Faction != UnitFaction.UCM) return false;
+    if (TurnController.GetCurrentPlayer().Faction != UnitFaction.Faction2) return false;
     SHUnit unit = TurnController.GetCurrentUnit() as SHUnit;
     // Ambush zones cannot be picked once the current unit has acted this turn.
     if (unit != null && unit.ActiveForTurn) return false;

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using GarroTix.NetworkedCombatSystem;
+using GarroTix.Core;
 using Game.Model.Actions;
 
 using Vectrosity;
@@ -35,7 +36,7 @@ public class MoveOKEventView : EventView
 			MessageBroker.Instance.SendMessage(CombatViewQueues.Default, this, CombatViewMessages.EventProcessingFinished, evt);
 			return;
 		}
-		if (evt.Unit.Controller == UnitControllerType.LocalPlayer && ActionManager.Instance.CurrentActionView is MoveActionView)
+		if (evt.Unit.Controller == UnitControllerType.Player && ActionManager.Instance.CurrentActionView is MoveActionView)
 		{
 			ViewManager.Instance.ClearSelectionFire();
 		}
@@ -55,7 +56,7 @@ public class MoveOKEventView : EventView
 		// uninterrupted.
 		bool uninterrupted = !evt.DiedInFlame && !evt.MineExplosion && !EventManager.Instance.HasAttackEvents() && !evt.HasAttackEvents();
 		
-		if (evt.Unit.Faction == UnitFaction.SpaceMarines)
+		if (evt.Unit.Faction == UnitFaction.Faction1)
 		{
 			//Handle movement of CAT unit
 			if (evt.Unit.SHID == UnitSHID.CAT)
@@ -93,7 +94,7 @@ public class MoveOKEventView : EventView
         }
         foreach (AttackTarget target in attack.Targets)
         {
-            if (target.Unit == null || target.Unit.Faction != UnitFaction.GenestealerCult)
+            if (target.Unit == null || target.Unit.Faction != UnitFaction.Faction2)
             {
                 continue;
             }

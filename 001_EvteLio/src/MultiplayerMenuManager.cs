@@ -51,12 +51,12 @@ public class MultiplayerMenuManager : IMessageSubscriber
     private void SubscribeMessages()
     {
         List<int> msgs = new List<int>();
-        msgs.Add(MultiplayerMessages.StartGame);
-        msgs.Add(MultiplayerMessages.MultiplayerStateChanged);
-        msgs.Add(MultiplayerMessages.LoginResult);
-        msgs.Add(MultiplayerMessages.NotificationReceived);
-        msgs.Add(MultiplayerMessages.CreateAccountResult);
-        msgs.Add(MultiplayerMessages.JoinLobbyResult);
+        msgs.Add((int)MultiplayerMessages.StartGame);
+        msgs.Add((int)MultiplayerMessages.MultiplayerStateChanged);
+        msgs.Add((int)MultiplayerMessages.LoginResult);
+        msgs.Add((int)MultiplayerMessages.NotificationReceived);
+        msgs.Add((int)MultiplayerMessages.CreateAccountResult);
+        msgs.Add((int)MultiplayerMessages.JoinLobbyResult);
         MessageBroker.Instance.AddSubscriber(CombatViewQueues.MultiplayerQueue, this, msgs);
     }
 

@@ -86,7 +86,7 @@ public class MurderousHurricaneEventSubview : ActivateItemEventSubview {
 			else
 				Object.Destroy(fx, 3);
 			
-			var length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.KilledByAMC : AnimationActions.DeathByPsyAM, 0, 0.2f).length;
+			var length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.DeathByPSI : AnimationActions.DeathByPSI, 0, 0.2f).length;
 			targetUM.Animator.Animate = false;
 			targetUM.OnDeathAnimation();
             if (target.Unit.ClassID == UnitClassID.GenestealerAcidMaw) {
@@ -104,7 +104,7 @@ public class MurderousHurricaneEventSubview : ActivateItemEventSubview {
 		{
 			var length = 0f;
 			var animation = target.Wounded ?
-				AnimationActions.MeleeHitPerson : AnimationActions.SuperPsyDodge;
+				AnimationActions.WoundBySB : AnimationActions.Dodge;
 			length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
 			yield return new WaitForSeconds(length);
 

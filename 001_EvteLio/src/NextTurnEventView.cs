@@ -36,7 +36,7 @@ public class NextTurnEventView : EventView
 		yield return GameManager.Instance.StartCoroutine(GameManager.Instance.WaitAsyncEventsCoroutine());
 
         // In single-player only the turn that passes to the Space Marines is saved.
-        if (SHModel.Instance.CurrentGameType != GameType.Single || (evt.NewPlayer != null && evt.NewPlayer.Faction == UnitFaction.SpaceMarines))
+        if (SHModel.Instance.CurrentGameType != GameType.Single || (evt.NewPlayer != null && evt.NewPlayer.Faction == UnitFaction.Faction1))
         {
             GameManager.Instance.AutoSave();
         }

@@ -31,7 +31,7 @@ public class ObjectUnitActivatedEventView : EventView
         SHUnit unit = objectUnitEvent.ObjectUnit;
         UnitManager unitUM = UnitManager.GetInstance(unit);
 
-        SafeTile safeTile = unit.SafeTile;
+        SHTileModel safeTile = unit.SafeTile;
         Vector3 endPos = safeTile.View.GetObjectPosition();
         // The device is snapped to its safe tile before any effect plays.
         unitUM.transform.position = endPos;

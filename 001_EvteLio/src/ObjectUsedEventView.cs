@@ -68,7 +68,7 @@ public class ObjectUsedEventView : EventView
             // so its position is not given away.
             if (!objectUsedEvent.InvoluntaryRevealingHappened &&
                 !player.BelongsToMe() &&
-                player.Faction == UnitFaction.GenestealerCult &&
+                player.Faction == UnitFaction.Faction2 &&
                 unit.Visibility == UnitVisibility.Hidden)
             {
                 doorView.Animating = false;

@@ -99,7 +99,7 @@ public class PCWeaponEventSubview : ActivateItemEventSubview
 			{
 				var length = 0f;
 				var animation = target.Wounded ? 
-					AnimationActions.MeleeHitPerson : AnimationActions.SuperPsyDodge;
+					AnimationActions.WoundBySB : AnimationActions.Dodge;
 				length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
 				
 				targetUM.Animator.AnimateIdleQueued();

@@ -36,7 +36,7 @@ public class PassObjectActionView: ActionView
     // Passing costs at least 1 AP.
     if (unit.AP < 1) return false;
       
-    if (unit.Faction != UnitFaction.BlackTide) return false;
+    if (unit.Faction != UnitFaction.Faction1) return false;
 
     SHKit item = unit.GetMissionItem() as SHKit;
     if (item == null) return false;

@@ -5,17 +5,6 @@ using GarroTix.NetworkedCombatSystem;
 using UnityEngine;
 
 /**
- * Possible piece types.
- */
-public enum PieceType
-{
-    Normal,
-    Entrance,
-    Corridor,
-    Room
-}
-
-/**
  * Definition of a single piece. Contains level document and stores special
  * tiles data. 
  */

@@ -59,7 +59,7 @@ public class PlaceUnitActionView: ActionView {
             usableTiles.Clear();
             // Marine line of sight is fetched once here and reused for every lurk place in the
             // loop below.
-            losTiles = GameActions.ActionHelper.Instance.GetMarinesLosTiles();
+            losTiles = ActionHelper.Instance.GetMarinesLosTiles();
             tiles = SHModel.Instance.GetAvailableLurkPlacesTiles();
         }
         
@@ -157,7 +157,7 @@ public class PlaceUnitActionView: ActionView {
             
             // Tiles of deployed, living, conscious, selectable marines still on the map are added
             // so clicking one selects that marine.
-            SHModel.Instance.ForeachSHUnit(UnitFaction.Marine, (teamUnit) => {
+            SHModel.Instance.ForeachSHUnit(UnitFaction.Faction1, (teamUnit) => {
                 if (!teamUnit.Deployed) {
                     return;
                 }
@@ -257,7 +257,7 @@ public class PlaceUnitActionView: ActionView {
         // Clicks on lurk place scene objects are handled here and always end the method, whatever
         // faction or phase.
         if (sceneObject != null && sceneObject.name.StartsWith("lurk_")) {
-            if (SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Alien && SHModel.Instance.IsPhase<PlaceBlipsFromStackPhase>()) {
+            if (SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Faction2 && SHModel.Instance.IsPhase<PlaceBlipsFromStackPhase>()) {
                 // The map id is the part after the first underscore of the object name.
                 int mapId = DataHelper.ParseInt(sceneObject.name.Split('_')[1]);
                 SHTileModel tileModel = SHModel.Instance.GetTile(mapId);
@@ -311,7 +311,7 @@ public class PlaceUnitActionView: ActionView {
     /// gets a camera pan to its own zone and no placement.
     /// </summary>
     private void TryPlace(SHUnit unit, SHTileModel tile, bool placeImmediately) {
-        if (unit != null && unit.Faction == UnitFaction.Marine) {
+        if (unit != null && unit.Faction == UnitFaction.Faction1) {
             DeployZoneEntity zone = tile.GetZone<DeployZoneEntity>();
             if (zone != null && !zone.HasSquad(unit.Squad)) {
                 if (unit.DeployZone == string.Empty || unit.DeployZone == zone.Name) {

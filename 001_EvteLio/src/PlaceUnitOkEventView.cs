@@ -26,7 +26,7 @@ public class PlaceUnitOkEventView : EventView
         {
             MessageBroker.Instance.SendMessage(CombatViewQueues.Default, this, CombatViewMessages.EventProcessingFinished, evt);
         }
-        else if (evt.Unit.Controller == UnitControllerType.LocalAI)
+        else if (evt.Unit.Controller == UnitControllerType.AI)
         {
             EventManager.Instance.StartCoroutine(this.ProcessAI(evt));
         }

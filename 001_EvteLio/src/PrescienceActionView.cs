@@ -16,7 +16,7 @@ public class PrescienceActionView : ActionView
         SHUnit unit = SHTurnController.Instance.GetCurrentUnit();
         if (unit == null)
             return false;
-        if (unit.Faction != UnitFaction.TerminatorOrder)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
         if (unit.ClassID != UnitClassID.Librarian)
             return false;

@@ -94,7 +94,7 @@ public class ProximityMineEventSubview : ActivateItemEventSubview {
 		else if (target.Unit.Faction == UnitFaction.Faction2 && target.Unit.Visibility == UnitVisibility.Visible)
 		{
 			var animation = target.Wounded ? 
-				AnimationActions.MeleeHitPerson : AnimationActions.SuperPsyDodge;
+				AnimationActions.WoundBySB : AnimationActions.Dodge;
             float length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
             
             targetUM.Animator.AnimateIdleQueued();

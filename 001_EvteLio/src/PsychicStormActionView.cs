@@ -27,7 +27,7 @@ public class PsychicStormActionView : ActionView
         {
             if (!tile.IsGame)
                 continue;
-            if (attack == PsychicAttackType.Normal)
+            if (attack == PsychicAttackType.Target)
             {
                 if (tile.IsEmpty())
                     continue;
@@ -41,7 +41,7 @@ public class PsychicStormActionView : ActionView
             {
                 // In area mode, empty tiles and non-TerminatorOrder units qualify. Tiles holding
                 // TerminatorOrder units are excluded.
-                if (tile.IsEmpty() != true && tile.Unit.Faction == UnitFaction.TerminatorOrder)
+                if (tile.IsEmpty() != true && tile.Unit.Faction == UnitFaction.Faction1)
                     continue;
             }
             tiles.Add(tile);
@@ -57,7 +57,7 @@ public class PsychicStormActionView : ActionView
         SHUnit unit = SHTurnController.Instance.GetCurrentUnit();
         if (unit == null)
             return false;
-        if (unit.Faction != UnitFaction.TerminatorOrder)
+        if (unit.Faction != UnitFaction.Faction1)
             return false;
         if (unit.ClassID != UnitClassID.Librarian)
             return false;

@@ -81,7 +81,7 @@ public class PsychicStormEventSubview : ActivateItemEventSubview {
 			else
 				Object.Destroy(fx, 3);
 
-            var length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.KilledByAMC : AnimationActions.DeathByPsyAM, 0, 0.2f).length;
+            var length = targetUM.Animator.CrossFade(faction1 ? AnimationActions.DeathByPSI : AnimationActions.DeathByPSI, 0, 0.2f).length;
 			targetUM.Animator.Animate = false;
 			targetUM.OnDeathAnimation();
             if (target.Unit.ClassID == UnitClassID.GenestealerAcidMaw) {
@@ -101,7 +101,7 @@ public class PsychicStormEventSubview : ActivateItemEventSubview {
 			if (!targetUM.Unit.Dormant) {
 				var length = 0f;
 				var animation = target.Wounded ?
-					AnimationActions.MeleeHitPerson : AnimationActions.SuperPsyDodge;
+					AnimationActions.WoundBySB : AnimationActions.Dodge;
 				length = targetUM.Animator.CrossFadeQueued(animation, 0.2f, QueueMode.PlayNow).length;
 				targetUM.Animator.AnimateIdleQueued();
 				targetUM.Animator.SkipDefaultIdle();
@@ -119,7 +119,7 @@ public class PsychicStormEventSubview : ActivateItemEventSubview {
     {
         // With no usable tiles the area is empty and the unavailable template is shown.
         var tiles = usableTiles.Count > 0 ? PsychicStormAction.GetAreaTiles(targetTile) : new ArrayList();
-		var templateId = usableTiles.Count > 0 ? FireTemplateId.PsychicStorm : FireTemplateId.PsychicStormUnavailable;
+		var templateId = usableTiles.Count > 0 ? FireTemplateId.PsychichStormArea : FireTemplateId.None;
         ViewManager.Instance.SelectPsiAreaRange(targetTile, tiles, templateId);
     }
 }

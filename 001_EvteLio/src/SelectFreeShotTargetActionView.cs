@@ -14,7 +14,7 @@ public class SelectFreeShotTargetActionView: ActionView {
         if (unit == null) {
             return false;
         }
-        if (unit.Faction != UnitFaction.Marine) {
+        if (unit.Faction != UnitFaction.Faction1) {
             return false;
         }
         if (!unit.Conscious) {

@@ -40,9 +40,9 @@ public class SelectUnitActionView: ActionView {
             return;
         }
         
-        List<SHUnit> friendlyUnits = SHModel.Instance.GetGameAliveUnitsByPlayer(TurnController.GetCurrentPlayer());
+        ArrayList friendlyUnits = SHModel.Instance.GetGameAliveUnitsByPlayer(TurnController.GetCurrentPlayer());
 
-        foreach (var teamUnit in friendlyUnits) {
+        foreach (SHUnit teamUnit in friendlyUnits) {
             if (unit != null && teamUnit == unit) {
                 continue;
             }

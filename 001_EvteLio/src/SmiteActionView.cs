@@ -4,6 +4,7 @@ using UnityEngine;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
+using EvteLio.SpaceHulk.GUI;
 
 public class SmiteActionView: ActionView {
 
@@ -38,7 +39,7 @@ public class SmiteActionView: ActionView {
         if (unit == null) {
             return false;
         }
-        if (unit.Faction != UnitFaction.Marine) {
+        if (unit.Faction != UnitFaction.Faction1) {
             return false;
         }
         // Only a Librarian marine that has not yet used a psychic power and has at least

@@ -512,7 +512,7 @@ public class SoldierMoveHandler : MonoBehaviour
             return false;
         }
         
-        foreach(var node in moveEvent.MoveNodes)
+        foreach(GamePathNode node in moveEvent.MoveNodes)
         {
             if(node.FreeShotAfterMove != null ||
                node.FreeShotAfterTurn != null)
@@ -560,7 +560,7 @@ public class SoldierMoveHandler : MonoBehaviour
         List<MoveCommand> moveCommands = GetMoveCommands(moveEvent);
                 
         Transform counterTurn = unitManager.CounterTurn;
-        Animation unitAnim = unitManager.Animator.Anim;
+        Animation unitAnim = unitManager.Animator.animation;
 
         MoveCommand lastMoveCommand = null;
         MoveCommand moveCommand = null;

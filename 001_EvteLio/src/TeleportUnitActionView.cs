@@ -19,7 +19,7 @@ public class TeleportUnitActionView : ActionView
 	{
 		SHUnit unit = TurnController.GetCurrentUnit() as SHUnit;
 		// Only Marines that are not free and can pay the teleport AP cost may use this.
-		if (unit == null || unit.Faction != UnitFaction.Marine || unit.IsFree())
+		if (unit == null || unit.Faction != UnitFaction.Faction1 || unit.IsFree())
 			return false;
 		return unit.AP >= GameConstants.TeleportUnitAPCost;
 	}

@@ -257,7 +257,7 @@ public class TerminatorCustomizerView : MonoBehaviour
 			}
 		}
 		//Commander
-		else if (config.ClassID == UnitClassID.Commander)
+		else if (config.ClassID == UnitClassID.Sergeant)
 		{
 			if (config.Rank == 1)
 			{
@@ -326,7 +326,7 @@ public class TerminatorCustomizerView : MonoBehaviour
             if (config.ClassID == UnitClassID.HeavyMarine
 				|| config.ClassID == UnitClassID.RangedMarine
 				|| config.ClassID == UnitClassID.MeleeMarine
-				|| config.ClassID == UnitClassID.Commander
+				|| config.ClassID == UnitClassID.Sergeant
 				|| config.ClassID == UnitClassID.Apothecary)
             {
 				//Terminator and Cmdr/Lieutenant

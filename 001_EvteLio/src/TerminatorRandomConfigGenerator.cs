@@ -112,7 +112,7 @@ public class TerminatorRandomConfigGenerator : MonoBehaviour
 				return;
 			}
 		}
-		else if (classID == UnitClassID.Commander)
+		else if (classID == UnitClassID.Sergeant)
 		{
 				//Random weapon config for Commanders
 			int weaponSet = UnityEngine.Random.Range(0, chapter == UnitChapter.Ultramarines ? 2 : 3 );	

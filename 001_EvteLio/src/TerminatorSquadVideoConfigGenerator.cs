@@ -76,7 +76,7 @@ public class TerminatorSquadVideoConfigGenerator : MonoBehaviour
             StartCoroutine(GenerateConfig(view4, unit4Animator, UnitClassID.RangedMarine, 0));
             StartCoroutine(GenerateConfig(view5, unit5Animator, UnitClassID.RangedMarine, 1));
         }
-        else if (chapter == UnitChapter.BlackTemplars)
+        else if (chapter == UnitChapter.ImperialFists)
         {
             StartCoroutine(GenerateConfig(view1, unit1Animator, UnitClassID.Sergeant, 2));
             StartCoroutine(GenerateConfig(view2, unit2Animator, UnitClassID.HeavyMarine, 0));

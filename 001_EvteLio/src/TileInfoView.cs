@@ -105,7 +105,7 @@ public class TileInfoView : MonoBehaviour
 		else if (mode == TileInfoMode.Flame)
 		{
 			// Flame hints are shown only for Space Wolf units.
-			if (unit.Faction != UnitFaction.SPACEWOLF)
+			if (unit.Faction != UnitFaction.Faction1)
 			{
 				return;
 			}

@@ -131,7 +131,7 @@ public class TriggerBox : MonoBehaviour
 	{
 		if (sectionLight == null) return;
 		// Broken lights are never switched.
-		if (sectionLight.initialState == SectionLightInitialState.Broken) return;
+		if (sectionLight.initialState == LightState.Broken) return;
 		
 		LightCurveDirection direction = turnOn ? LightCurveDirection.Forward : LightCurveDirection.Backward;
 		

@@ -21,7 +21,7 @@ public class TurnUnitActionView : ActionView
 			return false;
 		// Marines, and units without a free turn, need at least one AP to turn; others may turn at
 		// zero AP.
-		if (unit.Faction == UnitFaction.Marine || !unit.HasFreeTurn) {
+		if (unit.Faction == UnitFaction.Faction1 || !unit.HasFreeTurn) {
 			if (unit.AP == 0)
 				return false;
 		}
@@ -74,7 +74,7 @@ public class TurnUnitActionView : ActionView
 		if (unit.TUTORIAL_DisableMovement)
 			return;
 		
-		UnitDirections direction = UnitDirections.N;
+		UnitDirections direction = UnitDirections.North;
 		GamePathNode pathNode = null;
 		
 		// When the tile is reachable, the arrival facing and AP cost come from the move view's

@@ -22,7 +22,7 @@ public class TurnUnitEventView : EventView
 		if (sync && turnAction != null && !turnAction.ForceSync && turnAction.Direct
 		    && SHModel.Instance.IsPhase<GamePhase>())
 		{
-			if (evt.Unit.Faction == UnitFaction.TERMINATOR)
+			if (evt.Unit.Faction == UnitFaction.Faction1)
 			{
 				SoldierMoveHandler moveHandler = um.SoldierMove;
 				moveHandler.TerminatorTurn(turnAction, evt);
@@ -71,7 +71,7 @@ public class TurnUnitEventView : EventView
 		 * The first turn will be left or right - randomly.
 		 */
 
-		if (um.Unit.Faction == UnitFaction.TERMINATOR && turnType == TurnType.Turn180)
+		if (um.Unit.Faction == UnitFaction.Faction1 && turnType == TurnType.Turn180)
 		{
 			// Uses the combat random source rather than Unity's, so which way a terminator turns
 			// first comes from that source.

@@ -119,7 +119,7 @@ public class TurnUnitObject : MonoBehaviour
         ClickMode = false;
 
         // The model shown follows the faction of the current player, not the unit's faction.
-        if(SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Terminator)
+        if(SHTurnController.Instance.GetCurrentPlayer().Faction == UnitFaction.Faction1)
         {
             gsObj.SetActive(false);
             if (!DISABLETERMINATOR)
@@ -132,7 +132,7 @@ public class TurnUnitObject : MonoBehaviour
         }
 
         // Any means no facing was given, so the unit's present facing is used.
-        if (this.tileDir == UnitDirections.Any)
+        if (this.tileDir == UnitDirections.None)
             this.tileDir = unit.Direction;
 
         transform.position = GameManager.Instance.Grid.GetTile(tile.Id).GetObjectPosition();
@@ -157,7 +157,7 @@ public class TurnUnitObject : MonoBehaviour
         // there.
         if (gamePhase)
         {
-            if (unit.Faction == UnitFaction.Terminator)
+            if (unit.Faction == UnitFaction.Faction1)
             {
                 if (tileCost < 2)
                 {
@@ -306,7 +306,7 @@ public class TurnUnitObject : MonoBehaviour
 
         if (gamePhase)
         {
-            if (unit.Faction == UnitFaction.Terminator)
+            if (unit.Faction == UnitFaction.Faction1)
             {
                 if (turnType == TurnType.Left || turnType == TurnType.Right)
                 {

@@ -16,7 +16,7 @@ public class UnitFootstepController : MonoBehaviour {
     // Use this one from animation events
     public void PlayFoot(int isLeft) {
         // Nothing plays while Unit is unset, and hidden GreenSkins units make no footsteps.
-        if ( Unit == null || Unit.Faction == UnitFaction.GreenSkins && Unit.Visibility == UnitVisibility.Hidden ) return;
+        if ( Unit == null || Unit.Faction == UnitFaction.Faction2 && Unit.Visibility == UnitVisibility.Hidden ) return;
         // The animation event passes 0 for the left foot and any other value for the right.
         if ( isLeft == 0 ) {
             FootstepModule.Instance.PlayLeftFootStep(UnitType, "default", transform);

@@ -25,6 +25,14 @@ public class UnitManager : MonoBehaviour
 
 	private static readonly Dictionary<int, UnitManager> instances = new Dictionary<int, UnitManager>();
 
+	// units whose dead body was removed from the board; they get no view again
+	private static readonly HashSet<int> destroyedUnits = new HashSet<int>();
+
+	/// <summary>
+	/// Mission phases a dead genestealer's body stays on the board (SHModel counts it down).
+	/// </summary>
+	public int TurnsToDestruction = 2;
+
 	/// <summary>
 	/// The point blood and hit effects are placed at; the unit's own transform when not set.
 	/// </summary>
@@ -41,6 +49,12 @@ public class UnitManager : MonoBehaviour
 	/// </summary>
 	[SerializeField]
 	private Transform counterTurn;
+
+	/// <summary>
+	/// Where the shoulder (POV) camera sits on the model; the unit's own transform when not set.
+	/// </summary>
+	[SerializeField]
+	private Transform povCamera;
 
 	private SHUnit unit;
 	private Animator animator;
@@ -113,6 +127,28 @@ public class UnitManager : MonoBehaviour
 	public static void ClearInstances()
 	{
 		instances.Clear();
+		destroyedUnits.Clear();
+	}
+
+	/// <summary>
+	/// Whether the unit's dead body was removed (DestroyUnit).
+	/// </summary>
+	public static bool IsDestroyed(GameUnit unit)
+	{
+		return unit != null && destroyedUnits.Contains(unit.Id);
+	}
+
+	/// <summary>
+	/// Removes the view of a dead unit from the board for good.
+	/// </summary>
+	public void DestroyUnit()
+	{
+		if (unit != null)
+		{
+			destroyedUnits.Add(unit.Id);
+			instances.Remove(unit.Id);
+		}
+		Destroy(gameObject);
 	}
 
 	private void Init(SHUnit unit)
@@ -207,6 +243,11 @@ public class UnitManager : MonoBehaviour
 		get { return GetComponentInChildren<UnitStatusInfo>(); }
 	}
 
+	public Transform POVCamera
+	{
+		get { return povCamera != null ? povCamera : transform; }
+	}
+
 	public Transform CounterTurn
 	{
 		get { return counterTurn != null ? counterTurn : transform; }
@@ -265,6 +306,8 @@ public class UnitManager : MonoBehaviour
 		}
 		if (showVisibility)
 			UpdateVisiblity();
+		if (WeaponManager != null)
+			WeaponManager.UpdateVisualStates(unit);
 		if (unit.IsDead())
 		{
 			animator.Animate = false;
@@ -337,6 +380,18 @@ public class UnitManager : MonoBehaviour
 	{
 		foreach (UnitHitHandler handler in GetComponents<UnitHitHandler>())
 			handler.Hit(attacker, weapon, data);
+	}
+
+	/// <summary>
+	/// The unit is dead and its death played: its model stays frozen where it fell, a blip (which
+	/// leaves no body) disappears.
+	/// </summary>
+	public void Death()
+	{
+		animator.Animate = false;
+		OnDeathAnimation();
+		if (unit.ClassID == UnitClassID.Blip)
+			transform.position = ViewManager.FarPosition;
 	}
 
 	/// <summary>

@@ -49,7 +49,7 @@ public class UnitReviveActionView : ActionView
 			return false;
 		if (currentUnit.AP < ReviveAction.APCost)
 			return false;
-		if (currentUnit.Faction != UnitFaction.Marine)
+		if (currentUnit.Faction != UnitFaction.Faction1)
 			return false;
 		var unconsUnits = GetReviveTiles(currentUnit);
 		return unconsUnits.Count > 0;

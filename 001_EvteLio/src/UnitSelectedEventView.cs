@@ -11,7 +11,7 @@ public class UnitSelectedEventView : EventView
 	{
 		UnitSelectedEvent evt = e as UnitSelectedEvent;
 		// Genestealer selection has no camera work and is acknowledged at once.
-		if (evt.Unit.Faction == UnitFaction.GENESTEALER)
+		if (evt.Unit.Faction == UnitFaction.Faction2)
 		{
 			MessageBroker.Instance.SendMessage(CombatViewQueues.Default, this, CombatViewMessages.EventProcessingFinished, evt);
 			return;
@@ -29,7 +29,7 @@ public class UnitSelectedEventView : EventView
 	{
 		// Server-controlled selections that were not made manually wait until no move-confirmation
 		// view is pending, so the camera does not jump mid-move.
-		if (!evt.Manually && evt.Unit.Controller == UnitControllerType.SERVER && !evt.Unit.IsFree())
+		if (!evt.Manually && evt.Unit.Controller == UnitControllerType.AI && !evt.Unit.IsFree())
 		{
 			while (true)
 			{

@@ -115,6 +115,20 @@ public class UnitWeaponManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Lets each weapon model show the state of its weapon (overheating, spinning on overwatch).
+	/// </summary>
+	public void UpdateVisualStates(SHUnit unit)
+	{
+		foreach (KeyValuePair<SHWeapon, GameObject> pair in weapons)
+		{
+			if (pair.Value == null)
+				continue;
+			foreach (IWeaponVisualState state in pair.Value.GetComponentsInChildren<IWeaponVisualState>(true))
+				state.UpdateState(unit, pair.Key);
+		}
+	}
+
+	/// <summary>
 	/// Shoots the flesh hooks hookDistance tiles forward; a hit keeps them stretched to the target
 	/// until DisableDynamicFleshHooks.
 	/// </summary>

@@ -26,7 +26,7 @@ public class UseLadderActionView : ActionView
 		if (!dest.CanPlaceUnit())
 			return false;
 		// Marines pay 2 AP to use a ladder, other factions 1.
-		int apCost = (unit.Faction == UnitFaction.Marine) ? 2 : 1;
+		int apCost = (unit.Faction == UnitFaction.Faction1) ? 2 : 1;
 		if (unit.AP < apCost)
 			return false;
 		return true;

@@ -299,3 +299,15 @@ namespace UnityEngine
 		}
 	}
 }
+
+namespace UnityEngine
+{
+	/// <summary>The state-machine animator as a holder of its parameters (by name) and playback speed.</summary>
+	public sealed class Animator : Behaviour
+	{
+		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+		public float speed = 1f;
+		public void SetInteger(string name, int value) { ints[name] = value; }
+		public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
+	}
+}

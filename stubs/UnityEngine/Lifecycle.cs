@@ -639,7 +639,13 @@ namespace UnityEngine
 					object v = f.GetValue(mb);
 					if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft))
 					{
-						if (v == null) f.SetValue(mb, PlainDefault(ft));
+						if (Object.IsNull(v as Object) && typeof(Object).IsAssignableFrom(ft))
+						{
+							// art the scene would have referenced: a blank asset named after the field
+							if (!ft.IsAbstract && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null || ft == typeof(Texture2D) || ft == typeof(Material) || ft == typeof(AudioClip))
+								f.SetValue(mb, Resources.Placeholder(ft, FieldName(f)));
+						}
+						else if (v == null) f.SetValue(mb, PlainDefault(ft));
 						continue;
 					}
 					if (!Object.IsNull(v as Object)) continue;
@@ -659,30 +665,39 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>For a field of the owner: the object named like the field in the owner's own subtree, else one named like it
+		/// anywhere in the scene, else the scene's only object of that type, else a blank named after the field.</summary>
+		static string FieldName(FieldInfo f)
+		{
+			string n = f.Name.TrimStart('_');
+			return n.StartsWith("m_") ? n.Substring(2) : n;
+		}
+
 		static Object Pick(MonoBehaviour owner, FieldInfo f, Type ft, List<GameObject> scene, List<GameObject> added)
 		{
-			string fieldName = f.Name.TrimStart('_');
-			if (fieldName.StartsWith("m_")) fieldName = fieldName.Substring(2);
+			string fieldName = FieldName(f);
 			bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-			if (ft == typeof(GameObject))
-			{
-				if (!prefab)
-				{
-					GameObject named = scene.FirstOrDefault(g => !g.m_destroyed && !blanks.Contains(g) && string.Equals(g.name, fieldName, StringComparison.OrdinalIgnoreCase));
-					if (named != null) return named;
-				}
-				return Blank(owner, fieldName, prefab, added);
-			}
 			if (!prefab)
 			{
-				// the scene's own objects (not the blanks made for other fields)
-				List<Component> candidates = scene.Where(g => !g.m_destroyed && !blanks.Contains(g)).SelectMany(g => g.components).Where(c => !c.m_destroyed && ft.IsInstanceOfType(c) && c != owner).ToList();
-				if (ft == typeof(Transform)) candidates = candidates.Where(c => string.Equals(c.name, fieldName, StringComparison.OrdinalIgnoreCase)).ToList();
-				Component best = candidates.FirstOrDefault(c => string.Equals(c.name, fieldName, StringComparison.OrdinalIgnoreCase)) ?? candidates.FirstOrDefault();
-				if (best != null) return best;
+				Func<GameObject, bool> named = g => !g.m_destroyed && !blanks.Contains(g) && string.Equals(g.name, fieldName, StringComparison.OrdinalIgnoreCase);
+				Func<GameObject, Object> asType = g => ft == typeof(GameObject) ? g : ft == typeof(Transform) || ft == typeof(Component) ? g.transform : (Object)g.GetComponent(ft);
+				foreach (IEnumerable<GameObject> where in new[] { owner.transform.SelfAndDescendants().Select(t => t.gameObject), scene })
+					foreach (GameObject g in where.Where(named))
+					{
+						Object o = asType(g);
+						if (o != null && o != (Object)owner) return o;
+					}
+				if (ft != typeof(GameObject) && ft != typeof(Transform) && ft != typeof(Component))
+				{
+					// the scene's own objects (not the blanks made for other fields)
+					List<Component> candidates = scene.Where(g => !g.m_destroyed && !blanks.Contains(g)).SelectMany(g => g.components)
+						.Where(c => !c.m_destroyed && ft.IsInstanceOfType(c)).ToList();
+					if (candidates.Count == 1 && candidates[0] != owner) return candidates[0];
+				}
 			}
 			if (ft.IsAbstract && ft != typeof(Component)) return null;
 			GameObject go = Blank(owner, fieldName, prefab, added);
+			if (ft == typeof(GameObject)) return go;
 			return ft == typeof(Transform) || ft == typeof(Component) ? go.transform : go.GetComponent(ft) ?? go.AddComponent(ft);
 		}
 

@@ -588,7 +588,7 @@ namespace EvteLio.Helpers
 			// A hook tile of zero or below means the hook missed and nothing is dragged.
 			bool defenderHit = attackEvent.DefenderHookTile > 0;
 
-			AnimationActions attackerAction = defenderHit ? AnimationActions.FleshHook : AnimationActions.FleshHookNO;
+			AnimationActions attackerAction = defenderHit ? AnimationActions.Attack : AnimationActions.AttackMiss;
 			float length = attackerUnit.Animator.CrossFadeWeapon(attackerAction, 0, 0.2f, 1f, attackEvent.Weapon).length;
 
 			attackerUnit.WeaponManager.EnableFleshHook(attackEvent.HookDistance, defenderHit);

@@ -3,10 +3,6 @@ namespace EvteLio.MissionControlSystem
 	using System.Collections.Generic;
 	using static EvteLio.TXEditor.Events;
 
-	public interface IExpressionValue {
-		float Value { get; set; }
-	}
-	
 	public class EntityValue : Entity, IEntityValue
 	{
 		public delegate float CustomValueGetDelegate(EntityValue sender);

@@ -137,7 +137,7 @@ namespace GarroTix.NetworkedCombatSystem
     {
       int gameAverageLevelRating = 0;
       int unitsCount = 0;
-      foreach(Model.SHUnit unit in Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction2))
+      foreach(Model.SHUnit unit in Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1))
       {
         gameAverageLevelRating += unit.GeneratedUnit.Level;
         unitsCount += 1;
@@ -177,7 +177,7 @@ namespace GarroTix.NetworkedCombatSystem
 
       // Every matching main weapon adds one point, so one unit carrying two such weapons counts
       // twice, and duplicates count separately.
-      foreach (Model.SHUnit unit in Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction2))
+      foreach (Model.SHUnit unit in Model.SHModel.Instance.GetAliveGameUnits(UnitFaction.Faction1))
       {
         foreach (SHWeapon weapon in unit.GetMainWeapons())
         {

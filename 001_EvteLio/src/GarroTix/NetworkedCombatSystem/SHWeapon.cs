@@ -225,6 +225,45 @@ namespace GarroTix.NetworkedCombatSystem
       get { return Range == 1; }
     }
 
+    /// <summary>
+    /// The kit's short code (SB, PS, PF, ...), used in animation clip names.
+    /// </summary>
+    public string GetShortName()
+    {
+      return GetWeaponKit().ShortName;
+    }
+
+    /// <summary>
+    /// The code of the close combat family the weapon belongs to, by which Terminator melee clips
+    /// are keyed: swords PS, fists PF, claws LC, axes FA, hammers TH; other weapons their own
+    /// short code.
+    /// </summary>
+    public string GetWeaponGroup()
+    {
+      if (WeaponKitHelper.IsSword(Id))
+      {
+        return "PS";
+      }
+      if (Id == WeaponKitID.PowerFist.ToString() || Id == WeaponKitID.ChainFist.ToString() ||
+          Id == WeaponKitID.WolfClaw.ToString() || Id == WeaponKitID.Narthecium.ToString())
+      {
+        return "PF";
+      }
+      if (WeaponKitHelper.IsClaws(Id))
+      {
+        return "LC";
+      }
+      if (WeaponKitHelper.IsAxe(Id))
+      {
+        return "FA";
+      }
+      if (WeaponKitHelper.IsHammer(Id))
+      {
+        return "TH";
+      }
+      return GetShortName();
+    }
+
     public bool CanSingleShot()
     {
       return KitStats.GetBoolValue(WeaponKitStatsBase.SingleShot);

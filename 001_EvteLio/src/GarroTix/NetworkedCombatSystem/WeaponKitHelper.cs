@@ -128,17 +128,23 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         /// <summary>
-        /// The right hand carries the ranged weapon.
+        /// The right hand carries the main weapon: a ranged weapon, or the hammer or claws of a
+        /// close combat Terminator.
         /// </summary>
         public static bool IsRightHandWeapon(string weaponId)
         {
             WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
-            return kit != null && kit.Type == WeaponKitsLoader.WeaponType && !IsShoulderWeapon(weaponId)
-                && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1;
+            if (kit == null || kit.Type != WeaponKitsLoader.WeaponType || IsShoulderWeapon(weaponId))
+            {
+                return false;
+            }
+            return kit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1 || IsHammer(weaponId) ||
+                   Is(weaponId, WeaponKitID.LightningClaws, WeaponKitID.WolfClaws);
         }
 
         /// <summary>
-        /// The left hand carries the close combat weapon or the shield.
+        /// The left hand carries the close combat weapon or the shield; claws go in either hand,
+        /// a hammer only in the right one.
         /// </summary>
         public static bool IsLeftHandWeapon(string weaponId)
         {
@@ -148,7 +154,7 @@ namespace GarroTix.NetworkedCombatSystem
                 return false;
             }
             return kit.Type == WeaponKitsLoader.ShieldType
-                || (kit.Type == WeaponKitsLoader.WeaponType && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) == 1);
+                || (kit.Type == WeaponKitsLoader.WeaponType && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) == 1 && !IsHammer(weaponId));
         }
     }
 }

@@ -76,7 +76,7 @@ public class StrategicViewHandler : IMessageSubscriber
 		}
 		
 		// Gather LoS 
-		ArrayList aliveUnits = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.BlueArmy);
+		ArrayList aliveUnits = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Faction1);
 		foreach (SHUnit unit in aliveUnits)
 		{			
 			if (unit.OverwatchMode)
@@ -129,7 +129,7 @@ public class StrategicViewHandler : IMessageSubscriber
         }
         terminatorsWithSpecialState.Clear();
         // And rebuild
-        ArrayList terminatorUnits = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.BlueArmy);
+        ArrayList terminatorUnits = SHModel.Instance.GetAlivePlayingGameUnits(UnitFaction.Faction1);
         foreach (SHUnit unit in terminatorUnits)
         {
             // Guard mode wins over overwatch, so a unit gets at most one of these two icons.

@@ -252,12 +252,12 @@ namespace EvteLio.SpaceHulk.GUI
             if (unit.LurkPlace == null)
             {
                 CameraManager.Instance.OverviewCamera.PanTo(
-                    GameManager.Instance.Grid.GetTile(unit.SafeTile.Id).GetObjectPosition());
+                    GameManager.Instance.Grid.GetTile(unit.SafeTile.Id).GetObjectPosition(), false);
             }
             else
             {
                 CameraManager.Instance.OverviewCamera.PanTo(
-                    GameManager.Instance.Grid.GetTile(unit.LurkPlace.Entity.TileId).GetObjectPosition());
+                    GameManager.Instance.Grid.GetTile(unit.LurkPlace.Entity.TileId).GetObjectPosition(), false);
             }
         }
 

@@ -208,6 +208,22 @@ namespace EvteLio.SpaceHulk.GUI
             }
         }
 
+        /// <summary>
+        /// The game is over: the board menus and hints close and the mission end screen shows
+        /// the result. From then on IsMissionEnded is true and UpdateGUI leaves the HUD alone.
+        /// </summary>
+        public void ShowMissionEnd(bool victory)
+        {
+            HideUnitMenu();
+            HideIngameHintText();
+            if (enemyStatsPanel != null)
+            {
+                enemyStatsPanel.Hide();
+            }
+            SetActive(missionEndScreen.gameObject, true);
+            missionEndScreen.Show(victory);
+        }
+
         public void ShowObjetivesList(bool show)
         {
             SetActive(objectivesList, show && SystemSettings.Instance.ObjectivesList);

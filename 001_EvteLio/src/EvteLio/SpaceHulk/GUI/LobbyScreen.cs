@@ -164,8 +164,8 @@ namespace EvteLio.SpaceHulk.GUI {
 			// subscribe to multiplayer messages
 			var messages = new List<int>() { 
 				(int)MultiplayerMessages.NotificationReceived,
-			    (int)AccountMessages.LoginRequestDone,
-			    (int)AccountMessages.AccountCreateDone
+			    (int)MultiplayerMessages.LoginResult,
+			    (int)MultiplayerMessages.CreateAccountResult
 			};
 			MessageBroker.Instance.AddSubscriber(CombatViewQueues.MultiplayerQueue, this, messages);
 		}

@@ -118,7 +118,7 @@ namespace EvteLio.SpaceHulk.GUI
 			{
 				list4.Add(SkillDataLoader.Instance.GetSkill("StunnedStatus"));
 			}
-			SHTileModel safeTile = unit.SafeTile;
+			GarroTix.NetworkedCombatSystem.SHTileModel safeTile = unit.SafeTile;
 			if (safeTile != null && safeTile.Flamed)
 			{
 				// Normal and Salamander fire count as ordinary fire when the tile is flamed; other

@@ -1,3 +1,4 @@
+using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
 

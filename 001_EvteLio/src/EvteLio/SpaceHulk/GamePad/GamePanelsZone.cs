@@ -28,7 +28,7 @@ namespace EvteLio.SpaceHulk.GamePad
             selectedPanel = null;
 
             Player player = SHTurnController.Instance.GetCurrentPlayer();
-            if (player.Faction == UnitFaction.Squad)
+            if (player.Faction == UnitFaction.Faction1)
             {
                 PanelItem panelUnit = new PanelItem(IngameGUIManager.Instance.faction1Elements.UnitPanel);
                 PanelItem panelTools = new PanelItem(IngameGUIManager.Instance.toolsPanel);
