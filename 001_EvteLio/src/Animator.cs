@@ -62,11 +62,6 @@ namespace EvteLio.SpaceHulk.View
 			return CrossFade(action, 0, 0.3f, 1f);
 		}
 
-		public AnimationState CrossFade(AnimationActions action, int variation)
-		{
-			return CrossFade(action, variation, 0.3f, 1f);
-		}
-
 		public AnimationState CrossFade(AnimationActions action, int variation, float fadeLength)
 		{
 			return CrossFade(action, variation, fadeLength, 1f);

@@ -9,19 +9,6 @@ public abstract class BaseWeaponFX : MonoBehaviour
 {
 	private AttackTarget aimTarget;
 
-	/// <summary>
-	/// The view of the unit carrying the weapon; null for a weapon shown alone (menus).
-	/// </summary>
-	public UnitManager Owner
-	{
-		get { return GetComponentInParent<UnitManager>(); }
-	}
-
-	public AttackTarget AimTarget
-	{
-		get { return aimTarget; }
-	}
-
 	public virtual void SetTarget(AttackTarget target)
 	{
 		aimTarget = target;

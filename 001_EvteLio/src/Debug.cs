@@ -133,16 +133,6 @@ public static class Debug
 		Write(KeyOf(channel), LogLevel.INFO, message);
 	}
 
-	public static void LogInfo(Group group, object message)
-	{
-		Write(group.Name, LogLevel.INFO, message);
-	}
-
-	public static void LogWarning(Enum channel, object message)
-	{
-		Write(KeyOf(channel), LogLevel.WARN, message);
-	}
-
 	public static void LogWarning(int channel, object message)
 	{
 		Write(KeyOf(channel), LogLevel.WARN, message);
@@ -161,11 +151,6 @@ public static class Debug
 	public static void LogError(int channel, object message)
 	{
 		Write(KeyOf(channel), LogLevel.ERROR, message);
-	}
-
-	public static void LogError(Group group, object message)
-	{
-		Write(group.Name, LogLevel.ERROR, message);
 	}
 
 	/// <summary>

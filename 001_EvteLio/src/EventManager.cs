@@ -46,14 +46,6 @@ public class EventManager : MonoBehaviour, IMessageSubscriber
 		get { return instance; }
 	}
 
-	/// <summary>
-	/// True while events are queued or played.
-	/// </summary>
-	public bool IsProcessing
-	{
-		get { return processing; }
-	}
-
 	private void Awake()
 	{
 		instance = this;

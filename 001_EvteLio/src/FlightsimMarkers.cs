@@ -13,11 +13,6 @@ public class FlightsimMarkers : MonoBehaviour
 	private Camera currentCamera;
 	private bool showMarkers = true;
 
-	public Camera CurrentCamera
-	{
-		get { return currentCamera != null ? currentCamera : Camera.main; }
-	}
-
 	public void AddObjectiveMarker(GameObject marker)
 	{
 		if (!objectiveMarkers.Contains(marker))
@@ -53,21 +48,5 @@ public class FlightsimMarkers : MonoBehaviour
 	public void ShowMarkers(bool show)
 	{
 		showMarkers = show;
-	}
-
-	/// <summary>
-	/// The objectives a marker is shown for now: registered, active and not black-listed.
-	/// </summary>
-	public List<GameObject> GetVisibleMarkers()
-	{
-		List<GameObject> visible = new List<GameObject>();
-		if (!showMarkers)
-			return visible;
-		foreach (GameObject marker in objectiveMarkers)
-		{
-			if (marker != null && marker.activeInHierarchy && !blackList.Contains(marker))
-				visible.Add(marker);
-		}
-		return visible;
 	}
 }

@@ -18,9 +18,17 @@ public class GUIController : MonoBehaviour
 	public States State { get; set; }
 
 	/// <summary>
-	/// Widgets take input only while the screen they belong to is the current one.
+	/// Widgets take input only while the screen they belong to is the current one; the scene sets
+	/// the screen its controller starts on.
 	/// </summary>
-	public GUIScreens CurrentScreen { get; set; }
+	[SerializeField]
+	private GUIScreens currentScreen;
+
+	public GUIScreens CurrentScreen
+	{
+		get { return currentScreen; }
+		set { currentScreen = value; }
+	}
 
 	public Camera GUICamera;
 }

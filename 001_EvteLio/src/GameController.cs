@@ -40,8 +40,9 @@ public class GameController
 	public UnitControllerType SendStateController { get; private set; }
 
 	/// <summary>
-	/// Sets up what every scene needs: the controller itself and the player's profile, created on
-	/// the first start. Only the first call does anything.
+	/// Sets up what every scene needs: the controller itself, the weapon kits, the achievement
+	/// trackers and the player's profile, created on the first start. Only the first call does
+	/// anything.
 	/// </summary>
 	public static void InitGlobal()
 	{
@@ -50,6 +51,8 @@ public class GameController
 			return;
 		}
 		Instance = new GameController();
+		WeaponKitsLoader.Instance.LoadXML();
+		AchievementManager.Instance.Init();
 
 		SaveGameSystem.Instance.Init(new SHSaveGameController(), "SH");
 		if (SaveGameSystem.Instance.GetSlot(ProfileSlot).IsEmpty)

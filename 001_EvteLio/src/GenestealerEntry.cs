@@ -9,16 +9,6 @@ public class GenestealerEntry : MonoBehaviour
 	private bool selected;
 	private bool entryEnabled = true;
 
-	public bool Selected
-	{
-		get { return selected; }
-	}
-
-	public bool EntryEnabled
-	{
-		get { return entryEnabled; }
-	}
-
 	public void SelectPlace()
 	{
 		selected = true;

@@ -213,17 +213,6 @@ public class Grid : MonoBehaviour, IGrid
 		members.Clear();
 	}
 
-	/// <summary>
-	/// The tiles that are in a state of the group.
-	/// </summary>
-	public List<GridTile> GetGroupTiles(string group)
-	{
-		List<GridTile> members;
-		if (!groups.TryGetValue(group, out members))
-			return new List<GridTile>();
-		return new List<GridTile>(members);
-	}
-
 	public void ObjectPosedToTile(GridTile tile, GameObject obj)
 	{
 		if (ForceContainerUsage && mainContainer != null)

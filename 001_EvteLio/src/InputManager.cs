@@ -4,9 +4,6 @@ using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
 
 /// <summary>
-/// hold external input to implement chosen handling
-/// </summary>
-/// <summary>
 /// Message queue names shared by the input handlers and their listeners.
 /// </summary>
 public static class InputManagerQueues

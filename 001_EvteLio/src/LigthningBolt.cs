@@ -12,13 +12,6 @@ public class LigthningBolt : MonoBehaviour
 	[SerializeField]
 	private Transform stretched;
 
-	private float length = 1.0f;
-
-	public float Length
-	{
-		get { return length; }
-	}
-
 	/// <summary>
 	/// Puts the bolt at the start point, turned to the yaw (degrees), length world units long.
 	/// </summary>
@@ -31,7 +24,6 @@ public class LigthningBolt : MonoBehaviour
 
 	public void SetLength(float boltLength)
 	{
-		length = boltLength;
 		Transform target = stretched != null ? stretched : transform;
 		Vector3 scale = target.localScale;
 		target.localScale = new Vector3(scale.x, boltLength, scale.z);

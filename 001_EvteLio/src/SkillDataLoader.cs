@@ -10,7 +10,6 @@ using GarroTix.Core;
 /// </summary>
 public class SkillDataLoader
 {
-	public static readonly string SkillType = "Skill";
 	public static readonly string PsiSkillType = "Psi";
 	public static readonly string ApothecarySkillType = "Apothecary";
 

@@ -12,11 +12,6 @@ public class ThinkingIndicator : MonoBehaviour
 	private static ThinkingIndicator instance;
 	private static bool indicating;
 
-	public static bool Indicating
-	{
-		get { return indicating; }
-	}
-
 	public static void StartIndicating()
 	{
 		indicating = true;

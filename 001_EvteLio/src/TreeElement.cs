@@ -1,13 +1,8 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// One entry of a tree list: a folder holding other entries, or an object. Clicking it tells the
-/// Clicked listeners.
+/// One entry of a tree list: a folder or an object. Clicking it tells the Clicked listeners.
 /// </summary>
 public class TreeElement
 {
-	private readonly List<TreeElement> children = new List<TreeElement>();
-
 	public TreeElement(string name, TreeElementType type)
 	{
 		Name = name;
@@ -19,24 +14,6 @@ public class TreeElement
 	public string Name { get; set; }
 
 	public TreeElementType Type { get; private set; }
-
-	public TreeElement Parent { get; private set; }
-
-	/// <summary>
-	/// Any data the list keeps with the entry.
-	/// </summary>
-	public object Data { get; set; }
-
-	public List<TreeElement> Children
-	{
-		get { return children; }
-	}
-
-	public void AddChild(TreeElement child)
-	{
-		child.Parent = this;
-		children.Add(child);
-	}
 
 	public void Click()
 	{

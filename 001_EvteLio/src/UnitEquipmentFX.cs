@@ -12,16 +12,8 @@ public class UnitEquipmentFX : MonoBehaviour
 	[SerializeField]
 	private AudioClip activateSound;
 
-	private bool active;
-
-	public bool Active
-	{
-		get { return active; }
-	}
-
 	public void Activate()
 	{
-		active = true;
 		foreach (GameObject effect in effects)
 		{
 			if (effect != null)

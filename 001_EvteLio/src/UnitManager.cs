@@ -253,19 +253,6 @@ public class UnitManager : MonoBehaviour
 		get { return counterTurn != null ? counterTurn : transform; }
 	}
 
-	/// <summary>
-	/// Range of the perception indicator last configured; 0 when there is none.
-	/// </summary>
-	public int PerceptionRange
-	{
-		get { return perceptionRange; }
-	}
-
-	public bool Burning
-	{
-		get { return burning || acidBurning; }
-	}
-
 	#region async events
 
 	public IResultEvent AsyncEvent
@@ -445,11 +432,6 @@ public class UnitManager : MonoBehaviour
 	public void FirePerceptionPing()
 	{
 		perceptionPing = true;
-	}
-
-	public bool PerceptionPinging
-	{
-		get { return perceptionPing; }
 	}
 
 	public void StopOverwatchIndicator()
@@ -657,16 +639,6 @@ public class UnitManager : MonoBehaviour
 	{
 		nextAnimationName = null;
 		nextAnimationForward = Vector3.forward;
-	}
-
-	public string NextAnimationName
-	{
-		get { return nextAnimationName; }
-	}
-
-	public Vector3 NextAnimationForward
-	{
-		get { return nextAnimationForward; }
 	}
 
 	/// <summary>

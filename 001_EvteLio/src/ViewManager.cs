@@ -87,24 +87,6 @@ public class ViewManager : MonoBehaviour
 		get { return flightsimMarkers; }
 	}
 
-	/// <summary>
-	/// The tile shown as confirmation, with the material it is shown in; null when none.
-	/// </summary>
-	public SHTileModel ConfirmationTile
-	{
-		get { return confirmationTile; }
-	}
-
-	public Material ConfirmationMaterial
-	{
-		get { return confirmationMaterial; }
-	}
-
-	public SHUnit HighlightedUnit
-	{
-		get { return highlightedUnit; }
-	}
-
 	private global::Grid Grid
 	{
 		get { return GameManager.Instance.Grid; }

@@ -9,8 +9,8 @@ namespace UnityEngine
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-	public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1, BasedOnClipBounds = 2, BasedOnUserBounds = 3 }
+	public enum AnimationBlendMode { }
+	public enum AnimationCullingType { AlwaysAnimate = 0 }
 
 	public sealed class AnimationEvent
 	{
@@ -29,16 +29,9 @@ namespace UnityEngine
 		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
 		float m_length = placeholderLength;
 		public float length { get { return m_length; } set { m_length = value; } }
-		public float frameRate = 30f;
 		public WrapMode wrapMode;
-		public bool legacy = true;
-		public Bounds localBounds;
 		public AnimationEvent[] events { get { return m_events.ToArray(); } set { m_events.Clear(); if (value != null) m_events.AddRange(value); } }
 		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
-		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { if (curve != null && curve.length > 0) m_length = Mathf.Max(m_length, curve[curve.length - 1].time); }
-		public void ClearCurves() { }
-		public void EnsureQuaternionContinuity() { }
-		public void SampleAnimation(GameObject go, float time) { }
 	}
 
 	public sealed class AnimationState : TrackedReference
@@ -57,10 +50,6 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-		public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
-		public void AddMixingTransform(Transform mix) { }
-		public void AddMixingTransform(Transform mix, bool recursive) { }
-		public void RemoveMixingTransform(Transform mix) { }
 	}
 
 	public class TrackedReference { }
@@ -71,14 +60,11 @@ namespace UnityEngine
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
-		public bool playAutomatically = true, animatePhysics;
+		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 		public AnimationCullingType cullingType;
-		public Bounds localBounds;
 
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name && !s.isQueuedClone); } }
-		public int GetClipCount() { return states.Count(s => !s.isQueuedClone); }
-		public AnimationClip GetClip(string name) { return this[name]?.clip; }
 		public void AddClip(AnimationClip c, string newName) { AddClip(c, newName, 0, int.MaxValue); }
 		public void AddClip(AnimationClip c, string newName, int firstFrame, int lastFrame) { AddClip(c, newName, firstFrame, lastFrame, false); }
 		public void AddClip(AnimationClip c, string newName, int firstFrame, int lastFrame, bool addLoopFrame)
@@ -136,17 +122,11 @@ namespace UnityEngine
 		public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
 		public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-		public void Blend(string animation) { Blend(animation, 1f, 0.3f); }
-		public void Blend(string animation, float targetWeight) { Blend(animation, targetWeight, 0.3f); }
-		public void Blend(string animation, float targetWeight, float fadeLength) { AnimationState s = StateFor(animation); Start(s); s.weight = targetWeight; }
 
 		public AnimationState CrossFadeQueued(string animation) { return Queue(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return Queue(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return Queue(animation, queue, PlayMode.StopSameLayer); }
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode) { return Queue(animation, queue, mode); }
-		public AnimationState PlayQueued(string animation) { return Queue(animation, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-		public AnimationState PlayQueued(string animation, QueueMode queue) { return Queue(animation, queue, PlayMode.StopSameLayer); }
-		public AnimationState PlayQueued(string animation, QueueMode queue, PlayMode mode) { return Queue(animation, queue, mode); }
 
 		/// <summary>A copy of the named state that plays now (PlayNow, stopping the others) or once all others have ended.</summary>
 		AnimationState Queue(string animation, QueueMode queue, PlayMode mode)
@@ -171,7 +151,6 @@ namespace UnityEngine
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
 		public void Sample() { }
-		public void SyncLayer(int layer) { }
 
 		public IEnumerator GetEnumerator() { return states.Where(s => !s.isQueuedClone).ToList().GetEnumerator(); }
 
@@ -252,25 +231,10 @@ namespace UnityEngine
 		public Keyframe[] keys { get { return m_keys.ToArray(); } set { m_keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToList(); } }
 		public int length { get { return m_keys.Count; } }
 		public Keyframe this[int index] { get { return m_keys[index]; } }
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			if (m_keys.Any(k => k.time == key.time)) return -1;
-			m_keys.Add(key);
-			m_keys = m_keys.OrderBy(k => k.time).ToList();
-			return m_keys.IndexOf(key);
-		}
-		public int MoveKey(int index, Keyframe key) { m_keys.RemoveAt(index); return AddKey(key); }
-		public void RemoveKey(int index) { m_keys.RemoveAt(index); }
-		public void SmoothTangents(int index, float weight) { }
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float t = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 		public float Evaluate(float time)
 		{
@@ -308,6 +272,5 @@ namespace UnityEngine
 		readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 		public float speed = 1f;
 		public void SetInteger(string name, int value) { ints[name] = value; }
-		public int GetInteger(string name) { return ints.TryGetValue(name, out int v) ? v : 0; }
 	}
 }

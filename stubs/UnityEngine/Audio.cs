@@ -4,7 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 
 	public sealed class AudioClip : Object
 	{
@@ -13,7 +12,6 @@ namespace UnityEngine
 		public int channels { get; private set; } = 1;
 		public int frequency { get; private set; } = 44100;
 		public float length { get { return m_length; } }
-		public bool isReadyToPlay { get { return true; } }
 
 		/// <summary>Default length of a clip whose file gives none (seconds).</summary>
 		public static float placeholderLength = 1f;
@@ -53,10 +51,9 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, panLevel = 1f, spread, dopplerLevel = 1f, pan;
-		public bool loop, mute, playOnAwake = true, bypassEffects, bypassListenerEffects, bypassReverbZones, ignoreListenerVolume, ignoreListenerPause;
+		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, pan;
+		public bool loop;
 		public int priority = 128;
-		public AudioRolloffMode rolloffMode;
 		float startedAt = -1f, pausedAt = -1f, delay;
 		static float Now { get { return Time.realtimeSinceStartup; } }
 
@@ -75,32 +72,15 @@ namespace UnityEngine
 			get { if (startedAt < 0f || clip == null) return 0f; float t = Mathf.Max(0f, Elapsed * Mathf.Abs(pitch)); return loop && clip.length > 0f ? t % clip.length : Mathf.Min(t, clip.length); }
 			set { if (startedAt >= 0f) startedAt = (pausedAt >= 0f ? pausedAt : Now) - value / Mathf.Max(Mathf.Abs(pitch), 1e-6f) - delay; }
 		}
-		public int timeSamples { get { return clip == null ? 0 : (int)(time * clip.frequency); } set { if (clip != null) time = (float)value / clip.frequency; } }
 
 		public void Play() { delay = 0f; startedAt = Now; pausedAt = -1f; }
 		public void Play(ulong delaySamples) { Play(); delay = clip != null && clip.frequency > 0 ? delaySamples / (float)clip.frequency : 0f; }
-		public void PlayDelayed(float seconds) { Play(); delay = seconds; }
-		public void PlayScheduled(double dspTime) { Play(); }
 		public void Stop() { startedAt = -1f; pausedAt = -1f; }
 		public void Pause() { if (startedAt >= 0f && pausedAt < 0f) pausedAt = Now; }
-		public void UnPause() { if (pausedAt >= 0f) { startedAt += Now - pausedAt; pausedAt = -1f; } }
 		/// <summary>One-shots are recorded in lastOneShot; they do not change isPlaying.</summary>
 		public void PlayOneShot(AudioClip c) { lastOneShot = c; }
 		public void PlayOneShot(AudioClip c, float volumeScale) { lastOneShot = c; }
 		public AudioClip lastOneShot { get; private set; }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
-		public void GetOutputData(float[] samples, int channel) { Array.Clear(samples, 0, samples.Length); }
-		public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
 
-	}
-
-	public enum FFTWindow { Rectangular = 0, Triangle = 1, Hamming = 2, Hanning = 3, Blackman = 4, BlackmanHarris = 5 }
-
-	public sealed class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
-		public float velocityUpdateMode;
 	}
 }

@@ -5,15 +5,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2 }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -29,18 +27,9 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static string inputString { get { return typed; } }
-		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static int touchCount { get { return 0; } }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool mousePresent { get { return true; } }
-		public static bool touchSupported { get { return false; } }
-		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static IMECompositionMode imeCompositionMode { get; set; }
-		public static string compositionString { get { return ""; } }
-		public static Vector2 compositionCursorPos { get; set; }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
@@ -51,13 +40,7 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool GetButton(string name) { return GetAxisRaw(name) != 0f; }
-		public static bool GetButtonDown(string name) { return false; }
-		public static bool GetButtonUp(string name) { return false; }
 		public static float GetAxis(string name) { return axes.TryGetValue(name, out float v) ? v : 0f; }
-		public static float GetAxisRaw(string name) { return GetAxis(name); }
-		public static string[] GetJoystickNames() { return new string[0]; }
-		public static void ResetInputAxes() { axes.Clear(); held.Clear(); down.Clear(); up.Clear(); }
 
 		static KeyCode KeyFromName(string name)
 		{
@@ -100,8 +83,6 @@ namespace UnityEngine
 		}
 		internal static void EndFrame() { }
 	}
-
-	public enum IMECompositionMode { Auto = 0, On = 1, Off = 2 }
 
 	public enum KeyCode
 	{

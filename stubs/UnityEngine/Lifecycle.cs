@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, enabledState;
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -24,18 +23,12 @@ namespace UnityEngine
 			}
 			return Engine.StartCoroutine(this, (IEnumerator)r, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.root == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking() { return Engine.invokes.Any(i => i.owner == this); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -62,7 +55,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -80,7 +72,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float fixedTime { get; internal set; }
@@ -89,7 +80,6 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get; internal set; }
 		public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
 		public static int frameCount { get; internal set; }
-		public static int captureFramerate { get; set; }
 	}
 
 	/// <summary>Scenes the host provides: each is built by code that creates the scene's root objects.</summary>
@@ -156,7 +146,6 @@ namespace UnityEngine
 			if (loadingScene != null) { go.scene = loadingScene; loadingObjects.Add(go); }
 		}
 		internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.m_destroyed).ToList(); }
-		internal static int RootIndex(Transform t) { return objects.Where(g => !g.m_destroyed && g.transform.parent == null).ToList().IndexOf(t.gameObject); }
 
 		internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
 		{
@@ -658,21 +647,21 @@ namespace UnityEngine
 		static object PlainDefault(Type ft)
 		{
 			if (ft == typeof(string)) return "";
-			if (ft.IsArray) return typeof(Object).IsAssignableFrom(ft.GetElementType()) || ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
+			if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
 			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
 			if (ft.IsClass && !ft.IsAbstract && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 				return Activator.CreateInstance(ft, true);
 			return null;
 		}
 
-		/// <summary>For a field of the owner: the object named like the field in the owner's own subtree, else one named like it
-		/// anywhere in the scene, else the scene's only object of that type, else a blank named after the field.</summary>
 		static string FieldName(FieldInfo f)
 		{
 			string n = f.Name.TrimStart('_');
 			return n.StartsWith("m_") ? n.Substring(2) : n;
 		}
 
+		/// <summary>For a field of the owner: the object named like the field in the owner's own subtree, else one named like it
+		/// anywhere in the scene, else the scene's only object of that type, else a blank named after the field.</summary>
 		static Object Pick(MonoBehaviour owner, FieldInfo f, Type ft, List<GameObject> scene, List<GameObject> added)
 		{
 			string fieldName = FieldName(f);

@@ -6,22 +6,17 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum ParticleSystemSimulationSpace { Local = 0, World = 1 }
 
 	/// <summary>Holds its settings; "plays" for its duration (or forever when looping) on the stand-in clock.</summary>
 	public sealed class ParticleSystem : Component, ITicking
 	{
-		public float duration = 5f, startDelay, startLifetime = 5f, startSpeed = 5f, startSize = 1f, startRotation, gravityModifier, emissionRate = 10f, playbackSpeed = 1f, time;
+		public float duration = 5f, startDelay, startLifetime = 5f, emissionRate = 10f, playbackSpeed = 1f, time;
 		public Color startColor = Color.white;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
+		public bool loop = true, enableEmission = true;
 		public int maxParticles = 1000, randomSeed;
-		public ParticleSystemSimulationSpace simulationSpace;
 		bool playing, paused;
 		int emitted;
 		public bool isPlaying { get { return playing && !paused; } }
-		public bool isPaused { get { return paused; } }
-		public bool isStopped { get { return !playing && !paused; } }
-		public int particleCount { get { return emitted; } }
 		public bool IsAlive() { return IsAlive(true); }
 		public bool IsAlive(bool withChildren) { return playing || emitted > 0; }
 		IEnumerable<ParticleSystem> Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }; }
@@ -33,9 +28,6 @@ namespace UnityEngine
 		public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p.playing) p.paused = true; }
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.emitted = 0; }
-		public void Emit(int count) { emitted += count; }
-		public void Simulate(float t) { Simulate(t, true, true); }
-		public void Simulate(float t, bool withChildren, bool restart) { foreach (ParticleSystem p in Systems(withChildren)) { if (restart) p.time = 0f; ((ITicking)p).Tick(t); p.paused = true; } }
 		void ITicking.Tick(float dt)
 		{
 			if (!playing || paused) return;
@@ -49,27 +41,18 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class ParticleSystemRenderer : Renderer { public float lengthScale = 2f, velocityScale, maxParticleSize = 0.5f; public Mesh mesh; }
-
 	public sealed class AssetBundle : Object
 	{
-		public Object mainAsset { get; internal set; }
 		public bool Contains(string name) { return false; }
 		public Object Load(string name) { return null; }
 		public Object Load(string name, Type type) { return null; }
-		public Object LoadAsset(string name) { return null; }
 		public Object[] LoadAll() { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { }
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle(); }
 	}
 
 	public sealed class WWWForm
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-		public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
-		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddField(fieldName, Convert.ToBase64String(contents)); }
 		public byte[] data
 		{
 			get
@@ -110,16 +93,11 @@ namespace UnityEngine
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, true); }
 		public bool isDone { get { return Time.frameCount >= readyFrame; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
-		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public Dictionary<string, string> responseHeaders { get { return new Dictionary<string, string>(); } }
 		public Texture2D texture { get { Texture2D t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
 		public AudioClip audioClip { get { return AudioClip.Create(Path.GetFileNameWithoutExtension(url ?? ""), 44100, 1, 44100, false, false); } }
 		public AssetBundle assetBundle { get { return error == null ? new AssetBundle { name = Path.GetFileNameWithoutExtension(url) } : null; } }
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 		public void Dispose() { }
 	}
 }

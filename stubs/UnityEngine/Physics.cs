@@ -13,9 +13,6 @@ namespace UnityEngine
 		public Collider collider { get; internal set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Vector2 textureCoord { get { return Vector2.zero; } }
-		public Vector3 barycentricCoordinate { get; set; }
-		public int triangleIndex { get { return -1; } }
 	}
 
 	public class Collider : Component
@@ -24,7 +21,6 @@ namespace UnityEngine
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public bool isTrigger;
 		public PhysicMaterial sharedMaterial, material;
-		public float contactOffset = 0.01f;
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
 		/// <summary>The shape in the collider's local space (before the transform).</summary>
@@ -42,7 +38,6 @@ namespace UnityEngine
 				return b;
 			}
 		}
-		public Vector3 ClosestPointOnBounds(Vector3 position) { return bounds.ClosestPoint(position); }
 
 		/// <summary>Ray against the collider's shape (in its local space, so rotation and scale count).</summary>
 		public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
@@ -62,7 +57,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal virtual bool IntersectLocal(Ray localRay, Bounds box, out Vector3 localHit)
+		internal bool IntersectLocal(Ray localRay, Bounds box, out Vector3 localHit)
 		{
 			float d;
 			if (box.IntersectRay(localRay, out d)) { localHit = localRay.GetPoint(d); return true; }
@@ -93,40 +88,9 @@ namespace UnityEngine
 		internal override Bounds LocalBox { get { return new Bounds(center, size); } }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Bounds LocalBox { get { return new Bounds(center, Vector3.one * radius * 2f); } }
-		internal override bool IntersectLocal(Ray r, Bounds box, out Vector3 localHit)
-		{
-			localHit = Vector3.zero;
-			Vector3 d = r.direction, o = r.origin - center;
-			float b = Vector3.Dot(o, d), c = Vector3.Dot(o, o) - radius * radius, disc = b * b - c;
-			if (disc < 0f) return false;
-			float t = -b - Mathf.Sqrt(disc);
-			if (t < 0f) t = -b + Mathf.Sqrt(disc);
-			if (t < 0f) return false;
-			localHit = r.GetPoint(t);
-			return true;
-		}
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f, height = 2f;
-		public int direction = 1;
-		internal override Bounds LocalBox
-		{
-			get { Vector3 s = Vector3.one * radius * 2f; s[direction] = Mathf.Max(height, radius * 2f); return new Bounds(center, s); }
-		}
-	}
-
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex, smoothSphereCollisions;
 		internal override Bounds LocalBox
 		{
 			get
@@ -138,66 +102,16 @@ namespace UnityEngine
 		}
 	}
 
-	public class TerrainCollider : Collider { }
-	public class CharacterController : Collider
-	{
-		public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f;
-		public Vector3 center, velocity;
-		public bool isGrounded { get { return true; } }
-		public CollisionFlags Move(Vector3 motion) { transform.position += motion; return CollisionFlags.None; }
-		public bool SimpleMove(Vector3 speed) { transform.position += speed * Time.deltaTime; return true; }
-	}
-	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
 	public sealed class PhysicMaterial : Object
 	{
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
 	}
 
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	[Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-
-	/// <summary>Holds its values; forces add to the velocity, nothing is simulated.</summary>
+	/// <summary>Holds its values; nothing is simulated.</summary>
 	public sealed class Rigidbody : Component
 	{
-		public Vector3 velocity, angularVelocity, centerOfMass, inertiaTensor;
-		public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepVelocity, sleepAngularVelocity;
-		public bool useGravity = true, isKinematic, freezeRotation, detectCollisions = true;
-		public RigidbodyConstraints constraints;
+		public bool freezeRotation;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		bool sleeping;
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			if (isKinematic) return;
-			velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force / mass * Time.fixedDeltaTime;
-		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
-		public void AddTorque(Vector3 torque) { }
-		public void AddTorque(Vector3 torque, ForceMode mode) { }
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, 0f, ForceMode.Force); }
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) { AddExplosionForce(explosionForce, explosionPosition, explosionRadius, upwardsModifier, ForceMode.Force); }
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
-		{
-			Vector3 d = position - explosionPosition;
-			if (d.magnitude > explosionRadius) return;
-			AddForce(d.normalized * explosionForce * (1f - d.magnitude / Mathf.Max(explosionRadius, 1e-6f)), mode);
-		}
-		public void MovePosition(Vector3 p) { position = p; }
-		public void MoveRotation(Quaternion r) { rotation = r; }
-		public void Sleep() { sleeping = true; }
-		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
-	}
-
-	public sealed class Collision
-	{
-		public Collider collider { get; internal set; }
-		public Transform transform { get { return collider?.transform; } }
-		public GameObject gameObject { get { return collider?.gameObject; } }
-		public Vector3 relativeVelocity { get; internal set; }
 	}
 
 	/// <summary>Raycasts test every enabled collider on an active object whose layer is in the mask (the
@@ -206,8 +120,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
-		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		public static bool queriesHitTriggers = true;
 
 		public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -231,15 +143,6 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { RaycastHit h; return Raycast(ray, out h, distance, layerMask); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) { RaycastHit h; return Raycast(new Ray(origin, direction), out h, distance, layerMask); }
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) { RaycastHit h; return Linecast(start, end, out h, layerMask); }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) { return Raycast(new Ray(start, end - start), out hitInfo, (end - start).magnitude, layerMask); }
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-		{
-			return Engine.FindObjects(typeof(Collider), false).Cast<Collider>()
-				.Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.SqrDistance(position) <= radius * radius).ToArray();
-		}
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
 	}
 
 	/// <summary>Layer names: the engine's built-in ones; a name the project asks for that is not known gets the next free
@@ -258,7 +161,5 @@ namespace UnityEngine
 			for (int i = 20; i < 32; i++) if (!names.ContainsKey(i)) { names[i] = layerName; return i; }
 			return -1;
 		}
-		public static string LayerToName(int layer) { return names.TryGetValue(layer, out string n) ? n : ""; }
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 }

@@ -36,11 +36,6 @@ namespace UnityEngine
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 	}
 
-	public sealed class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
-	}
-
 	/// <summary>Loads assets by path (no extension) below the Resources folder. Text-like files (.xml, .txt, .bytes ...)
 	/// become TextAssets; images, sounds, prefabs and other art become blank placeholders of their kind.
 	/// A path with no file gives null, except a typed load of an art type, which gives a blank placeholder.</summary>
@@ -101,8 +96,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-		public static ResourceRequest LoadAsync(string path, Type type) { return new ResourceRequest { asset = Load(path, type), m_done = true }; }
 
 		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
@@ -128,7 +121,6 @@ namespace UnityEngine
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true }; }
-		public static void UnloadAsset(Object assetToUnload) { }
 
 		// ---- files
 		static string Norm(string p) { return p.Replace('\\', '/').Trim('/'); }

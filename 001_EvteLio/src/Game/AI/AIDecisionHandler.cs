@@ -69,7 +69,13 @@ namespace Game.AI {
             this.decisionMakerCalled = true;
             UnitTask task = this.plan.FindBestTask();
             if (task != null) {
-                this.decision = new Decision(DecisionType.Action, new List<IAction>(task.Actions));
+                List<IAction> actions = new List<IAction>(task.Actions);
+                // The unit acted with is selected first, as a player does: the actions read the
+                // current unit (ActivateItemAction through ResetSelectedWeaponIfRequired).
+                if (task.Unit != null && task.Unit != Combat.TurnController.GetCurrentUnit()) {
+                    actions.Insert(0, new SelectUnitAction(task.Unit, false));
+                }
+                this.decision = new Decision(DecisionType.Action, actions);
             } else if (!this.plan.IsFinal) {
                 this.decision = new Decision(DecisionType.Action, new List<IAction> { new EmptyAction() });
             } else {

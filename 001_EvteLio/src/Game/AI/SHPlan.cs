@@ -483,7 +483,7 @@ namespace Game.AI {
 
         private void PickMyUnits() {
             this.myUnits.Clear();
-            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction2).GetEnumerator()) {
+            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.Faction2).Cast<SHUnit>().GetEnumerator()) {
                 while (enumerator.MoveNext()) {
                     SHUnit unit = enumerator.Current;
                     if (unit.HasMoveOrShootAP) {
@@ -503,7 +503,7 @@ namespace Game.AI {
 
         private void PickEnemyUnits() {
             this.enemyUnits.Clear();
-            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveSHUnitsForFaction(UnitFaction.Faction1).GetEnumerator()) {
+            using (IEnumerator<SHUnit> enumerator = SHModel.Instance.GetAliveUnitsForFaction(UnitFaction.Faction1).Cast<SHUnit>().GetEnumerator()) {
                 while (enumerator.MoveNext()) {
                     SHUnit unit = enumerator.Current;
                     if (!unit.ObjectUnit) {

@@ -85,7 +85,7 @@ namespace Game.Model.Actions
 
         public int GetNeededAP()
         {
-            return GetNeededAP(moveNodes);
+            return moveNodes.Count == 0 ? 0 : GetNeededAP(moveNodes);
         }
 
         #region pathfinding
