@@ -21,7 +21,7 @@ public class GameController
 	/// The save slot that holds the player's profile (banners, network account, unlocked
 	/// campaigns, tutorial, DLC).
 	/// </summary>
-	private const int ProfileSlot = 0;
+	private const int ProfileSlot = 1;
 
 	/// <summary>
 	/// Null until InitGlobal has run.

@@ -67,6 +67,13 @@ public class UIProgressBar : MonoBehaviour
 			}
 		}
 	}
+
+	/// <summary>Sent by the UI camera to the selected bar: the arrow keys move the value by a tenth.</summary>
+	void OnKey(KeyCode key)
+	{
+		if (key == KeyCode.LeftArrow || key == KeyCode.DownArrow) value = mValue - 0.1f;
+		else if (key == KeyCode.RightArrow || key == KeyCode.UpArrow) value = mValue + 0.1f;
+	}
 }
 
 public class UISlider : UIProgressBar
@@ -175,6 +182,17 @@ public class UIInput : MonoBehaviour
 		{
 			if (value) UICamera.selectedObject = gameObject;
 			else if (UICamera.selectedObject == gameObject) UICamera.selectedObject = null;
+		}
+	}
+
+	/// <summary>Sent by the UI camera to the selected field: typed text is added, a backspace removes a character, Enter submits.</summary>
+	void OnInput(string text)
+	{
+		foreach (char c in text)
+		{
+			if (c == '\b') { if (mValue.Length > 0) value = mValue.Substring(0, mValue.Length - 1); }
+			else if (c == '\n' || c == '\r') Submit();
+			else value = mValue + c;
 		}
 	}
 

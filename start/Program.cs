@@ -1,0 +1,125 @@
+// The start: a console host doing the engine's part. It registers the scenes (GameScenes), loads the first one,
+// runs frames on the stand-in clock and reads commands from standard input, typed or piped from a file:
+//   click [object name]   key <KeyCode>   type <text>   wait <seconds>   show   quit
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using EvteLio.SpaceHulk.GUI;
+using UnityEngine;
+
+public static class Program
+{
+	const float FrameTime = 1f / 30f;
+	/// <summary>Stand-in seconds run after a start, click, key or typing, so transitions and handlers settle.</summary>
+	const float SettleTime = 0.5f;
+
+	public static int Main()
+	{
+		GameScenes.Register();
+		Application.LoadLevel(Scenes.Intro);
+		EngineLoop.Run(SettleTime, FrameTime);
+		return Run(Console.In, Console.Out, Console.IsInputRedirected);
+	}
+
+	/// <summary>Reads commands until quit, the end of the input or Application.Quit; echo repeats each command (for piped runs).</summary>
+	static int Run(TextReader input, TextWriter output, bool echo)
+	{
+		string line;
+		while (!EngineLoop.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			if (echo) output.WriteLine("> " + line);
+			int space = line.IndexOf(' ');
+			string command = space < 0 ? line : line.Substring(0, space);
+			string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+			switch (command)
+			{
+				case "click":
+					if (!Click(arg, output)) continue;
+					break;
+				case "key":
+					KeyCode key;
+					if (!Enum.TryParse(arg, true, out key)) { output.WriteLine("no key " + arg); continue; }
+					Input.PressKey(key);
+					UICamera.Notify(UICamera.selectedObject, "OnKey", key);
+					break;
+				case "type":
+					Input.TypeText(arg);
+					UICamera.Notify(UICamera.selectedObject, "OnInput", arg);
+					break;
+				case "wait":
+					float seconds;
+					if (!float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) output.WriteLine("wait <seconds>");
+					else EngineLoop.Run(seconds, FrameTime);
+					continue;
+				case "show":
+					Show(output);
+					continue;
+				case "quit":
+					return 0;
+				default:
+					output.WriteLine("commands: click [object name], key <KeyCode>, type <text>, wait <seconds>, show, quit");
+					continue;
+			}
+			EngineLoop.Run(SettleTime, FrameTime);
+		}
+		return 0;
+	}
+
+	/// <summary>A left click: the mouse button for scripts that read Input and, on a named object that has an enabled
+	/// collider, the UI camera's hover, press, release and click.</summary>
+	static bool Click(string name, TextWriter output)
+	{
+		GameObject target = null;
+		if (name.Length > 0)
+		{
+			target = UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => c.gameObject)
+				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase));
+			if (target == null) { output.WriteLine("nothing named " + name + " to click"); return false; }
+		}
+		Input.ClickMouse(0);
+		UICamera.Click(target);
+		return true;
+	}
+
+	/// <summary>The scene, then each screen that is in (or coming in) with its labels, buttons and sliders.</summary>
+	static void Show(TextWriter output)
+	{
+		string scene = string.IsNullOrEmpty(Scenes.LoadedScene) ? Application.loadedLevelName : Scenes.LoadedScene;
+		output.WriteLine("scene " + scene + ", " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
+		foreach (GUIScreen screen in UnityEngine.Object.FindObjectsOfType<GUIScreen>())
+			if (screen.State == ScreenStates.In || screen.State == ScreenStates.TransitioningIn)
+			{
+				output.WriteLine(screen.name);
+				ShowChildren(screen.transform, output);
+			}
+	}
+
+	static void ShowChildren(Transform parent, TextWriter output)
+	{
+		foreach (Transform child in parent)
+		{
+			GameObject go = child.gameObject;
+			if (!go.activeInHierarchy || go.GetComponent<GUIScreen>() != null) continue;
+			Collider collider = go.GetComponent<Collider>();
+			UIProgressBar bar = go.GetComponent<UIProgressBar>();
+			string text = go.GetComponentsInChildren<UILabel>().Select(l => l.text).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
+			if (bar != null)
+				output.WriteLine("  slider " + go.name + ": " + text + " = " + bar.value.ToString("0.00", CultureInfo.InvariantCulture));
+			else if (collider != null)
+			{
+				MenuButton menuButton = go.GetComponent<MenuButton>();
+				string state = menuButton != null && menuButton.State != MenuButton.ButtonState.Active ? " [" + menuButton.State + "]" : collider.enabled ? "" : " [off]";
+				output.WriteLine("  button " + go.name + ": " + text + state);
+			}
+			else
+			{
+				UILabel label = go.GetComponent<UILabel>();
+				if (label != null && !string.IsNullOrEmpty(label.text)) output.WriteLine("  label " + go.name + ": " + label.text.Replace("\n", " / "));
+				ShowChildren(child, output);
+			}
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+/// <summary>Runs the start program (its own scene list) twice on a fresh profile: intro, first-start language, main
+/// menu, options, music volume lowered and applied, back; after the restart (no_movie) the menu comes at once and the
+/// options show the applied volume.</summary>
+public class StartTests
+{
+	[Fact]
+	public void IntroMenuOptionsVolumeKeptAfterRestart()
+	{
+		string dir = Directory.CreateTempSubdirectory("start").FullName;
+		string first = Run(dir, "show", "wait 53", "show", "click LanguageButtonUS", "show", "click OptionsButton", "show",
+			"click MusicSlider", "key LeftArrow", "click ApplyButton", "click BackButton", "show", "quit");
+		AssertInOrder(first, "scene intromovie, 0.5 s", "scene MainMenu", "button LanguageButtonUS: English", "MainMenuScreen",
+			"button OptionsButton: Options", "OptionsScreen", "slider MusicSlider: Music volume = 0.80", "> show", "MainMenuScreen");
+
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string second = Run(dir, "show", "click OptionsButton", "show", "click BackButton", "show");
+		AssertInOrder(second, "scene MainMenu, 0.5 s", "button OptionsButton: Options", "slider MusicSlider: Music volume = 0.70",
+			"> show", "MainMenuScreen");
+	}
+
+	static string Run(string dir, params string[] commands)
+	{
+		string program = Path.Combine(AppContext.BaseDirectory, "Start.dll");
+		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + program + "\"")
+		{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		start.Environment["ENGINE_PERSISTENT_DATA_PATH"] = dir;
+		using (Process process = Process.Start(start))
+		{
+			process.StandardInput.Write(string.Join("\n", commands) + "\n");
+			process.StandardInput.Close();
+			string output = process.StandardOutput.ReadToEnd();
+			process.WaitForExit();
+			return output;
+		}
+	}
+
+	static void AssertInOrder(string output, params string[] parts)
+	{
+		int at = 0;
+		foreach (string part in parts)
+		{
+			int found = output.IndexOf(part, at, StringComparison.Ordinal);
+			Assert.True(found >= 0, "'" + part + "' missing after position " + at + " in:\n" + output);
+			at = found + part.Length;
+		}
+	}
+}
