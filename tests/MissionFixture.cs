@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using EvteLio.SpaceHulk.GUI;
@@ -16,7 +17,10 @@ static class Mission
     public static SHModel Start()
     {
         if (GameController.Instance == null)
+        {
             Application.persistentDataPath = Directory.CreateTempSubdirectory("mission").FullName;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Application.persistentDataPath); // the profile save
+        }
         if (CursorManager.Instance == null)
         {
             // the game scene's objects the model calls

@@ -29,6 +29,7 @@ public class StartTests
 		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + program + "\"")
 		{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
 		start.Environment["ENGINE_PERSISTENT_DATA_PATH"] = dir;
+		start.Environment["XDG_CONFIG_HOME"] = dir;
 		using (Process process = Process.Start(start))
 		{
 			process.StandardInput.Write(string.Join("\n", commands) + "\n");

@@ -150,7 +150,7 @@ public class MissionController
 	/// <summary>
 	/// Progress is stored as underscore-separated fields. Field 0 is carried over unchanged, fields
 	/// 1 to 5 are rewritten from the mission, and field 6 holds the step number. For example, a
-	/// stored "3_2_1_1_2_0_6" followed by finishing Mission 4 becomes "3_2_1_1_2_1_7".
+	/// stored "3_2_1_1_2_0_6" followed by finishing Mission 7 becomes "3_2_1_1_2_1_7".
 	/// </summary>
 	public bool UnlockCampaignBanner(MissionData mission)
 	{

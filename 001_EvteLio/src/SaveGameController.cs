@@ -145,7 +145,7 @@ public class SaveGameController
         slot.GameType = CurrentGameType();
         slot.GameDifficulty = world.GameDifficulty;
         slot.Chapter = world.Chapter;
-        if (world.CurrentCampaign != null && world.CurrentCampaign.InGameMission != null)
+        if (world.CurrentCampaignHasBeenSelected() && world.CurrentCampaign.InGameMission != null)
         {
             slot.InMission = true;
             slot.MissionKey = world.CurrentCampaign.InGameMission.Data.MissionKey;

@@ -108,6 +108,7 @@ public class ActionResolver : ISerializable
      stream.Position = 0;
      BinaryFormatter binFormat = new BinaryFormatter();
      var action  = binFormat.Deserialize( stream) as IAction;
+     SerializationHelper.CompleteLists();
      stream.Close();
      return action;
    }

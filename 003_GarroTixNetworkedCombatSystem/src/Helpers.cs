@@ -20,6 +20,18 @@ public class CustomSerializedAttribute : Attribute
 
 public static class SerializationHelper
 {
+    // The formatter may set the elements of an array read in a constructor only after that constructor ran.
+    [ThreadStatic] static List<Action> pendingFills;
+
+    public static void CompleteLists()
+    {
+        List<Action> fills = pendingFills;
+        pendingFills = null;
+        if (fills != null) fills.ForEach(fill => fill());
+    }
+
+    static void Fill(Action fill) { (pendingFills = pendingFills ?? new List<Action>()).Add(fill); }
+
     public static void SerializeList<T>(SerializationInfo info, string name, List<T> list)
     {
         if (list == null)
@@ -41,7 +53,9 @@ public static class SerializationHelper
             {
                 return null;
             }
-            return new List<T>(arr);
+            List<T> list = new List<T>(arr);
+            Fill(() => { for (int i = 0; i < arr.Length; i++) list[i] = arr[i]; });
+            return list;
         }
         // A missing entry also gives null, so older data without this field reads back as null.
         return null;
@@ -94,6 +108,7 @@ public static class SerializationHelper
             TValue val = vals[i];
             dic[key] = val;
         }
+        Fill(() => { for (int i = 0; i < keys.Length; i++) dic[keys[i]] = vals[i]; });
         return dic;
     }
 

@@ -34,7 +34,9 @@ namespace GarroTix.NetworkedCombatSystem
 				formatter.Serialize(stream, source);
 				// Rewinds the stream so it is read back from the start.
 				stream.Seek(0, SeekOrigin.Begin);
-				return (T)formatter.Deserialize(stream);
+				T copy = (T)formatter.Deserialize(stream);
+				SerializationHelper.CompleteLists();
+				return copy;
 			}
 		}
 	}

@@ -97,6 +97,7 @@ namespace EvteLio.SpaceHulk.Serialization
 			stream.Position = 0;
 			var formatter = new BinaryFormatter();
 			var result = formatter.Deserialize(stream);
+			GarroTix.NetworkedCombatSystem.SerializationHelper.CompleteLists();
 			stream.Close();
 			return result;
 		}
