@@ -48,7 +48,7 @@ namespace EvteLio.SpaceHulk.Serialization
 			var shmodel = model.SHModel;
 			if(shmodel != null)
 			{
-				if (model.CurrentCampaign != null && model.CurrentCampaign.InGameMission != null)
+				if (model.CurrentCampaignHasBeenSelected() && model.CurrentCampaign.InGameMission != null)
 				{
 					model.CurrentCampaign.InGameMission.Data.ParseObjectiveText();
 				}

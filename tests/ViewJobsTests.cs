@@ -1,0 +1,141 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Game.Model.Actions;
+using GarroTix.Core;
+using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.Model;
+using UnityEngine;
+using Xunit;
+using static Mission;
+
+/// <summary>The in-game view jobs: a tile click through ActionManager and the move view (J7), the result events
+/// played by EventManager through their EventViews on the stand-in clock (J8).</summary>
+public class ViewJobsTests : System.IDisposable
+{
+    readonly List<GameObject> scene = new List<GameObject>();
+
+    GameObject Add(string name, params System.Type[] components)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false); // awakes once wired, as in a loaded scene
+        foreach (var type in components) Wire(go.AddComponent(type), 3);
+        go.SetActive(true);
+        scene.Add(go);
+        return go;
+    }
+
+    /// <summary>The game scene's objects go with the test; the GameManager stays for the fixture.</summary>
+    public void Dispose()
+    {
+        foreach (GameObject go in scene) Object.DestroyImmediate(go);
+        foreach (UnitManager um in UnitManager.All) Object.DestroyImmediate(um.gameObject);
+        UnitManager.ClearInstances();
+        StateManager.Reset();
+    }
+
+    /// <summary>A marine deployed on tile 22 facing east, the game scene's views built as its GameManager builds them
+    /// when the scene loads, the HUD wired, input open with the move view selected.</summary>
+    SHUnit MarineReadyToMove()
+    {
+        MarineTurn();
+        SHUnit unit = Deploy(1001, 22);
+        unit.Direction = UnitDirections.East;
+        Add("Events", typeof(EventManager));
+        Add("Views", typeof(ViewManager)).GetComponent<ViewManager>().lurkZonePrefab = Add("LurkZone", typeof(LurkZoneObject));
+        Add("Audio", typeof(VoiceOverAudioManager));
+        Add("GUI", typeof(EvteLio.SpaceHulk.GUI.IngameGUIManager));
+        EngineLoop.Step(0.01f); // the Start calls due (GameManager's stops at the level prefab, missing here)
+        // GameManager.Start's steps that need no level prefab: the grid, the unit views, input to the player
+        GameManager.Instance.Grid.Init(SHModel.Instance.Grid);
+        UnitManager.ClearInstances();
+        GameManager.Instance.CreateMissingUnitViews();
+        StateManager.Reset();
+        StateManager.Apply(GameTransitions.Init);
+        StateManager.Apply(GameTransitions.UserControls);
+        ActionManager.Instance.TurnStarted();
+        return unit;
+    }
+
+    /// <summary>The HUD's links as its scene holds them: each empty serialized component field gets a child with that component.</summary>
+    static void Wire(Component c, int depth)
+    {
+        if (depth == 0) return;
+        for (System.Type t = c.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    f.SetValue(c, System.Activator.CreateInstance(f.FieldType));
+                else if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && f.FieldType.IsArray)
+                    f.SetValue(c, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && !f.FieldType.IsAbstract && (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform)))
+                {
+                    var go = new GameObject(f.Name);
+                    go.transform.SetParent(c.transform, false);
+                    if (f.FieldType == typeof(GameObject)) { f.SetValue(c, go); continue; }
+                    if (f.FieldType == typeof(Transform)) { f.SetValue(c, go.transform); continue; }
+                    Component child = go.AddComponent(f.FieldType);
+                    if (child is EvteLio.SpaceHulk.GUI.EnemyStatsPanel) go.AddComponent<UIPanel>(); // found in its Awake
+                    f.SetValue(c, child);
+                    Wire(child, depth - 1);
+                }
+            }
+    }
+
+    static void Click(int tileId)
+    {
+        var hash = new Hashtable { ["main_tile"] = GameManager.Instance.Grid.GetTile(tileId), ["type"] = TileClickType.Click, ["mb"] = 0 };
+        MessageBroker.Instance.SendMessage(CombatViewQueues.Default, null, CombatViewMessages.TileClicked, hash);
+    }
+
+    [Fact]
+    public void J7_TileClickIsConfirmedByTheMoveViewAndMovesTheMarine()
+    {
+        SHUnit unit = MarineReadyToMove();
+        ActionManager actions = (ActionManager)ActionManager.Instance;
+        var view = Assert.IsType<MoveActionView>(actions.CurrentActionView);
+
+        Click(24); // the first click confirms the tile
+        Assert.Same(Tile(24), actions.TileToConfirm);
+        // (a second click would open TurnUnitActionView, whose TurnUnitObject needs the scene's arrow prefab;
+        // in move mode that view performs the move through the move view, as here)
+        view.PerformMovement(unit, Tile(24), TurnType.None);
+        Assert.Same(unit, Tile(24).Unit);
+        Assert.Contains(Combat.ActionResolver.ResultEvents, e => e is MoveOKEvent);
+    }
+
+    [Fact]
+    public void J8_MoveEventsArePlayedByTheirViewsAndTheQueueEnds()
+    {
+        SHUnit unit = MarineReadyToMove();
+        Assert.IsType<MoveOKEventView>(EventView.CreateInstance("MoveOK"));
+        var finished = new List<IResultEvent>();
+        var spy = new Spy(finished);
+        MessageBroker.Instance.AddSubscriber(CombatViewQueues.Default, spy, new List<int> { (int)CombatViewMessages.EventProcessingFinished });
+        try
+        {
+            List<IResultEvent> events = Do(new SHMoveAction(unit, Tile(24), TurnType.None));
+            MoveOKEvent move = events.OfType<MoveOKEvent>().Single();
+            var errors = new List<System.Exception>();
+            System.Action<System.Exception> onError = errors.Add;
+            EngineLoop.ExceptionThrown += onError;
+            EngineLoop.Run(10f);
+            EngineLoop.ExceptionThrown -= onError;
+            // the half-wired HUD widgets and the weapon effects without prefabs may throw; the event chain must not
+            Assert.Empty(errors.Where(e => !e.ToString().Contains("SpaceHulk.GUI") && !e.ToString().Contains("WeaponFX")).Select(e => e.ToString()));
+            Assert.Null(EventManager.Instance.GetCurrentEvent());
+            Assert.Contains(move, finished);
+            Vector3 seen = UnitManager.GetInstance(unit).transform.position, tile = GameManager.Instance.Grid.GetTile(24).GetObjectPosition();
+            Assert.True(Vector3.Distance(seen, tile) < 0.1f, seen + " " + tile);
+        }
+        finally { MessageBroker.Instance.RemoveSubscriber(spy); }
+    }
+
+    class Spy : IMessageSubscriber
+    {
+        readonly List<IResultEvent> seen;
+        public Spy(List<IResultEvent> seen) { this.seen = seen; }
+        public void OnMessage(string queueName, Message message) { seen.Add(message.MessageObject as IResultEvent); }
+    }
+}
