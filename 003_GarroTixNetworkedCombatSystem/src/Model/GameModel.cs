@@ -261,15 +261,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public ArrayList GetTilesInRange(TileModel tile, int range)
         {
-            ArrayList res = new ArrayList();
-            foreach (TileModel t in grid.Tiles)
-            {
-                if (tile.Distance(t) <= range)
-                {
-                    res.Add(t);
-                }
-            }
-            return res;
+            return TilesWhere(t => tile.Distance(t) <= range);
         }
 
         /// <summary>
@@ -277,15 +269,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public ArrayList GetTilesInBoxRange(TileModel tile, int range)
         {
-            ArrayList res = new ArrayList();
-            foreach (TileModel t in grid.Tiles)
-            {
-                if (tile.GetBoxDistance(t) <= range)
-                {
-                    res.Add(t);
-                }
-            }
-            return res;
+            return TilesWhere(t => tile.GetBoxDistance(t) <= range);
         }
 
         /// <summary>
@@ -293,10 +277,15 @@ namespace GarroTix.NetworkedCombatSystem.Model
         /// </summary>
         public ArrayList GetTilesInRealRange(TileModel tile, double range)
         {
+            return TilesWhere(t => tile.GetRealDistance(t) <= range);
+        }
+
+        private ArrayList TilesWhere(Func<TileModel, bool> inRange)
+        {
             ArrayList res = new ArrayList();
             foreach (TileModel t in grid.Tiles)
             {
-                if (tile.GetRealDistance(t) <= range)
+                if (inRange(t))
                 {
                     res.Add(t);
                 }

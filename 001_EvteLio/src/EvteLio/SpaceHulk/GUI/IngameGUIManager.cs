@@ -420,52 +420,17 @@ namespace EvteLio.SpaceHulk.GUI
             }
         }
 
-        public void SetVignette(float value)
-        {
-            Vignetting effect = GetCameraEffect<Vignetting>();
-            if (effect != null)
-            {
-                effect.intensity = value;
-                effect.enabled = value > 0f;
-            }
-        }
+        public void SetVignette(float value) { VideoEffects.SetVignette(EffectsCamera, value); }
 
-        public void SetColorCorrection(float value)
-        {
-            ColorCorrectionCurves effect = GetCameraEffect<ColorCorrectionCurves>();
-            if (effect != null)
-            {
-                effect.saturation = value * 2f;
-            }
-        }
+        public void SetColorCorrection(float value) { VideoEffects.SetColorCorrection(EffectsCamera, value); }
 
-        public void SetBloom(float value)
-        {
-            Bloom effect = GetCameraEffect<Bloom>();
-            if (effect != null)
-            {
-                effect.bloomIntensity = value;
-                effect.enabled = value > 0f;
-            }
-        }
+        public void SetBloom(float value) { VideoEffects.SetBloom(EffectsCamera, value); }
 
-        public void SetNoiseGrain(float value)
-        {
-            NoiseAndGrain effect = GetCameraEffect<NoiseAndGrain>();
-            if (effect != null)
-            {
-                effect.intensityMultiplier = value;
-                effect.enabled = value > 0f;
-            }
-        }
+        public void SetNoiseGrain(float value) { VideoEffects.SetNoiseGrain(EffectsCamera, value); }
 
-        private T GetCameraEffect<T>() where T : Component
+        private static Component EffectsCamera
         {
-            if (CameraManager.Instance == null || CameraManager.Instance.OverviewCamera == null)
-            {
-                return null;
-            }
-            return CameraManager.Instance.OverviewCamera.GetComponent<T>();
+            get { return CameraManager.Instance != null ? CameraManager.Instance.OverviewCamera : null; }
         }
 
         #endregion

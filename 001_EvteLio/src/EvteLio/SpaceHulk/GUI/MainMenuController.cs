@@ -146,56 +146,20 @@ namespace EvteLio.SpaceHulk.GUI
         /// </summary>
         public void SetGamma(float value)
         {
-            CC_BrightnessContrastGamma effect = GetCameraEffect<CC_BrightnessContrastGamma>();
+            CC_BrightnessContrastGamma effect = VideoEffects.Get<CC_BrightnessContrastGamma>(menuCamera);
             if (effect != null)
             {
                 effect.gamma = value * 2.25f + 0.25f;
             }
         }
 
-        public void SetVignette(float value)
-        {
-            Vignetting effect = GetCameraEffect<Vignetting>();
-            if (effect != null)
-            {
-                effect.intensity = value;
-                effect.enabled = value > 0f;
-            }
-        }
+        public void SetVignette(float value) { VideoEffects.SetVignette(menuCamera, value); }
 
-        public void SetColorCorrection(float value)
-        {
-            ColorCorrectionCurves effect = GetCameraEffect<ColorCorrectionCurves>();
-            if (effect != null)
-            {
-                effect.saturation = value * 2f;
-            }
-        }
+        public void SetColorCorrection(float value) { VideoEffects.SetColorCorrection(menuCamera, value); }
 
-        public void SetBloom(float value)
-        {
-            Bloom effect = GetCameraEffect<Bloom>();
-            if (effect != null)
-            {
-                effect.bloomIntensity = value;
-                effect.enabled = value > 0f;
-            }
-        }
+        public void SetBloom(float value) { VideoEffects.SetBloom(menuCamera, value); }
 
-        public void SetNoiseGrain(float value)
-        {
-            NoiseAndGrain effect = GetCameraEffect<NoiseAndGrain>();
-            if (effect != null)
-            {
-                effect.intensityMultiplier = value;
-                effect.enabled = value > 0f;
-            }
-        }
-
-        private T GetCameraEffect<T>() where T : Component
-        {
-            return menuCamera != null ? menuCamera.GetComponent<T>() : null;
-        }
+        public void SetNoiseGrain(float value) { VideoEffects.SetNoiseGrain(menuCamera, value); }
 
         /// <summary>
         /// Registers a depth of field effect of the menu scene for UpdateDOFCameras.
