@@ -102,7 +102,7 @@ public static class Program
 		foreach (Transform child in parent)
 		{
 			GameObject go = child.gameObject;
-			if (!go.activeInHierarchy || go.GetComponent<GUIScreen>() != null) continue;
+			if (!go.activeInHierarchy || go.GetComponent<GUIScreen>() != null || go.GetComponent<UIPanel>()?.alpha == 0f) continue;
 			Collider collider = go.GetComponent<Collider>();
 			UIProgressBar bar = go.GetComponent<UIProgressBar>();
 			string text = go.GetComponentsInChildren<UILabel>().Select(l => l.text).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";

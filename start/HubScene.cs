@@ -1,0 +1,120 @@
+// The MainMenu scene's new game screens and the campaign hub (GameScreen with its sub-screens), as the scene file holds them.
+using System;
+using System.Linq;
+using System.Reflection;
+using EvteLio.SpaceHulk.GUI;
+using UnityEngine;
+
+public static partial class GameScenes
+{
+	static readonly string[] ChapterButtons = { "UltraMarines", "BloodAngels", "SpaceWolves", "ImperialFists", "Salamanders", "DarkAngels",
+		"CrimsonFists", "NovaMarines", "FleshTearers", "AngelsOfRedemption" };
+
+	/// <summary>The menu environment and fader, the new game screen (chapter, difficulty) and the campaign hub.</summary>
+	static void NewGameAndHub(GameObject ui, MainMenuScreen menu)
+	{
+		new GameObject("MenuEnvironment", typeof(AscensionMenuEnvironment));
+		Child(ui, "Fader", typeof(FadeScreenController));
+
+		ChapterScreenAscension newGame = Child(ui, "NewGameScreen", typeof(ChapterScreenAscension)).GetComponent<ChapterScreenAscension>();
+		Set(menu, "newGameScreen", newGame);
+		Label(newGame, "titlePanelLabel", null);
+		GameObject chapters = Child(newGame, "chapterButtonsPanel");
+		GameObject descriptions = Child(newGame, "chapterDescriptionPanel");
+		foreach (string chapter in ChapterButtons)
+		{
+			MenuButton button = AddButton(chapters.transform, chapter + "Button", "MENU_BUTTON_CHAPTER_" + chapter.ToUpperInvariant(), newGame, "OnButtonClicked");
+			Set(button, "onHover", new ForwardEvent { Target = newGame.gameObject, FunctionName = "OnButtonHover" });
+		}
+		foreach (string[] d in new[] { new[] { "UM", "ULTRAMARINES" }, new[] { "BA", "BLOODANGELS" }, new[] { "SW", "SPACEWOLVES" }, new[] { "IF", "IMPERIALFISTS" },
+			new[] { "SAL", "SALAMANDERS" }, new[] { "DA", "DARKANGELS" }, new[] { "CF", "CRIMSONFISTS" }, new[] { "NM", "NOVAMARINES" }, new[] { "FT", "FLESHTEARERS" },
+			new[] { "AOR", "ANGELSOFREDEMPTION" } })
+			Label(descriptions, "chapterDescription" + d[0], "MENU_TEXT_CHAPTER_DESCRIPTION_" + d[1]);
+		GameObject difficulty = Child(newGame, "selectDifficultyPanel");
+		foreach (string level in new[] { "Easy", "Normal", "Hard", "Impossible", "Custom" })
+		{
+			MenuButton button = AddButton(difficulty.transform, level, "MENU_BUTTON_DIFFICULTY_" + level.ToUpperInvariant(), newGame, "OnDifficultyButtonClicked");
+			Set(button, "onHover", new ForwardEvent { Target = newGame.gameObject, FunctionName = "OnDifficultyHover" });
+		}
+		Set(newGame, "normalDifficultyButton", difficulty.transform.Find("Normal").GetComponent<MenuButton>());
+		foreach (string label in new[] { "diffHeader", "diffDescription", "diffEffect" }) Label(difficulty, label, null);
+		AddButton(newGame, "BackButton", "MENU_BUTTON_BACK", newGame, "OnButtonClicked");
+		MenuButton confirm = AddButton(newGame, "ContinueButton", "MENU_BUTTON_TEXT_CONFIRM", newGame, "OnButtonClicked");
+		Set(newGame, "continueButton", confirm);
+		Set(newGame, "continueButtonLabel", confirm.GetComponentInChildren<UILabel>());
+		CustomDifficultyScreen custom = Child(newGame, "customDifficultyPanel", typeof(UIPanel), typeof(CustomDifficultyScreen)).GetComponent<CustomDifficultyScreen>();
+		foreach (string options in new[] { "SpawnRateOptions", "CTHOptions", "APOptions", "ReinforcementOptions" })
+		{
+			GameObject row = Child(custom, options);
+			object boxes = Activator.CreateInstance(typeof(CustomDifficultyScreen).GetField(options, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
+			Set(boxes, "checkBoxes", Enumerable.Range(0, 4).Select(i => Label(Child(row, options + i, typeof(BoxCollider), typeof(UIToggle)), "Label", null).transform.parent.GetComponent<UIToggle>()).ToArray());
+			Set(custom, options, boxes);
+		}
+
+		GameScreen hub = Child(ui, "GameScreen", typeof(GameScreen)).GetComponent<GameScreen>();
+		Set(newGame, "gameScreen", hub);
+		Set(menu, "gameScreen", hub);
+		Child(hub, "In front of everything");
+		GUIScreen mainButtons = Child(hub, "MainButtons", typeof(GUIScreen)).GetComponent<GUIScreen>();
+		Set(hub, "mainButtons", mainButtons);
+		foreach (string[] b in new[] { new[] { "1 CustomizeBannerButton", "BANNER", "bannerButton" }, new[] { "3 CampaignButton", "CAMPAIGN", "campaignButton" },
+			new[] { "5 SquadsButton", "SQUADS", "squadButton" }, new[] { "6 MissionsButton", "MISSIONS", "missionButton" }, new[] { "7 TutorialButton", "TUTORIAL", "tutorialButton" } })
+		{
+			MenuButton button = AddButton(mainButtons, b[0], "MENU_BUTTON_GAME_" + b[1], hub, "OnButtonClicked");
+			if (b[2] != "bannerButton") Set(hub, b[2], button);
+		}
+		GUIScreen squads = Child(hub, "SquadButtons", typeof(GUIScreen)).GetComponent<GUIScreen>();
+		Set(hub, "squadButtons", squads);
+		for (int squad = 0; squad < 2; squad++)
+		{
+			GameObject panel = Child(squads, squad == 0 ? "SquadA" : "SquadB");
+			Set(hub, "squad" + (squad + 1) + "NameLabel", Label(panel, "SquadName", null));
+			TerminatorUnitMenuButton[] buttons = new TerminatorUnitMenuButton[5];
+			for (int i = 0; i < 5; i++) buttons[i] = UnitButton(panel, "Unit" + (squad * 5 + i + 1), hub, "OnUnitButtonClicked");
+			Set(hub, "squad" + (squad + 1) + "UnitButtons", buttons);
+		}
+		SquadLoadoutScreen reserve = Child(hub, "ReserveScreen", typeof(SquadLoadoutScreen)).GetComponent<SquadLoadoutScreen>();
+		Set(hub, "reserveUnitsScreen", reserve);
+		TerminatorUnitMenuButton[] reserveButtons = new TerminatorUnitMenuButton[5];
+		for (int i = 0; i < reserveButtons.Length; i++) reserveButtons[i] = UnitButton(reserve.gameObject, "Reserve" + (i + 1), hub, "OnUnitReserveButtonClicked");
+		Set(reserve, "UnitButtons", reserveButtons);
+		GameObject models = new GameObject("TerminatorModels", typeof(MainMenuTerminatorModelHandler));
+		Child(models, "Container");
+		foreach (string view in new[] { "Ultramarine", "BloodAngel", "SpaceWolf", "ImperialFist", "Salamander", "DarkAngel", "CrimsonFist", "NovaMarine", "FleshTearer", "AngelOfRedemption" })
+		{
+			// the model's parts (art): blank placeholders, as many as the configurations index
+			TerminatorCustomizerView parts = Child(models, view, typeof(TerminatorCustomizerView)).GetComponent<TerminatorCustomizerView>();
+			for (int i = 0; i < 9; i++)
+			{
+				if (i < 6) parts.BodiesTerminator.Add(Child(parts, "Body" + i));
+				if (i < 6) parts.Heads.Add(Child(parts, "Head" + i));
+				parts.AdornCombos.Add(Child(parts, "Adornment" + i));
+			}
+		}
+		new GameObject("MenuCamera", typeof(Camera)).tag = "MainCamera";
+
+		HubScreens(hub);
+		newGame.gameObject.SetActive(false);
+		hub.gameObject.SetActive(false);
+	}
+
+	/// <summary>A roster button: its name label and its swap button, both reporting to the hub.</summary>
+	static TerminatorUnitMenuButton UnitButton(GameObject parent, string name, GameScreen hub, string function)
+	{
+		MenuButton menuButton = AddButton(parent.transform, name, null, hub, function);
+		TerminatorUnitMenuButton button = menuButton.gameObject.AddComponent<TerminatorUnitMenuButton>();
+		Set(button, "nameLabel", menuButton.GetComponentInChildren<UILabel>());
+		MenuButton swap = AddButton(menuButton.transform, "SwapButton", null, hub, "OnSwapButtonPressed");
+		TerminatorUnitSwapButton swapButton = swap.gameObject.AddComponent<TerminatorUnitSwapButton>();
+		swapButton.TerminatorButton = button;
+		Set(button, "swapButton", swapButton);
+		return button;
+	}
+
+	/// <summary>The hub's sub-screens: campaign select, mission select, brief, unit screens, banner, escape menu.</summary>
+	static void HubScreens(GameScreen hub)
+	{
+		UnitScreens(hub);
+		BannerScreen(hub);
+	}
+}
