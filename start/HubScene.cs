@@ -111,9 +111,66 @@ public static partial class GameScenes
 		return button;
 	}
 
+	/// <summary>An expanding tooltip (a panel with title, text and the confirm and cancel buttons that report to the screen).</summary>
+	static ExpandingTooltip Tooltip(GUIScreen screen, string name, Type type, string confirm, string cancel)
+	{
+		ExpandingTooltip tooltip = (ExpandingTooltip)Child(screen, name, typeof(UIPanel), type).GetComponent(type);
+		Label(tooltip, "titleLabel", null);
+		Label(tooltip, "textLabel", null);
+		Set(tooltip, "expandSpeed", 2000f);
+		GameObject buttons = Child(tooltip, "buttonsPanel", typeof(UIWidget));
+		AddButton(buttons.transform, "ConfirmButton", "MENU_BUTTON_TEXT_CONFIRM", screen, confirm);
+		AddButton(buttons.transform, "CancelButton", "MENU_BUTTON_CANCEL", screen, cancel);
+		return tooltip;
+	}
+
 	/// <summary>The hub's sub-screens: campaign select, mission select, brief, unit screens, banner, escape menu.</summary>
 	static void HubScreens(GameScreen hub)
 	{
+		// templates the screens instantiate (prefabs): active objects under an inactive holder
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
+		CampaignSelectScreenAscension campaigns = Child(hub, "CampaignSelectScreen", typeof(CampaignSelectScreenAscension)).GetComponent<CampaignSelectScreenAscension>();
+		Set(hub, "campaignSelectScreen", campaigns);
+		Set(campaigns, "tooltip", Tooltip(campaigns, "CampaignTooltip", typeof(CampaignTooltip), "OnConfirmPressed", "OnCancelPressed"));
+		string[] keys = { "SinOfDamnation", "FallOfJotunheim", "OfMenAndHonour", "BorrowedShield", "AshesToAshes", "BringerOfSorrow" };
+		CampaignMenuButton[] buttons = new CampaignMenuButton[keys.Length];
+		for (int i = 0; i < keys.Length; i++)
+		{
+			MenuButton button = AddButton(campaigns, keys[i], null, campaigns, "OnClickCampaign");
+			Set(button, "label", null);
+			Label(button, "Title", "MENU_TEXT_CAMPAIGN_SELECT_" + keys[i].ToUpperInvariant() + "_TITLE");
+			foreach (string[] e in new[] { new[] { "onReleased", "OnClickCampaign" }, new[] { "onHover", "OnHoverCampaign" }, new[] { "onLeave", "OnLeaveCampaign" } })
+				Set(button, e[0], new ForwardEvent { Target = campaigns.gameObject, FunctionName = e[1], IncludeParameter = true, Parameter = keys[i] });
+			buttons[i] = button.gameObject.AddComponent<CampaignMenuButton>();
+			buttons[i].faderScr = button.gameObject.AddComponent<NGUIAlphaFader>();
+			buttons[i].followScr = button.gameObject.AddComponent<FollowObjectInScreenSpace>();
+		}
+		Set(campaigns, "campaignButtons", buttons);
+
+		foreach (string[] m in new[] { new[] { "SOD", "15" }, new[] { "OMAH", "15" }, new[] { "FOJ", "15" }, new[] { "BS", "15" }, new[] { "ATA", "15" }, new[] { "BOS", "15" }, new[] { "TUTORIAL", "4" } })
+		{
+			MissionSelectScreen missions = Child(hub, "MissionSelectScreen" + m[0], typeof(MissionSelectScreen)).GetComponent<MissionSelectScreen>();
+			Set(hub, "missionSelectScreen" + m[0], missions);
+			ExpandingTooltip tooltip = Tooltip(missions, "MissionTooltip", typeof(MissionTooltip), "OnConfirmPressed", "OnCancelPressed");
+			Set(missions, "tooltip", tooltip);
+			GameObject squadsPanel = Child(tooltip, "SquadsPanel");
+			for (int squad = 1; squad <= 2; squad++)
+			{
+				Set(tooltip, "Squad" + squad + "Button", AddButton(squadsPanel.transform, "Squad" + squad + "Button", null, tooltip, "OnSquad" + squad + "Pressed"));
+				Set(tooltip, "Squad" + squad + "NameLabel", Label(squadsPanel, "Squad" + squad + "NameLabel", null));
+			}
+			Set(missions, "missionNodes", Enumerable.Range(1, int.Parse(m[1])).Select(i => Child(missions, "Mission" + i, typeof(MissionNode)).GetComponent<MissionNode>()).ToArray());
+			Set(missions, "squadToken", Child(missions, "SquadToken", typeof(SquadToken)).GetComponent<SquadToken>());
+			Set(missions, "storyPanel", Child(missions, "StoryPanel", typeof(StoryPanel)).GetComponent<StoryPanel>());
+			Label(missions, "campaignObjectiveLabel", null);
+		}
+		MenuButton story = AddButton(prefabs.transform, "StoryMission", null, hub, "OnButtonPress");
+		Set(story, "onHover", new ForwardEvent { FunctionName = "OnButtonMouseIn" });
+		Set(story, "onLeave", new ForwardEvent { FunctionName = "OnButtonMouseOut" });
+		Set(story.gameObject.AddComponent<MissionMenuButton>(), "typeSprite", Child(story, "Type", typeof(UISprite)).GetComponent<UISprite>());
+		foreach (MissionSelectScreen screen in hub.GetComponentsInChildren<MissionSelectScreen>(true)) Set(screen, "storyMissionPrefab", story.gameObject);
+
 		UnitScreens(hub);
 		BannerScreen(hub);
 	}

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using EvteLio.SpaceHulk.GUI;
+using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
 
 public static class Program
@@ -76,7 +77,8 @@ public static class Program
 		if (name.Length > 0)
 		{
 			target = UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => c.gameObject)
-				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase));
+				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase)
+					|| g.transform.parent != null && string.Equals(g.transform.parent.name + "/" + g.name, name, StringComparison.OrdinalIgnoreCase));
 			if (target == null) { output.WriteLine("nothing named " + name + " to click"); return false; }
 		}
 		Input.ClickMouse(0);
@@ -111,8 +113,11 @@ public static class Program
 			else if (collider != null)
 			{
 				MenuButton menuButton = go.GetComponent<MenuButton>();
+				// a mission on the campaign map: its icon's colour tells its state, the tooltip its name
+				MissionModel mission = go.GetComponent<MissionMenuButton>()?.Model;
+				if (mission != null) text = mission.Data.LocalizedName + (mission.Completed ? " (completed)" : mission.Unlocked ? " (available)" : " (locked)");
 				string state = menuButton != null && menuButton.State != MenuButton.ButtonState.Active ? " [" + menuButton.State + "]" : collider.enabled ? "" : " [off]";
-				output.WriteLine("  button " + go.name + ": " + text + state);
+				output.WriteLine("  button " + (mission != null ? child.parent.name + "/" : "") + go.name + ": " + text + state);
 			}
 			else
 			{
