@@ -171,6 +171,12 @@ public static partial class GameScenes
 		Set(story.gameObject.AddComponent<MissionMenuButton>(), "typeSprite", Child(story, "Type", typeof(UISprite)).GetComponent<UISprite>());
 		foreach (MissionSelectScreen screen in hub.GetComponentsInChildren<MissionSelectScreen>(true)) Set(screen, "storyMissionPrefab", story.gameObject);
 
+		EscapeMenu escape = Child(hub, "EscapeMenu", typeof(EscapeMenu)).GetComponent<EscapeMenu>();
+		Set(hub, "escMenu", escape);
+		foreach (string[] b in new[] { new[] { "ResumeButton", "MENU_BUTTON_RESUME" }, new[] { "OptionsButton", "MENU_BUTTON_MAINMENU_OPTIONS" },
+			new[] { "MainMenuButton", "MENU_BUTTON_MAINMENU" }, new[] { "QuitButton", "MENU_BUTTON_MAINMENU_QUIT" } })
+			AddButton(escape, b[0], b[1], escape, "OnButtonClicked");
+		escape.gameObject.SetActive(false);
 		UnitScreens(hub);
 		BannerScreen(hub);
 	}
