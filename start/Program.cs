@@ -118,6 +118,9 @@ public static class Program
 			{
 				UILabel label = go.GetComponent<UILabel>();
 				if (label != null && !string.IsNullOrEmpty(label.text)) output.WriteLine("  label " + go.name + ": " + label.text.Replace("\n", " / "));
+				// a banner model (3D art): the guidon it shows
+				PersonalBannerConfigurator banner = go.GetComponent<PersonalBannerConfigurator>();
+				if (banner != null) output.WriteLine("  banner " + go.name + ": " + string.Join(", ", banner.poles.Where(p => p.activeSelf).Select(p => p.name)));
 				ShowChildren(child, output);
 			}
 		}
