@@ -94,6 +94,8 @@ public static partial class GameScenes
 		new GameObject("MenuCamera", typeof(Camera)).tag = "MainCamera";
 
 		HubScreens(hub);
+		squads.gameObject.SetActive(false);
+		reserve.gameObject.SetActive(false);
 		newGame.gameObject.SetActive(false);
 		hub.gameObject.SetActive(false);
 	}
@@ -104,7 +106,7 @@ public static partial class GameScenes
 		MenuButton menuButton = AddButton(parent.transform, name, null, hub, function);
 		TerminatorUnitMenuButton button = menuButton.gameObject.AddComponent<TerminatorUnitMenuButton>();
 		Set(button, "nameLabel", menuButton.GetComponentInChildren<UILabel>());
-		MenuButton swap = AddButton(menuButton.transform, "SwapButton", null, hub, "OnSwapButtonPressed");
+		MenuButton swap = AddButton(menuButton.transform, name + "SwapButton", null, hub, "OnSwapButtonPressed");
 		TerminatorUnitSwapButton swapButton = swap.gameObject.AddComponent<TerminatorUnitSwapButton>();
 		swapButton.TerminatorButton = button;
 		Set(button, "swapButton", swapButton);
