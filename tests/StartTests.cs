@@ -23,7 +23,7 @@ public class StartTests
 			"> show", "MainMenuScreen");
 	}
 
-	static string Run(string dir, params string[] commands)
+	internal static string Run(string dir, params string[] commands)
 	{
 		string program = Path.Combine(AppContext.BaseDirectory, "Start.dll");
 		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + program + "\"")
@@ -40,7 +40,7 @@ public class StartTests
 		}
 	}
 
-	static void AssertInOrder(string output, params string[] parts)
+	internal static void AssertInOrder(string output, params string[] parts)
 	{
 		int at = 0;
 		foreach (string part in parts)
