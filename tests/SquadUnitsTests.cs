@@ -20,7 +20,7 @@ public class SquadUnitsTests
 		string reserve = Regex.Match(output, "button Reserve1: (.+)").Groups[1].Value.Trim();
 		StartTests.AssertInOrder(output, "UnitScreen", "label nameLabel: Sergeant ", "label rankLabel: Initiate", "label levelLabel: I",
 			"label WeaponSkill: Weapon skill", "label WeaponSkillValue: ", "label Title: Quick turn", "label Text: Unlocked at level 2",
-			"label Title: Power sword", "> show", "label nameLabel: Sergeant ", "Titus", "> show", "Titus [Selected]", "button Unit1: " + reserve,
-			"label nameLabel: Sergeant ", "Titus", "label Title: Power fist");
+			"label Title: Power sword", "> show", "label nameLabel: Sergeant Titus", "> show", "button Reserve1: Titus [Selected]", "button Unit1: " + reserve,
+			"label nameLabel: Sergeant Titus", "label Title: Power fist");
 	}
 }

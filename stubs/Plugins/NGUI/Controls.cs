@@ -185,11 +185,19 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	/// <summary>Sent by the UI camera to the selected field: typed text is added, a backspace removes a character, Enter submits.</summary>
+	/// <summary>Whether the text is selected when the field gets the focus, so that typing replaces it.</summary>
+	public bool selectAllTextOnFocus = true;
+	bool allSelected;
+
+	void OnSelect(bool selected) { allSelected = selected && selectAllTextOnFocus; }
+
+	/// <summary>Sent by the UI camera to the selected field: typed text is added (replacing a selected text), a backspace
+	/// removes a character, Enter submits.</summary>
 	void OnInput(string text)
 	{
 		foreach (char c in text)
 		{
+			if (allSelected && c != '\n' && c != '\r') { allSelected = false; value = ""; if (c == '\b') continue; }
 			if (c == '\b') { if (mValue.Length > 0) value = mValue.Substring(0, mValue.Length - 1); }
 			else if (c == '\n' || c == '\r') Submit();
 			else value = mValue + c;
