@@ -1,0 +1,102 @@
+// The loading screen and the game scene, built as their scene files hold them: the loading screen's root with its brief and
+// Play button; the game's managers, cameras, audio modules and the HUD with the objects the managers and panels bind.
+using EvteLio.SpaceHulk.GUI;
+using UnityEngine;
+
+public static partial class GameScenes
+{
+	static void RegisterGame()
+	{
+		SceneRegistry.Register(Scenes.Loading, Loading);
+		SceneRegistry.Register(Scenes.Game, Game);
+	}
+
+	/// <summary>The loading screen: mission name, image and brief, the loading panel and the Play button shown when the game is ready.</summary>
+	static void Loading()
+	{
+		GameObject root = new GameObject("Root", typeof(UIRoot), typeof(LevelLoadingController));
+		Child(root, "Camera", typeof(Camera), typeof(UICamera));
+		Label(root, "MissionNameLabel", null);
+		Child(root, "MissionImageRenderer", typeof(MeshRenderer));
+		MissionBriefScreen brief = Child(root, "BriefScreen", typeof(MissionBriefScreen)).GetComponent<MissionBriefScreen>();
+		Label(brief, "nameLabel", null);
+		Label(brief, "descriptionLabel", null);
+		Label(brief, "objectivesLabel", null);
+		AddButton(brief, "nextPageButton", "MENU_BUTTON_NEXT", brief, "OnNextPagePressed");
+		AddButton(brief, "prevPageButton", "MENU_BUTTON_PREVIOUS", brief, "OnPrevPagePressed");
+		Child(brief, "storyMissionIcon", typeof(UISprite));
+		Child(brief, "flashMissionIcon", typeof(UISprite));
+		Child(brief, "squad1Button", typeof(BoxCollider), typeof(MenuButton));
+		Child(brief, "squad2Button", typeof(BoxCollider), typeof(MenuButton));
+		AddButton(root.transform, "PlayButton", "MENU_BUTTON_PLAY", root.transform, "OnPlayButtonPressed");
+		Label(Child(root, "LoadingPanel"), "Label", "MENU_TEXT_LOADING");
+	}
+
+	/// <summary>The game's managers, cameras and audio modules, and the HUD with the panels of the marines' turn and deployment.</summary>
+	static void Game()
+	{
+		GameObject managers = new GameObject("GameManager", typeof(GameManager), typeof(SceneManager), typeof(ActionManager), typeof(ViewManager),
+			typeof(EventManager), typeof(InputManager), typeof(EffectsManager), typeof(AmbientManager), typeof(HideRendererManager));
+		GameObject lurkZone = Child(managers, "LurkZone", typeof(LurkZoneObject));
+		Child(lurkZone, "indicatorPosition");
+		managers.GetComponent<ViewManager>().lurkZonePrefab = lurkZone;
+		managers.GetComponent<ViewManager>().entryObjectPrefab = Child(managers, "EntryObject", typeof(GenestealerEntry));
+		GameObject cameras = new GameObject("CameraManager", typeof(CameraManager));
+		GameObject overview = Child(cameras, "OverviewCamera", typeof(Camera), typeof(Animation), typeof(OverviewCamera));
+		overview.GetComponent<Animation>().AddClip(new AnimationClip { name = "OverviewZoom" }, "OverviewZoom");
+		Child(cameras, "StrategicCamera", typeof(Camera), typeof(StrategicCamera));
+		GameObject audio = new GameObject("Audio", typeof(AudioHandler), typeof(MusicHandler), typeof(CombatSFXModule), typeof(WeaponAttackSFXModule),
+			typeof(FootstepModule), typeof(VoiceOverAudioManager), typeof(GUIAudio));
+		audio.GetComponent<AudioHandler>().audioSourcePrefab = Child(audio, "AudioSource", typeof(AudioSource));
+
+		GameObject ui = new GameObject("GUI 2D", typeof(UIRoot), typeof(IngameGUIManager), typeof(CursorManager), typeof(GUIGlobalColorManager));
+		IngameGUIManager gui = ui.GetComponent<IngameGUIManager>();
+		GameObject hud = Child(Child(ui, "Camera", typeof(Camera), typeof(UICamera)), "AllFactions");
+		Set(gui, "hudRoot", hud);
+		GameObject topRight = Child(hud, "TopRight");
+		foreach (string name in new[] { "POVCamera", "CameraButtons", "toggleCamButton" }) Child(topRight, name);
+		Child(hud, "EndTurnButton", typeof(BoxCollider));
+		gui.faction1Elements.UnitPanel = Child(hud, "UnitPanel", typeof(UIPanel), typeof(UnitPanel)).GetComponent<UnitPanel>();
+		Child(Child(hud, "GSUnitsPanel", typeof(UIPanel), typeof(GSUnitsPanel)), "CurrentUnitPanel", typeof(UIPanel), typeof(GSCurrentUnitPanel));
+		Child(hud, "EnemyStatsPanel", typeof(UIPanel), typeof(EnemyStatsPanel));
+
+		SquadPanel squads = Child(hud, "SquadPanel", typeof(UIPanel), typeof(SquadPanel)).GetComponent<SquadPanel>();
+		SquadButtonsContainer container = Child(squads, "unitButtons", typeof(SquadButtonsContainer)).GetComponent<SquadButtonsContainer>();
+		for (int squad = 1; squad <= 2; squad++)
+		{
+			GameObject group = Child(container, "Squad" + squad);
+			var buttons = new System.Collections.Generic.List<TerminatorUnitMenuButton>();
+			for (int i = 1; i <= 5; i++)
+			{
+				AddButton(group.transform, "Unit " + i, null, squads, "OnUnitClicked");
+				GameObject button = group.transform.Find("Unit " + i).gameObject;
+				Child(button, "swapButton", typeof(BoxCollider), typeof(MenuButton), typeof(TerminatorUnitSwapButton));
+				buttons.Add(button.AddComponent<TerminatorUnitMenuButton>());
+			}
+			Set(container, "squad" + squad + "Container", group);
+			Set(container, "squad" + squad + "UnitButtons", buttons);
+		}
+
+		DeployPanel deploy = Child(hud, "DeployPanel", typeof(UIPanel), typeof(DeployPanel)).GetComponent<DeployPanel>();
+		GameObject row = Child(deploy, "buttonContainer");
+		Button[] unitButtons = new Button[5];
+		UISprite[] indicators = new UISprite[5];
+		for (int i = 0; i < 5; i++)
+		{
+			unitButtons[i] = Child(row, "Unit " + (i + 1), typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			unitButtons[i].onReleased = new ForwardEvent { Target = deploy.gameObject, FunctionName = "OnUnitClicked" };
+			indicators[i] = Child(unitButtons[i], "Indicator", typeof(UISprite)).GetComponent<UISprite>();
+		}
+		Set(deploy, "unitButtons", unitButtons);
+		Set(deploy, "unitIndicators", indicators);
+		LargeButton confirm = Child(deploy, "ConfirmButton", typeof(BoxCollider), typeof(LargeButton)).GetComponent<LargeButton>();
+		Set(confirm, "label", Label(confirm, "Label", "GAME_BUTTON_DEPLOY_CONFIRM"));
+		Set(confirm, "onReleased", new ForwardEvent { Target = deploy.gameObject, FunctionName = "ConfirmButtonClicked" });
+		Set(deploy, "confirmBtn", confirm);
+
+		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
+		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
+			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");
+		end.gameObject.SetActive(false);
+	}
+}
