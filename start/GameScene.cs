@@ -57,6 +57,9 @@ public static partial class GameScenes
 		foreach (string name in new[] { "POVCamera", "CameraButtons", "toggleCamButton" }) Child(topRight, name);
 		Child(hud, "EndTurnButton", typeof(BoxCollider));
 		gui.faction1Elements.UnitPanel = Child(hud, "UnitPanel", typeof(UIPanel), typeof(UnitPanel)).GetComponent<UnitPanel>();
+		Animation stats = Child(gui.faction1Elements.UnitPanel, "UnitStatsScreen", typeof(Animation), typeof(UnitStatsScreenIngame)).GetComponent<Animation>();
+		foreach (string clip in new[] { "StatusPanelIn", "StatusPanelOut" }) stats.AddClip(new AnimationClip { name = clip }, clip);
+		Child(hud, "Tooltip", typeof(UIPanel), typeof(StatsTooltip));
 		Child(Child(hud, "GSUnitsPanel", typeof(UIPanel), typeof(GSUnitsPanel)), "CurrentUnitPanel", typeof(UIPanel), typeof(GSCurrentUnitPanel));
 		Child(hud, "EnemyStatsPanel", typeof(UIPanel), typeof(EnemyStatsPanel));
 
@@ -70,8 +73,8 @@ public static partial class GameScenes
 			{
 				AddButton(group.transform, "Unit " + i, null, squads, "OnUnitClicked");
 				GameObject button = group.transform.Find("Unit " + i).gameObject;
-				Child(button, "swapButton", typeof(BoxCollider), typeof(MenuButton), typeof(TerminatorUnitSwapButton));
-				buttons.Add(button.AddComponent<TerminatorUnitMenuButton>());
+				GameObject swap = Child(button, "swapButton", typeof(BoxCollider), typeof(MenuButton), typeof(TerminatorUnitSwapButton));
+				buttons.Add(swap.GetComponent<TerminatorUnitSwapButton>().TerminatorButton = button.AddComponent<TerminatorUnitMenuButton>());
 			}
 			Set(container, "squad" + squad + "Container", group);
 			Set(container, "squad" + squad + "UnitButtons", buttons);
@@ -98,5 +101,8 @@ public static partial class GameScenes
 		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");
 		end.gameObject.SetActive(false);
+		// shown on demand: the turn notice (input is off while it shows) and the item found screen
+		Child(hud, "GameNotification", typeof(UIPanel), typeof(GameNotification)).SetActive(false);
+		Child(hud, "ItemFoundScreen", typeof(ItemFoundScreen)).SetActive(false);
 	}
 }
