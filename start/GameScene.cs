@@ -14,11 +14,19 @@ public static partial class GameScenes
 	/// <summary>The loading screen: mission name, image and brief, the loading panel and the Play button shown when the game is ready.</summary>
 	static void Loading()
 	{
-		GameObject root = new GameObject("Root", typeof(UIRoot), typeof(LevelLoadingController));
+		GameObject root = new GameObject("Root", typeof(UIRoot), typeof(UIPanel), typeof(LevelLoadingController));
 		Child(root, "Camera", typeof(Camera), typeof(UICamera));
 		Label(root, "MissionNameLabel", null);
 		Child(root, "MissionImageRenderer", typeof(MeshRenderer));
-		MissionBriefScreen brief = Child(root, "BriefScreen", typeof(MissionBriefScreen)).GetComponent<MissionBriefScreen>();
+		Set(root.GetComponent<LevelLoadingController>(), "BriefScreen", Brief(root));
+		AddButton(root.transform, "PlayButton", "MENU_BUTTON_PLAY", root.transform, "OnPlayButtonPressed");
+		Label(Child(root, "LoadingPanel"), "Label", "MENU_TEXT_LOADING");
+	}
+
+	/// <summary>A mission brief: name, description, objectives, its page buttons, mission type icons and squad buttons.</summary>
+	static MissionBriefScreen Brief(GameObject parent)
+	{
+		MissionBriefScreen brief = Child(parent, "BriefScreen", typeof(MissionBriefScreen)).GetComponent<MissionBriefScreen>();
 		Label(brief, "nameLabel", null);
 		Label(brief, "descriptionLabel", null);
 		Label(brief, "objectivesLabel", null);
@@ -28,8 +36,7 @@ public static partial class GameScenes
 		Child(brief, "flashMissionIcon", typeof(UISprite));
 		Child(brief, "squad1Button", typeof(BoxCollider), typeof(MenuButton));
 		Child(brief, "squad2Button", typeof(BoxCollider), typeof(MenuButton));
-		AddButton(root.transform, "PlayButton", "MENU_BUTTON_PLAY", root.transform, "OnPlayButtonPressed");
-		Label(Child(root, "LoadingPanel"), "Label", "MENU_TEXT_LOADING");
+		return brief;
 	}
 
 	/// <summary>The game's managers, cameras and audio modules, and the HUD with the panels of the marines' turn and deployment.</summary>
@@ -49,7 +56,7 @@ public static partial class GameScenes
 			typeof(FootstepModule), typeof(VoiceOverAudioManager), typeof(GUIAudio));
 		audio.GetComponent<AudioHandler>().audioSourcePrefab = Child(audio, "AudioSource", typeof(AudioSource));
 
-		GameObject ui = new GameObject("GUI 2D", typeof(UIRoot), typeof(IngameGUIManager), typeof(CursorManager), typeof(GUIGlobalColorManager));
+		GameObject ui = new GameObject("GUI 2D", typeof(UIRoot), typeof(UIPanel), typeof(IngameGUIManager), typeof(CursorManager), typeof(GUIGlobalColorManager));
 		IngameGUIManager gui = ui.GetComponent<IngameGUIManager>();
 		GameObject hud = Child(Child(ui, "Camera", typeof(Camera), typeof(UICamera)), "AllFactions");
 		Set(gui, "hudRoot", hud);

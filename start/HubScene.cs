@@ -173,6 +173,7 @@ public static partial class GameScenes
 		Set(story.gameObject.AddComponent<MissionMenuButton>(), "typeSprite", Child(story, "Type", typeof(UISprite)).GetComponent<UISprite>());
 		foreach (MissionSelectScreen screen in hub.GetComponentsInChildren<MissionSelectScreen>(true)) Set(screen, "storyMissionPrefab", story.gameObject);
 
+		Brief(hub.gameObject).gameObject.SetActive(false);
 		EscapeMenu escape = Child(hub, "EscapeMenu", typeof(EscapeMenu)).GetComponent<EscapeMenu>();
 		Set(hub, "escMenu", escape);
 		foreach (string[] b in new[] { new[] { "ResumeButton", "MENU_BUTTON_RESUME" }, new[] { "OptionsButton", "MENU_BUTTON_MAINMENU_OPTIONS" },

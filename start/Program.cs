@@ -89,13 +89,22 @@ public static class Program
 	/// <summary>The scene, then each screen that is in (or coming in) with its labels, buttons and sliders.</summary>
 	static void Show(TextWriter output)
 	{
-		string scene = string.IsNullOrEmpty(Scenes.LoadedScene) ? Application.loadedLevelName : Scenes.LoadedScene;
+		// the game scene comes in additively under the loading screen and is the one shown once Play removed it
+		string scene = GameManager.Instance != null && !LevelLoadingController.IsShown() ? Scenes.Game
+			: string.IsNullOrEmpty(Scenes.LoadedScene) ? Application.loadedLevelName : Scenes.LoadedScene;
 		output.WriteLine("scene " + scene + ", " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
 		foreach (GUIScreen screen in UnityEngine.Object.FindObjectsOfType<GUIScreen>())
 			if (screen.State == ScreenStates.In || screen.State == ScreenStates.TransitioningIn)
 			{
 				output.WriteLine(screen.name);
 				ShowChildren(screen.transform, output);
+			}
+		// the panels that are not screens (the loading screen, the game's HUD), each from its outermost panel
+		foreach (UIPanel panel in UnityEngine.Object.FindObjectsOfType<UIPanel>())
+			if (panel.alpha > 0f && panel.GetComponentInParent<GUIScreen>() == null && (!LevelLoadingController.IsShown() || panel.GetComponent<LevelLoadingController>() != null) && (panel.transform.parent == null || panel.transform.parent.GetComponentInParent<UIPanel>() == null))
+			{
+				output.WriteLine(panel.name);
+				ShowChildren(panel.transform, output);
 			}
 	}
 

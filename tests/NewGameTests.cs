@@ -20,4 +20,16 @@ public class NewGameTests
 			"> show", "SquadButtons", "button Unit1: ", "button Unit10: ", "MissionSelectScreenSOD", "Mission1/StoryMission(Clone): Mission 1: Boarding (available)",
 			"Mission2/StoryMission(Clone): Mission 2 (locked)", "> click Mission2", "> show", "label titleLabel: Mission 2", "button ConfirmButton");
 	}
+
+	[Fact]
+	public void MissionBriefThenPlayReachesTheDeployPhase()
+	{
+		string dir = Directory.CreateTempSubdirectory("mission").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string output = StartTests.Run(dir, ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "show", "click ConfirmButton", "wait 3", "show",
+			"click PlayButton", "wait 2", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "MissionSelectScreenSOD", "label titleLabel: Mission 1: Boarding", "Objectives: / Kill every genestealer.",
+			"scene loadingProgress", "label MissionNameLabel: Mission 1: Boarding", "label objectivesLabel: Kill every genestealer.", "button PlayButton: Play",
+			"scene game", "GUI 2D", "button Unit 5", "button ConfirmButton: Confirm deployment");
+	}
 }
