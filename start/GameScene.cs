@@ -52,13 +52,15 @@ public static partial class GameScenes
 		GameObject overview = Child(cameras, "OverviewCamera", typeof(Camera), typeof(Animation), typeof(OverviewCamera));
 		overview.GetComponent<Animation>().AddClip(new AnimationClip { name = "OverviewZoom" }, "OverviewZoom");
 		Child(cameras, "StrategicCamera", typeof(Camera), typeof(StrategicCamera));
+		Child(cameras, "POVCamera", typeof(Camera), typeof(EvteLio.SpaceHulk.CameraSystem.POVCamera));
 		GameObject audio = new GameObject("Audio", typeof(AudioHandler), typeof(MusicHandler), typeof(CombatSFXModule), typeof(WeaponAttackSFXModule),
 			typeof(FootstepModule), typeof(VoiceOverAudioManager), typeof(GUIAudio));
 		audio.GetComponent<AudioHandler>().audioSourcePrefab = Child(audio, "AudioSource", typeof(AudioSource));
 
 		GameObject ui = new GameObject("GUI 2D", typeof(UIRoot), typeof(UIPanel), typeof(IngameGUIManager), typeof(CursorManager), typeof(GUIGlobalColorManager));
 		IngameGUIManager gui = ui.GetComponent<IngameGUIManager>();
-		GameObject hud = Child(Child(ui, "Camera", typeof(Camera), typeof(UICamera)), "AllFactions");
+		GameObject uiCamera = Child(ui, "Camera", typeof(Camera), typeof(UICamera));
+		GameObject hud = Child(uiCamera, "AllFactions");
 		Set(gui, "hudRoot", hud);
 		GameObject topRight = Child(hud, "TopRight");
 		foreach (string name in new[] { "POVCamera", "CameraButtons", "toggleCamButton" }) Child(topRight, name);
@@ -108,8 +110,8 @@ public static partial class GameScenes
 		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");
 		end.gameObject.SetActive(false);
-		// shown on demand: the turn notice (input is off while it shows) and the item found screen
-		Child(hud, "GameNotification", typeof(UIPanel), typeof(GameNotification)).SetActive(false);
+		// shown on demand: the turn notice (input is off while it shows; outside the HUD, which hides meanwhile) and the item found screen
+		Child(uiCamera, "GameNotification", typeof(UIPanel), typeof(GameNotification)).SetActive(false);
 		Child(hud, "ItemFoundScreen", typeof(ItemFoundScreen)).SetActive(false);
 	}
 }

@@ -99,6 +99,7 @@ public static class Program
 				output.WriteLine(screen.name);
 				ShowChildren(screen.transform, output);
 			}
+		if (scene == Scenes.Game && SHModel.Instance != null) BoardText.Show(output);
 		// the panels that are not screens (the loading screen, the game's HUD), each from its outermost panel
 		foreach (UIPanel panel in UnityEngine.Object.FindObjectsOfType<UIPanel>())
 			if (panel.alpha > 0f && panel.GetComponentInParent<GUIScreen>() == null && (!LevelLoadingController.IsShown() || panel.GetComponent<LevelLoadingController>() != null) && (panel.transform.parent == null || panel.transform.parent.GetComponentInParent<UIPanel>() == null))

@@ -10,8 +10,8 @@ using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
 
 /// <summary>SinOfDamnation_SE/Mission 1 (6x10: corridor rows 2-3, side room rows 0-1 behind the door on tile 26,
-/// marine deploy tiles 20-22/30-31), started as QuickLoadLevel starts it; actions go through GameController as
-/// ActionManager sends them, the genestealer AI is run as GameAIManager runs it.</summary>
+/// marine deploy tiles 20-22/30-31), started as QuickLoadLevel starts it, in the program's loading and game scenes;
+/// actions go through GameController as ActionManager sends them, the genestealer AI is run as GameAIManager runs it.</summary>
 static class Mission
 {
     public static SHModel Start()
@@ -21,19 +21,16 @@ static class Mission
             Application.persistentDataPath = Directory.CreateTempSubdirectory("mission").FullName;
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Application.persistentDataPath); // the profile save
         }
-        if (CursorManager.Instance == null)
-        {
-            // the game scene's objects the model calls
-            new GameObject("Cursor").AddComponent<CursorManager>();
-            new GameObject("Actions").AddComponent<ActionManager>();
-            new GameObject("Game").AddComponent<GameManager>();
-        }
+        GameScenes.Register();
         UnityEngine.Random.InitState(1);
         Localizer.SetLanguage(SystemSettings.Instance.PreferredLanguage);
         GameController.InitGlobal();
         TutorialManager.Instance.Enabled = false;
         WorldModel.Instance.GenerateUnits();
         GameController.StartSingleGame("SinOfDamnation_SE/Mission 1");
+        // the loading screen loads the game scene, whose GameManager builds the board and readies the Play button
+        for (int i = 0; i < 30 && (GameManager.Instance == null || GameManager.Instance.Grid.Model != SHModel.Instance.Grid); i++)
+            EngineLoop.Step(1f / 30f);
         UnityEngine.Random.InitState(1);
         return SHModel.Instance;
     }
@@ -44,6 +41,8 @@ static class Mission
         SHModel model = Start();
         Do(new PlaceUnitAction(true));
         RunAI();
+        // the game scene plays the turns' events and the turn notice fades
+        EngineLoop.Run(10f);
         return model;
     }
 

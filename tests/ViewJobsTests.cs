@@ -14,22 +14,9 @@ using static Mission;
 /// played by EventManager through their EventViews on the stand-in clock (J8).</summary>
 public class ViewJobsTests : System.IDisposable
 {
-    readonly List<GameObject> scene = new List<GameObject>();
-
-    GameObject Add(string name, params System.Type[] components)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false); // awakes once wired, as in a loaded scene
-        foreach (var type in components) Wire(go.AddComponent(type), 3);
-        go.SetActive(true);
-        scene.Add(go);
-        return go;
-    }
-
-    /// <summary>The game scene's objects go with the test; the GameManager stays for the fixture.</summary>
+    /// <summary>The unit views go with the test; the game scene stays for the fixture.</summary>
     public void Dispose()
     {
-        foreach (GameObject go in scene) Object.DestroyImmediate(go);
         foreach (UnitManager um in UnitManager.All) Object.DestroyImmediate(um.gameObject);
         UnitManager.ClearInstances();
         StateManager.Reset();
@@ -42,10 +29,6 @@ public class ViewJobsTests : System.IDisposable
         MarineTurn();
         SHUnit unit = Deploy(1001, 22);
         unit.Direction = UnitDirections.East;
-        Add("Events", typeof(EventManager));
-        Add("Views", typeof(ViewManager)).GetComponent<ViewManager>().lurkZonePrefab = Add("LurkZone", typeof(LurkZoneObject));
-        Add("Audio", typeof(VoiceOverAudioManager));
-        Add("GUI", typeof(EvteLio.SpaceHulk.GUI.IngameGUIManager));
         EngineLoop.Step(0.01f); // the Start calls due (GameManager's stops at the level prefab, missing here)
         // GameManager.Start's steps that need no level prefab: the grid, the unit views, input to the player
         GameManager.Instance.Grid.Init(SHModel.Instance.Grid);
@@ -56,31 +39,6 @@ public class ViewJobsTests : System.IDisposable
         StateManager.Apply(GameTransitions.UserControls);
         ActionManager.Instance.TurnStarted();
         return unit;
-    }
-
-    /// <summary>The HUD's links as its scene holds them: each empty serialized component field gets a child with that component.</summary>
-    static void Wire(Component c, int depth)
-    {
-        if (depth == 0) return;
-        for (System.Type t = c.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
-                    f.SetValue(c, System.Activator.CreateInstance(f.FieldType));
-                else if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && f.FieldType.IsArray)
-                    f.SetValue(c, System.Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                else if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null && !f.FieldType.IsAbstract && (typeof(MonoBehaviour).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform)))
-                {
-                    var go = new GameObject(f.Name);
-                    go.transform.SetParent(c.transform, false);
-                    if (f.FieldType == typeof(GameObject)) { f.SetValue(c, go); continue; }
-                    if (f.FieldType == typeof(Transform)) { f.SetValue(c, go.transform); continue; }
-                    Component child = go.AddComponent(f.FieldType);
-                    if (child is EvteLio.SpaceHulk.GUI.EnemyStatsPanel) go.AddComponent<UIPanel>(); // found in its Awake
-                    f.SetValue(c, child);
-                    Wire(child, depth - 1);
-                }
-            }
     }
 
     static void Click(int tileId)

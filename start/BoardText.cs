@@ -1,0 +1,39 @@
+// The renderer's stand-in for the game scene: what the board view shows, as text (the turn, the units with side, tile,
+// facing, AP and state, the blips, the doors, and the tiles the current action highlights).
+using System.Collections;
+using System.IO;
+using System.Linq;
+using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.Model;
+
+static class BoardText
+{
+	public static void Show(TextWriter output)
+	{
+		SHModel model = SHModel.Instance;
+		Player player = Combat.TurnController?.GetCurrentPlayer();
+		output.WriteLine("board " + model.LevelName + ": " + model.State + ", turn " + (Combat.TurnController?.TurnsCount ?? 0)
+			+ (player != null ? ", " + player.Faction + " to play" : ""));
+		IResultEvent playing = EventManager.Instance != null ? EventManager.Instance.GetCurrentEvent() : null;
+		output.WriteLine("  input: " + StateManager.State + (playing != null ? ", playing " + playing.GetType().Name : ""));
+		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
+		{
+			SHWeapon weapon = unit.SelectedWeapon;
+			string state = (unit.IsDead() ? " dead" : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
+				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
+				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.Ammo : "");
+			string kind = unit.ClassID == UnitClassID.Blip ? "blip" : "unit";
+			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId
+				+ " facing " + unit.Direction + " AP " + unit.AP + state);
+		}
+		foreach (LevelObject o in model.LevelObjects.Values)
+			if (o is SHDoor door)
+				output.WriteLine("  door " + o.Id + " tile " + o.Tile?.Id + (door.Crashed ? " destroyed" : door.Opened ? " open" : " closed"));
+		ActionView view = ActionManager.Instance is ActionManager actions ? actions.CurrentActionView : null;
+		if (view != null)
+		{
+			ArrayList tiles = view.UsableTiles;
+			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).OrderBy(i => i)) : ""));
+		}
+	}
+}
