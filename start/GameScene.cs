@@ -106,6 +106,7 @@ public static partial class GameScenes
 		Set(confirm, "onReleased", new ForwardEvent { Target = deploy.gameObject, FunctionName = "ConfirmButtonClicked" });
 		Set(deploy, "confirmBtn", confirm);
 
+		GameHud(uiCamera, hud);
 		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
 		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");

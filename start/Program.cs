@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using EvteLio.SpaceHulk.GUI;
+using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
 using UnityEngine;
 
@@ -73,6 +74,8 @@ public static class Program
 	/// collider, the UI camera's hover, press, release and click.</summary>
 	static bool Click(string name, TextWriter output)
 	{
+		int tileId;
+		if (name.StartsWith("tile ") && int.TryParse(name.Substring(5), out tileId)) return ClickTile(tileId, output);
 		GameObject target = null;
 		if (name.Length > 0)
 		{
@@ -83,6 +86,18 @@ public static class Program
 		}
 		Input.ClickMouse(0);
 		UICamera.Click(target);
+		return true;
+	}
+
+	/// <summary>A left click on a board tile: the mouse over the tile's centre as the game's active camera sees it, the button
+	/// pressed; the game's input finds the tile through the camera and the colliders.</summary>
+	static bool ClickTile(int id, TextWriter output)
+	{
+		GridTile tile = GameManager.Instance != null && SHModel.Instance != null && SHModel.Instance.GetTile(id) != null ? GameManager.Instance.Grid.GetTile(id) : null;
+		if (tile == null) { output.WriteLine("no tile " + id + " on the board"); return false; }
+		Input.SetMousePosition(CameraManager.Instance.GetActiveCamera().WorldToScreenPoint(tile.GetWorldCenter()));
+		Input.ClickMouse(0);
+		UICamera.Click(null);
 		return true;
 	}
 
