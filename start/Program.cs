@@ -16,10 +16,10 @@ public static class Program
 	/// <summary>Stand-in seconds run after a start, click, key or typing, so transitions and handlers settle.</summary>
 	const float SettleTime = 0.5f;
 
-	public static int Main()
+	public static int Main(string[] args)
 	{
 		GameScenes.Register();
-		Application.LoadLevel(Scenes.Intro);
+		Application.LoadLevel(args.Length > 0 && args[0] == GameScenes.EditorScene ? GameScenes.EditorScene : Scenes.Intro);
 		EngineLoop.Run(SettleTime, FrameTime);
 		return Run(Console.In, Console.Out, Console.IsInputRedirected);
 	}
@@ -74,6 +74,7 @@ public static class Program
 	/// collider, the UI camera's hover, press, release and click.</summary>
 	static bool Click(string name, TextWriter output)
 	{
+		if (GameScenes.EditorClick(name, output, out bool done)) return done;
 		int tileId;
 		if (name.StartsWith("tile ") && int.TryParse(name.Substring(5), out tileId)) return ClickTile(tileId, output);
 		GameObject target = null;
@@ -104,6 +105,7 @@ public static class Program
 	/// <summary>The scene, then each screen that is in (or coming in) with its labels, buttons and sliders.</summary>
 	static void Show(TextWriter output)
 	{
+		if (ViewportCollider.Instance != null) { EditorText.Show(output); return; }
 		// the game scene comes in additively under the loading screen and is the one shown once Play removed it
 		string scene = GameManager.Instance != null && !LevelLoadingController.IsShown() ? Scenes.Game
 			: string.IsNullOrEmpty(Scenes.LoadedScene) ? Application.loadedLevelName : Scenes.LoadedScene;

@@ -81,6 +81,7 @@ namespace UnityEngine
 			afterNextFrame.Clear();
 			foreach (Action a in now) a();
 		}
+		internal static IEnumerable<KeyCode> KeysDown { get { return down; } }
 		internal static void EndFrame() { }
 	}
 
