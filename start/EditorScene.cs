@@ -198,7 +198,9 @@ public static partial class GameScenes
 		Set(box, "checkmark", Child(box, "Checkmark", typeof(UISprite)).GetComponent<UISprite>());
 		Set(box, "label", Label(box, "Label", null));
 		box.GetComponent<CheckboxButton>().transform.Find("Label").GetComponent<UILabel>().text = name;
-		Set(box, "onChange", new ForwardEvent { Target = target.gameObject, FunctionName = function });
+		// the editor's handlers take the box's object, as a button message sends it
+		box.gameObject.AddComponent<UIButtonMessage>().target = target.gameObject;
+		box.GetComponent<UIButtonMessage>().functionName = function;
 		return box;
 	}
 
@@ -239,6 +241,7 @@ public static partial class GameScenes
 		UICamera.currentTouch.pressed = pressed;
 		UICamera.Notify(pressed, "OnPress", true);
 		Vector3 start = Input.mousePosition;
+		UICamera.Notify(pressed, "OnDrag", Vector2.one);
 		ViewportPointer(Point(w[to + 1], w[to + 2]));
 		UICamera.Notify(pressed, "OnDrag", (Vector2)(Input.mousePosition - start));
 		EngineLoop.Run(0.5f, 1f / 30f);

@@ -23,13 +23,17 @@ public class StartTests
 			"> show", "MainMenuScreen");
 	}
 
-	internal static string Run(string dir, params string[] commands)
+	internal static string Run(string dir, params string[] commands) { return RunProgram(dir, "", commands); }
+
+	/// <summary>Runs the program with its command line arguments; a Resources folder in dir is the game's data (and dir its data path).</summary>
+	internal static string RunProgram(string dir, string arguments, params string[] commands)
 	{
 		string program = Path.Combine(AppContext.BaseDirectory, "Start.dll");
-		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + program + "\"")
+		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + program + "\" " + arguments)
 		{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
 		start.Environment["ENGINE_PERSISTENT_DATA_PATH"] = dir;
 		start.Environment["XDG_CONFIG_HOME"] = dir;
+		if (Directory.Exists(Path.Combine(dir, "Resources"))) start.Environment["ENGINE_RESOURCES_PATH"] = Path.Combine(dir, "Resources");
 		using (Process process = Process.Start(start))
 		{
 			process.StandardInput.Write(string.Join("\n", commands) + "\n");

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using Xunit;
+using static StartTests;
+
+/// <summary>The level editor's jobs, each run from the program's editor start (its own scene list) by typed commands,
+/// on a copy of the game's data so that saved levels and pieces stay in the test's folder.</summary>
+public class EditorTests
+{
+	static string Fresh()
+	{
+		string dir = Directory.CreateTempSubdirectory("editor").FullName;
+		string data = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "001_EvteLio", "Resources");
+		foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(dir, "Resources", Path.GetRelativePath(data, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		return dir;
+	}
+
+	static string Editor(string dir, params string[] commands) { return RunProgram(dir, "editor", commands); }
+
+	[Fact]
+	public void BuildALevelPlaceSelectMoveRotateGroupDeleteWithUndoAndRedo()
+	{
+		string output = Editor(Fresh(), "show", "click drag Floor to 4.3 6.2", "show", "click drag Door to 9 3", "show",
+			"click viewport 5 7", "click drag 5 7 to 11 7", "show", "key LeftArrow", "show", "click UndoButton", "show", "click RedoButton", "show",
+			"click viewport 9 3 shift", "show", "click GroupButton", "show", "click UndoButton", "show",
+			"click viewport 9 3", "click DeleteButton", "show", "click UndoButton", "show", "click RedoButton", "show", "quit");
+		AssertInOrder(output, "scene editor", "Assets Panel: Floor (Floor), Door (Door)",
+			"> show", "Floor_0 Floor at 5,0,7 rot 0 [selected]",
+			"> show", "Door_1 Door at 9,0,3 rot 0 [selected]", "DoorComp Door_1",
+			"> show", "Move/rotate object Floor", "Floor_0 Floor at 11,0,7 rot 0 [selected]",
+			"> show", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
+			"> show", "Floor_0 Floor at 11,0,7 rot 0 [selected]",
+			"> show", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
+			"> show", "Door_1 Door at 9,0,3 rot 0 [selected]", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
+			"> show", "group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]",
+			"> show", "Floor at 11,0,7 rot 270", "Door at 9,0,3 rot 0",
+			"> show", "Delete objects", "placed:", "Floor", "> click UndoButton",
+			"> show", "Door at 9,0,3 rot 0 [selected]",
+			"> show", "CanRedo: False");
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void DeployZoneDataSetInItsInspectorAndLinkedCopies()
+	{
+		string output = Editor(Fresh(), "click drag DeployZone to 3 3", "click viewport 3 3", "show",
+			"click Squad 2", "click OneUnitOnly", "show", "click UndoButton", "show",
+			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "quit");
+		AssertInOrder(output, "DeployZoneMarker DeployZone_1 ForSquads=1111 OneUnitOnly=False", "DeployZoneCompEditor DeployZone_1", "checkbox Squad 2 [x]",
+			"> show", "ForSquads=1011 OneUnitOnly=True", "checkbox Squad 2 [ ]", "checkbox OneUnitOnly [x]",
+			"> show", "ForSquads=1011 OneUnitOnly=False",
+			"> show", "DeployZone_1 ForSquads=1011 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2",
+			"Deploy zone_1 Deploy zone at 7,0,3 rot 0 [selected]", "linked DeployZone_1,DeployZone_2",
+			"> show", "DeployZone_1 ForSquads=1101", "linked", "DeployZone_2 ForSquads=1101", "linked");
+	}
+
+	[Fact]
+	public void SaveThroughTheFileBrowserLoadBackAfterARestartAndBakeUnderTheLevelsFolder()
+	{
+		string dir = Fresh();
+		string first = Editor(dir, "click drag Floor to 1 1", "key LeftArrow", "click drag DeployZone to 5 3", "click Squad 4",
+			"click SaveAsButton", "show", "click FileName", "type level1", "click OKButton", "show",
+			"click SaveAsButton", "click /..", "click /Levels", "click /SinOfDamnation_SE", "show", "click FileName", "type Mission 1", "click OKButton", "quit");
+		AssertInOrder(first, "window Save level", "item /..: /..", "> show", "file: Resources/Data/LevelSaves/level1,",
+			"window Save level", "item Mission 1.xml: Mission 1");
+		Assert.True(File.Exists(Path.Combine(dir, "Resources", "Data", "LevelSaves", "level1.xml")));
+		Assert.True(File.Exists(Path.Combine(dir, "Resources", "Data", "Levels", "SinOfDamnation_SE", "Mission 1-dist.bytes")));
+
+		string second = Editor(dir, "show", "click LoadButton", "show", "click level1.xml", "click OKButton", "show", "quit");
+		AssertInOrder(second, "placed:\n> click LoadButton", "window Load level", "item level1.xml: level1",
+			"> show", "file: Resources/Data/LevelSaves/level1,", "Floor_0 Floor at 1,0,1 rot 270",
+			"Deploy zone_1 Deploy zone at 5,0,3 rot 0", "DeployZoneMarker DeployZone_1 ForSquads=1110");
+	}
+
+	[Fact]
+	public void DeleteWithNothingSelectedAndLoadingAFileThatIsNotALevel()
+	{
+		string dir = Fresh();
+		File.WriteAllText(Path.Combine(dir, "Resources", "Data", "LevelSaves", "settings.xml"), "<settings><music volume=\"1\" /></settings>");
+		string output = Editor(dir, "click drag Floor to 1 1", "click viewport 15 15", "click DeleteButton", "show",
+			"click LoadButton", "click settings.xml", "click OKButton", "show", "quit");
+		AssertInOrder(output, "> click DeleteButton", "> show", "Place object  - redoable, Selection cleared  - redoable,   - stackCursor", "Floor_0 Floor at 1,0,1 rot 0\n",
+			"> click OKButton", "> show", "file: [unknown]", "undo:   - stackCursor; CanUndo: False", "placed:\n> quit");
+	}
+}
