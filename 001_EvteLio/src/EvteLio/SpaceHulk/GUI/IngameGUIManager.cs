@@ -200,7 +200,11 @@ namespace EvteLio.SpaceHulk.GUI
             }
             if (toolsPanel != null && toolsPanel.gameObject.activeInHierarchy)
             {
-                toolsPanel.UpdateView();
+                // the deploy panel belongs to the placement phase (its Init reads PlaceUnitsPhase)
+                if (SHModel.Instance != null && SHModel.Instance.IsPhase<GarroTix.NetworkedCombatSystem.Model.Phases.PlaceUnitsPhase>())
+                    toolsPanel.UpdateView();
+                else
+                    SetActive(toolsPanel.gameObject, false);
             }
             if (gsUnitsPanel != null && gsUnitsPanel.gameObject.activeInHierarchy)
             {
