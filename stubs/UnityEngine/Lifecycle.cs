@@ -565,6 +565,13 @@ namespace UnityEngine
 			CallAll("LateUpdate");
 			if (EngineLoop.CallOnGUI)
 			{
+				// the keyboard events of the frame, each in its own pass, before layout and repaint
+				foreach (bool wentDown in new[] { true, false })
+					foreach (KeyCode key in Input.KeysChanged(wentDown))
+					{
+						Event.current = new Event { type = wentDown ? EventType.KeyDown : EventType.KeyUp, keyCode = key };
+						CallAll("OnGUI");
+					}
 				Event.current = new Event { type = EventType.Layout };
 				CallAll("OnGUI");
 				Event.current = new Event { type = EventType.Repaint };
