@@ -74,6 +74,8 @@ namespace EvteLio.SpaceHulk.GUI
         private GameObject hotKeyHints;
         [SerializeField]
         private GameObject objectivesList;
+        [SerializeField]
+        private IngameMenu ingameMenu;
 
         private int helpTextRequests;
 
@@ -209,6 +211,27 @@ namespace EvteLio.SpaceHulk.GUI
             if (gsUnitsPanel != null && gsUnitsPanel.gameObject.activeInHierarchy)
             {
                 gsUnitsPanel.UpdateGUI();
+            }
+            if (ObjectivesList.Instance != null && ObjectivesList.Instance.gameObject.activeInHierarchy)
+            {
+                ObjectivesList.Instance.Reinit();
+            }
+            if (BattleLogPanel.Instance != null && BattleLogPanel.Instance.gameObject.activeInHierarchy)
+            {
+                BattleLogPanel.Instance.UpdateLog();
+            }
+        }
+
+        /// <summary>
+        /// Escape opens the in-mission menu; the menu closes itself on the next Escape. The event
+        /// is consumed so the menu does not take the same Escape.
+        /// </summary>
+        private void OnGUI()
+        {
+            if (Event.current.type == EventType.KeyUp && Input.GetKeyUp(KeyCode.Escape) && !ingameMenu.gameObject.activeSelf && !IsMissionEnded)
+            {
+                Event.current.Use();
+                ingameMenu.gameObject.SetActive(true);
             }
         }
 
