@@ -81,7 +81,6 @@ namespace UnityEngine
 			afterNextFrame.Clear();
 			foreach (Action a in now) a();
 		}
-		internal static IEnumerable<KeyCode> KeysDown { get { return down; } }
 		internal static void EndFrame() { }
 		/// <summary>The keyboard keys that went down (true) or up (false) this frame, for the OnGUI key events.</summary>
 		internal static List<KeyCode> KeysChanged(bool wentDown) { return (wentDown ? down : up).Where(k => k < KeyCode.Mouse0).ToList(); }

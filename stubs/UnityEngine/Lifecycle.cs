@@ -576,12 +576,6 @@ namespace UnityEngine
 				CallAll("OnGUI");
 				Event.current = new Event { type = EventType.Repaint };
 				CallAll("OnGUI");
-				// a key that went down this frame comes to OnGUI as its own KeyDown event
-				foreach (KeyCode key in Input.KeysDown.Where(k => k < KeyCode.Mouse0).ToList())
-				{
-					Event.current = new Event { type = EventType.KeyDown, keyCode = key };
-					CallAll("OnGUI");
-				}
 			}
 			RunCoroutines(true);
 			RunDestroys();
