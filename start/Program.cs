@@ -71,7 +71,7 @@ public static class Program
 	}
 
 	/// <summary>A left click: the mouse button for scripts that read Input and, on a named object that has an enabled
-	/// collider, the UI camera's hover, press, release and click.</summary>
+	/// collider, the UI camera's hover, press, release and click after the button's down frame.</summary>
 	static bool Click(string name, TextWriter output)
 	{
 		int tileId;
@@ -84,7 +84,9 @@ public static class Program
 					|| g.transform.parent != null && string.Equals(g.transform.parent.name + "/" + g.name, name, StringComparison.OrdinalIgnoreCase));
 			if (target == null) { output.WriteLine("nothing named " + name + " to click"); return false; }
 		}
+		// the button goes down on one frame and comes up on the next, where NGUI delivers the click
 		Input.ClickMouse(0);
+		EngineLoop.Run(1.5f * FrameTime, FrameTime);
 		UICamera.Click(target);
 		return true;
 	}
@@ -129,12 +131,17 @@ public static class Program
 		foreach (Transform child in parent)
 		{
 			GameObject go = child.gameObject;
-			if (!go.activeInHierarchy || go.GetComponent<GUIScreen>() != null || go.GetComponent<UIPanel>()?.alpha == 0f) continue;
+			// a screen shown on its own is listed on its own; one only switched on inside its parent (the librarium's manual) is part of it
+			GUIScreen inner = go.GetComponent<GUIScreen>();
+			if (!go.activeInHierarchy || inner != null && inner.State != ScreenStates.Out || go.GetComponent<UIPanel>()?.alpha == 0f) continue;
 			Collider collider = go.GetComponent<Collider>();
 			UIProgressBar bar = go.GetComponent<UIProgressBar>();
 			string text = go.GetComponentsInChildren<UILabel>().Select(l => l.text).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";
+			SwitchBar switchBar = go.GetComponent<SwitchBar>();
 			if (bar != null)
 				output.WriteLine("  slider " + go.name + ": " + text + " = " + bar.value.ToString("0.00", CultureInfo.InvariantCulture));
+			else if (switchBar != null)
+				output.WriteLine("  switch " + go.name + ": " + text + " = " + switchBar.GetText());
 			else if (collider != null)
 			{
 				MenuButton menuButton = go.GetComponent<MenuButton>();
@@ -142,6 +149,8 @@ public static class Program
 				MissionModel mission = go.GetComponent<MissionMenuButton>()?.Model;
 				if (mission != null) text = mission.Data.LocalizedName + (mission.Completed ? " (completed)" : mission.Unlocked ? " (available)" : " (locked)");
 				string state = menuButton != null && menuButton.State != MenuButton.ButtonState.Active ? " [" + menuButton.State + "]" : collider.enabled ? "" : " [off]";
+				Checkbox checkbox = go.GetComponent<Checkbox>();
+				if (checkbox != null) state += checkbox.Checked ? " [x]" : " [ ]";
 				output.WriteLine("  button " + (mission != null ? child.parent.name + "/" : "") + go.name + ": " + text + state);
 			}
 			else

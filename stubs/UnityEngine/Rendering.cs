@@ -346,12 +346,13 @@ namespace UnityEngine
 		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
 
-	/// <summary>A fixed-size virtual screen (1280x720 unless the host or a script sets another).</summary>
+	/// <summary>A fixed-size virtual screen (1280x720 unless the host or a script sets another). As the engine does, the size and
+	/// full screen mode a script set are kept in the player prefs and come back at the next start.</summary>
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1280;
-		public static int height { get; private set; } = 720;
-		public static bool fullScreen { get; set; }
+		public static int width { get; private set; } = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
+		public static int height { get; private set; } = PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
+		public static bool fullScreen { get; set; } = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 0) == 1;
 		public static float dpi { get { return 96f; } }
 		public static bool showCursor { get; set; } = true;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
@@ -361,7 +362,14 @@ namespace UnityEngine
 		{
 			get { return new[] { new Resolution { width = 1024, height = 768, refreshRate = 60 }, new Resolution { width = 1280, height = 720, refreshRate = 60 }, new Resolution { width = 1920, height = 1080, refreshRate = 60 } }; }
 		}
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static void SetResolution(int w, int h, bool full)
+		{
+			width = w; height = h; fullScreen = full;
+			PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+			PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
+			PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", full ? 1 : 0);
+			PlayerPrefs.Save();
+		}
 		public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { SetResolution(w, h, full); }
 	}
 

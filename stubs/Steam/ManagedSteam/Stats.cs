@@ -1,6 +1,10 @@
-// Stands in for the managed store client's stats part: stats and leaderboards in memory, results as callbacks.
+// Stands in for the managed store client's stats part: stats and leaderboards in memory, results as callbacks. The store
+// keeps the user's stored stats on its side: here in a file (SteamStats.txt) under the engine's persistent data path.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using ManagedSteam.CallbackStructures;
 using static ManagedSteam.SteamTypes;
 
@@ -32,6 +36,23 @@ namespace ManagedSteam
 		internal Stats(Steam steam)
 		{
 			this.steam = steam;
+			if (File.Exists(StatsFile))
+			{
+				foreach (string[] line in File.ReadAllLines(StatsFile).Select(l => l.Split('=')).Where(p => p.Length == 2))
+				{
+					int value;
+					if (int.TryParse(line[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+					{
+						intStats[line[0]] = value;
+					}
+				}
+				storedIntStats = new Dictionary<string, int>(intStats);
+			}
+		}
+
+		private static string StatsFile
+		{
+			get { return Path.Combine(UnityEngine.Application.persistentDataPath, "SteamStats.txt"); }
 		}
 
 		public event ResultCallback<LeaderboardFindResult> LeaderboardFindResult;
@@ -75,6 +96,7 @@ namespace ManagedSteam
 		{
 			storedIntStats = new Dictionary<string, int>(intStats);
 			storedFloatStats = new Dictionary<string, float>(floatStats);
+			File.WriteAllLines(StatsFile, storedIntStats.Select(kv => kv.Key + "=" + kv.Value.ToString(CultureInfo.InvariantCulture)));
 			return true;
 		}
 

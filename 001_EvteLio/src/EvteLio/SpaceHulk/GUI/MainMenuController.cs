@@ -5,7 +5,7 @@ using GarroTix.NetworkedCombatSystem.Model;
 namespace EvteLio.SpaceHulk.GUI
 {
     /// <summary>
-    /// Runs the main menu scene: on start it asks for the language (first start only), opens the
+    /// Runs the main menu scene: on start it loads the librarium, asks for the language (first start only), opens the
     /// briefing of the mission the debriefing picked, or shows the main menu. It holds the menu
     /// music and the label colours of the menu buttons, and previews the video options on the
     /// menu camera.
@@ -67,6 +67,7 @@ namespace EvteLio.SpaceHulk.GUI
         {
             SystemSettings settings = SystemSettings.Instance;
             Localizer.SetLanguage(settings.PreferredLanguage);
+            LibrariumLoader.Instance.LoadXML();
             SetGamma(settings.Gamma);
             SetVignette(settings.Vignette);
             SetColorCorrection(settings.ColorCorrection);
