@@ -103,6 +103,8 @@ public static class Program
 		return true;
 	}
 
+	static int shownURLs, shownOverlays;
+
 	/// <summary>The scene, then each screen that is in (or coming in) with its labels, buttons and sliders.</summary>
 	static void Show(TextWriter output)
 	{
@@ -110,6 +112,11 @@ public static class Program
 		string scene = GameManager.Instance != null && !LevelLoadingController.IsShown() ? Scenes.Game
 			: string.IsNullOrEmpty(Scenes.LoadedScene) ? Application.loadedLevelName : Scenes.LoadedScene;
 		output.WriteLine("scene " + scene + ", " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
+		// what was handed outside the game since the last show: pages for the browser, the store overlay's pages
+		foreach (string url in Application.openedURLs.Skip(shownURLs)) output.WriteLine("opened in the browser: " + url);
+		foreach (string page in ManagedSteam.Friends.OverlayRequests.Skip(shownOverlays)) output.WriteLine("store overlay: " + page);
+		shownURLs = Application.openedURLs.Count;
+		shownOverlays = ManagedSteam.Friends.OverlayRequests.Count;
 		foreach (GUIScreen screen in UnityEngine.Object.FindObjectsOfType<GUIScreen>())
 			if (screen.State == ScreenStates.In || screen.State == ScreenStates.TransitioningIn)
 			{
