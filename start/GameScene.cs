@@ -49,9 +49,19 @@ public static partial class GameScenes
 		managers.GetComponent<ViewManager>().lurkZonePrefab = lurkZone;
 		managers.GetComponent<ViewManager>().entryObjectPrefab = Child(managers, "EntryObject", typeof(GenestealerEntry));
 		GameObject cameras = new GameObject("CameraManager", typeof(CameraManager));
-		GameObject overview = Child(cameras, "OverviewCamera", typeof(Camera), typeof(Animation), typeof(OverviewCamera));
+		// each board camera under the container it pans and turns: the overview camera raised and tilted down on it (the pose its
+		// zoom clip holds), the strategic camera looking straight down
+		GameObject overviewRig = Child(cameras, "OverviewContainer");
+		GameObject overview = Child(overviewRig, "OverviewCamera", typeof(Camera), typeof(Animation), typeof(OverviewCamera));
 		overview.GetComponent<Animation>().AddClip(new AnimationClip { name = "OverviewZoom" }, "OverviewZoom");
-		Child(cameras, "StrategicCamera", typeof(Camera), typeof(StrategicCamera));
+		overview.transform.localPosition = new Vector3(0f, 24f, -14f);
+		overview.transform.localEulerAngles = new Vector3(60f, 0f, 0f);
+		overview.GetComponent<OverviewCamera>().Container = overviewRig.transform;
+		GameObject strategicRig = Child(cameras, "StrategicContainer");
+		GameObject strategic = Child(strategicRig, "StrategicCamera", typeof(Camera), typeof(StrategicCamera));
+		strategic.transform.localPosition = new Vector3(0f, 25f, 0f);
+		strategic.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+		strategic.GetComponent<StrategicCamera>().Container = strategicRig.transform;
 		Child(cameras, "POVCamera", typeof(Camera), typeof(EvteLio.SpaceHulk.CameraSystem.POVCamera));
 		GameObject audio = new GameObject("Audio", typeof(AudioHandler), typeof(MusicHandler), typeof(CombatSFXModule), typeof(WeaponAttackSFXModule),
 			typeof(FootstepModule), typeof(VoiceOverAudioManager), typeof(GUIAudio));

@@ -96,8 +96,9 @@ public static class Program
 		GridTile tile = GameManager.Instance != null && SHModel.Instance != null && SHModel.Instance.GetTile(id) != null ? GameManager.Instance.Grid.GetTile(id) : null;
 		if (tile == null) { output.WriteLine("no tile " + id + " on the board"); return false; }
 		Input.SetMousePosition(CameraManager.Instance.GetActiveCamera().WorldToScreenPoint(tile.GetWorldCenter()));
+		// the pointer leaves the HUD for the board: the UI camera hovers nothing
+		UICamera.Hover(null);
 		Input.ClickMouse(0);
-		UICamera.Click(null);
 		return true;
 	}
 

@@ -121,6 +121,8 @@ public class GameController
 		{
 			return;
 		}
+		// the AI's action closes input until its events are played, as the user's does (ActionManager)
+		StateManager.Apply(GameTransitions.AIAction);
 
 		if (online)
 		{

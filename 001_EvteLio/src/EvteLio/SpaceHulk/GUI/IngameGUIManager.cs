@@ -194,7 +194,8 @@ namespace EvteLio.SpaceHulk.GUI
             GUIFromWorldspaceHidden = false;
             SetActive(hudRoot, true);
 
-            if (SquadPanel.Instance != null)
+            // the squad panel shows the marine whose turn it is (its unit panel reads the marine's own data)
+            if (SquadPanel.Instance != null && Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1)
             {
                 SquadPanel.Instance.Redraw();
             }

@@ -12,5 +12,18 @@ namespace GarroTix.NetworkedCombatSystem.Model.Phases {
 
 		public GamePhase() {
 		}
+
+		/// <summary>
+		/// A marine of the player's squads not yet on the board is deployed on its spawn tiles
+		/// (PlaceUnitActionView serves the game phase for it); any other unit moves.
+		/// </summary>
+		public override Type DefaultActionViewType {
+			get {
+				SHUnit unit = SHTurnController.Instance.GetCurrentUnit();
+				if (unit != null && unit.Faction == UnitFaction.Faction1 && !unit.Deployed && !unit.ExitedMap)
+					return typeof(PlaceUnitActionView);
+				return base.DefaultActionViewType;
+			}
+		}
 	}
 }
