@@ -74,7 +74,7 @@ public static partial class GameScenes
 		Set(gui, "hudRoot", hud);
 		GameObject topRight = Child(hud, "TopRight");
 		foreach (string name in new[] { "POVCamera", "CameraButtons", "toggleCamButton" }) Child(topRight, name);
-		Child(hud, "EndTurnButton", typeof(BoxCollider));
+		Set(gui, "endTurnButton", Child(hud, "EndTurnButton", typeof(BoxCollider), typeof(EndTurnButton)));
 		gui.faction1Elements.UnitPanel = Child(hud, "UnitPanel", typeof(UIPanel), typeof(UnitPanel)).GetComponent<UnitPanel>();
 		Animation stats = Child(gui.faction1Elements.UnitPanel, "UnitStatsScreen", typeof(Animation), typeof(UnitStatsScreenIngame)).GetComponent<Animation>();
 		foreach (string clip in new[] { "StatusPanelIn", "StatusPanelOut" }) stats.AddClip(new AnimationClip { name = clip }, clip);
@@ -122,7 +122,12 @@ public static partial class GameScenes
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");
 		end.gameObject.SetActive(false);
 		// shown on demand: the turn notice (input is off while it shows; outside the HUD, which hides meanwhile) and the item found screen
-		Child(uiCamera, "GameNotification", typeof(UIPanel), typeof(GameNotification)).SetActive(false);
+		GameNotification notification = Child(uiCamera, "GameNotification", typeof(UIPanel), typeof(GameNotification)).GetComponent<GameNotification>();
+		Set(notification, "panel", notification.GetComponent<UIPanel>());
+		Label(notification, "headingLabel", null);
+		Set(notification, "continueButton", AddButton(notification, "YesButton", "MENU_BUTTON_YES", notification, "OnButtonClicked").transform);
+		Set(notification, "cancelButton", AddButton(notification, "NoButton", "MENU_BUTTON_NO", notification, "OnButtonClicked").transform);
+		notification.gameObject.SetActive(false);
 		Child(hud, "ItemFoundScreen", typeof(ItemFoundScreen)).SetActive(false);
 	}
 }

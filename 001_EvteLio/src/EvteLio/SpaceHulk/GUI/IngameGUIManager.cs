@@ -405,6 +405,11 @@ namespace EvteLio.SpaceHulk.GUI
             gameNotification.Show(heading, description, autofade, onContinue);
         }
 
+        public void ShowContinueCancel(string heading, GameNotification.OnContinueDelegate onContinue, GameNotification.OnContinueDelegate onCancel)
+        {
+            gameNotification.ShowContinueCancel(heading, onContinue, onCancel);
+        }
+
         public void ShowItemFound(Gain gain)
         {
             StartCoroutine(itemFoundScreen.Show(gain));
