@@ -42,11 +42,23 @@ public static partial class GameScenes
 	/// <summary>The game's managers, cameras and audio modules, and the HUD with the panels of the marines' turn and deployment.</summary>
 	static void Game()
 	{
+		// the arrows a unit's facing is picked with, around the tile the move or turn goes to: the arrows, the unit and its
+		// models, and the plane the pointer picks the direction on (scene UI, layer 19, three tiles wide)
+		TurnUnitObject turn = new GameObject("TurnUnitObject", typeof(TurnUnitObject)).GetComponent<TurnUnitObject>();
+		foreach (string arrow in new[] { "forward", "turnLeft", "turnRight", "turn180" })
+			Set(turn, arrow, Child(turn, arrow, typeof(MeshRenderer)));
+		GameObject plane = Child(turn, "TurnPlane", typeof(BoxCollider));
+		plane.layer = 19;
+		plane.GetComponent<BoxCollider>().size = new Vector3(6f, 0.1f, 6f);
+		turn.turnPlane = plane;
+		turn.tileInfo = Child(turn, "tileInfo", typeof(TileInfoView)).GetComponent<TileInfoView>();
+		turn.gameObject.SetActive(false);
 		GameObject managers = new GameObject("GameManager", typeof(GameManager), typeof(SceneManager), typeof(ActionManager), typeof(ViewManager),
 			typeof(EventManager), typeof(InputManager), typeof(EffectsManager), typeof(AmbientManager), typeof(HideRendererManager));
 		GameObject lurkZone = Child(managers, "LurkZone", typeof(LurkZoneObject));
 		Child(lurkZone, "indicatorPosition");
 		managers.GetComponent<ViewManager>().lurkZonePrefab = lurkZone;
+		Set(managers.GetComponent<ViewManager>(), "turnObject", turn);
 		managers.GetComponent<ViewManager>().entryObjectPrefab = Child(managers, "EntryObject", typeof(GenestealerEntry));
 		GameObject cameras = new GameObject("CameraManager", typeof(CameraManager));
 		// each board camera under the container it pans and turns: the overview camera raised and tilted down on it (the pose its
@@ -115,6 +127,21 @@ public static partial class GameScenes
 		Set(confirm, "label", Label(confirm, "Label", "GAME_BUTTON_DEPLOY_CONFIRM"));
 		Set(confirm, "onReleased", new ForwardEvent { Target = deploy.gameObject, FunctionName = "ConfirmButtonClicked" });
 		Set(deploy, "confirmBtn", confirm);
+
+		// the templates of the HUD's markers over the board (a lurk zone's status icons, an action's cost), held inactive
+		GameObject templates = Child(ui, "Templates");
+		GUIFromWorldspace marker = Child(templates, "WorldPosition", typeof(UIPanel), typeof(GUIFromWorldspace)).GetComponent<GUIFromWorldspace>();
+		marker.sprite = Child(marker, "Sprite", typeof(UISprite)).GetComponent<UISprite>();
+		marker.label = Label(marker, "Label", null);
+		gui.worldPositionPrefab = marker.gameObject;
+		GUIFromWorldspaceCost cost = Child(templates, "TileCost", typeof(UIPanel), typeof(GUIFromWorldspaceCost)).GetComponent<GUIFromWorldspaceCost>();
+		cost.sprite = Child(cost, "Sprite", typeof(UISprite)).GetComponent<UISprite>();
+		cost.label = Label(cost, "Label", null);
+		cost.apLabel = Label(cost, "apLabel", null);
+		cost.cpLabel = Label(cost, "cpLabel", null);
+		cost.iconSprite = Child(cost, "iconSprite", typeof(UISprite)).GetComponent<UISprite>();
+		gui.tileCostPrefab = cost.gameObject;
+		templates.SetActive(false);
 
 		GameHud(uiCamera, hud);
 		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
