@@ -16,6 +16,11 @@ static class BoardText
 			+ (player != null ? ", " + player.Faction + " to play" : ""));
 		IResultEvent playing = EventManager.Instance != null ? EventManager.Instance.GetCurrentEvent() : null;
 		output.WriteLine("  input: " + StateManager.State + (playing != null ? ", playing " + playing.GetType().Name : ""));
+		// the last action the model performed and the result events its views played (or play)
+		IAction last = Combat.ActionResolver?.CurrentAction;
+		if (last != null)
+			output.WriteLine("  last action " + last.GetType().Name + ": " + string.Join(" ", Combat.ActionResolver.ResultEvents.Select(e => e.GetType().Name)));
+		if (CameraManager.Instance != null) output.WriteLine("  camera " + CameraManager.Instance.GetActiveCameraType());
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{
 			SHWeapon weapon = unit.SelectedWeapon;
