@@ -42,16 +42,39 @@ public static partial class GameScenes
 	/// <summary>The game's managers, cameras and audio modules, and the HUD with the panels of the marines' turn and deployment.</summary>
 	static void Game()
 	{
+		// the arrows a unit's facing is picked with, around the tile the move or turn goes to: the arrows, the unit and its
+		// models, and the plane the pointer picks the direction on (scene UI, layer 19, three tiles wide)
+		TurnUnitObject turn = new GameObject("TurnUnitObject", typeof(TurnUnitObject)).GetComponent<TurnUnitObject>();
+		foreach (string arrow in new[] { "forward", "turnLeft", "turnRight", "turn180" })
+			Set(turn, arrow, Child(turn, arrow, typeof(MeshRenderer)));
+		GameObject plane = Child(turn, "TurnPlane", typeof(BoxCollider));
+		plane.layer = 19;
+		plane.GetComponent<BoxCollider>().size = new Vector3(6f, 0.1f, 6f);
+		turn.turnPlane = plane;
+		turn.tileInfo = Child(turn, "tileInfo", typeof(TileInfoView)).GetComponent<TileInfoView>();
+		turn.gameObject.SetActive(false);
 		GameObject managers = new GameObject("GameManager", typeof(GameManager), typeof(SceneManager), typeof(ActionManager), typeof(ViewManager),
-			typeof(EventManager), typeof(InputManager), typeof(EffectsManager), typeof(AmbientManager), typeof(HideRendererManager));
+			typeof(EventManager), typeof(InputManager), typeof(EffectsManager), typeof(AmbientManager), typeof(HideRendererManager),
+			typeof(EvteLio.Tx.View.DefaultInputSetup));
 		GameObject lurkZone = Child(managers, "LurkZone", typeof(LurkZoneObject));
 		Child(lurkZone, "indicatorPosition");
 		managers.GetComponent<ViewManager>().lurkZonePrefab = lurkZone;
+		Set(managers.GetComponent<ViewManager>(), "turnObject", turn);
 		managers.GetComponent<ViewManager>().entryObjectPrefab = Child(managers, "EntryObject", typeof(GenestealerEntry));
 		GameObject cameras = new GameObject("CameraManager", typeof(CameraManager));
-		GameObject overview = Child(cameras, "OverviewCamera", typeof(Camera), typeof(Animation), typeof(OverviewCamera));
+		// each board camera under the container it pans and turns: the overview camera raised and tilted down on it (the pose its
+		// zoom clip holds), the strategic camera looking straight down
+		GameObject overviewRig = Child(cameras, "OverviewContainer");
+		GameObject overview = Child(overviewRig, "OverviewCamera", typeof(Camera), typeof(Animation), typeof(OverviewCamera));
 		overview.GetComponent<Animation>().AddClip(new AnimationClip { name = "OverviewZoom" }, "OverviewZoom");
-		Child(cameras, "StrategicCamera", typeof(Camera), typeof(StrategicCamera));
+		overview.transform.localPosition = new Vector3(0f, 24f, -14f);
+		overview.transform.localEulerAngles = new Vector3(60f, 0f, 0f);
+		overview.GetComponent<OverviewCamera>().Container = overviewRig.transform;
+		GameObject strategicRig = Child(cameras, "StrategicContainer");
+		GameObject strategic = Child(strategicRig, "StrategicCamera", typeof(Camera), typeof(StrategicCamera));
+		strategic.transform.localPosition = new Vector3(0f, 25f, 0f);
+		strategic.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+		strategic.GetComponent<StrategicCamera>().Container = strategicRig.transform;
 		Child(cameras, "POVCamera", typeof(Camera), typeof(EvteLio.SpaceHulk.CameraSystem.POVCamera));
 		GameObject audio = new GameObject("Audio", typeof(AudioHandler), typeof(MusicHandler), typeof(CombatSFXModule), typeof(WeaponAttackSFXModule),
 			typeof(FootstepModule), typeof(VoiceOverAudioManager), typeof(GUIAudio));
@@ -64,7 +87,7 @@ public static partial class GameScenes
 		Set(gui, "hudRoot", hud);
 		GameObject topRight = Child(hud, "TopRight");
 		foreach (string name in new[] { "POVCamera", "CameraButtons", "toggleCamButton" }) Child(topRight, name);
-		Child(hud, "EndTurnButton", typeof(BoxCollider));
+		Set(gui, "endTurnButton", Child(hud, "EndTurnButton", typeof(BoxCollider), typeof(EndTurnButton)));
 		gui.faction1Elements.UnitPanel = Child(hud, "UnitPanel", typeof(UIPanel), typeof(UnitPanel)).GetComponent<UnitPanel>();
 		Animation stats = Child(gui.faction1Elements.UnitPanel, "UnitStatsScreen", typeof(Animation), typeof(UnitStatsScreenIngame)).GetComponent<Animation>();
 		foreach (string clip in new[] { "StatusPanelIn", "StatusPanelOut" }) stats.AddClip(new AnimationClip { name = clip }, clip);
@@ -106,13 +129,33 @@ public static partial class GameScenes
 		Set(confirm, "onReleased", new ForwardEvent { Target = deploy.gameObject, FunctionName = "ConfirmButtonClicked" });
 		Set(deploy, "confirmBtn", confirm);
 
+		// the templates of the HUD's markers over the board (a lurk zone's status icons, an action's cost), held inactive
+		GameObject templates = Child(ui, "Templates");
+		GUIFromWorldspace marker = Child(templates, "WorldPosition", typeof(UIPanel), typeof(GUIFromWorldspace)).GetComponent<GUIFromWorldspace>();
+		marker.sprite = Child(marker, "Sprite", typeof(UISprite)).GetComponent<UISprite>();
+		marker.label = Label(marker, "Label", null);
+		gui.worldPositionPrefab = marker.gameObject;
+		GUIFromWorldspaceCost cost = Child(templates, "TileCost", typeof(UIPanel), typeof(GUIFromWorldspaceCost)).GetComponent<GUIFromWorldspaceCost>();
+		cost.sprite = Child(cost, "Sprite", typeof(UISprite)).GetComponent<UISprite>();
+		cost.label = Label(cost, "Label", null);
+		cost.apLabel = Label(cost, "apLabel", null);
+		cost.cpLabel = Label(cost, "cpLabel", null);
+		cost.iconSprite = Child(cost, "iconSprite", typeof(UISprite)).GetComponent<UISprite>();
+		gui.tileCostPrefab = cost.gameObject;
+		templates.SetActive(false);
+
 		GameHud(uiCamera, hud);
 		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
 		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");
 		end.gameObject.SetActive(false);
 		// shown on demand: the turn notice (input is off while it shows; outside the HUD, which hides meanwhile) and the item found screen
-		Child(uiCamera, "GameNotification", typeof(UIPanel), typeof(GameNotification)).SetActive(false);
+		GameNotification notification = Child(uiCamera, "GameNotification", typeof(UIPanel), typeof(GameNotification)).GetComponent<GameNotification>();
+		Set(notification, "panel", notification.GetComponent<UIPanel>());
+		Label(notification, "headingLabel", null);
+		Set(notification, "continueButton", AddButton(notification, "YesButton", "MENU_BUTTON_YES", notification, "OnButtonClicked").transform);
+		Set(notification, "cancelButton", AddButton(notification, "NoButton", "MENU_BUTTON_NO", notification, "OnButtonClicked").transform);
+		notification.gameObject.SetActive(false);
 		Child(hud, "ItemFoundScreen", typeof(ItemFoundScreen)).SetActive(false);
 	}
 }

@@ -196,7 +196,8 @@ namespace EvteLio.SpaceHulk.GUI
             GUIFromWorldspaceHidden = false;
             SetActive(hudRoot, true);
 
-            if (SquadPanel.Instance != null)
+            // the squad panel shows the marine whose turn it is (its unit panel reads the marine's own data)
+            if (SquadPanel.Instance != null && Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction1)
             {
                 SquadPanel.Instance.Redraw();
             }
@@ -425,6 +426,11 @@ namespace EvteLio.SpaceHulk.GUI
         public void ShowNotification(string heading, string description, bool autofade, GameNotification.OnContinueDelegate onContinue = null)
         {
             gameNotification.Show(heading, description, autofade, onContinue);
+        }
+
+        public void ShowContinueCancel(string heading, GameNotification.OnContinueDelegate onContinue, GameNotification.OnContinueDelegate onCancel)
+        {
+            gameNotification.ShowContinueCancel(heading, onContinue, onCancel);
         }
 
         public void ShowItemFound(Gain gain)
