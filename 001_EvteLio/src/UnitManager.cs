@@ -541,6 +541,8 @@ public class UnitManager : MonoBehaviour
 	/// </summary>
 	public IEnumerator SmoothLookCoroutine(Vector3 position, float damping)
 	{
+		// one look at a time: a new look ends the one running (SmoothLookAt's), as two would pull the unit each their way
+		StopSmoothLook();
 		Vector3 dir = position - transform.position;
 		dir.y = 0;
 		if (dir.sqrMagnitude < 0.0001f)
