@@ -16,7 +16,8 @@ public static class EditorText
 	{
 		output.WriteLine("scene " + GameScenes.EditorScene + ", " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
 		output.WriteLine("file: " + UIBackground.Instance.FileInfoText.text + ", mode " + MenuManager.Instance.Mode
-			+ (EndlessModeEditor.Instance.PieceName != "" ? ", piece " + EndlessModeEditor.Instance.PieceName : ""));
+			+ (EndlessModeEditor.Instance.PieceName != "" ? ", piece " + EndlessModeEditor.Instance.PieceName : "")
+			+ (EndlessModeEditor.Instance.PieceName != "" && EndlessModeEditor.Instance.PieceDef != null ? " (" + EndlessModeEditor.Instance.PieceDef.PieceType + ")" : ""));
 		output.WriteLine("tool: " + ViewportToolManager.Instance.CurrentViewportTool + " (" + ToolsInfoText.Instance.GetComponent<UILabel>().text + ")");
 		string stack = CommandStack.Instance.ToString();
 		output.WriteLine("undo: " + string.Join(", ", stack.Split('\n').Where(l => l.Contains(": ") && !l.EndsWith(": ") && !l.StartsWith("Can")).Select(l => l.Substring(l.IndexOf(' ') + 1)))
@@ -58,7 +59,7 @@ public static class EditorText
 		foreach (SceneComponent sc in c.GetComponentsInChildren<SceneComponent>())
 		{
 			string state = sc is IEditableComponent e ? string.Join(" ", e.GetComponentState().Where(kv => kv.Key != "Linked" && kv.Key != "TileOffsets")
-				.Select(kv => kv.Key + "=" + Value(kv.Value))) : "";
+				.Select(kv => kv.Key + "=" + Value(kv.Value))) : sc is ConnectorMarker m ? "ConnectorType=" + m.ConnectorType : "";
 			string links = sc.Linked != null && sc.Linked.Count > 1 ? " linked " + string.Join(",", sc.Linked.Select(l => l.ID)) : "";
 			output.WriteLine("    " + sc.GetType().Name + " " + sc.ID + " " + state + links);
 		}

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml;
+using UnityEngine;
 using Xunit;
 using static StartTests;
 
@@ -86,5 +89,41 @@ public class EditorTests
 			"click LoadButton", "click settings.xml", "click OKButton", "show", "quit");
 		AssertInOrder(output, "> click DeleteButton", "> show", "Place object  - redoable, Selection cleared  - redoable,   - stackCursor", "Floor_0 Floor at 1,0,1 rot 0\n",
 			"> click OKButton", "> show", "file: [unknown]", "undo:   - stackCursor; CanUndo: False", "placed:\n> quit");
+	}
+
+	[Fact]
+	public void PieceLoadedChangedSavedAndLoadedBackIsReadByTheEndlessModeBuilder()
+	{
+		string dir = Fresh();
+		// the piece's type is the piece file's PieceData type (the editor has no control for it): a designer's edit
+		string piece = Path.Combine(dir, "Resources", "EndlessMode", "PieceData", "Room.xml");
+		File.WriteAllText(piece, File.ReadAllText(piece).Replace("type=\"Corridor\"", "type=\"Normal\""));
+		string first = Editor(dir, "click LoadPieceButton", "show", "click Room.prefab", "click OKButton", "show",
+			"click drag Connector to 3 1", "key LeftArrow", "key LeftArrow", "click viewport 7 3", "click DeleteButton", "click SavePieceButton", "quit");
+		AssertInOrder(first, "window Load piece", "item Room.prefab: Room", "> show", "mode Piece, piece Room (Normal)",
+			"Connector_1 Connector at 1,0,3 rot 270", "ConnectorType=Entrance", "Connector_2 Connector at 7,0,3 rot 90", "ConnectorType=Exit");
+
+		string second = Editor(dir, "click LoadPieceButton", "click Room.prefab", "click OKButton", "show", "quit");
+		AssertInOrder(second, "> show", "mode Piece, piece Room (Normal)", "Connector_1 Connector at 1,0,3 rot 270", "ConnectorType=Entrance",
+			"Connector_3 Connector at 3,0,1 rot 180", "ConnectorType=Any");
+		Assert.DoesNotContain("Connector_2", second);
+
+		// the endless mode's builder reads its piece groups through EndlessModeManager from Resources/EndlessMode/PieceData
+		string root = Resources.RootPath;
+		Resources.RootPath = Path.Combine(dir, "Resources");
+		try
+		{
+			XmlDocument profile = new XmlDocument();
+			profile.LoadXml("<Group id='Rooms'><Piece>Room</Piece></Group>");
+			ModulesGroup group = new ModulesGroup(profile.DocumentElement);
+			PieceDefinition room = group.Modules.Single();
+			Assert.Equal(PieceType.Normal, group.PieceType);
+			Assert.Equal("Room 3x4", room.Name + " " + room.M + "x" + room.N);
+			Assert.Equal("4 1:0 West, 9 2:1 South", string.Join(", ", room.AllConnectors.Select(t => t.Id + " " + t.IPos + ":" + t.JPos + " " + t.Direction)));
+			Assert.Equal(4, room.GetConnectors(ConnectorType.Entrance).Single().Id);
+			Assert.Equal(9, room.GetConnectors(ConnectorType.Any).Single().Id);
+			Assert.Empty(room.GetConnectors(ConnectorType.Exit));
+		}
+		finally { Resources.RootPath = root; }
 	}
 }
