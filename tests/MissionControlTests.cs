@@ -207,27 +207,14 @@ public class MissionControlTests
         Combat.Model = null; // the editor runs without a game
         string dataPath = Application.dataPath;
         Application.dataPath = Directory.CreateTempSubdirectory("editor").FullName;
-        var prefab = new GameObject("TriggerPrefab");
-        var markerGo = new GameObject("trigger");
-        markerGo.transform.parent = prefab.transform;
-        var tform = new GameObject("tform");
-        tform.transform.parent = markerGo.transform;
-        new GameObject("Marker").AddComponent<MeshRenderer>().transform.parent = tform.transform;
-        var editor = new GameObject("Editor");
-        editor.SetActive(false);
-        var assets = editor.AddComponent<AssetsManager>();
-        assets.NormalAssetsPrefabs = new[] { prefab };
-        assets.SpecialAssetsPrefabs = new GameObject[0];
-        var scene = editor.AddComponent<SceneManager>();
-        scene.IsInGame = false;
-        scene.SceneContainer = new GameObject("Scene").transform;
-        editor.AddComponent<MenuManager>();
+        // the program's editor scene, from its scene list
+        GameScenes.Register();
+        Application.LoadLevel(GameScenes.EditorScene);
+        EngineLoop.Run(0.5f);
+        var scene = SceneManager.Instance;
         try
         {
-            editor.SetActive(true);
-            markerGo.AddComponent<TriggerMarker>();
-            var asset = EvteLio.TXEditor.Asset.FromXML(XmlText("<Asset id='0f8fad5b-d9cb-469f-a165-70867728950e' name='Trigger' type='Markup' "
-                + "category='Trigger' quantity='1' hideFromEndUser='False' createMeshCollider='False' icon='' prefab='TriggerPrefab' />"));
+            var asset = EvteLio.TXEditor.Asset.GetAssetFromId(new System.Guid("0f8fad5b-d9cb-469f-a165-70867728950e"));
             var placed = new EvteLio.TXEditor.SceneAsset(asset) { Offset = new Vector3(4, 0, -2) };
             placed.PutToScene();
             EngineLoop.Step(0.1f);
@@ -245,7 +232,7 @@ public class MissionControlTests
             var loaded = scene.SceneContainer.GetComponentInChildren<TriggerMarker>();
             Assert.NotSame(marker, loaded);
             Assert.Equal(marker.ID, loaded.ID);
-            Assert.Equal(new Vector3(4, 0, -2), loaded.transform.parent.localPosition);
+            Assert.Equal(new Vector3(4, 0, -2), loaded.GetComponentInParent<SceneAssetContainer>().transform.localPosition);
             var back = loaded.GetComponentState();
             Assert.Equal("Var1<2;|Var1=Var1+1;|OnMove", back["Condition"] + "|" + back["Effect"] + "|" + back["OnTrigger"]);
             var file = new XmlDocument();
@@ -254,9 +241,8 @@ public class MissionControlTests
         }
         finally
         {
-            Object.DestroyImmediate(editor);
-            Object.DestroyImmediate(scene.SceneContainer.gameObject);
-            Object.DestroyImmediate(prefab);
+            Application.LoadLevel(Scenes.Empty);
+            EngineLoop.Step(0.1f);
             Application.dataPath = dataPath;
         }
     }
