@@ -28,7 +28,7 @@ public static partial class GameScenes
 		// the asset prefabs the definitions in Data/Assets name (blank art: a unit mesh to pick them by)
 		GameObject prefabs = new GameObject("AssetPrefabs");
 		prefabs.SetActive(false);
-		GameObject floor = Model(Child(prefabs, "Floor"));
+		GameObject floor = Model(Child(prefabs, "Floor", typeof(TileComp)));
 		GameObject door = Child(prefabs, "Door", typeof(DoorComp), typeof(Animation));
 		Model(Child(door, "Door_01"));
 		Set(door.GetComponent<DoorComp>(), "doorAnimation", door.GetComponent<Animation>());

@@ -126,4 +126,29 @@ public class EditorTests
 		}
 		finally { Resources.RootPath = root; }
 	}
+
+	[Fact]
+	public void LevelSavedUnderTheLevelsFolderStartsInTheGameScenesOnceItHasASquad()
+	{
+		string dir = Fresh();
+		Editor(dir, "click drag Floor to 1 1", "click drag Floor to 3 1", "click drag Floor to 5 3", "click drag DeployZone to 1 1",
+			"click SaveAsButton", "click /..", "click /Levels", "click /SinOfDamnation_SE", "click FileName", "type Mission 1", "click OKButton", "quit");
+		string level = Path.Combine(dir, "Resources", "Data", "Levels", "SinOfDamnation_SE", "Mission 1.xml");
+		string saved = File.ReadAllText(level);
+		Assert.Contains("<tiles m=\"2\" n=\"3\"", saved);
+		// the editor has no squad setup dialog (GUIPrefabs.SpaceMarineSquadSetupPrefab names no class): it writes no squad,
+		// and a level without one stops in SHModel.InitTerminatorsDeploy; the squad as the shipped mission gives it
+		Assert.Contains("<Squads />", saved);
+		File.WriteAllText(level, saved.Replace("<Squads />", "<Squads><Squad><Unit uniqueID=\"_0\" /></Squad></Squads>"));
+
+		string root = Resources.RootPath;
+		Resources.RootPath = Path.Combine(dir, "Resources");
+		try
+		{
+			GarroTix.NetworkedCombatSystem.Model.SHModel model = Mission.Start();
+			Assert.Same(model.Grid, GameManager.Instance.Grid.Model);
+			Assert.Equal("2x3 4:True 2:True 0:False", model.Grid.M + "x" + model.Grid.N + " " + string.Join(" ", new[] { 4, 2, 0 }.Select(id => id + ":" + model.GetTile(id).IsGame)));
+		}
+		finally { Resources.RootPath = root; }
+	}
 }
