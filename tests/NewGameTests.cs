@@ -28,8 +28,8 @@ public class NewGameTests
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
 		string output = StartTests.Run(dir, ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "show", "click ConfirmButton", "wait 3", "show",
 			"click PlayButton", "wait 2", "show", "quit" }).ToArray());
-		StartTests.AssertInOrder(output, "MissionSelectScreenSOD", "label titleLabel: Mission 1: Boarding", "Objectives: / Kill every genestealer.",
-			"scene loadingProgress", "label MissionNameLabel: Mission 1: Boarding", "label objectivesLabel: Kill every genestealer.", "button PlayButton: Play",
+		StartTests.AssertInOrder(output, "MissionSelectScreenSOD", "label titleLabel: Mission 1: Boarding", "Objectives: / Hold the corridor",
+			"scene loadingProgress", "label MissionNameLabel: Mission 1: Boarding", "label objectivesLabel: Hold the corridor", "button PlayButton: Play",
 			"scene game", "GUI 2D", "button Unit 5", "button ConfirmButton: Confirm deployment");
 	}
 }
