@@ -204,6 +204,9 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
+	/// <summary>Sent by the UI camera to the selected field: Enter submits.</summary>
+	void OnKey(KeyCode key) { if (key == KeyCode.Return || key == KeyCode.KeypadEnter) Submit(); }
+
 	/// <summary>Enter pressed: runs onSubmit.</summary>
 	public void Submit()
 	{

@@ -1,7 +1,9 @@
-// Stands in for the SmartFox client object: connection, requests, queued events, zone/room/user view; no socket.
+// Stands in for the SmartFox client object: connection, requests, queued events, zone/room/user view. It reaches a
+// server stand-in registered in process, else the server stand-in program on a loopback socket (ServerLink.cs).
 using System.Collections;
 using System.Collections.Generic;
 using Sfs2X.Core;
+using Sfs2X.Entities.Data;
 using Sfs2X.Entities;
 using Sfs2X.Entities.Managers;
 using Sfs2X.Requests;
@@ -14,6 +16,7 @@ namespace Sfs2X
 
 		private readonly Dictionary<string, EventListenerDelegate> listeners = new Dictionary<string, EventListenerDelegate>();
 		private readonly Queue<BaseEvent> pendingEvents = new Queue<BaseEvent>();
+		private readonly Queue<ISFSObject> wireEvents = new Queue<ISFSObject>();
 		private readonly SFSRoomManager roomManager = new SFSRoomManager();
 		private readonly SFSUserManager userManager = new SFSUserManager();
 		private IServerStandIn server;
@@ -105,8 +108,8 @@ namespace Sfs2X
 		}
 
 		/// <summary>
-		/// Reaches only a server stand-in registered for host and port; otherwise a CONNECTION event with
-		/// success false follows.
+		/// Reaches a server stand-in registered for host and port, else the server stand-in program
+		/// listening there; otherwise a CONNECTION event with success false follows.
 		/// </summary>
 		public void Connect(string host, int port)
 		{
@@ -116,7 +119,7 @@ namespace Sfs2X
 			}
 			CurrentIp = host;
 			CurrentPort = port;
-			IServerStandIn found = ServerStandIns.Find(host, port);
+			IServerStandIn found = ServerStandIns.Find(host, port) ?? RemoteServer.TryConnect(host, port);
 			if (found == null)
 			{
 				Hashtable failure = new Hashtable();
@@ -190,6 +193,24 @@ namespace Sfs2X
 		/// <summary>Runs the listeners of the events that arrived before this call.</summary>
 		public void ProcessEvents()
 		{
+			RemoteServer remote = server as RemoteServer;
+			if (remote != null)
+			{
+				remote.AwaitReplies();
+			}
+			ISFSObject[] arrived;
+			lock (wireEvents)
+			{
+				arrived = wireEvents.ToArray();
+				wireEvents.Clear();
+			}
+			foreach (ISFSObject o in arrived)
+			{
+				if (server != null)
+				{
+					Deliver(Wire.Decode(this, o));
+				}
+			}
 			BaseEvent[] events;
 			lock (pendingEvents)
 			{
@@ -224,6 +245,15 @@ namespace Sfs2X
 			}
 		}
 
+		/// <summary>An event object from the server (any thread); turned into its SFSEvent at the next ProcessEvents.</summary>
+		public void ReceiveWire(ISFSObject evt)
+		{
+			lock (wireEvents)
+			{
+				wireEvents.Enqueue(evt);
+			}
+		}
+
 		private void Dispatch(BaseEvent evt)
 		{
 			EventListenerDelegate listener;
@@ -246,6 +276,10 @@ namespace Sfs2X
 						userManager.AddUser(user);
 					}
 					currentZone = evt.Params["zone"] as string;
+					foreach (Room listed in (evt.Params["rooms"] as List<Room>) ?? new List<Room>())
+					{
+						roomManager.AddRoom(listed);
+					}
 					break;
 				case SFSEvent.LOGOUT:
 					ClearSession();
