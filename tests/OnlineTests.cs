@@ -1,0 +1,112 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using GameServerStandIn;
+using Xunit;
+
+/// <summary>Online jobs from the start against the server stand-in (stubs/GameServer) on free loopback ports: each player is
+/// a run of the program with its own data path and a Connection.xml pointing at the stand-in.</summary>
+public class OnlineTests : IDisposable
+{
+	readonly Server server = new Server();
+	readonly int port, webPort;
+
+	public OnlineTests()
+	{
+		port = server.Listen(0);
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		webPort = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		server.ListenWeb(webPort);
+	}
+
+	public void Dispose() { server.Stop(); }
+
+	string PlayerDir()
+	{
+		string dir = Directory.CreateTempSubdirectory("online").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Connection.xml"));
+		File.WriteAllText(Path.Combine(dir, "Connection.xml"), xml.Replace("\"9933\"", "\"" + port + "\"").Replace("\"8080\"", "\"" + webPort + "\""));
+		return dir;
+	}
+
+	/// <summary>Anonymous id and the lobby on the first Multiplayer click, then an account created in the lobby's account
+	/// panel; after a restart the lobby is joined under that account.</summary>
+	[Fact]
+	public void AccountCreatedInLobbyAndKeptAfterRestart()
+	{
+		string dir = PlayerDir();
+		string first = StartTests.Run(dir, "click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show", "click AccountButton", "click CreateAccountButton",
+			"click NewUserNameInput", "type alice@example.com", "click NickNameInput", "type Alice", "click Password1Input", "type secret1",
+			"click Password2Input", "type secret1", "click CreateButton", "wait 1", "show", "quit");
+		StartTests.AssertInOrder(first, "> show", "LobbyScreen", "PlayerButton(Clone): Anonymous#",
+			"> click CreateButton", "> show", "PlayerButton(Clone): Alice#", "label UserName: alice@example.com / Alice", "button LogoutButton");
+		string second = StartTests.Run(dir, "click MultiplayerButton", "wait 1", "show", "quit");
+		Assert.DoesNotContain("Anonymous#", second);
+		StartTests.AssertInOrder(second, "> show", "LobbyScreen", "PlayerButton(Clone): Alice#");
+	}
+
+	/// <summary>Two players in the lobby: each sees the other in the players list, and a chat line one sends reaches both.</summary>
+	[Fact]
+	public void LobbyChatBetweenTwoPlayers()
+	{
+		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show");
+			a.Until("PlayerButton(Clone)");
+			b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show");
+			b.Until("PlayerButton(Clone)");
+			b.Send("click ChatInput", "type hello from b", "key Return", "wait 1", "show");
+			b.Until("Me:[-] hello from b");
+			a.Send("wait 1", "show", "wait 0.2");
+			string shown = a.Until("> wait 0.2");
+			StartTests.AssertInOrder(shown, "> click MultiplayerButton", "> wait 1", "> show", "LobbyScreen",
+				"Anonymous#", "entered the lobby", "Anonymous#", ":[-] hello from b", "PlayerButton(Clone): Anonymous#", "PlayerButton(Clone): Anonymous#");
+		}
+	}
+
+	/// <summary>A run of the program fed commands one by one, its output read as it comes.</summary>
+	sealed class Player : IDisposable
+	{
+		readonly Process process;
+		readonly StringBuilder output = new StringBuilder();
+
+		public Player(string dir)
+		{
+			ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Start.dll") + "\"")
+			{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+			start.Environment["ENGINE_PERSISTENT_DATA_PATH"] = dir;
+			start.Environment["XDG_CONFIG_HOME"] = dir;
+			process = Process.Start(start);
+			process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+			process.BeginOutputReadLine();
+		}
+
+		public void Send(params string[] commands)
+		{
+			foreach (string c in commands) process.StandardInput.WriteLine(c);
+			process.StandardInput.Flush();
+		}
+
+		/// <summary>The output once it holds text (60 s at most).</summary>
+		public string Until(string text)
+		{
+			for (DateTime end = DateTime.UtcNow.AddSeconds(60); DateTime.UtcNow < end; Thread.Sleep(50))
+				lock (output) if (output.ToString().Contains(text)) return output.ToString();
+			lock (output) throw new TimeoutException("'" + text + "' missing in:\n" + output);
+		}
+
+		public void Dispose()
+		{
+			try { process.StandardInput.WriteLine("quit"); process.StandardInput.Close(); } catch (IOException) { }
+			if (!process.WaitForExit(20000)) process.Kill();
+			process.Dispose();
+		}
+	}
+}
