@@ -1,4 +1,4 @@
-// Stand-in hook (no part of the SmartFox client): in-process game-server stand-ins register here; no network.
+// Stand-in hook (no part of the SmartFox client): in-process game-server stand-ins register here; without one, SmartFox.Connect tries the server stand-in program (ServerLink.cs).
 using System.Collections.Generic;
 using Sfs2X.Requests;
 
