@@ -30,7 +30,7 @@ public static partial class GameScenes
 
 		// the battle log (a Panel: it switches itself off with its parent, so it stays out of the HUD root): the game log in a
 		// scroll view, the log and chat buttons, the quit button of network games
-		BattleLogPanel log = Child(uiCamera, "BattleLogPanel", typeof(UIPanel), typeof(BattleLogPanel)).GetComponent<BattleLogPanel>();
+		BattleLogPanel log = Child(uiCamera, "BattleLogPanel", typeof(UIPanel), typeof(BattleLogPanel), typeof(ScaleUI)).GetComponent<BattleLogPanel>();
 		Label(Child(log, "scrollView", typeof(ScrollView)), "label", null);
 		foreach (string[] b in new[] { new[] { "chatButton", "ChatButton", null }, new[] { "logButton", "LogButton", "MENU_TEXT_OPTIONS_GAMEPLAY_BATTLELOG" } })
 		{

@@ -96,7 +96,7 @@ public static partial class GameScenes
 		Child(hud, "EnemyStatsPanel", typeof(UIPanel), typeof(EnemyStatsPanel));
 
 		SquadPanel squads = Child(hud, "SquadPanel", typeof(UIPanel), typeof(SquadPanel)).GetComponent<SquadPanel>();
-		SquadButtonsContainer container = Child(squads, "unitButtons", typeof(SquadButtonsContainer)).GetComponent<SquadButtonsContainer>();
+		SquadButtonsContainer container = Child(squads, "unitButtons", typeof(UIPanel), typeof(SquadButtonsContainer)).GetComponent<SquadButtonsContainer>();
 		for (int squad = 1; squad <= 2; squad++)
 		{
 			GameObject group = Child(container, "Squad" + squad);
@@ -145,10 +145,7 @@ public static partial class GameScenes
 		templates.SetActive(false);
 
 		GameHud(uiCamera, hud);
-		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
-		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
-			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");
-		end.gameObject.SetActive(false);
+		MissionEnd(ui, uiCamera);
 		// shown on demand: the turn notice (input is off while it shows; outside the HUD, which hides meanwhile) and the item found screen
 		GameNotification notification = Child(uiCamera, "GameNotification", typeof(UIPanel), typeof(GameNotification)).GetComponent<GameNotification>();
 		Set(notification, "panel", notification.GetComponent<UIPanel>());

@@ -30,6 +30,7 @@ public class GameManager : MonoBehaviour
 	private readonly Dictionary<int, GameObject> tileStateObjects = new Dictionary<int, GameObject>();
 	private bool firstUpdate = true;
 	private bool skipUpdateView;
+	private bool missionEnded;
 	private Player lastPlayer;
 
 	public global::Grid Grid
@@ -324,8 +325,19 @@ public class GameManager : MonoBehaviour
 		if (Combat.State == CombatState.Finished || Combat.State == CombatState.Draw)
 		{
 			StateManager.Apply(GameTransitions.InterruptGame);
+			if (missionEnded)
+				return;
+			missionEnded = true;
 			Player winner = Combat.PlayerManager.GetWinner();
 			bool victory = winner != null && winner.BelongsToMe();
+			// a campaign mission's end: the squad's XP, gains and replacements go to the world model, a won mission
+			// is completed in its campaign (its unlocks)
+			if (Combat.CombatType == CombatTypes.Single)
+			{
+				SHModel.Instance.ApplyMissionEndStats(victory);
+				if (victory && SHModel.Instance.CurrentGameMode == GameMode.Normal && WorldModel.Instance.CurrentCampaignHasBeenSelected())
+					WorldModel.Instance.CurrentCampaign.CompleteInGameMission();
+			}
 			if (IngameGUIManager.Instance != null)
 				IngameGUIManager.Instance.ShowMissionEnd(victory);
 			return;

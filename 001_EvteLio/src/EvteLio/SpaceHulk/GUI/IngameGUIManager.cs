@@ -61,6 +61,8 @@ namespace EvteLio.SpaceHulk.GUI
         private ItemFoundScreen itemFoundScreen;
         [SerializeField]
         private MissionEndScreen missionEndScreen;
+        [SerializeField]
+        private DebriefingPanel debriefingPanel;
 
         [SerializeField]
         private GameObject hintPanel;
@@ -238,7 +240,7 @@ namespace EvteLio.SpaceHulk.GUI
 
         /// <summary>
         /// The game is over: the board menus and hints close and the mission end screen shows
-        /// the result. From then on IsMissionEnded is true and UpdateGUI leaves the HUD alone.
+        /// the result with the debriefing. From then on IsMissionEnded is true and UpdateGUI leaves the HUD alone.
         /// </summary>
         public void ShowMissionEnd(bool victory)
         {
@@ -250,6 +252,12 @@ namespace EvteLio.SpaceHulk.GUI
             }
             SetActive(missionEndScreen.gameObject, true);
             missionEndScreen.Show(victory);
+            // the debriefing beside it: statistics, unlocks (the campaign banner), replay and next mission
+            if (debriefingPanel != null)
+            {
+                debriefingPanel.Init();
+                debriefingPanel.ShowDebriefing();
+            }
         }
 
         public void ShowObjetivesList(bool show)

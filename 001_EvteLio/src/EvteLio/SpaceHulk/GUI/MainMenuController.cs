@@ -82,6 +82,11 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 StartBriefing();
             }
+            else if (WorldModel.IsInitialized && WorldModel.Instance.SHModel == null && WorldModel.Instance.CurrentCampaignHasBeenSelected())
+            {
+                // back from a finished campaign mission: its campaign screen
+                GoToGameScreen();
+            }
             else
             {
                 GoToMainMenu();

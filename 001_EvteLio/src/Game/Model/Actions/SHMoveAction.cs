@@ -174,7 +174,8 @@ namespace Game.Model.Actions
         
         private void CheckSampleExtractionStart(SHUnit unit)
         {
-            if (unit.ExtractedSample) 
+            // a unit that left through the exit zone has no tile to extract on
+            if (unit.ExtractedSample || unit.ExitedMap) 
                 return;
             
             if (!unit.CanExtractSample()) 
