@@ -213,7 +213,11 @@ namespace EvteLio.SpaceHulk.GUI
             }
             if (gsUnitsPanel != null && gsUnitsPanel.gameObject.activeInHierarchy)
             {
-                gsUnitsPanel.UpdateGUI();
+                // the genestealer player's panel belongs to the genestealers' turn (a game loaded in the marines' turn)
+                if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction2)
+                    gsUnitsPanel.UpdateGUI();
+                else
+                    SetActive(gsUnitsPanel.gameObject, false);
             }
             if (ObjectivesList.Instance != null && ObjectivesList.Instance.gameObject.activeInHierarchy)
             {
