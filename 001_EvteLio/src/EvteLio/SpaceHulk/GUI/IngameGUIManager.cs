@@ -221,6 +221,11 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 BattleLogPanel.Instance.UpdateLog();
             }
+            // the tutorial's step of this turn and phase (TutorialManager asks once per turn and phase)
+            if (SHModel.Instance != null && !TutorialManager.Instance.IsTutorialShowing)
+            {
+                TutorialManager.Instance.Update(true);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,28 @@
+// The MainMenu scene's objects of the tutorial and the endless mode, as the scene file and its prefabs hold them: the tutorial
+// popups TutorialManager loads (Resources Tutorials/US/Default/<key>: a panel with the step's text and its close button), the
+// Game mode screen (EndlessModeScreen with its seed input and squad buttons) and the endless mode's UI manager.
+using System.Linq;
+using EvteLio.SpaceHulk.GUI;
+using UnityEngine;
+
+public static partial class GameScenes
+{
+	/// <summary>The tutorial steps of the missions (TutorialManager.Update, the level's Tutorial.ShowIndex) and of the hub (GameScreen.UpdateTutorial).</summary>
+	static readonly string[] TutorialKeys = { "Tut-Deploy", "Tut-Deployment", "Tut-MovementNap", "Tut-MovementTurn", "Tut-DeployMore", "Tut-Cleanse",
+		"Tut-Bulkhead", "Tut-Menu-AfterLevel1", "Tut-Menu-AfterLevel2", "Tut-Menu-AfterLevel3", "Tut-Menu-AfterLevel4", "Tut-Menu-AttributesInfo",
+		"Tut-Menu-AttributesDescription", "Tut-Menu-MissionInfo", "Tut-Menu-PsykerSwap" };
+
+	static void ModeScreens(GameObject ui, MainMenuScreen menu)
+	{
+		// prefabs are assets: made once and kept over scene loads
+		GameObject prefabs = Resources.Load("Tutorials/US/Default/" + TutorialKeys[0]) != null ? null : new GameObject("TutorialPrefabs");
+		if (prefabs != null) { prefabs.SetActive(false); Object.DontDestroyOnLoad(prefabs); }
+		foreach (string key in prefabs != null ? TutorialKeys : new string[0])
+		{
+			GameObject popup = Child(prefabs, key, typeof(UIPanel), typeof(TutorialPopup));
+			Label(popup, "Text", "TUTORIAL_" + key.Substring(4).Replace("-", "_").ToUpperInvariant());
+			AddButton(popup.transform, "CloseTutorialButton", "MENU_BUTTON_CONTINUE", popup.transform, "OnCloseButtonPressed");
+			Resources.Register("Tutorials/US/Default/" + key, popup);
+		}
+	}
+}
