@@ -24,5 +24,20 @@ public static partial class GameScenes
 			AddButton(popup.transform, "CloseTutorialButton", "MENU_BUTTON_CONTINUE", popup.transform, "OnCloseButtonPressed");
 			Resources.Register("Tutorials/US/Default/" + key, popup);
 		}
+
+		new GameObject("EndlessModeUIManager", typeof(EndlessModeUIManager));
+		EndlessModeScreen endless = Child(ui, "EndlessModeScreen", typeof(EndlessModeScreen)).GetComponent<EndlessModeScreen>();
+		Set(menu, "gamemodeScreen", endless);
+		Label(endless, "Title", "MENU_TEXT_ENDLESS_TITLE");
+		Label(endless, "SeedTitle", "MENU_TEXT_ENDLESS_SEED");
+		UIInput seed = TextInput(endless.gameObject, "SeedInput");
+		seed.onChange.Add(new EventDelegate(endless, "OnInputChange"));
+		Set(endless, "seedInput", seed);
+		Child(endless, "saveSlotsContentPanel");
+		Set(endless, "squad1Button", AddButton(endless, "Squad1Button", null, endless, "OnSquad1ButtonClicked"));
+		Set(endless, "squad2Button", AddButton(endless, "Squad2Button", null, endless, "OnSquad2ButtonClicked"));
+		AddButton(endless, "RandomSquadButton", "MENU_BUTTON_ENDLESS_RANDOMSQUAD", endless, "OnRandomSquadButtonClicked");
+		AddButton(endless, "BackButton", "MENU_BUTTON_BACK", endless, "OnBackButtonClicked");
+		endless.gameObject.SetActive(false);
 	}
 }
