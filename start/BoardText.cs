@@ -40,5 +40,6 @@ static class BoardText
 			ArrayList tiles = view.UsableTiles;
 			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).OrderBy(i => i)) : ""));
 		}
+		BoardViews.Show(output);
 	}
 }

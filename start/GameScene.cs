@@ -145,6 +145,7 @@ public static partial class GameScenes
 		templates.SetActive(false);
 
 		GameHud(uiCamera, hud);
+		GameCameras(hud);
 		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
 		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");

@@ -19,6 +19,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		GameScenes.Register();
+		EngineLoop.FrameEnded += BoardViews.Watch;
 		Application.LoadLevel(args.Length > 0 && args[0] == GameScenes.EditorScene ? GameScenes.EditorScene : Scenes.Intro);
 		EngineLoop.Run(SettleTime, FrameTime);
 		return Run(Console.In, Console.Out, Console.IsInputRedirected);

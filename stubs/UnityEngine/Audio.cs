@@ -73,14 +73,16 @@ namespace UnityEngine
 			set { if (startedAt >= 0f) startedAt = (pausedAt >= 0f ? pausedAt : Now) - value / Mathf.Max(Mathf.Abs(pitch), 1e-6f) - delay; }
 		}
 
-		public void Play() { delay = 0f; startedAt = Now; pausedAt = -1f; }
+		public void Play() { delay = 0f; startedAt = Now; pausedAt = -1f; if (clip != null) Played.Add(clip.name); }
 		public void Play(ulong delaySamples) { Play(); delay = clip != null && clip.frequency > 0 ? delaySamples / (float)clip.frequency : 0f; }
 		public void Stop() { startedAt = -1f; pausedAt = -1f; }
 		public void Pause() { if (startedAt >= 0f && pausedAt < 0f) pausedAt = Now; }
 		/// <summary>One-shots are recorded in lastOneShot; they do not change isPlaying.</summary>
-		public void PlayOneShot(AudioClip c) { lastOneShot = c; }
-		public void PlayOneShot(AudioClip c, float volumeScale) { lastOneShot = c; }
+		public void PlayOneShot(AudioClip c) { lastOneShot = c; if (c != null) Played.Add(c.name); }
+		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
 		public AudioClip lastOneShot { get; private set; }
+		/// <summary>The names of the clips asked to play (Play and PlayOneShot), in order, for the host to print.</summary>
+		public static readonly System.Collections.Generic.List<string> Played = new System.Collections.Generic.List<string>();
 
 	}
 }

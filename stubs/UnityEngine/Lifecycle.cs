@@ -99,13 +99,15 @@ namespace UnityEngine
 	public static class EngineLoop
 	{
 		/// <summary>Runs one frame of dt seconds: scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, destroys.</summary>
-		public static void Step(float dt) { Engine.Frame(dt); }
+		public static void Step(float dt) { Engine.Frame(dt); FrameEnded?.Invoke(); }
 		/// <summary>Runs frames of dt seconds until the given seconds have passed on the stand-in clock.</summary>
 		public static void Run(float seconds, float dt = 1f / 30f)
 		{
 			float end = Time.realtimeSinceStartup + seconds;
-			while (Time.realtimeSinceStartup < end - 1e-5f) Engine.Frame(Mathf.Min(dt, end - Time.realtimeSinceStartup));
+			while (Time.realtimeSinceStartup < end - 1e-5f) { Engine.Frame(Mathf.Min(dt, end - Time.realtimeSinceStartup)); FrameEnded?.Invoke(); }
 		}
+		/// <summary>Called after each frame the host runs (Step, Run), for the host to watch what the frame did.</summary>
+		public static event Action FrameEnded;
 		/// <summary>Called with every exception a script throws inside a lifecycle call, message or coroutine (after logging).</summary>
 		public static event Action<Exception> ExceptionThrown;
 		internal static void Raise(Exception e) { ExceptionThrown?.Invoke(e); }

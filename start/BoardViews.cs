@@ -1,0 +1,65 @@
+// The renderer's and the speakers' stand-in for the game scene, beside BoardText: the view the cameras give, the sounds
+// asked of the audio stand-in and the result events the EventManager's views played since the last show (watched after
+// every frame on the stand-in clock), the blips waiting in the lurk zones, and the mission's outcome once it is set.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using EvteLio.MissionControlSystem;
+using EvteLio.SpaceHulk.CameraSystem;
+using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.Model;
+using UnityEngine;
+
+static class BoardViews
+{
+	static readonly List<string> played = new List<string>();
+	static IResultEvent watched;
+	static float watchedSince;
+	static int shownSounds;
+
+	static string Seconds(float t) { return t.ToString("0.0", CultureInfo.InvariantCulture); }
+
+	/// <summary>After each frame: the event the EventManager plays, with the view that plays it and its start and end on the clock.</summary>
+	public static void Watch()
+	{
+		IResultEvent current = EventManager.Instance != null ? EventManager.Instance.GetCurrentEvent() : null;
+		if (current == watched) return;
+		if (watched != null)
+		{
+			string id = watched.GetType().Name;
+			id = (id.EndsWith("Event") ? id.Substring(0, id.Length - 5) : id) + "EventView";
+			played.Add(watched.GetType().Name + " (" + (typeof(EventView).Assembly.GetType(id) != null ? id : "itself") + " " + Seconds(watchedSince) + "-" + Seconds(Time.time) + " s)");
+		}
+		watched = current;
+		watchedSince = Time.time;
+	}
+
+	public static void Show(TextWriter output)
+	{
+		CameraManager cameras = CameraManager.Instance;
+		if (cameras != null && cameras.GetActiveCamera() != null)
+		{
+			Transform view = cameras.GetActiveCamera().transform;
+			POVCamera pov = POVCamera.Instance;
+			output.WriteLine("  view " + cameras.GetActiveCameraType() + " from (" + Seconds(view.position.x) + ", " + Seconds(view.position.y) + ", " + Seconds(view.position.z)
+				+ ") turned " + Mathf.RoundToInt(view.eulerAngles.y) + (pov != null && pov.enabled && pov.camera.enabled && pov.TargetUnit != null ? ", point of view of " + pov.TargetUnit.Name : ""));
+		}
+		SHModel model = SHModel.Instance;
+		// the blips not yet on the board wait in the lurk zones; the zone's radar blip shows where there are some
+		if (model.GenestealerData != null)
+			foreach (LurkPlace place in model.GenestealerData.LurkPlaces.Values)
+			{
+				GameObject zone = GameObject.Find("LurkZone_" + place.EntryPoint.Id);
+				bool shown = zone != null && zone.transform.Cast<Transform>().Any(c => c.name == "radarBlip(Clone)" && c.gameObject.activeSelf);
+				output.WriteLine("  lurk zone tile " + place.EntryPoint.Id + ": " + place.Units.Count + " blips" + (shown ? ", blip shown" : ""));
+			}
+		if (played.Count > 0) output.WriteLine("  events played: " + string.Join(", ", played));
+		played.Clear();
+		if (AudioSource.Played.Count > shownSounds) output.WriteLine("  sounds: " + string.Join(", ", AudioSource.Played.Skip(shownSounds)));
+		shownSounds = AudioSource.Played.Count;
+		MissionControlManager mission = Manager.MissionControlManager;
+		if (mission != null && mission.GameWinState != MissionControlManager.GameWinStates.None)
+			output.WriteLine("  mission over: " + mission.GameWinState + " won, combat " + Combat.State);
+	}
+}

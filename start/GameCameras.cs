@@ -1,0 +1,22 @@
+// The game scene's camera controls on the HUD: the strategic view's toggle (StrategicViewPanel) with its button and its hotkey
+// (Tab, through Hotkeys), and the point of view camera's HUD panel with its view and the toggle button POVCamera finds by path.
+using EvteLio.SpaceHulk.CameraSystem;
+using EvteLio.SpaceHulk.GUI;
+using UnityEngine;
+
+public static partial class GameScenes
+{
+	static void GameCameras(GameObject hud)
+	{
+		Transform topRight = hud.transform.Find("TopRight");
+		Child(topRight.Find("POVCamera"), "POV");
+		GameObject toggle = topRight.Find("toggleCamButton").gameObject;
+		toggle.AddComponent<BoxCollider>();
+		toggle.AddComponent<Button>().onReleased = new ForwardEvent { Target = Object.FindObjectOfType<POVCamera>().gameObject, FunctionName = "ToggleCam" };
+		StrategicViewPanel strategic = Child(topRight, "StrategicViewPanel", typeof(StrategicViewPanel), typeof(Hotkeys)).GetComponent<StrategicViewPanel>();
+		Set(strategic.GetComponent<Hotkeys>(), "hotkeys", new[] { new KeyCombination { Key = KeyCode.Tab } });
+		Set(strategic.GetComponent<Hotkeys>(), "onKeyPressed", new ForwardEvent { Target = strategic.gameObject, FunctionName = "OnButtonClicked" });
+		Child(strategic, "StrategicViewButton", typeof(BoxCollider), typeof(Button)).GetComponent<Button>().onReleased
+			= new ForwardEvent { Target = strategic.gameObject, FunctionName = "OnButtonClicked" };
+	}
+}
