@@ -14,25 +14,30 @@ using UnityEngine;
 static class BoardViews
 {
 	static readonly List<string> played = new List<string>();
-	static IResultEvent watched;
-	static float watchedSince;
+	// the events being played: the EventManager's current one, and those a unit still plays after its view handed them over
+	static readonly Dictionary<IResultEvent, KeyValuePair<string, float>> playing = new Dictionary<IResultEvent, KeyValuePair<string, float>>();
 	static int shownSounds;
 
 	static string Seconds(float t) { return t.ToString("0.0", CultureInfo.InvariantCulture); }
 
-	/// <summary>After each frame: the event the EventManager plays, with the view that plays it and its start and end on the clock.</summary>
+	/// <summary>After each frame: the events being played, each with the view that plays it (and the unit), from its start to its end on the clock.</summary>
 	public static void Watch()
 	{
+		var now = new Dictionary<IResultEvent, string>();
+		foreach (UnitManager unit in UnitManager.All)
+			if (unit != null && unit.AsyncEvent != null) now[unit.AsyncEvent] = ", by " + unit.Unit?.Name;
 		IResultEvent current = EventManager.Instance != null ? EventManager.Instance.GetCurrentEvent() : null;
-		if (current == watched) return;
-		if (watched != null)
+		if (current != null && !now.ContainsKey(current)) now[current] = "";
+		foreach (IResultEvent evt in playing.Keys.Where(e => !now.ContainsKey(e)).ToList())
 		{
-			string id = watched.GetType().Name;
+			string id = evt.GetType().Name;
 			id = (id.EndsWith("Event") ? id.Substring(0, id.Length - 5) : id) + "EventView";
-			played.Add(watched.GetType().Name + " (" + (typeof(EventView).Assembly.GetType(id) != null ? id : "itself") + " " + Seconds(watchedSince) + "-" + Seconds(Time.time) + " s)");
+			played.Add(evt.GetType().Name + " (" + (typeof(EventView).Assembly.GetType(id) != null ? id : "itself") + playing[evt].Key + " "
+				+ Seconds(playing[evt].Value) + "-" + Seconds(Time.time) + " s)");
+			playing.Remove(evt);
 		}
-		watched = current;
-		watchedSince = Time.time;
+		foreach (var evt in now)
+			if (!playing.ContainsKey(evt.Key)) playing[evt.Key] = new KeyValuePair<string, float>(evt.Value, Time.time);
 	}
 
 	public static void Show(TextWriter output)
@@ -58,8 +63,10 @@ static class BoardViews
 		played.Clear();
 		if (AudioSource.Played.Count > shownSounds) output.WriteLine("  sounds: " + string.Join(", ", AudioSource.Played.Skip(shownSounds)));
 		shownSounds = AudioSource.Played.Count;
+		// the mission's end: the built-in rules (every marine or every genestealer dead) or a trigger's win state end the combat
 		MissionControlManager mission = Manager.MissionControlManager;
-		if (mission != null && mission.GameWinState != MissionControlManager.GameWinStates.None)
-			output.WriteLine("  mission over: " + mission.GameWinState + " won, combat " + Combat.State);
+		if (Combat.State == CombatState.Finished || Combat.State == CombatState.Draw)
+			output.WriteLine("  mission over: " + (Combat.PlayerManager.GetWinner() is Player winner ? winner.Faction + " won" : "no winner") + ", combat "
+				+ Combat.State + ", trigger win state " + (mission != null ? mission.GameWinState.ToString() : "-"));
 	}
 }

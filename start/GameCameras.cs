@@ -19,4 +19,12 @@ public static partial class GameScenes
 		Child(strategic, "StrategicViewButton", typeof(BoxCollider), typeof(Button)).GetComponent<Button>().onReleased
 			= new ForwardEvent { Target = strategic.gameObject, FunctionName = "OnButtonClicked" };
 	}
+
+	/// <summary>A mission's own scene (its art), loaded additively under the game by SceneManager.LoadSceneAsync: the root holding
+	/// LevelSetupData and its effects; once it is in, the level's camera bounds are set.</summary>
+	static void MissionArt()
+	{
+		GameObject root = new GameObject("LevelSetup", typeof(LevelSetupData));
+		root.GetComponent<LevelSetupData>().vfx = Child(root, "vfx");
+	}
 }

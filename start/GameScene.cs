@@ -9,6 +9,7 @@ public static partial class GameScenes
 	{
 		SceneRegistry.Register(Scenes.Loading, Loading);
 		SceneRegistry.Register(Scenes.Game, Game);
+		SceneRegistry.Register("SinOfDamnation_Mission1", MissionArt);
 	}
 
 	/// <summary>The loading screen: mission name, image and brief, the loading panel and the Play button shown when the game is ready.</summary>
