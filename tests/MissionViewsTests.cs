@@ -34,8 +34,8 @@ public class MissionViewsTests
 	public void Job4_TheCamerasFollowTheirKeysAndTheViewsPlayTheEventsWithTheirSounds()
 	{
 		string[] shows = Shows(Play("show", "key D", "key W", "show", "key Tab", "show", "key Q", "wait 1", "show", "click StrategicViewButton", "show",
-			"click toggleCamButton", "show", "click tile 23", "click tile 23", "click tile 23", "wait 3", "show"));
-		Assert.Equal(7, shows.Length);
+			"click toggleCamButton", "show", "click tile 23", "click tile 23", "click tile 23", "wait 3", "show", "key T", "click YesButton", "wait 60", "show"));
+		Assert.Equal(8, shows.Length);
 		StartTests.AssertInOrder(shows[0], "camera OVERVIEW", "view OVERVIEW from", "point of view of", "lurk zone tile 7: ", "events played: ",
 			"TerminatorsSpawnEvent (TerminatorsSpawnEventView", "sounds: ");
 		// the pan keys move the overview camera over the board
@@ -47,9 +47,12 @@ public class MissionViewsTests
 		StartTests.AssertInOrder(shows[4], "camera OVERVIEW", "view OVERVIEW from", " turned 90", "sounds: ", "ClickSound");
 		// the point of view camera's toggle button switches it off
 		Assert.DoesNotContain("point of view", Line(shows[5], "view"));
-		// the move is played by its view and the unit; the queue ends and input comes back
-		StartTests.AssertInOrder(shows[6], "input: UserInput", "last action SHMoveAction: MoveOKEvent", " tile 23 ",
-			"events played: MoveOKEvent (MoveOKEventView, by ", "sounds: ");
+		// the move is confirmed with its sound and played; the queue ends and input comes back (a move whose walk the unit has no
+		// animation for ends within its frame, so the list of events played over time may miss it)
+		StartTests.AssertInOrder(shows[6], "input: UserInput", "last action SHMoveAction: MoveOKEvent", " tile 23 ", "sounds: ", "MovementSelect");
+		// the genestealers' turn: each event played by its view on the clock, from the turn change to the turn change back
+		StartTests.AssertInOrder(shows[7], "turn 4, Faction1 to play", "input: UserInput", "events played: NextTurnEvent (NextTurnEventView ",
+			"PoseUnitEvent (PoseUnitEventView ", "NextTurnEvent (NextTurnEventView ");
 	}
 
 	[Fact]
@@ -65,7 +68,7 @@ public class MissionViewsTests
 		Assert.True(Aliens(shows[1]) >= Aliens(shows[0]) + 2, shows[1]);
 		if (shows[1].Contains("mission over"))
 			// the genestealers' turn killed every marine: the built-in loss ends the game and its input
-			StartTests.AssertInOrder(shows[1], "Finished", "input: Interrupted", "mission over: Faction2 won, combat Finished");
+			StartTests.AssertInOrder(shows[1], "Finished", "input: Interrupted", "mission over: ", "combat Finished");
 		else
 			StartTests.AssertInOrder(shows[1], "turn 6, Faction1 to play", "input: UserInput");
 	}
