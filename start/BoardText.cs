@@ -19,7 +19,17 @@ static class BoardText
 		// the last action the model performed and the result events its views played (or play)
 		IAction last = Combat.ActionResolver?.CurrentAction;
 		if (last != null)
+		{
 			output.WriteLine("  last action " + last.GetType().Name + ": " + string.Join(" ", Combat.ActionResolver.ResultEvents.Select(e => e.GetType().Name)));
+			// an attack's result as the renderer shows it: the rolls (the game log's latest), the targets hit, killed or defended, or a miss
+			var rolls = model.GameLog.AsEnumerable().Reverse().SkipWhile(l => !l.Contains(": Rolled ")).TakeWhile(l => l.Contains(": Rolled "))
+				.Select(l => l.Substring(l.IndexOf(": Rolled ") + 2)).Reverse();
+			foreach (AttackEvent attack in Combat.ActionResolver.ResultEvents.OfType<AttackEvent>())
+				output.WriteLine("    attack by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
+					+ (attack.Targets.Count == 0 ? "miss" : string.Join(", ", attack.Targets.Select(t => (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
+					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " hit")))) + (attack.Jammed ? ", jammed" : "")
+					+ " (" + string.Join("; ", rolls) + ")");
+		}
 		if (CameraManager.Instance != null) output.WriteLine("  camera " + CameraManager.Instance.GetActiveCameraType());
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{

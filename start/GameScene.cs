@@ -9,6 +9,7 @@ public static partial class GameScenes
 	{
 		SceneRegistry.Register(Scenes.Loading, Loading);
 		SceneRegistry.Register(Scenes.Game, Game);
+		SceneRegistry.Register("SinOfDamnation_Mission1", Mission1);
 	}
 
 	/// <summary>The loading screen: mission name, image and brief, the loading panel and the Play button shown when the game is ready.</summary>
@@ -145,6 +146,7 @@ public static partial class GameScenes
 		templates.SetActive(false);
 
 		GameHud(uiCamera, hud);
+		ActionsHud(hud, gui);
 		MissionEndScreen end = Child(ui, "MissionEndScreen", typeof(MissionEndScreen)).GetComponent<MissionEndScreen>();
 		foreach (string b in new[] { "MissionReport", "BonusObjectives", "Kills", "ItemsFound", "ResupplyPhase", "Continue" })
 			AddButton(end, b + "Button", null, end, "On" + b + "Pressed");

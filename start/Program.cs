@@ -159,6 +159,9 @@ public static class Program
 				MissionModel mission = go.GetComponent<MissionMenuButton>()?.Model;
 				if (mission != null) text = mission.Data.LocalizedName + (mission.Completed ? " (completed)" : mission.Unlocked ? " (available)" : " (locked)");
 				string state = menuButton != null && menuButton.State != MenuButton.ButtonState.Active ? " [" + menuButton.State + "]" : collider.enabled ? "" : " [off]";
+				// a HUD action button (icon art): its tooltip, and whether it is inactive or selected
+				ActionButton action = go.GetComponent<ActionButton>();
+				if (action != null) text = action.ToolTipText.Replace("\n", " / ").Trim() + (action.Inactive ? " [inactive]" : "") + (action.Selected ? " [selected]" : "");
 				Checkbox checkbox = go.GetComponent<Checkbox>();
 				if (checkbox != null) state += checkbox.Checked ? " [x]" : " [ ]";
 				output.WriteLine("  button " + (mission != null ? child.parent.name + "/" : "") + go.name + ": " + text + state);
