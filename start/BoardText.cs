@@ -25,7 +25,7 @@ static class BoardText
 			var rolls = model.GameLog.AsEnumerable().Reverse().SkipWhile(l => !l.Contains(": Rolled ")).TakeWhile(l => l.Contains(": Rolled "))
 				.Select(l => l.Substring(l.IndexOf(": Rolled ") + 2)).Reverse();
 			foreach (AttackEvent attack in Combat.ActionResolver.ResultEvents.OfType<AttackEvent>())
-				output.WriteLine("    attack by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
+				output.WriteLine("    " + (attack.CloseAttack ? "melee" : "attack") + " by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
 					+ (attack.Targets.Count == 0 ? "miss" : string.Join(", ", attack.Targets.Select(t => (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
 					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " hit")))) + (attack.Jammed ? ", jammed" : "")
 					+ " (" + string.Join("; ", rolls) + ")");

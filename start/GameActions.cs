@@ -18,6 +18,7 @@ public static partial class GameScenes
 		// the stats screen's skill and status item template (its icon)
 		StatHudItem stat = Child(gui.transform.Find("Templates"), "StatHudItem", typeof(BoxCollider), typeof(MenuButton), typeof(StatHudItem)).GetComponent<StatHudItem>();
 		Set(stat, "statIcon", Child(stat, "statIcon", typeof(UISprite)).GetComponent<UISprite>());
+		foreach (string e in new[] { "onHover", "onLeave" }) Set(stat.GetComponent<MenuButton>(), e, new ForwardEvent());
 		Set(hud.GetComponentInChildren<UnitStatsScreenIngame>(true), "statHudItemPrefab", stat);
 
 		UnitRadialMenu menu = Child(hud, "UnitRadialMenu", typeof(UnitRadialMenu)).GetComponent<UnitRadialMenu>();
