@@ -26,8 +26,8 @@ static class BoardText
 				.Select(l => l.Substring(l.IndexOf(": Rolled ") + 2)).Reverse();
 			foreach (AttackEvent attack in Combat.ActionResolver.ResultEvents.OfType<AttackEvent>())
 				output.WriteLine("    " + (attack.CloseAttack ? "melee" : "attack") + " by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
-					+ (attack.Targets.Count == 0 ? "miss" : string.Join(", ", attack.Targets.Select(t => (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
-					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " hit")))) + (attack.Jammed ? ", jammed" : "")
+					+ (attack.Targets.Any(t => t.Killed || t.Wounded) ? "hit" : "miss") + string.Concat(attack.Targets.Select(t => ", " + (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
+					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " not hit"))) + (attack.Jammed ? ", jammed" : "")
 					+ " (" + string.Join("; ", rolls) + ")");
 		}
 		if (CameraManager.Instance != null) output.WriteLine("  camera " + CameraManager.Instance.GetActiveCameraType());
