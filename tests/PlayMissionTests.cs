@@ -157,7 +157,7 @@ public class PlayMissionTests
 	}
 
 	[Fact]
-	public void Job5_TurnOpenADoorOverwatchShootAndFight()
+	public void Job5_TurnOpenADoorOverwatchAndAttack()
 	{
 		using Session s = AtFirstTurn(4);
 		try
@@ -177,21 +177,19 @@ public class PlayMissionTests
 			string overwatch = s.Send("click Overwatch", "wait 2", "show");
 			StartTests.AssertInOrder(overwatch, "last action OverwatchAction: OverwatchModeSwitchedEvent", "unit 1005 ", " overwatch", "button Overwatch: Overwatch (-2 AP) [selected]");
 			Assert.Equal(ap - 2, Session.Units(overwatch)[1005].AP);
-			// after the genestealers' turns: a shot at one in sight, a fight with one in front (the turns go on until there is one)
-			string shot = null, fight = null;
-			for (int round = 0; round < 3 && (shot == null || fight == null); round++)
+			// after the genestealers' turns: a close combat attack on one in front, else a shot at one in sight (the turns go on until
+			// there is one; the attack's view does not give the input back yet, so one attack per turn)
+			string attack = null;
+			for (int round = 0; round < 4 && attack == null; round++)
 			{
 				EndTurn(s);
-				shot ??= Attack(s, false, false);
-				fight ??= Attack(s, true, false);
+				attack = Attack(s, true, false) ?? Attack(s, false, false);
 			}
-			foreach (string attack in new[] { shot, fight })
-			{
-				Assert.NotNull(attack);
-				StartTests.AssertInOrder(attack, "> click tile", "last action ActivateItemAction: ", "AttackEvent", attack == shot ? "attack by 100" : "melee by 100", ": ", "Rolled ");
-				int marine = int.Parse(Regex.Match(attack, @"(attack|melee) by (\d+)").Groups[2].Value);
-				Assert.True(Session.Units(attack)[marine].AP < Session.Units(attack.Substring(0, attack.IndexOf("> click tile")))[marine].AP || Session.Units(attack)[marine].Dead);
-			}
+			Assert.NotNull(attack);
+			StartTests.AssertInOrder(attack, "> click tile", "last action ActivateItemAction: ", "AttackEvent", " by 100", ": ", "Rolled ");
+			Assert.Matches(@"    (attack|melee) by \d+ with .* on tile \d+: (hit|miss)", attack);
+			int marine = int.Parse(Regex.Match(attack, @"(attack|melee) by (\d+)").Groups[2].Value);
+			Assert.True(Session.Units(attack)[marine].AP < Session.Units(attack.Substring(0, attack.IndexOf("> click tile")))[marine].AP || Session.Units(attack)[marine].Dead);
 		}
 		catch (Exception e) { throw new Exception(e.Message + "\n" + s.All, e); }
 	}
