@@ -9,7 +9,7 @@ public static partial class GameScenes
 	{
 		SceneRegistry.Register(Scenes.Loading, Loading);
 		SceneRegistry.Register(Scenes.Game, Game);
-		SceneRegistry.Register("SinOfDamnation_Mission1", MissionArt);
+		SceneRegistry.Register("SinOfDamnation_Mission1", Mission1);
 	}
 
 	/// <summary>The loading screen: mission name, image and brief, the loading panel and the Play button shown when the game is ready.</summary>
@@ -146,6 +146,7 @@ public static partial class GameScenes
 		templates.SetActive(false);
 
 		GameHud(uiCamera, hud);
+		ActionsHud(hud, gui);
 		MissionEnd(ui, uiCamera);
 		GameCameras(hud);
 		// shown on demand: the turn notice (input is off while it shows; outside the HUD, which hides meanwhile) and the item found screen
