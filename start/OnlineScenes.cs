@@ -16,7 +16,8 @@ public static partial class GameScenes
 		Set(mp, "invitesButton", AddButton(mp, "InvitesButton", "MENU_BUTTON_MP_INVITES", mp, "OnButtonClicked"));
 		Set(mp, "friendListButton", AddButton(mp, "FriendListButton", "MENU_BUTTON_MP_FRIENDS", mp, "OnButtonClicked"));
 		mp.gameObject.SetActive(false);
-		new GameObject("ScreenReferences", typeof(ScreenReferences)).GetComponent<ScreenReferences>().MultiPlayerScreen = mp;
+		ScreenReferences refs = new GameObject("ScreenReferences", typeof(ScreenReferences)).GetComponent<ScreenReferences>();
+		refs.MultiPlayerScreen = mp;
 		LobbyScreen lobby = Child(ui, "LobbyScreen", typeof(LobbyScreen)).GetComponent<LobbyScreen>();
 		Set(menu, "lobbyScreen", lobby);
 		foreach (string b in new[] { "BackButton", "AccountButton", "CreateGame", "CurrentGame", "Invites", "FriendsButton", "PlayersButton", "FriendRequestsButton" })
@@ -24,15 +25,7 @@ public static partial class GameScenes
 		Set(lobby, "currentGameButton", lobby.transform.Find("CurrentGame").GetComponent<MenuButton>());
 		Set(lobby, "invitesButton", lobby.transform.Find("Invites").GetComponent<MenuButton>());
 
-		LobbyChatPanel chat = Child(lobby, "ChatPanel", typeof(LobbyChatPanel)).GetComponent<LobbyChatPanel>();
-		Set(lobby, "chatPanel", chat);
-		ScrollView lines = Child(chat, "ChatLines", typeof(ScrollView)).GetComponent<ScrollView>();
-		Set(lines, "label", Label(lines, "Label", null));
-		Set(chat, "scrollView", lines);
-		UIInput input = Child(chat, "ChatInput", typeof(BoxCollider), typeof(UIInput)).GetComponent<UIInput>();
-		Label(input, "Label", null);
-		input.onSubmit.Add(new EventDelegate(chat, "OnSubmit"));
-		Set(chat, "inputField", input);
+		Set(lobby, "chatPanel", ChatPanel(lobby));
 
 		PlayersListPanel players = Child(lobby, "PlayersListPanel", typeof(PlayersListPanel)).GetComponent<PlayersListPanel>();
 		Set(lobby, "playersListPanel", players);
@@ -60,10 +53,93 @@ public static partial class GameScenes
 			new[] { "LogoutButton", "in" }, new[] { "SyncToButton", "in" }, new[] { "SyncFromButton", "in" } })
 			AddButton((b[1] == "login" ? login : b[1] == "create" ? create : loggedIn).transform, b[0], "MENU_BUTTON_ACCOUNT_" + b[0].Replace("Button", "").ToUpperInvariant(), account, "OnButtonClicked");
 		Child(ui, "GlobalNotification", typeof(GlobalNotification));
-		GameObject match = Child(ui, "CreateGameScreen", typeof(CreateGameScreen));
-		match.SetActive(false);
-		Set(lobby, "createGameScreen", match.GetComponent<CreateGameScreen>());
+		NewGamePanels(ui, lobby, prefabs, player, refs);
 		lobby.gameObject.SetActive(false);
+	}
+
+	static LobbyChatPanel ChatPanel(Component parent)
+	{
+		LobbyChatPanel chat = Child(parent, "ChatPanel", typeof(LobbyChatPanel)).GetComponent<LobbyChatPanel>();
+		ScrollView lines = Child(chat, "ChatLines", typeof(ScrollView)).GetComponent<ScrollView>();
+		Set(lines, "label", Label(lines, "Label", null));
+		Set(chat, "scrollView", lines);
+		UIInput input = Child(chat, "ChatInput", typeof(BoxCollider), typeof(UIInput)).GetComponent<UIInput>();
+		Label(input, "Label", null);
+		input.onSubmit.Add(new EventDelegate(chat, "OnSubmit"));
+		Set(chat, "inputField", input);
+		return chat;
+	}
+
+	/// <summary>The lobby's new game panel and pending games list, the match room screen (players, teams, missions, chat)
+	/// and the briefing screen a started match opens.</summary>
+	static void NewGamePanels(GameObject ui, LobbyScreen lobby, GameObject prefabs, FriendButton player, ScreenReferences refs)
+	{
+		CreateCoopGamePanel coop = Child(lobby, "CreateCoopGamePanel", typeof(CreateCoopGamePanel)).GetComponent<CreateCoopGamePanel>();
+		Set(lobby, "coopGamePanel", coop);
+		foreach (string bar in new[] { "vsCoopSlider", "openFriendSlider", "chapterSlider", "revokeSlider" }) Set(coop, bar, Bar(coop, bar, null));
+		AddButton(coop, "CreateNewGame", "MENU_BUTTON_MP_CREATE", lobby, "OnButtonClicked");
+		AddButton(coop, "CancelNewGame", "MENU_BUTTON_CANCEL", lobby, "OnButtonClicked");
+		coop.gameObject.SetActive(false);
+		PendingGamesPanel pending = Child(lobby, "PendingGamesPanel", typeof(PendingGamesPanel)).GetComponent<PendingGamesPanel>();
+		Set(lobby, "pendingGamesPanel", pending);
+		Set(pending, "pendingGamesSlotList", Child(pending, "PendingGamesList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		PendingGameSlotButton slot = Child(prefabs, "PendingGameButton", typeof(BoxCollider), typeof(PendingGameSlotButton), typeof(UIForwardEvents)).GetComponent<PendingGameSlotButton>();
+		foreach (string label in new[] { "label", "subLabel", "playerNameLabel", "modeLabel", "playersLabel" }) Set(slot, label, Label(slot, label, null));
+		Set(slot, "onReleased", new ForwardEvent());
+		Set(pending, "pendingGameButtonPrefab", slot);
+
+		CreateGameScreen match = Child(ui, "CreateGameScreen", typeof(CreateGameScreen)).GetComponent<CreateGameScreen>();
+		Set(lobby, "createGameScreen", match);
+		Set(match, "lobbyScreen", lobby);
+		Set(match, "chatPanel", ChatPanel(match));
+		foreach (string label in new[] { "headerLobbyChat", "headerMatchChat", "modeLabel", "privacyLabel", "chapterLabel", "campaignLabel", "missionLabel", "genestealersLabel", "squadLabel1", "squadLabel2", "squadLabel3" })
+			Set(match, label, Label(match, label, null));
+		foreach (string b in new[] { "BackButton", "ChatButton" }) AddButton(match, b, "MENU_BUTTON_MP_" + b.Replace("Button", "").ToUpperInvariant(), match, "OnButtonClicked");
+		Set(match, "selectMissionButton", AddButton(match, "MissionButton", null, match, "OnButtonClicked"));
+		Set(match, "startButton", AddButton(match, "StartGame", null, match, "OnButtonClicked"));
+		GameObject[] seats = new GameObject[4];
+		MenuButton[] squads = new MenuButton[4], invites = new MenuButton[4];
+		UILabel[] names = new UILabel[4];
+		Button[] bans = new Button[4];
+		UISprite[] ready = new UISprite[4];
+		for (int i = 0; i < 4; i++)
+		{
+			string seat = "Player" + (i + 1);
+			seats[i] = Child(match, seat);
+			names[i] = Label(seats[i], "Name", null);
+			squads[i] = AddButton(seats[i].transform, seat + "Button", null, match, "OnButtonClicked");
+			invites[i] = AddButton(seats[i].transform, seat + "InviteButton", "MENU_BUTTON_MP_INVITE", match, "OnButtonClicked");
+			bans[i] = Child(seats[i], seat + "BanButton", typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			ready[i] = Child(seats[i], "Ready", typeof(UISprite)).GetComponent<UISprite>();
+		}
+		Set(match, "playerGameObjects", seats);
+		Set(match, "playerSquadButtons", squads);
+		Set(match, "playerNameLabels", names);
+		Set(match, "playerInviteButtons", invites);
+		Set(match, "playerBanButtons", bans);
+		Set(match, "playerReadySprites", ready);
+		TeamsPanel teams = Child(match, "TeamsPanel", typeof(TeamsPanel)).GetComponent<TeamsPanel>();
+		Set(match, "teamsPanel", teams);
+		foreach (string b in new[] { "RandomButton", "GenestealerButton", "Terminator1Button", "Terminator2Button", "Terminator3Button" })
+			Set(teams, char.ToLowerInvariant(b[0]) + b.Substring(1), AddButton(teams, b, null, teams, "OnButtonClicked"));
+		MissionsPanel missions = Child(match, "MissionsPanel", typeof(MissionsPanel)).GetComponent<MissionsPanel>();
+		Set(match, "missionsPanel", missions);
+		Set(missions, "missionListPanel", Child(missions, "MissionList", typeof(UIGrid)).GetComponent<UIGrid>());
+		MenuButton missionButton = AddButton(prefabs.transform, "MissionButton", null, missions, "OnButtonClicked");
+		Set(missionButton, "icon", Child(missionButton, "Icon", typeof(UISprite)).GetComponent<UISprite>());
+		Set(missions, "missionButtonPrefab", missionButton.gameObject);
+		FriendsListPanel friends = Child(match, "FriendsListPanel", typeof(FriendsListPanel)).GetComponent<FriendsListPanel>();
+		Set(match, "friendListPanel", friends);
+		Set(friends, "friendsList", Child(friends, "FriendsList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		Set(friends, "friendButtonPrefab", player);
+		match.gameObject.SetActive(false);
+
+		BriefingScreen briefing = Child(ui, "BriefingScreen", typeof(BriefingScreen)).GetComponent<BriefingScreen>();
+		refs.BriefingScreen = briefing;
+		Set(briefing, "backButton", AddButton(briefing, "BackButton", "MENU_BUTTON_BACK", briefing, "OnButtonClicked"));
+		AddButton(briefing, "ContinueButton", "MENU_BUTTON_CONTINUE", briefing, "OnButtonClicked");
+		foreach (string label in new[] { "header", "mainbrief", "objective", "maptext" }) Set(briefing, label, Label(briefing, label, null));
+		briefing.gameObject.SetActive(false);
 	}
 
 	static UIInput TextInput(GameObject parent, string name)

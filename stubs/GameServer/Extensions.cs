@@ -1,10 +1,12 @@
 // The zone extensions' commands of the server stand-in (no part of the project): accounts, slots, match rooms, and the
 // web service's notifications and news.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
+using Sfs2X;
 using Sfs2X.Entities.Data;
 
 namespace GameServerStandIn
@@ -39,6 +41,7 @@ namespace GameServerStandIn
 			{
 				string name = "game_" + s.Id + "_" + (p.GetBool("open") ? "o" : "x") + "_" + (p.GetBool("vs") ? "v" : "x") + "_" + p.GetInt("chapter");
 				SRoom match = rooms.Find(x => x.Name == name && x.Zone == s.Zone) ?? AddRoom(s.Zone, name, "games", p.GetBool("vs") ? 2 : 4, true);
+				if (match.Match == null) match.Match = new Match { Vs = p.GetBool("vs"), Chapter = p.GetInt("chapter"), Revoke = p.GetInt("autoRevokeMinutes") };
 				foreach (Session u in InZone(s.Zone)) u.Send(Event("roomAdd", "room", RoomObj(match, u, false)));
 				return;
 			}
@@ -48,12 +51,106 @@ namespace GameServerStandIn
 				room.Vars["squadCount"] = p.GetInt("squadCount");
 				foreach (Session u in InZone(s.Zone))
 					u.Send(Event("roomVariablesUpdate", "roomId", room.Id, "vars", Vars(room.Vars), "changedVars", new[] { "missionKey", "squadCount" }));
+				Reply(s, cmd, r, room);
+				MatchUpdate(room);
+				return;
 			}
-			else if (cmd == "KeepAlive" || cmd == "SetUserReady" || cmd == "KickUser" || cmd == "CreateInvitation")
+			else if (cmd == "SetUserSquad" || cmd == "SetUserReady")
+			{
+				int seat = Array.IndexOf(room.Match.Ids, s.Id);
+				if (seat < 0) { Reply(s, cmd, Failed("Not seated in the room"), room); return; }
+				if (cmd == "SetUserSquad") room.Match.Squads[seat] = p.GetInt("squad");
+				else
+				{
+					room.Match.Ready[seat] = p.GetBool("ready");
+					room.Match.Banners[seat] = p.GetUtfString("banner");
+					room.Match.Missions[seat] = p.GetUtfStringArray("missionList");
+					if (seat == 0 && room.Match.Ready[0]) room.Match.Game = NewGame(room);
+					MatchUpdate(room);
+					return;
+				}
+				Reply(s, cmd, r, room);
+				MatchUpdate(room);
+				return;
+			}
+			else if (cmd == "KickUser")
+			{
+				Session kicked = room.Users.Find(u => u.Id == p.GetInt("userId"));
+				if (kicked == null) return;
+				foreach (Session u in room.Users.ToList()) u.Send(Event("extensionResponse", "cmd", "KickedMatchRoom", "params", Obj("roomId", room.Id, "userId", kicked.Id), "sourceRoom", room.Id));
+				Leave(kicked, room);
+				return;
+			}
+			else if (cmd == "KeepAlive" || cmd == "CreateInvitation")
 			{
 				return;
 			}
 			Reply(s, cmd, r, room);
+		}
+
+		// ------------------------------------------------------------------ match rooms
+
+		/// <summary>A lobby match room's seats (0: the owner), as the game's MatchRoomInfo holds them, and the game made once the owner is ready.</summary>
+		class Match { public int[] Ids = { -1, -1, -1, -1 }, Squads = new int[4], Invites = { -1, -1, -1, -1 }; public bool[] Ready = new bool[4]; public string[] Banners = new string[4]; public string[][] Missions = new string[4][]; public bool Vs; public int Chapter, Revoke; public ISFSObject Game; }
+
+		void Seat(SRoom room, Session s, bool enter)
+		{
+			Match m = room.Match;
+			int seat = Array.IndexOf(m.Ids, enter ? -1 : s.Id);
+			if (enter && room.Name.Split('_')[1] == s.Id.ToString()) seat = 0;
+			else if (enter && seat == 0) seat = Array.IndexOf(m.Ids, -1, 1);
+			if (seat < 0) return;
+			m.Ids[seat] = enter ? s.Id : -1;
+			m.Squads[seat] = 0;
+			m.Ready[seat] = false;
+			MatchUpdate(room);
+		}
+
+		/// <summary>Sends the room's seats (and its game once made) to the users in it: the "UpdateMatchRoom" push.</summary>
+		void MatchUpdate(SRoom room)
+		{
+			Match m = room.Match;
+			ISFSObject info = Class("dk.evtelio.sh.data.MatchRoomInfo", "gameData", m.Game, "playerID", m.Ids, "playerSquad", m.Squads, "playerReady", m.Ready, "playerInvitations", m.Invites);
+			foreach (Session u in room.Users) u.Send(Event("extensionResponse", "cmd", "UpdateMatchRoom", "params", Obj("matchRoomInfo", info), "sourceRoom", room.Id));
+		}
+
+		/// <summary>The game of a match room whose owner is ready: its seated players as participants (the one on squad 1, else
+		/// in versus the last seated, plays the genestealers), the room's mission or, for a random one, the first mission every
+		/// player has.</summary>
+		ISFSObject NewGame(SRoom room)
+		{
+			Match m = room.Match;
+			List<int> seats = Enumerable.Range(0, 4).Where(i => m.Ids[i] >= 0).ToList();
+			int aliens = seats.Find(i => m.Squads[i] == 1);
+			if (aliens == 0 && m.Squads[0] != 1) aliens = m.Vs ? seats.Last() : -1;
+			string mission = room.Vars.ContainsKey("missionKey") ? (string)room.Vars["missionKey"] : "";
+			if (mission.StartsWith("?")) mission = (m.Missions[0] ?? new string[0]).FirstOrDefault(k => seats.All(i => m.Missions[i] != null && m.Missions[i].Contains(k))) ?? "";
+			SFSArray players = new SFSArray();
+			foreach (int i in seats)
+			{
+				Session u = room.Users.Find(x => x.Id == m.Ids[i]);
+				Account a = u == null ? null : u.Account;
+				players.AddSFSObject(Class("dk.evtelio.sh.data.PlayerData", "id", a == null ? -1 : a.Id, "userName", a == null ? "" : a.UserName, "nickName", a == null ? "" : a.NickName,
+					"anonymous", a == null || a.UserName.StartsWith("anon"), "faction", i == aliens ? 2 : 1, "chapter", m.Chapter, "banner", m.Banners[i] ?? "", "state", 0, "touched", false));
+			}
+			return Class("dk.evtelio.sh.data.GameData", "id", nextId++, "uuid", Guid.NewGuid().ToString(), "state", 1, "mission", mission, "chapter", m.Chapter, "coop", !m.Vs,
+				"ai", aliens < 0, "online", false, "autoRevokeMinutes", m.Revoke, "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "currentTurnId", -1, "participants", players);
+		}
+
+		/// <summary>A class object of the game's own data (as the client's serializer writes one): its class name and fields.</summary>
+		static ISFSObject Class(string name, params object[] fields)
+		{
+			SFSObject o = new SFSObject();
+			o.PutUtfString("$C", name);
+			o.PutSFSObject("$F", Obj(fields));
+			return o;
+		}
+
+		static ISFSObject Obj(params object[] pairs)
+		{
+			SFSObject o = new SFSObject();
+			for (int i = 0; i < pairs.Length; i += 2) o.Put((string)pairs[i], pairs[i + 1] is long ? new SFSDataWrapper(SFSDataType.LONG, pairs[i + 1]) : Wire.Wrap(pairs[i + 1]));
+			return o;
 		}
 
 		Account NewAccount(string userName, string password, string nickName)

@@ -17,7 +17,7 @@ namespace GameServerStandIn
 	public partial class Server : IServerStandIn
 	{
 		class Session { public int Id; public string Name = "", Zone = ""; public bool LoggedIn; public Account Account; public Action<ISFSObject> Send; public Dictionary<string, object> Vars = new Dictionary<string, object>(); public SRoom Last; }
-		class SRoom { public int Id, Max; public string Name, Group, Zone; public bool IsGame; public Dictionary<string, object> Vars = new Dictionary<string, object>(); public List<Session> Users = new List<Session>(); }
+		class SRoom { public int Id, Max; public string Name, Group, Zone; public bool IsGame; public Match Match; public Dictionary<string, object> Vars = new Dictionary<string, object>(); public List<Session> Users = new List<Session>(); }
 		class Account { public int Id; public string UserName, Password, NickName; public List<int> Buddies = new List<int>(), FriendRequests = new List<int>(); public List<string> Notifications = new List<string>(); public int NextNote = 1; }
 
 		readonly object gate = new object();
@@ -68,7 +68,7 @@ namespace GameServerStandIn
 		}
 
 		public void ClientConnected(SmartFox client) { lock (gate) local[client] = Connect(client.ReceiveWire); }
-		public void RequestReceived(SmartFox client, IRequest request) { Handle(local[client], Wire.Encode(request)); }
+		public void RequestReceived(SmartFox client, IRequest request) { Handle(local[client], SFSObject.NewFromBinaryData(Wire.Encode(request).ToBinary())); }
 		public void ClientDisconnected(SmartFox client) { Disconnect(local[client]); }
 
 		Session Connect(Action<ISFSObject> send)
@@ -160,12 +160,14 @@ namespace GameServerStandIn
 			foreach (Session u in room.Users) if (u != s) u.Send(Event("userEnterRoom", "roomId", room.Id, "user", UserObj(s, u)));
 			s.Send(Event("roomJoin", "room", RoomObj(room, s, true)));
 			CountChanged(room);
+			if (room.Match != null) Seat(room, s, true);
 		}
 
 		void Leave(Session s, SRoom room)
 		{
 			foreach (Session u in room.Users) u.Send(Event("userExitRoom", "roomId", room.Id, "user", UserObj(s, u)));
 			room.Users.Remove(s);
+			if (room.Match != null) Seat(room, s, false);
 			if (s.Last == room) s.Last = rooms.LastOrDefault(r => r.Users.Contains(s));
 			if (room.Group == "games" && room.Users.Count == 0)
 			{

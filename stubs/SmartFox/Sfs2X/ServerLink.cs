@@ -65,6 +65,9 @@ namespace Sfs2X
 			if (value is double || value is float) return new SFSDataWrapper(SFSDataType.DOUBLE, Convert.ToDouble(value));
 			if (value is ISFSObject) return new SFSDataWrapper(SFSDataType.SFS_OBJECT, value);
 			if (value is ISFSArray) return new SFSDataWrapper(SFSDataType.SFS_ARRAY, value);
+			if (value is int[]) return new SFSDataWrapper(SFSDataType.INT_ARRAY, value);
+			if (value is bool[]) return new SFSDataWrapper(SFSDataType.BOOL_ARRAY, value);
+			if (value is string[]) return new SFSDataWrapper(SFSDataType.UTF_STRING_ARRAY, value);
 			return new SFSDataWrapper(SFSDataType.UTF_STRING, value.ToString());
 		}
 

@@ -73,7 +73,7 @@ namespace Sfs2X.Entities.Data
 		public ByteArray GetByteArray(int index) { return GetElementAt(index) as ByteArray; }
 		public ISFSArray GetSFSArray(int index) { return GetElementAt(index) as ISFSArray; }
 		public ISFSObject GetSFSObject(int index) { return GetElementAt(index) as ISFSObject; }
-		public object GetClass(int index) { return GetElementAt(index); }
+		public object GetClass(int index) { return Protocol.Serialization.DefaultSFSDataSerializer.ToClass(GetElementAt(index)); }
 
 		public ByteArray ToBinary()
 		{

@@ -106,7 +106,7 @@ namespace Sfs2X.Entities.Data
 		public string[] GetUtfStringArray(string key) { return GetValue(key) as string[]; }
 		public ISFSArray GetSFSArray(string key) { return GetValue(key) as ISFSArray; }
 		public ISFSObject GetSFSObject(string key) { return GetValue(key) as ISFSObject; }
-		public object GetClass(string key) { return GetValue(key); }
+		public object GetClass(string key) { return DefaultSFSDataSerializer.ToClass(GetValue(key)); }
 
 		public ByteArray ToBinary()
 		{

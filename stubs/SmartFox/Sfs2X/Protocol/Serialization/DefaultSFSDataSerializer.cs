@@ -1,4 +1,4 @@
-// Stands in for the SmartFox client's data serializer: binary form of SFSObject/SFSArray, classes field by field.
+// Stands in for the SmartFox client's data serializer: binary form of SFSObject/SFSArray, classes as objects {$C: class name, $F: fields}, turned back into the class by GetClass.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ namespace Sfs2X.Protocol.Serialization
 	{
 		private static readonly DefaultSFSDataSerializer instance = new DefaultSFSDataSerializer();
 		private static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
+		public const string ClassKey = "$C", FieldsKey = "$F";
 
 		public static DefaultSFSDataSerializer Instance
 		{
@@ -86,6 +87,12 @@ namespace Sfs2X.Protocol.Serialization
 		{
 			object data = wrapper.Data;
 			SFSDataType type = data == null ? SFSDataType.NULL : wrapper.Type;
+			if (type == SFSDataType.CLASS)
+			{
+				// A class travels as an object {$C: class name, $F: {field: value}}, as the server reads it.
+				WriteValue(writer, new SFSDataWrapper(SFSDataType.SFS_OBJECT, ToClassObject(data)));
+				return;
+			}
 			writer.Write((byte)type);
 			switch (type)
 			{
@@ -169,9 +176,6 @@ namespace Sfs2X.Protocol.Serialization
 					}
 					break;
 				}
-				case SFSDataType.CLASS:
-					WriteClass(writer, data);
-					break;
 			}
 		}
 
@@ -202,17 +206,17 @@ namespace Sfs2X.Protocol.Serialization
 			}
 		}
 
-		private static void WriteClass(BinaryWriter writer, object obj)
+		private static ISFSObject ToClassObject(object obj)
 		{
-			Type type = obj.GetType();
-			List<FieldInfo> fields = GetSerializableFields(type);
-			WriteString(writer, type.FullName);
-			writer.Write(fields.Count);
-			foreach (FieldInfo field in fields)
+			SFSObject fields = new SFSObject();
+			foreach (FieldInfo field in GetSerializableFields(obj.GetType()))
 			{
-				WriteString(writer, field.Name);
-				WriteValue(writer, Wrap(field.GetValue(obj)));
+				fields.Put(field.Name, Wrap(field.GetValue(obj)));
 			}
+			SFSObject result = new SFSObject();
+			result.PutUtfString(ClassKey, obj.GetType().FullName);
+			result.PutSFSObject(FieldsKey, fields);
+			return result;
 		}
 
 		/// <summary>Gives a plain value of a class field its type tag.</summary>
@@ -372,16 +376,20 @@ namespace Sfs2X.Protocol.Serialization
 					}
 					return new SFSDataWrapper(type, obj);
 				}
-				case SFSDataType.CLASS:
-					return new SFSDataWrapper(type, ReadClass(reader));
 				default:
 					throw new InvalidDataException("Unknown type tag " + (int)type);
 			}
 		}
 
-		private static object ReadClass(BinaryReader reader)
+		/// <summary>A class object read back ({$C, $F}) as an instance of its class; any other value as it is.</summary>
+		public static object ToClass(object value)
 		{
-			string className = ReadString(reader);
+			ISFSObject o = value as ISFSObject;
+			if (o == null || !o.ContainsKey(ClassKey))
+			{
+				return value;
+			}
+			string className = o.GetUtfString(ClassKey);
 			Type type = FindType(className);
 			if (type == null)
 			{
@@ -390,20 +398,12 @@ namespace Sfs2X.Protocol.Serialization
 			object obj = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 				? Activator.CreateInstance(type, true)
 				: RuntimeHelpers.GetUninitializedObject(type);
-			Dictionary<string, FieldInfo> fields = new Dictionary<string, FieldInfo>();
+			ISFSObject values = o.GetSFSObject(FieldsKey);
 			foreach (FieldInfo field in GetSerializableFields(type))
 			{
-				fields[field.Name] = field;
-			}
-			int count = reader.ReadInt32();
-			for (int i = 0; i < count; i++)
-			{
-				string name = ReadString(reader);
-				SFSDataWrapper value = ReadValue(reader);
-				FieldInfo field;
-				if (fields.TryGetValue(name, out field))
+				if (values.ContainsKey(field.Name))
 				{
-					field.SetValue(obj, ConvertTo(value.Data, field.FieldType));
+					field.SetValue(obj, ConvertTo(values.GetData(field.Name).Data, field.FieldType));
 				}
 			}
 			return obj;
@@ -445,6 +445,7 @@ namespace Sfs2X.Protocol.Serialization
 			{
 				return target.IsValueType ? Activator.CreateInstance(target) : null;
 			}
+			value = ToClass(value);
 			if (target.IsInstanceOfType(value))
 			{
 				return value;
