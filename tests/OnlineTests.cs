@@ -71,6 +71,31 @@ public class OnlineTests : IDisposable
 		}
 	}
 
+	/// <summary>A versus match room: one player creates it in the lobby and picks a random mission, the other joins it from the
+	/// pending games list, takes the genestealers and is ready; the owner starts and both reach the mission briefing.</summary>
+	[Fact]
+	public void MatchRoomCreatedJoinedAndStarted()
+	{
+		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 998_AnyButton", "wait 1", "show", "wait 0.1");
+			StartTests.AssertInOrder(a.Until("> wait 0.1"), "> click CreateNewGame", "> show", "CreateGameScreen", "label modeLabel: Versus",
+				"label campaignLabel: Random mission", "button StartGame: Start [Inactive]", "label Name: *Anonymous#", "label Name: Empty");
+			b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show", "wait 0.1");
+			StartTests.AssertInOrder(b.Until("> wait 0.1"), "LobbyScreen", "button PendingGameButton(Clone): Random mission");
+			b.Send("click PendingGameButton(Clone)", "wait 1", "click Player2Button", "click GenestealerButton", "wait 1", "click StartGame", "wait 1", "show", "wait 0.2");
+			StartTests.AssertInOrder(b.Until("> wait 0.2"), "> click PendingGameButton(Clone)", "> show", "CreateGameScreen", "label genestealersLabel: Anonymous#",
+				"button StartGame: Ready [Selected]", "label Name: *Anonymous#", "label Name: Anonymous#", "button Player2Button: Genestealers");
+			a.Send("wait 1", "show", "click StartGame", "wait 1", "show", "wait 0.2");
+			string owner = a.Until("> wait 0.2");
+			StartTests.AssertInOrder(owner.Substring(owner.IndexOf("> wait 0.1")), "> show", "CreateGameScreen", "button StartGame: Start", "label Name: Anonymous#",
+				"> click StartGame", "> show", "BriefingScreen", "button ContinueButton");
+			b.Send("wait 1", "show", "wait 0.3");
+			string joined = b.Until("> wait 0.3");
+			StartTests.AssertInOrder(joined.Substring(joined.IndexOf("> wait 0.2")), "> show", "BriefingScreen", "button ContinueButton");
+		}
+	}
+
 	/// <summary>A run of the program fed commands one by one, its output read as it comes.</summary>
 	sealed class Player : IDisposable
 	{
