@@ -81,12 +81,49 @@ namespace GameServerStandIn
 				Leave(kicked, room);
 				return;
 			}
-			else if (cmd == "KeepAlive" || cmd == "CreateInvitation")
+			else if (cmd == "RequestGameServer")
+			{
+				r.PutUtfString("host", "127.0.0.1");
+				r.PutInt("port", port);
+			}
+			else if (cmd == "RequestGameRoom") r.PutUtfString("roomName", "g_" + p.GetUtfString("gameUUID"));
+			else if (cmd == "SendInitialState" || cmd == "SendState" || cmd == "RequestState" || cmd == "ConfirmState" || cmd == "SendFinish")
+			{
+				Game g;
+				if (!games.TryGetValue(p.GetUtfString("gameUUID") ?? "", out g)) { Reply(s, cmd, Failed("No such game"), room); return; }
+				int me = s.Account == null ? -1 : s.Account.Id;
+				ISFSObject fields = g.Data.GetSFSObject("$F");
+				if (p.ContainsKey("currentTurnId")) fields.PutInt("currentTurnId", p.GetInt("currentTurnId"));
+				if (cmd == "SendFinish") fields.PutInt("state", 3);
+				else if (cmd != "RequestState" && cmd != "ConfirmState") fields.PutInt("state", 2);
+				if (cmd == "SendState" || (cmd == "SendInitialState" && g.States.Count == 0))
+					g.States.Add(new GameState { Id = g.States.Count + 1, From = me, Initial = p.GetByteArray("i_state"), Actions = p.GetByteArray("a_state") });
+				if (cmd == "ConfirmState") g.Confirmed.Add(me + ":" + p.GetInt("stateId"));
+				GameState next = g.States.Find(x => x.From != me && x.Actions != null && !g.Confirmed.Contains(me + ":" + x.Id));
+				if (cmd == "RequestState" && next == null) r.PutBool("emptyStateUpdate", true);
+				else if (cmd == "RequestState")
+				{
+					r.PutByteArray("i_state", next.Initial);
+					r.PutByteArray("a_state", next.Actions);
+					r.PutInt("id", next.Id);
+				}
+				else r.PutBool("silent", true);
+				r.PutSFSObject("game", g.Data);
+			}
+			else if (cmd == "KeepAlive" || cmd == "CreateInvitation" || cmd == "UserAcknowledge")
 			{
 				return;
 			}
 			Reply(s, cmd, r, room);
 		}
+
+		// ------------------------------------------------------------------ games
+
+		/// <summary>A game (its GameData object) and the states its players sent, each forwarded once to every other player.</summary>
+		class Game { public ISFSObject Data; public List<GameState> States = new List<GameState>(); public HashSet<string> Confirmed = new HashSet<string>(); }
+		class GameState { public int Id, From; public Sfs2X.Util.ByteArray Initial, Actions; }
+
+		readonly Dictionary<string, Game> games = new Dictionary<string, Game>();
 
 		// ------------------------------------------------------------------ match rooms
 
@@ -133,8 +170,9 @@ namespace GameServerStandIn
 				players.AddSFSObject(Class("dk.evtelio.sh.data.PlayerData", "id", a == null ? -1 : a.Id, "userName", a == null ? "" : a.UserName, "nickName", a == null ? "" : a.NickName,
 					"anonymous", a == null || a.UserName.StartsWith("anon"), "faction", i == aliens ? 2 : 1, "chapter", m.Chapter, "banner", m.Banners[i] ?? "", "state", 0, "touched", false));
 			}
-			return Class("dk.evtelio.sh.data.GameData", "id", nextId++, "uuid", Guid.NewGuid().ToString(), "state", 1, "mission", mission, "chapter", m.Chapter, "coop", !m.Vs,
-				"ai", aliens < 0, "online", false, "autoRevokeMinutes", m.Revoke, "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "currentTurnId", -1, "participants", players);
+			string uuid = Guid.NewGuid().ToString();
+			return (games[uuid] = new Game { Data = Class("dk.evtelio.sh.data.GameData", "id", nextId++, "uuid", uuid, "state", 1, "mission", mission, "chapter", m.Chapter, "coop", !m.Vs,
+				"ai", aliens < 0, "online", false, "autoRevokeMinutes", m.Revoke, "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "currentTurnId", -1, "participants", players) }).Data;
 		}
 
 		/// <summary>A class object of the game's own data (as the client's serializer writes one): its class name and fields.</summary>

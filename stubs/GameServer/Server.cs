@@ -28,6 +28,7 @@ namespace GameServerStandIn
 		readonly List<string> news = new List<string> { "Welcome to the online games" };
 		int nextId = 1;
 		TcpListener listener;
+		int port;
 
 		// ------------------------------------------------------------------ transports
 
@@ -58,7 +59,7 @@ namespace GameServerStandIn
 			});
 			accept.IsBackground = true;
 			accept.Start();
-			return ((IPEndPoint)listener.LocalEndpoint).Port;
+			return this.port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		}
 
 		public void Stop()
