@@ -110,6 +110,12 @@ namespace GameServerStandIn
 				else r.PutBool("silent", true);
 				r.PutSFSObject("game", g.Data);
 			}
+			else if (cmd == "SendToCloud" && s.Account != null) s.Account.Cloud = p.GetSFSObject("data");
+			else if (cmd == "ReceiveFromCloud")
+			{
+				r.PutBool("exist", s.Account != null && s.Account.Cloud != null);
+				if (r.GetBool("exist")) r.PutSFSObject("data", s.Account.Cloud);
+			}
 			else if (cmd == "KeepAlive" || cmd == "CreateInvitation" || cmd == "UserAcknowledge")
 			{
 				return;

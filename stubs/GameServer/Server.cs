@@ -18,7 +18,7 @@ namespace GameServerStandIn
 	{
 		class Session { public int Id; public string Name = "", Zone = ""; public bool LoggedIn; public Account Account; public Action<ISFSObject> Send; public Dictionary<string, object> Vars = new Dictionary<string, object>(); public SRoom Last; }
 		class SRoom { public int Id, Max; public string Name, Group, Zone; public bool IsGame; public Match Match; public Dictionary<string, object> Vars = new Dictionary<string, object>(); public List<Session> Users = new List<Session>(); }
-		class Account { public int Id; public string UserName, Password, NickName; public List<int> Buddies = new List<int>(), FriendRequests = new List<int>(); public List<string> Notifications = new List<string>(); public int NextNote = 1; }
+		class Account { public int Id; public string UserName, Password, NickName; public List<int> Buddies = new List<int>(), FriendRequests = new List<int>(); public List<string> Notifications = new List<string>(); public int NextNote = 1; public ISFSObject Cloud; }
 
 		readonly object gate = new object();
 		readonly List<Session> sessions = new List<Session>();
