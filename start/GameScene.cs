@@ -92,7 +92,6 @@ public static partial class GameScenes
 		Animation stats = Child(gui.faction1Elements.UnitPanel, "UnitStatsScreen", typeof(Animation), typeof(UnitStatsScreenIngame)).GetComponent<Animation>();
 		foreach (string clip in new[] { "StatusPanelIn", "StatusPanelOut" }) stats.AddClip(new AnimationClip { name = clip }, clip);
 		Child(hud, "Tooltip", typeof(UIPanel), typeof(StatsTooltip));
-		Child(Child(hud, "GSUnitsPanel", typeof(UIPanel), typeof(GSUnitsPanel)), "CurrentUnitPanel", typeof(UIPanel), typeof(GSCurrentUnitPanel));
 		Child(hud, "EnemyStatsPanel", typeof(UIPanel), typeof(EnemyStatsPanel));
 
 		SquadPanel squads = Child(hud, "SquadPanel", typeof(UIPanel), typeof(SquadPanel)).GetComponent<SquadPanel>();
@@ -154,5 +153,6 @@ public static partial class GameScenes
 		Set(notification, "cancelButton", AddButton(notification, "NoButton", "MENU_BUTTON_NO", notification, "OnButtonClicked").transform);
 		notification.gameObject.SetActive(false);
 		Child(hud, "ItemFoundScreen", typeof(ItemFoundScreen)).SetActive(false);
+		GenestealerHud(uiCamera, hud);
 	}
 }

@@ -93,3 +93,111 @@ public static partial class GameScenes
 		foreach (GUIScreen screen in new GUIScreen[] { hotseat, campaigns, missions, mpCampaign, briefing }) screen.gameObject.SetActive(false);
 	}
 }
+
+public static partial class GameScenes
+{
+	/// <summary>The genestealer player's HUD: the unit list of an entry zone (or of the units on the board) with its
+	/// group arrows, the current unit's panel (name, AP pips, actions, end of the unit's turn, unit arrows), the radial menu
+	/// of attacks; and the turn notice's press-any-key line, which the hand-over of a hotseat game shows.</summary>
+	static void GenestealerHud(GameObject uiCamera, GameObject hud)
+	{
+		GSUnitsPanel units = Child(hud, "GSUnitsPanel", typeof(UIPanel), typeof(GSUnitsPanel)).GetComponent<GSUnitsPanel>();
+		Set(units, "headingLabel", Label(units, "headingLabel", null));
+		Set(units, "emptyLabel", Label(units, "emptyLabel", null));
+		Set(units, "topFrame", Child(units, "topFrame", typeof(UISprite)).transform);
+		Set(units, "lurkZoneSelector", Child(units, "lurkZoneSelector", typeof(UISprite)));
+		Set(units, "prevNextButtons", Arrows(units, "PreviousGroupClicked", "NextGroupClicked"));
+		// two rows of five unit buttons (the panel reads the row height from the sixth); a click selects the unit by its id
+		GameObject row = Child(units, "unitButtons");
+		UnitButton[] buttons = new UnitButton[10];
+		for (int i = 0; i < buttons.Length; i++)
+		{
+			buttons[i] = Child(row, "Unit " + (i + 1), typeof(BoxCollider), typeof(UnitButton)).GetComponent<UnitButton>();
+			buttons[i].transform.localPosition = new Vector3(i % 5 * 46f, -(i / 5) * 46f, 0f);
+			Set(buttons[i], "icon", Child(buttons[i], "icon", typeof(UISprite)).GetComponent<UISprite>());
+			Set(buttons[i], "actionPointsLabel", Label(buttons[i], "actionPointsLabel", null));
+			buttons[i].extraTurn = Child(buttons[i], "extraTurn", typeof(UISprite)).GetComponent<UISprite>();
+			buttons[i].asyncIndicator = Child(buttons[i], "asyncIndicator", typeof(UISprite)).GetComponent<UISprite>();
+			buttons[i].onReleased = new ForwardEvent { Target = units.gameObject, FunctionName = "OnUnitClicked", IncludeParameter = true };
+		}
+		Set(units, "unitButtons", buttons);
+
+		// the current unit's panel beside the list (it stays while the list hides for a unit that has acted)
+		GSCurrentUnitPanel current = Child(hud, "GSCurrentUnitPanel", typeof(UIPanel), typeof(GSCurrentUnitPanel)).GetComponent<GSCurrentUnitPanel>();
+		Set(units, "currentUnitPanel", current);
+		Set(current, "nameLabel", Label(current, "nameLabel", null));
+		Set(current, "nameLabelBack", Child(current, "nameLabelBack", typeof(UISprite)).GetComponent<UISprite>());
+		GameObject actions = Child(current, "buttonContainer");
+		Set(current, "buttonContainer", actions.transform);
+		// the actions, told apart by their names
+		foreach (string[] a in new[] { new[] { "primaryWeaponButton", "attack" }, new[] { "interactButton", "interact" }, new[] { "revealButton", "reveal" },
+			new[] { "revealBroodlordButton", "revealBroodlord" }, new[] { "exitLurkButton", "exitLurk" }, new[] { "useLadderButton", "useLadder" } })
+			Set(current, a[0], Action(actions, a[1], current));
+		UISprite[] pips = new UISprite[4];
+		for (int i = 0; i < pips.Length; i++) pips[i] = Child(current, "AP" + (i + 1), typeof(UISprite), typeof(BlinkSprite)).GetComponent<UISprite>();
+		Set(current, "actionPointsSprites", pips);
+		LargeButton end = Child(current, "EndUnitTurnButton", typeof(BoxCollider), typeof(LargeButton)).GetComponent<LargeButton>();
+		Set(end, "label", Label(end, "Label", "GAME_TEXT_UNITPANEL_GS_ENDUNITTURN"));
+		Set(end, "onReleased", new ForwardEvent { Target = current.gameObject, FunctionName = "OnButtonClicked", IncludeParameter = true, Parameter = "EndUnitTurn" });
+		Set(current, "endUnitTurnButton", end);
+		Set(current, "modalPreventer", Child(current, "modalPreventer", typeof(BoxCollider)).GetComponent<BoxCollider>());
+		Set(current, "prevNextButtons", Arrows(current, "PreviousUnitClicked", "NextUnitClicked"));
+
+		// the radial menu of a genestealer's attacks around its target, shown on demand
+		GSRadialMenu radial = Child(hud, "GSRadialMenu", typeof(GSRadialMenu)).GetComponent<GSRadialMenu>();
+		Set(radial, "background", Child(radial, "background", typeof(UISprite)).GetComponent<UISprite>());
+		foreach (string[] a in new[] { new[] { "primaryWeaponButton", "PrimaryWeapon" }, new[] { "primaryWeaponCombiBolterButton", "PrimaryWeaponCombiBolter" },
+			new[] { "primaryWeaponExtendedModeButton", "PrimaryWeaponExtendedMode" }, new[] { "secondaryWeaponButton", "SecondaryWeapon" } })
+			Set(radial, a[0], Action(radial.gameObject, a[1], radial));
+		radial.gameObject.SetActive(false);
+
+		// a lurk zone's entry (the template the views instantiate, held inactive): the genestealer player clicks it to place a
+		// blip, so it is a scene UI object (layer 19) with a collider
+		GameObject entry = Object.FindObjectOfType<ViewManager>().entryObjectPrefab;
+		GameObject holder = new GameObject("EntryTemplates");
+		holder.SetActive(false);
+		entry.transform.SetParent(holder.transform, false);
+		entry.AddComponent<BoxCollider>().size = new Vector3(2f, 0.1f, 2f);
+		entry.layer = 19;
+
+		Transform notice = uiCamera.transform.Find("GameNotification");
+		Set(notice.GetComponent<GameNotification>(), "descriptionLabel", Label(notice, "descriptionLabel", null));
+		Set(notice.GetComponent<GameNotification>(), "pressAnyKeyLabel", Label(notice, "pressAnyKeyLabel", "MP_TEXT_NOTIFICATION_PRESSANYKEY"));
+	}
+
+	/// <summary>An action button whose release sends ActionButtonClicked(button) to the panel.</summary>
+	static ActionButton Action(GameObject parent, string name, Component panel)
+	{
+		ActionButton button = Child(parent, name, typeof(BoxCollider), typeof(ActionButton)).GetComponent<ActionButton>();
+		Set(button, "icon", Child(button, "icon", typeof(UISprite)).GetComponent<UISprite>());
+		button.onReleased = new ForwardEvent { Target = panel.gameObject, FunctionName = "ActionButtonClicked" };
+		return button;
+	}
+
+	/// <summary>The previous and next arrows, whose releases send previous and next to the panel.</summary>
+	static PrevNextButtons Arrows(Component panel, string previous, string next)
+	{
+		PrevNextButtons arrows = Child(panel, "prevNextButtons", typeof(PrevNextButtons)).GetComponent<PrevNextButtons>();
+		foreach (string[] b in new[] { new[] { "previousButton", previous }, new[] { "nextButton", next } })
+		{
+			Button button = Child(arrows, b[0], typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			button.onReleased = new ForwardEvent { Target = panel.gameObject, FunctionName = b[1] };
+			Set(arrows, b[0], button.transform);
+		}
+		return arrows;
+	}
+}
+
+public static partial class GameScenes
+{
+	/// <summary>The host's click on an object of the board's scene UI (layer 19, e.g. a lurk zone's entry): the mouse over it as
+	/// the game's active camera sees it, the button pressed; the game's input finds it by its collider. False for other objects.</summary>
+	public static bool ClickSceneObject(GameObject target)
+	{
+		if (target == null || target.layer != 19 || CameraManager.Instance == null) return false;
+		Input.SetMousePosition(CameraManager.Instance.GetActiveCamera().WorldToScreenPoint(target.transform.position));
+		UICamera.Hover(null);
+		Input.ClickMouse(0);
+		return true;
+	}
+}

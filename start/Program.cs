@@ -84,6 +84,7 @@ public static class Program
 				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase)
 					|| g.transform.parent != null && string.Equals(g.transform.parent.name + "/" + g.name, name, StringComparison.OrdinalIgnoreCase));
 			if (target == null) { output.WriteLine("nothing named " + name + " to click"); return false; }
+			if (GameScenes.ClickSceneObject(target)) return true;
 		}
 		// the button goes down on one frame and comes up on the next, where NGUI delivers the click
 		Input.ClickMouse(0);

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum EventType
 	{
-		MouseDown = 0, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, Used = 12, ExecuteCommand = 14	}
+		MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, KeyUp = 5, Repaint = 7, Layout = 8, Used = 12, ExecuteCommand = 14	}
 	[Flags] public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16 }
 
 	public sealed class Event

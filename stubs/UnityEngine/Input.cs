@@ -82,8 +82,8 @@ namespace UnityEngine
 			foreach (Action a in now) a();
 		}
 		internal static void EndFrame() { }
-		/// <summary>The keyboard keys that went down (true) or up (false) this frame, for the OnGUI key events.</summary>
-		internal static List<KeyCode> KeysChanged(bool wentDown) { return (wentDown ? down : up).Where(k => k < KeyCode.Mouse0).ToList(); }
+		/// <summary>The keyboard keys and mouse buttons that went down (true) or up (false) this frame, for the OnGUI key and mouse events.</summary>
+		internal static List<KeyCode> KeysChanged(bool wentDown) { return (wentDown ? down : up).Where(k => k <= KeyCode.Mouse6).ToList(); }
 	}
 
 	public enum KeyCode

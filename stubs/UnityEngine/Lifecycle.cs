@@ -565,11 +565,12 @@ namespace UnityEngine
 			CallAll("LateUpdate");
 			if (EngineLoop.CallOnGUI)
 			{
-				// the keyboard events of the frame, each in its own pass, before layout and repaint
+				// the keyboard and mouse button events of the frame, each in its own pass, before layout and repaint
 				foreach (bool wentDown in new[] { true, false })
 					foreach (KeyCode key in Input.KeysChanged(wentDown))
 					{
-						Event.current = new Event { type = wentDown ? EventType.KeyDown : EventType.KeyUp, keyCode = key };
+						Event.current = key >= KeyCode.Mouse0 ? new Event { type = wentDown ? EventType.MouseDown : EventType.MouseUp, button = key - KeyCode.Mouse0, mousePosition = Input.mousePosition }
+							: new Event { type = wentDown ? EventType.KeyDown : EventType.KeyUp, keyCode = key };
 						CallAll("OnGUI");
 					}
 				Event.current = new Event { type = EventType.Layout };

@@ -203,7 +203,13 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 SquadPanel.Instance.Redraw();
             }
-            if (toolsPanel != null && toolsPanel.gameObject.activeInHierarchy)
+            // the genestealer player (of a hotseat game) places the blips of the stack through the deploy panel
+            if (toolsPanel != null && SHModel.Instance != null && SHModel.Instance.IsPhase<GarroTix.NetworkedCombatSystem.Model.Phases.PlaceBlipsFromStackPhase>() && IsPlayersTurn(UnitFaction.Faction2))
+            {
+                SetActive(toolsPanel.gameObject, true);
+                toolsPanel.UpdateViewFaction2();
+            }
+            else if (toolsPanel != null && toolsPanel.gameObject.activeInHierarchy)
             {
                 // the deploy panel belongs to the placement phase (its Init reads PlaceUnitsPhase)
                 if (SHModel.Instance != null && SHModel.Instance.IsPhase<GarroTix.NetworkedCombatSystem.Model.Phases.PlaceUnitsPhase>())
@@ -211,14 +217,12 @@ namespace EvteLio.SpaceHulk.GUI
                 else
                     SetActive(toolsPanel.gameObject, false);
             }
-            if (gsUnitsPanel != null && gsUnitsPanel.gameObject.activeInHierarchy)
-            {
-                // the genestealer player's panel belongs to the genestealers' turn (a game loaded in the marines' turn)
-                if (Combat.TurnController.GetCurrentPlayer().Faction == UnitFaction.Faction2)
-                    gsUnitsPanel.UpdateGUI();
-                else
-                    SetActive(gsUnitsPanel.gameObject, false);
-            }
+            // the genestealer player's panel belongs to the genestealers' turn played by a player, as in a hotseat game
+            // (not the AI's turn, nor a game loaded in the marines' turn); it hides itself while no genestealer is current
+            if (gsUnitsPanel != null && IsPlayersTurn(UnitFaction.Faction2))
+                gsUnitsPanel.UpdateGUI();
+            else if (gsUnitsPanel != null && gsUnitsPanel.gameObject.activeInHierarchy)
+                SetActive(gsUnitsPanel.gameObject, false);
             if (ObjectivesList.Instance != null && ObjectivesList.Instance.gameObject.activeInHierarchy)
             {
                 ObjectivesList.Instance.Reinit();
@@ -227,6 +231,12 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 BattleLogPanel.Instance.UpdateLog();
             }
+        }
+
+        private static bool IsPlayersTurn(UnitFaction faction)
+        {
+            Player player = Combat.TurnController.GetCurrentPlayer();
+            return player.Faction == faction && player.Controller == UnitControllerType.Player;
         }
 
         /// <summary>
