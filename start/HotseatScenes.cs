@@ -150,6 +150,9 @@ public static partial class GameScenes
 			new[] { "primaryWeaponExtendedModeButton", "PrimaryWeaponExtendedMode" }, new[] { "secondaryWeaponButton", "SecondaryWeapon" } })
 			Set(radial, a[0], Action(radial.gameObject, a[1], radial));
 		radial.gameObject.SetActive(false);
+		// shown by the HUD in the genestealer player's turn
+		units.gameObject.SetActive(false);
+		current.gameObject.SetActive(false);
 
 		// a lurk zone's entry (the template the views instantiate, held inactive): the genestealer player clicks it to place a
 		// blip, so it is a scene UI object (layer 19) with a collider

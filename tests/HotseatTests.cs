@@ -1,0 +1,45 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+/// <summary>A hotseat game from the start: the Hotseat button, a new game in slot 1 (the campaign's first mission), the marines'
+/// squad confirmed, the hand-over (a click on the turn notice), the genestealer player placing the blips by clicks on the lurk
+/// zones' entries through the deploy panel, the marines deployed and their turn ended, the genestealer player's turn with its
+/// panels, where a click on the marines' side changes nothing, the hand-over back; the game saved in its slot is listed and
+/// resumed after a restart (a second run on the same data folder). Rolls are not asserted.</summary>
+public class HotseatTests
+{
+	static readonly string[] ToGame = { "click LanguageButtonUS", "click HotseatButton", "show", "click Slot1", "click CreateHotseatButton", "wait 1",
+		"click 998_SinOfDamnation", "wait 1", "click 999_SinOfDamnation_SE/Mission 1", "wait 1", "click ContinueButton", "wait 4", "click PlayButton", "wait 2" };
+
+	[Fact]
+	public void Job3_TwoPlayersTakeTurnsOnOneMachineAndTheGameResumesFromItsSlot()
+	{
+		string dir = Directory.CreateTempSubdirectory("hotseat").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string first = StartTests.Run(dir, ToGame.Concat(new[] { "click ConfirmButton", "wait 10", "show", "click tile 22", "wait 1",
+			"click lurk_7", "wait 2", "show", "click lurk_39", "wait 5", "click tile 22", "wait 3",
+			"click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31",
+			"click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "key T", "click YesButton", "wait 5", "show", "click tile 22", "wait 2",
+			"show", "click tile 23", "wait 2", "show", "key T", "click YesButton", "wait 5", "show", "click tile 22", "wait 2", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(first, "HotseatScreen", "button Slot1: Empty slot",
+			// the marines confirmed their squad: the genestealer player's turn waits for a click
+			"> show", "turn 1, Faction2 to play", "label headingLabel: Genestealers' turn", "label pressAnyKeyLabel: Press any key to continue",
+			// a blip placed by a click on a lurk zone's entry; the genestealer player's panel lists it
+			"> click lurk_7", "> show", "last action PlaceUnitAction: PlaceUnitOkEvent", "label headingLabel: Entry A", "label nameLabel: GENESTEALER",
+			// the marines deployed and their turn ended: the hand-over, then the genestealer player's turn
+			"> key T", "> show", "turn 3, Faction2 to play", "unit 1001 ", " tile 22 ", "label pressAnyKeyLabel: Press any key to continue",
+			"> click tile 22", "> show", "input: UserInput", "label headingLabel: Entry A",
+			// a click on the marines' side in the genestealers' turn changes nothing
+			"> click tile 23", "> show", "turn 3, Faction2 to play", "unit 1001 ", " tile 22 ",
+			// the genestealer player ends the turn: the hand-over back to the marines
+			"> key T", "> show", "turn 4, Faction1 to play", "label headingLabel: Terminators' turn", "> click tile 22", "> show", "input: UserInput", "button Unit 1: ");
+		Assert.DoesNotContain("SHMoveAction", first.Substring(first.IndexOf("> click tile 23")));
+
+		// after a restart: slot 1 holds the running game, which resumes where it was saved
+		string second = StartTests.Run(dir, "click LanguageButtonUS", "click HotseatButton", "show", "click Slot1", "show", "click PlaySelectedSlotButton",
+			"wait 4", "click PlayButton", "wait 3", "show", "quit");
+		StartTests.AssertInOrder(second, "HotseatScreen", "button Slot1: Hotseat", "> click Slot1", "> show", "label existingGameSlotLabel: Mission: ", "Last activity: ",
+			"button PlaySelectedSlotButton: Play", "> show", "board SinOfDamnation_SE/Mission 1: Game", "unit 1001 ", " tile 22 ");
+	}
+}
