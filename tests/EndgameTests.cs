@@ -13,9 +13,8 @@ using static Mission;
 /// marine takes too long to script), the in-mission save loaded from the main menu, the campaign after a restart.</summary>
 public class EndgameTests
 {
-	static readonly string[] ToDeploy = NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3",
-		"click PlayButton", "wait 2", "click ConfirmButton", "wait 10", "click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3",
-		"click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5", "click tile 30", "wait 2" }).ToArray();
+	/// <summary>The squad deployed, no marine selected yet.</summary>
+	static readonly string[] ToDeploy = PlayMissionTests.ToDeploy.Concat(PlayMissionTests.Deploy.Take(PlayMissionTests.Deploy.Length - 1)).ToArray();
 
 	/// <summary>A marine walks into the exit zone: the mission end screen with the XP, continue, the campaign screen.</summary>
 	static readonly string[] Win = ToDeploy.Concat(new[] { "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 3", "show",

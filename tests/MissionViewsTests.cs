@@ -7,19 +7,13 @@ using Xunit;
 /// what is certain.</summary>
 public class MissionViewsTests
 {
-	static readonly string[] ToDeploy = NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3",
-		"click PlayButton", "wait 2", "click ConfirmButton", "wait 10" }).ToArray();
-
-	static readonly string[] Deploy = { "click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20",
-		"click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1" };
-
 	static readonly string[] EndTurn = { "key T", "click YesButton", "wait 60", "show" };
 
 	static string Play(params string[] commands)
 	{
 		string dir = Directory.CreateTempSubdirectory("views").FullName;
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
-		return StartTests.Run(dir, ToDeploy.Concat(Deploy).Concat(commands).Concat(new[] { "quit" }).ToArray());
+		return StartTests.Run(dir, PlayMissionTests.ToDeploy.Concat(PlayMissionTests.Deploy).Concat(commands).Concat(new[] { "quit" }).ToArray());
 	}
 
 	/// <summary>The output of each show once the squad is deployed, in order.</summary>

@@ -13,11 +13,11 @@ using Xunit;
 /// the game's unseeded rolls, so the tests assert what is certain.</summary>
 public class PlayMissionTests
 {
-	static readonly string[] ToDeploy = NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3",
+	internal static readonly string[] ToDeploy = NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3",
 		"click PlayButton", "wait 2", "click ConfirmButton", "wait 10" }).ToArray();
 
 	/// <summary>The squad deployed: the sergeant on 22, the others by their squad panel buttons.</summary>
-	static readonly string[] Deploy = { "click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20",
+	internal static readonly string[] Deploy = { "click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20",
 		"click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1" };
 
 	static string Play(params string[] commands)
