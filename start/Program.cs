@@ -107,6 +107,7 @@ public static class Program
 	}
 
 	static int shownURLs, shownOverlays;
+	static string shownStats = "";
 
 	/// <summary>The scene, then each screen that is in (or coming in) with its labels, buttons and sliders.</summary>
 	static void Show(TextWriter output)
@@ -116,9 +117,10 @@ public static class Program
 		string scene = GameManager.Instance != null && !LevelLoadingController.IsShown() ? Scenes.Game
 			: string.IsNullOrEmpty(Scenes.LoadedScene) ? Application.loadedLevelName : Scenes.LoadedScene;
 		output.WriteLine("scene " + scene + ", " + Time.time.ToString("0.0", CultureInfo.InvariantCulture) + " s");
-		// what was handed outside the game since the last show: pages for the browser, the store overlay's pages
+		// what was handed outside the game since the last show: pages for the browser, the store overlay's pages, the store's stored stats (achievement progress) when changed
 		foreach (string url in Application.openedURLs.Skip(shownURLs)) output.WriteLine("opened in the browser: " + url);
 		foreach (string page in ManagedSteam.Friends.OverlayRequests.Skip(shownOverlays)) output.WriteLine("store overlay: " + page);
+		string stats = string.Join(", ", Steamworks.SteamInterface.Stats.StoredStats.OrderBy(s => s.Key).Select(s => s.Key + "=" + s.Value)); if (stats != shownStats) output.WriteLine("store stats: " + (shownStats = stats));
 		shownURLs = Application.openedURLs.Count;
 		shownOverlays = ManagedSteam.Friends.OverlayRequests.Count;
 		foreach (GUIScreen screen in UnityEngine.Object.FindObjectsOfType<GUIScreen>())

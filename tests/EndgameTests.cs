@@ -18,7 +18,7 @@ public class EndgameTests
 		"click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5", "click tile 30", "wait 2" }).ToArray();
 
 	/// <summary>A marine walks into the exit zone: the mission end screen with the XP, continue, the campaign screen.</summary>
-	static readonly string[] Win = ToDeploy.Concat(new[] { "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 3", "show",
+	internal static readonly string[] Win = ToDeploy.Concat(new[] { "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 3", "show",
 		"wait 25", "show", "click ContinueButton", "wait 5", "show" }).ToArray();
 
 	static string NewDir()

@@ -103,7 +103,7 @@ public class AchievementManager : IMessageSubscriber
 	/// <summary>
 	/// Every tracker that lists the message's type processes it. A tracker may send further
 	/// messages to the events queue while doing so (a finished mission counts toward its
-	/// campaign), which arrive here before this call returns.
+	/// campaign), which arrive here before this call returns. A tracker that throws is skipped.
 	/// </summary>
 	public void OnMessage(string queueName, Message message)
 	{
@@ -115,7 +115,10 @@ public class AchievementManager : IMessageSubscriber
 			}
 
 			AchievementLevel before = tracker.CalculateCurrentLevel();
-			AchievementLevel after = tracker.ProcessMessage(message);
+			AchievementLevel after;
+			// a tracker that fails on this mission (one that looks for a unit the squad lacks) costs only its own progress
+			try { after = tracker.ProcessMessage(message); }
+			catch (Exception e) { Debug.LogError("AchievementError: " + tracker.Achievement.Code + ": " + e.Message); continue; }
 			if (after > before)
 			{
 				Hashtable eventValues = new Hashtable();

@@ -106,6 +106,12 @@ namespace ManagedSteam
 			return storedIntStats.TryGetValue(name, out value);
 		}
 
+		/// <summary>The stored stats by name: what the store holds of the user's progress (its achievements are reached on them).</summary>
+		public IEnumerable<KeyValuePair<string, int>> StoredStats
+		{
+			get { return storedIntStats; }
+		}
+
 		// ------------------------------------------------------------------ leaderboards
 
 		public void FindOrCreateLeaderboard(string name, LeaderboardSortMethod sortMethod, LeaderboardDisplayType displayType)
