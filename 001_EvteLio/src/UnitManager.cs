@@ -160,6 +160,7 @@ public class UnitManager : MonoBehaviour
 		if (anim == null)
 			anim = gameObject.AddComponent<Animation>();
 		animator = new Animator(this, anim);
+		AddMeleeClips(anim);
 
 		AddHandler<UnitWeaponManager>().Init();
 		AddHandler<OverwatchHandler>().Init();
@@ -172,6 +173,24 @@ public class UnitManager : MonoBehaviour
 
 		UpdateUnit(true);
 		animator.AnimateIdle(0f);
+	}
+
+	/// <summary>
+	/// Missing art: the close combat clips AnimationHelper.GetAnimationMelee asks for, blank ones of
+	/// the placeholder length, by the unit's close combat weapon type and the "GE" it falls back to.
+	/// </summary>
+	private void AddMeleeClips(Animation anim)
+	{
+		SHWeapon weapon = unit.GetCloseWeapon();
+		string own = weapon == null ? "GE" : unit.Faction == UnitFaction.Faction1 ? weapon.GetWeaponGroup() : weapon.GetShortName();
+		foreach (string type in new[] { "ATT", "DEF", "KILL", "DEATH", "HIT", "DEFWIN", "DEFHIT", "ATTLOSE", "ATTLOSEHIT" })
+			foreach (string weaponType in new[] { own, "GE" })
+				foreach (string dir in new[] { "FRONT", "BACK", "LEFT", "RIGHT" })
+				{
+					string name = string.Format("Melee-{0}-{1}-{2}", type, weaponType, dir);
+					if (anim[name] == null)
+						anim.AddClip(new AnimationClip { name = name }, name);
+				}
 	}
 
 	private T AddHandler<T>() where T : Component

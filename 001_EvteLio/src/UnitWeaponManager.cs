@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.Model;
@@ -75,8 +77,51 @@ public class UnitWeaponManager : MonoBehaviour
 
 		Type fxType = string.IsNullOrEmpty(kit.ShortName) ? null : Type.GetType(kit.ShortName + "WeaponFX");
 		if (fxType != null && typeof(Component).IsAssignableFrom(fxType) && go.GetComponentInChildren(fxType) == null)
-			go.AddComponent(fxType);
+		{
+			Component fx = go.AddComponent(fxType);
+			if (prefab == null)
+				BindBlanks(fx);
+		}
 		return go;
+	}
+
+	/// <summary>
+	/// Missing art: the placeholder carries what its effect binds, as the prefab would: its spawn
+	/// points are the placeholder itself, its templates (held inactive) blank objects with the
+	/// component asked for (bound the same way) and the Animator the sub effects drive, its lists
+	/// empty.
+	/// </summary>
+	private static void BindBlanks(Component fx)
+	{
+		GameObject holder = null;
+		for (Type t = fx.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				Type ft = f.FieldType;
+				if (f.GetValue(fx) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false))
+					continue;
+				if (ft == typeof(Transform))
+					f.SetValue(fx, fx.transform);
+				else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft))
+				{
+					if (holder == null)
+					{
+						holder = new GameObject("Templates");
+						holder.transform.parent = fx.transform;
+						holder.SetActive(false);
+					}
+					GameObject template = new GameObject(f.Name);
+					template.transform.parent = holder.transform;
+					Animator animator = template.AddComponent<Animator>();
+					Component bound = ft == typeof(GameObject) || ft == typeof(Animator) ? animator : template.AddComponent(ft);
+					f.SetValue(fx, ft == typeof(GameObject) ? template : (object)bound);
+					// a sub effect's template carries what it binds in turn
+					if (bound is MonoBehaviour)
+						BindBlanks(bound);
+				}
+				else if (typeof(IList).IsAssignableFrom(ft) && !ft.IsArray)
+					f.SetValue(fx, Activator.CreateInstance(ft));
+			}
 	}
 
 	/// <summary>

@@ -178,17 +178,19 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         /// <summary>
-        /// The tile the unit stands on, null when it is off the board.
+        /// The tile the unit stands on; for a unit taken off the board by its death or exit the tile
+        /// it stood on (oldTileId), which the views of its last event still use; null when it never stood on one.
         /// </summary>
         public TileModel SafeTile
         {
             get
             {
-                if (tileId == -1)
+                int id = tileId != -1 ? tileId : oldTileId;
+                if (id == -1)
                 {
                     return null;
                 }
-                return Combat.Model.GetTile(tileId);
+                return Combat.Model.GetTile(id);
             }
         }
 
