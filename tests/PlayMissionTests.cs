@@ -177,19 +177,26 @@ public class PlayMissionTests
 			string overwatch = s.Send("click Overwatch", "wait 2", "show");
 			StartTests.AssertInOrder(overwatch, "last action OverwatchAction: OverwatchModeSwitchedEvent", "unit 1005 ", " overwatch", "button Overwatch: Overwatch (-2 AP) [selected]");
 			Assert.Equal(ap - 2, Session.Units(overwatch)[1005].AP);
-			// after the genestealers' turns: a close combat attack on one in front, else a shot at one in sight (the turns go on until
-			// there is one; the attack's view does not give the input back yet, so one attack per turn)
-			string attack = null;
-			for (int round = 0; round < 4 && attack == null; round++)
+			// after the genestealers' turns: a shot at one in sight and a close combat attack on one in front, both in the same turn
+			// where the position allows (the turns go on until there is one); the input comes back after each
+			string shot = null, melee = null;
+			for (int round = 0; round < 4 && shot == null && melee == null; round++)
 			{
 				EndTurn(s);
-				attack = Attack(s, true, false) ?? Attack(s, false, false);
+				shot = Attack(s, false, false);
+				melee = Attack(s, true, false);
 			}
-			Assert.NotNull(attack);
-			StartTests.AssertInOrder(attack, "> click tile", "last action ActivateItemAction: ", "AttackEvent", " by 100", ": ", "Rolled ");
-			Assert.Matches(@"    (attack|melee) by \d+ with .* on tile \d+: (hit|miss)", attack);
-			int marine = int.Parse(Regex.Match(attack, @"(attack|melee) by (\d+)").Groups[2].Value);
-			Assert.True(Session.Units(attack)[marine].AP < Session.Units(attack.Substring(0, attack.IndexOf("> click tile")))[marine].AP || Session.Units(attack)[marine].Dead);
+			Assert.True(shot != null || melee != null);
+			foreach (string attack in new[] { shot, melee }.Where(a => a != null))
+			{
+				StartTests.AssertInOrder(attack, "> click tile", "last action ActivateItemAction: ", "AttackEvent", " by 100", ": ", "Rolled ");
+				Assert.Matches(@"    (attack|melee) by \d+ with .* on tile \d+: (hit|miss)", attack);
+				// (unless that attack ended the mission)
+				string after = attack.Substring(attack.LastIndexOf("> show"));
+				Assert.True(after.Contains("input: UserInput") || after.Contains(": Finished, turn"), after);
+				int marine = int.Parse(Regex.Match(attack, @"(attack|melee) by (\d+)").Groups[2].Value);
+				Assert.True(Session.Units(attack)[marine].AP < Session.Units(attack.Substring(0, attack.IndexOf("> click tile")))[marine].AP || Session.Units(attack)[marine].Dead);
+			}
 		}
 		catch (Exception e) { throw new Exception(e.Message + "\n" + s.All, e); }
 	}
