@@ -174,8 +174,7 @@ namespace Game.Model.Actions
         
         private void CheckSampleExtractionStart(SHUnit unit)
         {
-            // a unit that left through the exit zone has no tile to extract on
-            if (unit.ExtractedSample || unit.ExitedMap) 
+            if (unit.ExtractedSample) 
                 return;
             
             if (!unit.CanExtractSample()) 
