@@ -30,6 +30,8 @@ static class BoardText
 					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " not hit"))) + (attack.Jammed ? ", jammed" : "")
 					+ " (" + string.Join("; ", rolls) + ")");
 		}
+		if (model.CurrentGameMode == GameMode.Endless && model.EndlessModel is EndlessModeModel e)
+			output.WriteLine("  endless " + e.ProfileName + " seed " + e.FirstSeed + ", " + e.M + "x" + e.N + ": " + string.Join(", ", e.Pieces.Select(p => p.Id + " " + p.Definition.Name + " " + p.IPos + ":" + p.JPos + " " + p.Direction)));
 		if (CameraManager.Instance != null) output.WriteLine("  camera " + CameraManager.Instance.GetActiveCameraType());
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{

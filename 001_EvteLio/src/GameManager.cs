@@ -108,9 +108,11 @@ public class GameManager : MonoBehaviour
 			WorldModel.Instance.SHModel = model;
 
 		grid.Init(model.Grid);
-		XmlDocument level = Storage.LoadXmlResource(LevelStorage.LevelsPath + model.LevelName);
+		XmlDocument level = model.CurrentGameMode == GameMode.Endless ? null : Storage.LoadXmlResource(LevelStorage.LevelsPath + model.LevelName);
 		XmlNode sceneNode = level != null ? level.SelectSingleNode("level/Scene") : null;
-		if (sceneNode != null)
+		if (model.CurrentGameMode == GameMode.Endless)
+			EndlessModeManager.Instance.InstantiateLevel();
+		else if (sceneNode != null)
 			new SceneLoader(sceneNode).InstantiateLevel();
 		else
 			Debug.LogError("No scene in the level " + model.LevelName);

@@ -29,8 +29,8 @@ public class PieceModel : ISerializable
     /// <summary>
     /// Group 2 is the id that gets replaced. Groups 1 and 3 are written back unchanged around it.
     /// </summary>
-    private static readonly string oldExpressionMatch = "(.*?Level\\.)([A-Za-z0-9\\-\\_]+)(\\.)";
-    private static readonly string newExpressionMatch = "(.+?[\"']\\s*)([A-Za-z0-9\\-\\_]+)(\\s*[\"'])";
+    private static readonly string oldExpressionMatch = "(.*?Level\\.)([A-Za-z0-9\\-_]+)(\\.)";
+    private static readonly string newExpressionMatch = "(.+?[\"']\\s*)([A-Za-z0-9\\-_]+)(\\s*[\"'])";
     private string id;
     private int index;
     private UnitDirections direction = UnitDirections.North;
