@@ -37,4 +37,61 @@ public class ModesTests
 		StartTests.AssertInOrder(output, "> show", "EndlessModeScreen", "label Title: Endless mode", "button SeedInput: ",
 			"button RandomSquadButton: Play with a new squad", "> show", "button SeedInput: 12345", "> show", "MainMenuScreen", "button GameMode: Game mode");
 	}
+
+	/// <summary>The endless level a seed generates, as `show` prints it in the game scene after Play with a new squad. A new squad
+	/// gets a random chapter and the unit generator has no roster for one of them ("Unhandled chapter"): such a run is started again.</summary>
+	static string EndlessLevel(string seed)
+	{
+		for (int run = 0; ; run++)
+		{
+			string output = Run("click LanguageButtonUS", "click GameMode", "click SeedInput", "type " + seed, "click RandomSquadButton", "wait 3",
+				"show", "click PlayButton", "wait 3", "show", "quit");
+			if (output.Contains("Unhandled chapter") && run < 5) continue;
+			StartTests.AssertInOrder(output, "> show", "scene loadingProgress", "label MissionNameLabel: Endless mode", "button PlayButton: Play",
+				"> show", "scene game", "endless Profile_1 seed " + seed + ", ", "ExitRoom", "button ConfirmButton: Confirm deployment");
+			int at = output.IndexOf("  endless ");
+			return output.Substring(at, output.IndexOf('\n', at) - at);
+		}
+	}
+
+	/// <summary>A typed seed generates the endless level from the shipped profile and pieces and plays it in the game scene: the same
+	/// seed gives the same level, another seed another one.</summary>
+	[Fact]
+	public void Job2_TheSeedGeneratesTheEndlessLevelPlayedInTheGameScene()
+	{
+		string first = EndlessLevel("12345");
+		Assert.Contains("EntranceRoom", first);
+		Assert.Equal(first, EndlessLevel("12345"));
+		Assert.NotEqual(first, EndlessLevel("999").Replace("seed 999", "seed 12345"));
+	}
+
+	/// <summary>The leaderboard takes a score only for a seed of Profiles/LeaderboardSeeds; the store keeps the best and it is read back.</summary>
+	[Fact]
+	public void Job2_TheLeaderboardRefusesASeedNotInItsListAndKeepsTheBestScoreOfAListedOne()
+	{
+		EndlessModeLeaderboard board = EndlessModeLeaderboard.Instance;
+		board.Init();
+		Assert.Equal(EndlessModeLeaderboard.States.Ready, board.State);
+		ManagedSteam.Stats stats = Steamworks.SteamInterface.Stats;
+		board.SubmitScore(999, 5000);
+		Assert.Equal(EndlessModeLeaderboard.States.Ready, board.State);
+		Assert.False(board.SubmittedNewScore);
+		foreach (int score in new[] { 3000, 2000 })
+		{
+			board.SubmitScore(12345, score);
+			Assert.Equal(EndlessModeLeaderboard.States.GettingLeaderboard, board.State);
+			Steamworks.SteamInterface.Update();
+			Steamworks.SteamInterface.Update();
+			Assert.Equal(EndlessModeLeaderboard.States.Ready, board.State);
+			Assert.Equal(score == 3000, board.SubmittedNewScore);
+		}
+		string found = null;
+		stats.LeaderboardFindResult += (result, failure) => found = stats.GetLeaderboardName(result.Leaderboard) + " " + stats.GetLeaderboardEntryCount(result.Leaderboard);
+		stats.FindLeaderboard("seed_12345");
+		Steamworks.SteamInterface.Update();
+		Assert.Equal("seed_12345 1", found);
+		stats.FindLeaderboard("seed_999");
+		Steamworks.SteamInterface.Update();
+		Assert.Equal(" 0", found);
+	}
 }
