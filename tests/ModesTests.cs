@@ -38,20 +38,15 @@ public class ModesTests
 			"button RandomSquadButton: Play with a new squad", "> show", "button SeedInput: 12345", "> show", "MainMenuScreen", "button GameMode: Game mode");
 	}
 
-	/// <summary>The endless level a seed generates, as `show` prints it in the game scene after Play with a new squad. A new squad
-	/// gets a random chapter and the unit generator has no roster for one of them ("Unhandled chapter"): such a run is started again.</summary>
+	/// <summary>The endless level a seed generates, as `show` prints it in the game scene after Play with a new squad (of a random chapter).</summary>
 	static string EndlessLevel(string seed)
 	{
-		for (int run = 0; ; run++)
-		{
-			string output = Run("click LanguageButtonUS", "click GameMode", "click SeedInput", "type " + seed, "click RandomSquadButton", "wait 3",
-				"show", "click PlayButton", "wait 3", "show", "quit");
-			if (output.Contains("Unhandled chapter") && run < 5) continue;
-			StartTests.AssertInOrder(output, "> show", "scene loadingProgress", "label MissionNameLabel: Endless mode", "button PlayButton: Play",
-				"> show", "scene game", "endless Profile_1 seed " + seed + ", ", "ExitRoom", "button ConfirmButton: Confirm deployment");
-			int at = output.IndexOf("  endless ");
-			return output.Substring(at, output.IndexOf('\n', at) - at);
-		}
+		string output = Run("click LanguageButtonUS", "click GameMode", "click SeedInput", "type " + seed, "click RandomSquadButton", "wait 3",
+			"show", "click PlayButton", "wait 3", "show", "quit");
+		StartTests.AssertInOrder(output, "> show", "scene loadingProgress", "label MissionNameLabel: Endless mode", "button PlayButton: Play",
+			"> show", "scene game", "endless Profile_1 seed " + seed + ", ", "ExitRoom", "button ConfirmButton: Confirm deployment");
+		int at = output.IndexOf("  endless ");
+		return output.Substring(at, output.IndexOf('\n', at) - at);
 	}
 
 	/// <summary>A typed seed generates the endless level from the shipped profile and pieces and plays it in the game scene: the same

@@ -74,10 +74,9 @@ public static class ChapterUnitsGenerator
             worldModel.AddUnit(new GeneratedUnit(GarroTix.NetworkedCombatSystem.UnitsLoader.Instance.PlayerUnits[UnitSHID.Marine_Sergeant], worldModel.Chapter));
             worldModel.AddUnit(new GeneratedUnit(GarroTix.NetworkedCombatSystem.UnitsLoader.Instance.PlayerUnits[UnitSHID.Marine_Psyker], worldModel.Chapter));
         }
-        else if (worldModel.Chapter == UnitChapter.None || worldModel.Chapter == UnitChapter.FleshTearers)
+        else if (worldModel.Chapter == UnitChapter.BloodAngels || worldModel.Chapter == UnitChapter.FleshTearers)
         {
-            // Unknown gets a full roster here, so a chapter that was never chosen still yields a
-            // squad. Row 0 is Sergeant, Heavy, Ranged, Ranged, Melee. Row 1 is Sergeant, Heavy,
+            // Row 0 is Sergeant, Heavy, Ranged, Ranged, Melee. Row 1 is Sergeant, Heavy,
             // Ranged, Melee, Melee.
             worldModel.AddUnit(new GeneratedUnit(GarroTix.NetworkedCombatSystem.UnitsLoader.Instance.PlayerUnits[UnitSHID.Marine_Sergeant], worldModel.Chapter));
             worldModel.AddUnit(new GeneratedUnit(GarroTix.NetworkedCombatSystem.UnitsLoader.Instance.PlayerUnits[UnitSHID.Marine_Heavy], worldModel.Chapter));
