@@ -13,7 +13,7 @@ using Xunit;
 /// the game's unseeded rolls, so the tests assert what is certain.</summary>
 public class PlayMissionTests
 {
-	static readonly string[] ToDeploy = NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3",
+	internal static readonly string[] ToDeploy = NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3",
 		"click PlayButton", "wait 2", "click ConfirmButton", "wait 10" }).ToArray();
 
 	/// <summary>The squad deployed: the sergeant on 22, the others by their squad panel buttons.</summary>
@@ -73,7 +73,7 @@ public class PlayMissionTests
 
 	/// <summary>The program driven command by command: each Send returns what its commands printed (an unknown command
 	/// closes the batch with the usage line), so a test can read the board before its next move.</summary>
-	sealed class Session : IDisposable
+	internal sealed class Session : IDisposable
 	{
 		readonly Process process;
 		public readonly StringBuilder All = new StringBuilder();
@@ -113,7 +113,7 @@ public class PlayMissionTests
 
 	/// <summary>The squad deployed facing down the corridor (a unit placed, then turned in place by the arrows: free while deploying),
 	/// the sergeant selected.</summary>
-	static readonly string[] DeployFacingEast = { "click tile 22", "wait 1", "click tile 22", "click tile 22", "click tile 23", "wait 1",
+	internal static readonly string[] DeployFacingEast = { "click tile 22", "wait 1", "click tile 22", "click tile 22", "click tile 23", "wait 1",
 		"click Squad1/Unit 2", "click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 3", "click tile 20",
 		"click Squad1/Unit 4", "click tile 31", "wait 1", "click tile 31", "click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 5", "click tile 30",
 		"wait 2", "click Squad1/Unit 1" };

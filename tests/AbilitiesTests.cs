@@ -1,0 +1,42 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>Abilities in Mission 1 from the start: the space wolves' librarian (squad 2's leader) swapped into squad 1 at the hub,
+/// deployed on 22 facing the corridor; in a marines' turn with a genestealer in sight it opens its psychic powers from the radial menu,
+/// casts Smite on a tile the view highlights (4 psi points spent, the psychic attack played) and then prays (psi points back).</summary>
+public class AbilitiesTests
+{
+	static readonly string[] ToDeployWithLibrarian = new[] { "click LanguageButtonUS", "click NewGameButton", "click NoButton", "click SpaceWolvesButton",
+		"click Normal", "wait 3", "click Reserve1", "click Unit1", "wait 1", "click Unit6SwapButton", "wait 1", "click 3 CampaignButton", "wait 1",
+		"click SinOfDamnation", "click ConfirmButton", "wait 1" }.Concat(PlayMissionTests.ToDeploy.SkipWhile(c => c != "click Mission1/StoryMission(Clone)")).ToArray();
+
+	static int Psi(string output) => int.Parse(Regex.Match(output.Substring(output.LastIndexOf("> show")), @"unit 1001 .*\(Librarian, .* psi (\d+)/").Groups[1].Value);
+
+	[Fact]
+	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
+	{
+		using var s = new PlayMissionTests.Session();
+		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
+		string smite = null;
+		for (int round = 0; round < 4 && smite == null; round++)
+		{
+			string menu = s.Send("key T", "click YesButton", "wait 60", "click Squad1/Unit 1", "click PSI", "wait 1", "show");
+			Assert.Contains("unit 1001 ", menu);
+			StartTests.AssertInOrder(menu.Substring(menu.LastIndexOf("> show")), "button 0: Prayer", "button 1: Smite (4 Psi)", "button 2: Force barrier (2 Psi)");
+			if (menu.Contains("button 1: Smite (4 Psi) [inactive]")) continue;
+			string view = s.Send("click 1", "wait 1", "show");
+			string tile = Regex.Match(view, @"action SmiteActionView: tiles (\d+)").Groups[1].Value;
+			smite = s.Send("click tile " + tile, "click tile " + tile, "wait 6", "show");
+			StartTests.AssertInOrder(smite, "last action SmiteAction: AttackEvent", "attack by 1001 with  on tile " + tile + ": ");
+			Assert.Equal(Psi(view) - 4, Psi(smite));
+			Assert.Contains("AttackEvent (AttackEventView", smite);
+		}
+		Assert.NotNull(smite);
+		// Prayer costs 4 AP (the marines' AP comes from rolls): it is offered once the smite left the points below their maximum
+		if (PlayMissionTests.Session.Units(smite)[1001].AP < 4) return;
+		string prayer = s.Send("click PSI", "wait 1", "show", "click 0", "wait 4", "show");
+		StartTests.AssertInOrder(prayer, "button 0: Prayer", "button 1: Smite (4 Psi) [inactive]", "> click 0", "last action PrayerAction: PrayerEvent");
+		Assert.True(Psi(prayer) > Psi(smite));
+	}
+}
