@@ -31,7 +31,8 @@ static class BoardText
 					+ " (" + string.Join("; ", rolls) + ")");
 		}
 		if (model.CurrentGameMode == GameMode.Endless && model.EndlessModel is EndlessModeModel e)
-			output.WriteLine("  endless " + e.ProfileName + " seed " + e.FirstSeed + ", " + e.M + "x" + e.N + ": " + string.Join(", ", e.Pieces.Select(p => p.Id + " " + p.Definition.Name + " " + p.IPos + ":" + p.JPos + " " + p.Direction)));
+			output.WriteLine("  endless " + e.ProfileName + " seed " + e.FirstSeed + ", " + e.M + "x" + e.N + ": " + string.Join(", ", e.Pieces.Select(p => p.Id + " " + p.Definition.Name + " " + p.IPos + ":" + p.JPos + " " + p.Direction))
+				+ "; exit tiles " + string.Join(" ", model.Zones.Where(z => z.Name.Contains("_ExitZone_")).SelectMany(z => z.Tiles).Select(t => t.Id)));
 		if (CameraManager.Instance != null) output.WriteLine("  camera " + CameraManager.Instance.GetActiveCameraType());
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{

@@ -44,7 +44,7 @@ public class ModesTests
 		string output = Run("click LanguageButtonUS", "click GameMode", "click SeedInput", "type " + seed, "click RandomSquadButton", "wait 3",
 			"show", "click PlayButton", "wait 3", "show", "quit");
 		StartTests.AssertInOrder(output, "> show", "scene loadingProgress", "label MissionNameLabel: Endless mode", "button PlayButton: Play",
-			"> show", "scene game", "endless Profile_1 seed " + seed + ", ", "ExitRoom", "button ConfirmButton: Confirm deployment");
+			"> show", "scene game", "endless Profile_1 seed " + seed + ", ", "ExitRoom", "; exit tiles ", "button ConfirmButton: Confirm deployment");
 		int at = output.IndexOf("  endless ");
 		return output.Substring(at, output.IndexOf('\n', at) - at);
 	}
@@ -60,12 +60,12 @@ public class ModesTests
 		Assert.NotEqual(first, EndlessLevel("999").Replace("seed 999", "seed 12345"));
 	}
 
-	/// <summary>The leaderboard takes a score only for a seed of Profiles/LeaderboardSeeds; the store keeps the best and it is read back.</summary>
+	/// <summary>The leaderboard, ready on its first use, takes a score only for a seed of Profiles/LeaderboardSeeds; the store keeps the best and it is read back.</summary>
 	[Fact]
 	public void Job2_TheLeaderboardRefusesASeedNotInItsListAndKeepsTheBestScoreOfAListedOne()
 	{
+		// the leaderboard inits itself on its first use
 		EndlessModeLeaderboard board = EndlessModeLeaderboard.Instance;
-		board.Init();
 		Assert.Equal(EndlessModeLeaderboard.States.Ready, board.State);
 		ManagedSteam.Stats stats = Steamworks.SteamInterface.Stats;
 		board.SubmitScore(999, 5000);

@@ -42,6 +42,7 @@ public class EndlessModeLeaderboard
             if (instance == null)
             {
                 instance = new EndlessModeLeaderboard();
+                instance.Init();
             }
 
             return instance;
