@@ -39,6 +39,7 @@ public static partial class GameScenes
 			button.onReleased = new ForwardEvent { Target = log.gameObject, FunctionName = "OnButtonClicked", IncludeParameter = true, Parameter = b[1] };
 		}
 		AddButton(log, "quitButton", "MENU_BUTTON_MAINMENU_QUIT", log, "OnQuitButtonClicked");
+		BattleLogNetwork(log);
 
 		// the in-mission menu (Escape): its buttons, the options, save, load and confirm panels, the input blocker behind it
 		GameObject blocker = Child(uiCamera, "CaptureMouseEvents", typeof(BoxCollider), typeof(CaptureMouseEvents));

@@ -142,6 +142,13 @@ public static partial class GameScenes
 		briefing.gameObject.SetActive(false);
 	}
 
+	/// <summary>The battle log's online status lines of the other players (three at most).</summary>
+	static void BattleLogNetwork(BattleLogPanel log)
+	{
+		GameObject status = Child(log, "NetworkStatus");
+		Set(log, "otherPlayersNetworkStatusLabels", new[] { Label(status, "Opponent1", null), Label(status, "Opponent2", null), Label(status, "Opponent3", null) });
+	}
+
 	static UIInput TextInput(GameObject parent, string name)
 	{
 		UIInput input = Child(parent, name, typeof(BoxCollider), typeof(UIInput)).GetComponent<UIInput>();

@@ -96,6 +96,30 @@ public class OnlineTests : IDisposable
 		}
 	}
 
+	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission.</summary>
+	[Fact]
+	public void MatchMissionLoadsForBothPlayers()
+	{
+		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 998_AnyButton", "wait 1", "show", "wait 0.1");
+			a.Until("> wait 0.1");
+			b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click PendingGameButton(Clone)", "wait 1", "click Player2Button", "click GenestealerButton", "wait 1", "click StartGame", "wait 1", "show", "wait 0.1");
+			b.Until("> wait 0.1");
+			a.Send("wait 1", "click StartGame", "wait 1", "show", "wait 0.2");
+			a.Until("> wait 0.2");
+			b.Send("wait 1", "show", "wait 0.2");
+			b.Until("> wait 0.2");
+			a.Send("click ContinueButton", "wait 3", "click PlayButton", "wait 2", "show", "wait 0.3");
+			b.Send("click ContinueButton", "wait 3", "click PlayButton", "wait 2", "show", "wait 0.3");
+			string owner = a.Until("> wait 0.3"), joined = b.Until("> wait 0.3");
+			StartTests.AssertInOrder(owner.Substring(owner.IndexOf("> click ContinueButton")), "Joined the game room", "> show", "scene game",
+				"board SinOfDamnation_SE/Mission 1: Game, turn 0, Faction1 to play", "input: UserInput", "button ConfirmButton: Confirm deployment", "label networkStatusLabel: Your turn");
+			StartTests.AssertInOrder(joined.Substring(joined.IndexOf("> click ContinueButton")), "Joined the game room", "> show", "scene game",
+				"board SinOfDamnation_SE/Mission 1: Game, turn 0, Faction1 to play", "input: Processing", "label networkStatusLabel: Waiting for the opponent");
+		}
+	}
+
 	/// <summary>A run of the program fed commands one by one, its output read as it comes.</summary>
 	sealed class Player : IDisposable
 	{
@@ -105,12 +129,14 @@ public class OnlineTests : IDisposable
 		public Player(string dir)
 		{
 			ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Start.dll") + "\"")
-			{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+			{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
 			start.Environment["ENGINE_PERSISTENT_DATA_PATH"] = dir;
 			start.Environment["XDG_CONFIG_HOME"] = dir;
 			process = Process.Start(start);
 			process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+			process.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
 			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
 		}
 
 		public void Send(params string[] commands)

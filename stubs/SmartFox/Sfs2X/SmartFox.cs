@@ -323,7 +323,7 @@ namespace Sfs2X
 					}
 					break;
 				case SFSEvent.USER_COUNT_CHANGE:
-					if (evt.Params.Contains("uCount"))
+					if (room != null && evt.Params.Contains("uCount"))
 					{
 						room.UserCount = (int)evt.Params["uCount"];
 					}

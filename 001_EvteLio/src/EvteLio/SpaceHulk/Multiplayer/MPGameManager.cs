@@ -261,6 +261,9 @@ namespace EvteLio.SpaceHulk.Multiplayer
 
 			Combat.NodeId = accountId.ToString();
 
+			// The level's squad takes its units from the squad layout: the match's chapter fields its squad, as in endless mode.
+			WorldModel.Instance.Chapter = gameData.Chapter;
+			WorldModel.Instance.GenerateUnits();
 			Combat.Model = new SHModel();
 			SHModel.Instance.Init(gameData.Mission, gameData.Coop ? GameType.NetworkCOOP : GameType.NetworkVS, GameMode.Normal, GameDifficulty.Normal, -1, false);
 			
