@@ -96,9 +96,11 @@ public class OnlineTests : IDisposable
 		}
 	}
 
-	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission.</summary>
+	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission; the
+	/// marines' player confirms the deployment, which ends the turn: the other player gets that state from the server, replays it
+	/// and has the turn.</summary>
 	[Fact]
-	public void MatchMissionLoadsForBothPlayers()
+	public void MatchMissionLoadsAndATurnReachesTheOtherPlayer()
 	{
 		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
 		{
@@ -117,6 +119,17 @@ public class OnlineTests : IDisposable
 				"board SinOfDamnation_SE/Mission 1: Game, turn 0, Faction1 to play", "input: UserInput", "button ConfirmButton: Confirm deployment", "label networkStatusLabel: Your turn");
 			StartTests.AssertInOrder(joined.Substring(joined.IndexOf("> click ContinueButton")), "Joined the game room", "> show", "scene game",
 				"board SinOfDamnation_SE/Mission 1: Game, turn 0, Faction1 to play", "input: Processing", "label networkStatusLabel: Waiting for the opponent");
+			a.Send("click ConfirmButton", "wait 5", "show", "wait 0.4");
+			StartTests.AssertInOrder(a.Until("> wait 0.4").Substring(owner.Length), "Sending user action to server", "Action is accepted by server",
+				"> show", "turn 1, Faction2 to play", "input: Processing", "label networkStatusLabel: Waiting for the opponent");
+			string polled = joined;
+			for (int i = 1; i <= 20 && !polled.Substring(joined.Length).Contains("input: UserInput"); i++)
+			{
+				b.Send("wait 2", "show", "wait 0.0" + i.ToString("00"));
+				polled = b.Until("> wait 0.0" + i.ToString("00"));
+			}
+			StartTests.AssertInOrder(polled.Substring(joined.Length), "Action state case", "Performing replay", "Finished replay",
+				"Current player: Faction2", "> show", "turn 1, Faction2 to play", "input: UserInput", "label networkStatusLabel: Your turn");
 		}
 	}
 

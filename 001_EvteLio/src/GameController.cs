@@ -135,7 +135,8 @@ public class GameController
 	/// <summary>
 	/// Makes a model state received in an online game the current one; the action waiting to be
 	/// sent is dropped. An innocent state (no action) refreshes the whole view; otherwise the
-	/// result events of its action are played.
+	/// result events of its action are played. Either way the views report back (GameManager.EventsProcessed) once the
+	/// events, none for an innocent state, are played: the online game goes on from there (replay, confirmation).
 	/// </summary>
 	public void ApplyState(byte[] state, bool innocent)
 	{
@@ -150,10 +151,7 @@ public class GameController
 		{
 			GameManager.Instance.TotalUpdate();
 		}
-		else
-		{
-			MessageBroker.Instance.SendMessage(CombatViewQueues.Default, this, CombatMessages.ModelUpdated, Combat.ActionResolver.ResultEvents);
-		}
+		MessageBroker.Instance.SendMessage(CombatViewQueues.Default, this, CombatMessages.ModelUpdated, innocent ? new List<IResultEvent>() : Combat.ActionResolver.ResultEvents);
 	}
 
 	/// <summary>
