@@ -44,6 +44,7 @@ static class BoardText
 			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId
 				+ " facing " + unit.Direction + " AP " + unit.AP + state);
 		}
+		output.WriteLine("  command points " + string.Join(", ", model.Units.OfType<SHUnit>().Where(u => u.Faction == UnitFaction.Faction1 && u.SafeTileId >= 0 && !u.IsDead()).Select(u => u.Id + " CP " + u.CP)));
 		foreach (LevelObject o in model.LevelObjects.Values)
 			if (o is SHDoor door)
 				output.WriteLine("  door " + o.Id + " tile " + o.Tile?.Id + (door.Crashed ? " destroyed" : door.Opened ? " open" : " closed"));

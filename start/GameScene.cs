@@ -112,6 +112,8 @@ public static partial class GameScenes
 			Set(container, "squad" + squad + "UnitButtons", buttons);
 		}
 
+		RerollHud(hud, squads);
+
 		DeployPanel deploy = Child(hud, "DeployPanel", typeof(UIPanel), typeof(DeployPanel)).GetComponent<DeployPanel>();
 		GameObject row = Child(deploy, "buttonContainer");
 		Button[] unitButtons = new Button[5];

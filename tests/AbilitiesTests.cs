@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -38,5 +39,26 @@ public class AbilitiesTests
 		string prayer = s.Send("click PSI", "wait 1", "show", "click 0", "wait 4", "show");
 		StartTests.AssertInOrder(prayer, "button 0: Prayer", "button 1: Smite (4 Psi) [inactive]", "> click 0", "last action PrayerAction: PrayerEvent");
 		Assert.True(Psi(prayer) > Psi(smite));
+	}
+
+	static Dictionary<int, int> CP(string output) => Regex.Matches(output.Substring(output.LastIndexOf("> show")).Split("  command points ")[1].Split('\n')[0], @"(\d+) CP (\d+)")
+		.ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
+
+	/// <summary>In the marines' turn the squad's command points are shown; attacks are played until one fails (at most six), then the squad panel's
+	/// re-roll asks for the command points again: the RetryCPAction regenerates them, back to those the turn began with (nobody moved).</summary>
+	[Fact]
+	public void Job5_AFailedRollThenTheCommandPointsReRolled()
+	{
+		using var s = new PlayMissionTests.Session();
+		string start = s.Send(PlayMissionTests.ToDeploy.Concat(PlayMissionTests.DeployFacingEast).Concat(new[] { "key T", "click YesButton", "wait 60", "show" }).ToArray());
+		Dictionary<int, int> turn = CP(start);
+		Assert.NotEmpty(turn);
+		string attack = null;
+		for (int i = 0; i < 6 && (attack == null || !attack.Contains(": miss")); i++) attack = PlayMissionTests.Attack(s, false, false) ?? attack;
+		Dictionary<int, int> spent = CP(s.Send("show"));
+		Assert.All(spent, m => Assert.True(m.Value <= turn[m.Key]));
+		string reroll = s.Send("click rerollButton", "wait 2", "show");
+		StartTests.AssertInOrder(reroll, "> click rerollButton", "last action RetryCPAction: CommandPointsGeneratedEvent");
+		Assert.Equal(turn.Where(m => spent.ContainsKey(m.Key)), CP(reroll).Where(m => spent.ContainsKey(m.Key)));
 	}
 }

@@ -120,7 +120,7 @@ public class PlayMissionTests
 
 	/// <summary>Each live marine in turn opens the radial menu's attack list and tries its ranged or close combat weapon; one whose tiles hold a genestealer
 	/// (not in them when outOfSight) is fired at it. Returns the output of the attack tried, or null.</summary>
-	static string Attack(Session s, bool melee, bool outOfSight)
+	internal static string Attack(Session s, bool melee, bool outOfSight)
 	{
 		foreach (var marine in Session.Units(s.Send("show")).Where(u => u.Value.Faction == "Faction1" && !u.Value.Dead && u.Value.Tile >= 0))
 		{
