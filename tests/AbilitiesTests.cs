@@ -14,11 +14,10 @@ public class AbilitiesTests
 
 	static int Psi(string output) => int.Parse(Regex.Match(output.Substring(output.LastIndexOf("> show")), @"unit 1001 .*\(Librarian, .* psi (\d+)/").Groups[1].Value);
 
-	[Fact]
-	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
+	/// <summary>Rounds (at most four) of ending the turn and opening the librarian's psychic powers until Smite is offered, cast on a tile its view
+	/// highlights (4 psi points spent, the psychic attack played); the smite's output, or null.</summary>
+	static string Smite(PlayMissionTests.Session s)
 	{
-		using var s = new PlayMissionTests.Session();
-		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
 		string smite = null;
 		for (int round = 0; round < 4 && smite == null; round++)
 		{
@@ -33,6 +32,15 @@ public class AbilitiesTests
 			Assert.Equal(Psi(view) - 4, Psi(smite));
 			Assert.Contains("AttackEvent (AttackEventView", smite);
 		}
+		return smite;
+	}
+
+	[Fact]
+	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
+	{
+		using var s = new PlayMissionTests.Session();
+		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
+		string smite = Smite(s);
 		Assert.NotNull(smite);
 		// Prayer costs 4 AP (the marines' AP comes from rolls): it is offered once the smite left the points below their maximum
 		if (PlayMissionTests.Session.Units(smite)[1001].AP < 4) return;
@@ -60,5 +68,20 @@ public class AbilitiesTests
 		string reroll = s.Send("click rerollButton", "wait 2", "show");
 		StartTests.AssertInOrder(reroll, "> click rerollButton", "last action RetryCPAction: CommandPointsGeneratedEvent");
 		Assert.Equal(turn.Where(m => spent.ContainsKey(m.Key)), CP(reroll).Where(m => spent.ContainsKey(m.Key)));
+	}
+
+	/// <summary>A mistake: a second Smite in the turn (the power used, the points spent) is offered inactive; clicking it is refused and nothing changes.</summary>
+	[Fact]
+	public void Mistake_APowerWithoutThePointsIsRefused()
+	{
+		using var s = new PlayMissionTests.Session();
+		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
+		string smite = Smite(s);
+		Assert.NotNull(smite);
+		string refused = s.Send("click PSI", "wait 1", "show", "click 1", "wait 2", "show");
+		StartTests.AssertInOrder(refused, "button 1: Smite (4 Psi) [inactive]", "> click 1", "last action SmiteAction: AttackEvent");
+		Assert.DoesNotContain("action SmiteActionView", refused.Substring(refused.LastIndexOf("> show")));
+		Assert.Equal(Psi(smite), Psi(refused));
+		Assert.Equal(PlayMissionTests.Session.Units(smite), PlayMissionTests.Session.Units(refused));
 	}
 }
