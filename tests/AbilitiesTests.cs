@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -13,16 +14,17 @@ public class AbilitiesTests
 
 	static int Psi(string output) => int.Parse(Regex.Match(output.Substring(output.LastIndexOf("> show")), @"unit 1001 .*\(Librarian, .* psi (\d+)/").Groups[1].Value);
 
-	[Fact]
-	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
+	/// <summary>Rounds (at most four) of ending the turn and opening the librarian's psychic powers until Smite is offered, cast on a tile its view
+	/// highlights (4 psi points spent, the psychic attack played); the smite's output, or null.</summary>
+	static string Smite(PlayMissionTests.Session s)
 	{
-		using var s = new PlayMissionTests.Session();
-		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
 		string smite = null;
 		for (int round = 0; round < 4 && smite == null; round++)
 		{
 			string menu = s.Send("key T", "click YesButton", "wait 60", "click Squad1/Unit 1", "click PSI", "wait 1", "show");
 			Assert.Contains("unit 1001 ", menu);
+			// no psi list while the librarian has no AP left (or fell in the genestealers' turn): the next round
+			if (!menu.Substring(menu.LastIndexOf("> show")).Contains("button 1: Smite")) continue;
 			StartTests.AssertInOrder(menu.Substring(menu.LastIndexOf("> show")), "button 0: Prayer", "button 1: Smite (4 Psi)", "button 2: Force barrier (2 Psi)");
 			if (menu.Contains("button 1: Smite (4 Psi) [inactive]")) continue;
 			string view = s.Send("click 1", "wait 1", "show");
@@ -32,11 +34,58 @@ public class AbilitiesTests
 			Assert.Equal(Psi(view) - 4, Psi(smite));
 			Assert.Contains("AttackEvent (AttackEventView", smite);
 		}
+		return smite;
+	}
+
+	[Fact]
+	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
+	{
+		using var s = new PlayMissionTests.Session();
+		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
+		string smite = Smite(s);
 		Assert.NotNull(smite);
 		// Prayer costs 4 AP (the marines' AP comes from rolls): it is offered once the smite left the points below their maximum
 		if (PlayMissionTests.Session.Units(smite)[1001].AP < 4) return;
 		string prayer = s.Send("click PSI", "wait 1", "show", "click 0", "wait 4", "show");
 		StartTests.AssertInOrder(prayer, "button 0: Prayer", "button 1: Smite (4 Psi) [inactive]", "> click 0", "last action PrayerAction: PrayerEvent");
 		Assert.True(Psi(prayer) > Psi(smite));
+	}
+
+	static Dictionary<int, int> CP(string output) => Regex.Matches(output.Substring(output.LastIndexOf("> show")).Split("  command points ")[1].Split('\n')[0], @"(\d+) CP (\d+)")
+		.ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
+
+	/// <summary>In the marines' turn the squad's command points are shown; attacks are played until one fails (at most six), then the squad panel's
+	/// re-roll asks for the command points again: the RetryCPAction regenerates them, back to those the turn began with (nobody moved).</summary>
+	[Fact]
+	public void Job5_AFailedRollThenTheCommandPointsReRolled()
+	{
+		using var s = new PlayMissionTests.Session();
+		string start = s.Send(PlayMissionTests.ToDeploy.Concat(PlayMissionTests.DeployFacingEast).Concat(new[] { "key T", "click YesButton", "wait 60", "show" }).ToArray());
+		Dictionary<int, int> turn = CP(start);
+		Assert.NotEmpty(turn);
+		string attack = null;
+		for (int i = 0; i < 6 && (attack == null || !attack.Contains(": miss")); i++) attack = PlayMissionTests.Attack(s, false, false) ?? attack;
+		Dictionary<int, int> spent = CP(s.Send("show"));
+		Assert.All(spent, m => Assert.True(m.Value <= turn[m.Key]));
+		string reroll = s.Send("click rerollButton", "wait 2", "show");
+		StartTests.AssertInOrder(reroll, "> click rerollButton", "last action RetryCPAction: CommandPointsGeneratedEvent");
+		Assert.Equal(turn.Where(m => spent.ContainsKey(m.Key)), CP(reroll).Where(m => spent.ContainsKey(m.Key)));
+	}
+
+	/// <summary>A mistake: a second Smite in the turn (the power used, the points spent) is offered inactive; clicking it is refused and nothing changes.</summary>
+	[Fact]
+	public void Mistake_APowerWithoutThePointsIsRefused()
+	{
+		using var s = new PlayMissionTests.Session();
+		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
+		string smite = Smite(s);
+		Assert.NotNull(smite);
+		string refused = s.Send("click PSI", "wait 1", "show", "click 1", "wait 2", "show");
+		// the psi list is offered while the librarian has AP left; where it shows, Smite is inactive
+		Assert.DoesNotMatch(@"button 1: Smite \(4 Psi\)\r?\n", refused);
+		StartTests.AssertInOrder(refused.Substring(refused.LastIndexOf("> show")), "last action SmiteAction: AttackEvent");
+		Assert.DoesNotContain("action SmiteActionView", refused.Substring(refused.LastIndexOf("> show")));
+		Assert.Equal(Psi(smite), Psi(refused));
+		Assert.Equal(PlayMissionTests.Session.Units(smite), PlayMissionTests.Session.Units(refused));
 	}
 }

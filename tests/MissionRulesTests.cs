@@ -150,10 +150,11 @@ public class MissionRulesTests
 
         Do(new NextTurnAction()); // reloading takes 4 AP: next turn
         RunAI();
+        int before = marine.PersonalAP; // the turn's AP, as the alien turn left them
         Assert.Contains(Do(new ReloadAction(marine, cannon)), e => e is WeaponReloadedEvent);
         Assert.Equal(cannon.Ammo, cannon.LoadedAmmo);
         Assert.Equal(0, cannon.RemainClips);
-        Assert.Equal(marine.MaxAP - cannon.ReloadCost, marine.PersonalAP);
+        Assert.Equal(before - cannon.ReloadCost, marine.PersonalAP);
     }
 
     [Fact]
