@@ -29,6 +29,7 @@ public class AbilitiesTests
 			if (menu.Contains("button 1: Smite (4 Psi) [inactive]")) continue;
 			string view = s.Send("click 1", "wait 1", "show");
 			string tile = Regex.Match(view, @"action SmiteActionView: tiles (\d+)").Groups[1].Value;
+			if (tile.Length == 0) continue; // no target in reach this turn
 			smite = s.Send("click tile " + tile, "click tile " + tile, "wait 6", "show");
 			StartTests.AssertInOrder(smite, "last action SmiteAction: AttackEvent", "attack by 1001 with  on tile " + tile + ": ");
 			Assert.Equal(Psi(view) - 4, Psi(smite));
@@ -37,12 +38,25 @@ public class AbilitiesTests
 		return smite;
 	}
 
+	/// <summary>A game with the librarian deployed in which Smite was cast, in at most three games (the librarian may fall before a genestealer
+	/// comes in reach); the session and the smite's output.</summary>
+	static string SmiteInAGame(out PlayMissionTests.Session session)
+	{
+		for (int game = 0; ; game++)
+		{
+			session = new PlayMissionTests.Session();
+			session.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
+			string smite = Smite(session);
+			if (smite != null || game == 2) return smite;
+			session.Dispose();
+		}
+	}
+
 	[Fact]
 	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
 	{
-		using var s = new PlayMissionTests.Session();
-		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
-		string smite = Smite(s);
+		string smite = SmiteInAGame(out PlayMissionTests.Session game);
+		using var s = game;
 		Assert.NotNull(smite);
 		// Prayer costs 4 AP (the marines' AP comes from rolls): it is offered once the smite left the points below their maximum
 		if (PlayMissionTests.Session.Units(smite)[1001].AP < 4) return;
@@ -76,9 +90,8 @@ public class AbilitiesTests
 	[Fact]
 	public void Mistake_APowerWithoutThePointsIsRefused()
 	{
-		using var s = new PlayMissionTests.Session();
-		s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).ToArray());
-		string smite = Smite(s);
+		string smite = SmiteInAGame(out PlayMissionTests.Session game);
+		using var s = game;
 		Assert.NotNull(smite);
 		string refused = s.Send("click PSI", "wait 1", "show", "click 1", "wait 2", "show");
 		// the psi list is offered while the librarian has AP left; where it shows, Smite is inactive
