@@ -221,4 +221,34 @@ public class PlayMissionTests
 		}
 		catch (Exception e) { throw new Exception(e.Message + "\n" + s.All, e); }
 	}
+
+	[Fact]
+	public void Job6_AfterAMarinesDeathTheTurnStartsWithALivingMarineSelected()
+	{
+		// the genestealers' turns go on (three rounds, a second session at most) until a marine has died; each marines' turn
+		// that follows starts with input back and a living marine selected (from the third marine turn on the model selects none)
+		int checkedTurns = 0;
+		for (int attempt = 0; attempt < 2 && checkedTurns == 0; attempt++)
+		{
+			using Session s = AtFirstTurn(0);
+			try
+			{
+				for (int round = 0; round < 3; round++)
+				{
+					string board = EndTurn(s);
+					board = board.Substring(board.LastIndexOf("> show"));
+					if (board.Contains(": Finished, turn")) break;
+					var units = Session.Units(board);
+					if (!units.Values.Any(u => u.Faction == "Faction1" && u.Dead)) continue;
+					StartTests.AssertInOrder(board, "Faction1 to play", "input: UserInput", "action MoveActionView");
+					Match selected = Regex.Match(board, @"button Unit (\d):  \[Selected\]");
+					Assert.True(selected.Success && !units[1000 + int.Parse(selected.Groups[1].Value)].Dead, board);
+					Assert.DoesNotContain("at MoveActionView.IsAvaliable", s.All.ToString());
+					checkedTurns++;
+				}
+			}
+			catch (Exception e) { throw new Exception(e.Message + "\n" + s.All, e); }
+		}
+		Assert.True(checkedTurns > 0);
+	}
 }

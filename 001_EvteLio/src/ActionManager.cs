@@ -5,6 +5,7 @@ using UnityEngine;
 using EvteLio.SpaceHulk.GUI;
 using GarroTix.Core;
 using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.GameActions;
 using GarroTix.NetworkedCombatSystem.Model;
 
 /// <summary>
@@ -218,7 +219,29 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 	public void TurnStarted()
 	{
 		ClearTileToConfirm();
-		SelectDefaultAction();
+		if (!SelectLivingUnit())
+			SelectDefaultAction();
+	}
+
+	/// <summary>
+	/// No living unit is selected (from the second marine turn on the turn controller selects none, or the
+	/// selected one died): the player's first living unit on the board is selected through the model, whose
+	/// events bring the input back (SelectPlayerUnit). False when a living unit is selected or none is left.
+	/// </summary>
+	private bool SelectLivingUnit()
+	{
+		SHUnit current = Combat.TurnController.GetCurrentUnit() as SHUnit;
+		if (current != null && !current.IsDead())
+			return false;
+		foreach (SHUnit unit in SHModel.Instance.GetGameUnitsByPlayer(Combat.TurnController.GetCurrentPlayer()))
+		{
+			if (!unit.IsDead() && !unit.Unconscious && !unit.IsFree())
+			{
+				PerformAction(new SelectUnitAction(unit, true));
+				return true;
+			}
+		}
+		return false;
 	}
 
 	/// <summary>
@@ -229,7 +252,8 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 		if (currentActionView != null)
 			currentActionView.CloseAction();
 		currentActionView = null;
-		SelectDefaultAction();
+		if (!SelectLivingUnit())
+			SelectDefaultAction();
 	}
 
 	/// <summary>
