@@ -224,7 +224,7 @@ public class ActionManager : MonoBehaviour, IActionManager, IMessageSubscriber
 	}
 
 	/// <summary>
-	/// No living unit is selected (from the second marine turn on the turn controller selects none, or the
+	/// No living unit is selected (from the third marine turn on the turn controller selects none, or the
 	/// selected one died): the player's first living unit on the board is selected through the model, whose
 	/// events bring the input back (SelectPlayerUnit). False when a living unit is selected or none is left.
 	/// </summary>
