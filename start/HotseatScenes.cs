@@ -190,17 +190,3 @@ public static partial class GameScenes
 		return arrows;
 	}
 }
-
-public static partial class GameScenes
-{
-	/// <summary>The host's click on an object of the board's scene UI (layer 19, e.g. a lurk zone's entry): the mouse over it as
-	/// the game's active camera sees it, the button pressed; the game's input finds it by its collider. False for other objects.</summary>
-	public static bool ClickSceneObject(GameObject target)
-	{
-		if (target == null || target.layer != 19 || CameraManager.Instance == null) return false;
-		Input.SetMousePosition(CameraManager.Instance.GetActiveCamera().WorldToScreenPoint(target.transform.position));
-		UICamera.Hover(null);
-		Input.ClickMouse(0);
-		return true;
-	}
-}

@@ -85,7 +85,8 @@ public static class Program
 				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase)
 					|| g.transform.parent != null && string.Equals(g.transform.parent.name + "/" + g.name, name, StringComparison.OrdinalIgnoreCase));
 			if (target == null) { output.WriteLine("nothing named " + name + " to click"); return false; }
-			if (GameScenes.ClickSceneObject(target)) return true;
+			// an object on the board's scene-UI layer (a lurk entry) is clicked through the game camera, as a tile is
+			if (target.layer == 19 && CameraManager.Instance != null) return ClickBoardAt(target.transform.position);
 		}
 		// the button goes down on one frame and comes up on the next, where NGUI delivers the click
 		Input.ClickMouse(0);
@@ -100,7 +101,13 @@ public static class Program
 	{
 		GridTile tile = GameManager.Instance != null && SHModel.Instance != null && SHModel.Instance.GetTile(id) != null ? GameManager.Instance.Grid.GetTile(id) : null;
 		if (tile == null) { output.WriteLine("no tile " + id + " on the board"); return false; }
-		Input.SetMousePosition(CameraManager.Instance.GetActiveCamera().WorldToScreenPoint(tile.GetWorldCenter()));
+		return ClickBoardAt(tile.GetWorldCenter());
+	}
+
+	/// <summary>The mouse over the world point as the game's active camera sees it, the button pressed.</summary>
+	static bool ClickBoardAt(Vector3 point)
+	{
+		Input.SetMousePosition(CameraManager.Instance.GetActiveCamera().WorldToScreenPoint(point));
 		// the pointer leaves the HUD for the board: the UI camera hovers nothing
 		UICamera.Hover(null);
 		Input.ClickMouse(0);
