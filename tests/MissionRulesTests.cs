@@ -136,7 +136,7 @@ public class MissionRulesTests
         SHModel model = MarineTurn();
         SHUnit marine = Deploy(1002, 22);
         marine.Direction = UnitDirections.East;
-        model.SpawnUnit(UnitSHID.Genestealer_Small, Tile(26));
+        SHUnit gs = model.SpawnUnit(UnitSHID.Genestealer_Small, Tile(26));
         SHWeapon cannon = marine.SelectedWeapon;
         UnityEngine.Random.InitState(4);
         Do(new ActivateItemAction(marine, Tile(26), cannon));
@@ -148,13 +148,14 @@ public class MissionRulesTests
         Assert.Equal(0, cannon.Heat);
         Assert.Equal(ap - 1, marine.AP);
 
+        if (!gs.IsDead()) gs.KillUnit(); // so that the alien turn leaves the marine alive
         Do(new NextTurnAction()); // reloading takes 4 AP: next turn
         RunAI();
-        int before = marine.PersonalAP; // the turn's AP, as the alien turn left them
+        int before = marine.PersonalAP + marine.CP; // the turn's AP, then the command points (MarineRemoveAP)
         Assert.Contains(Do(new ReloadAction(marine, cannon)), e => e is WeaponReloadedEvent);
         Assert.Equal(cannon.Ammo, cannon.LoadedAmmo);
         Assert.Equal(0, cannon.RemainClips);
-        Assert.Equal(before - cannon.ReloadCost, marine.PersonalAP);
+        Assert.Equal(before - cannon.ReloadCost, marine.PersonalAP + marine.CP);
     }
 
     [Fact]
