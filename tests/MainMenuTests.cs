@@ -2,7 +2,7 @@ using System.IO;
 using Xunit;
 
 /// <summary>The rest of the main menu, from the start: the store and its DLC gates, the librarium and its manual, other
-/// games, and the options' video, advanced video, gameplay and controls panels kept after a restart.</summary>
+/// games, and the options' video, advanced video, gameplay and controls panels kept after a restart; a change left unapplied is dropped.</summary>
 public class MainMenuTests
 {
 	static string Dir(string name)
@@ -26,11 +26,21 @@ public class MainMenuTests
 	public void LibrariumListsItsChaptersEntriesAndTextsAndTheManualTurnsPages()
 	{
 		string output = StartTests.Run(Dir("librarium"), "click LanguageButtonUS", "click ManualButton", "show", "click weapons", "click 5", "show",
-			"click BackButton", "show", "click BackButton", "click ManualButton", "click RulesButton", "click 8Overwatch", "show", "click BackButton", "show", "quit");
+			"click BackButton", "show", "click tactics", "show", "click BackButton", "click BackButton", "click ManualButton", "click RulesButton", "click 8Overwatch", "show", "click BackButton", "show", "quit");
 		StartTests.AssertInOrder(output, "LibrariumScreen", "label mainHeading: Manual", "button rules: Rules", "button tactics: Tactics", "button story: Story",
 			"> show", "label mainHeading: The wargear of the Terminators", "button 5: Heavy flamer [Selected]", "label subHeading: Heavy flamer",
-			"label Text: The heavy flamer burns every model", "> show", "label mainHeading: Manual", "button weapons: Weapons", "> click ManualButton", "rulesScreen", "button 8Overwatch: Overwatch [Selected]",
+			"label Text: The heavy flamer burns every model", "> show", "label mainHeading: Manual", "button weapons: Weapons", "> show", "label mainHeading: Lessons of the Tactica",
+			"button 6: Overlapping fields of fire [Selected]", "label Text: Set two Terminators on overwatch", "> click ManualButton", "rulesScreen", "button 8Overwatch: Overwatch [Selected]",
 			"label Text: A Terminator on overwatch fires", "> show", "MainMenuScreen", "button ManualButton: Librarium");
+	}
+
+	[Fact]
+	public void OptionsPanelsDiscardAChangeLeftUnapplied()
+	{
+		string output = StartTests.Run(Dir("unapplied"), "click LanguageButtonUS", "click OptionsButton", "click VideoButton", "click qualityBar/nextButton",
+			"show", "click VideoAdvancedButton", "click gammaSlider", "key RightArrow", "show", "click VideoButton", "show", "click VideoAdvancedButton", "show", "quit");
+		StartTests.AssertInOrder(output, "switch qualityBar: Quality = Beautiful", "> show", "slider gammaSlider: Gamma = 0.60", "> show",
+			"switch qualityBar: Quality = Good", "> show", "slider gammaSlider: Gamma = 0.50");
 	}
 
 	[Fact]
