@@ -38,6 +38,10 @@ public static partial class GameScenes
 		Model(Child(Child(trigger, "tform"), "Marker"));
 		GameObject connector = Child(prefabs, "Connector", typeof(ConnectorMarker));
 		Model(Child(connector, "Marker"));
+		// the genestealers' entry: its marker and the place its blips lurk, a tile outside the entry's
+		GameObject entry = Child(prefabs, "GSEntry", typeof(GSSpawnpoint));
+		Model(Child(Child(entry, "tform"), "Marker"));
+		Child(entry, "lurkPosition", typeof(MeshRenderer)).transform.localPosition = new Vector3(0, 0, 2);
 		// the endless mode's piece prefab the piece browser lists (Resources/EndlessMode/PiecePrefabs): its art and the
 		// start and end pointers on its corner tiles, which span 4 x 3 tiles from the corner (0, 0, 6)
 		GameObject room = Model(Child(prefabs, "Room"));
@@ -51,7 +55,7 @@ public static partial class GameScenes
 		scene.IsInGame = false;
 		scene.SceneContainer = new GameObject("Scene").transform;
 		AssetsManager assets = editor.AddComponent<AssetsManager>();
-		assets.NormalAssetsPrefabs = new[] { floor, door, deploy, trigger, connector };
+		assets.NormalAssetsPrefabs = new[] { floor, door, deploy, trigger, connector, entry };
 		assets.SpecialAssetsPrefabs = new GameObject[0];
 		foreach (Type t in new[] { typeof(SelectionManager), typeof(CommandStack), typeof(ViewportToolManager), typeof(ViewportManager), typeof(MenuManager),
 			typeof(GUIPrefabs), typeof(DrawLinkedComponents), typeof(EditorMenu) })
@@ -98,7 +102,7 @@ public static partial class GameScenes
 		GameObject list = Child(assetsPanel, "AssetList");
 		foreach (string[] a in new[] { new[] { "Floor", "6f3a1c52-0b7e-4d8e-9a41-5d2c7e8b9f01" }, new[] { "Door", "2b8e4f17-6c3d-4a5b-8e9f-0a1b2c3d4e5f" },
 			new[] { "DeployZone", "9c1d2e3f-4a5b-4c6d-8e7f-1a2b3c4d5e6f" }, new[] { "Trigger", "0f8fad5b-d9cb-469f-a165-70867728950e" },
-			new[] { "Connector", "a0ff9b94-d3a7-11e4-b9d6-1681e6b88ec1" } })
+			new[] { "Connector", "a0ff9b94-d3a7-11e4-b9d6-1681e6b88ec1" }, new[] { "GSEntry", "5f0fb503-a2ec-4b35-9fa8-ec57530151bf" } })
 			Child(list, a[0], typeof(BoxCollider), typeof(EditorAssetItem)).GetComponent<EditorAssetItem>().AssetId = a[1];
 		GameObject inspector = Child(anchor, "Inspector Panel", typeof(InspectorManager));
 		Child(inspector, "frame", typeof(UISlicedSprite));

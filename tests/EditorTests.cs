@@ -128,27 +128,24 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void LevelSavedUnderTheLevelsFolderStartsInTheGameScenesOnceItHasASquad()
+	public void LevelSavedUnderTheLevelsFolderIsPlayedByTheGameThroughItsOwnPath()
 	{
 		string dir = Fresh();
-		Editor(dir, "click drag Floor to 1 1", "click drag Floor to 3 1", "click drag Floor to 5 3", "click drag DeployZone to 1 1",
-			"click SaveAsButton", "click /..", "click /Levels", "click /SinOfDamnation_SE", "click FileName", "type Mission 1", "click OKButton", "quit");
+		Editor(dir, "click drag Floor to 1 1", "click drag Floor to 3 1", "click drag Floor to 5 1", "click drag Floor to 1 3", "click drag DeployZone to 3 1",
+			"click drag GSEntry to 1 3", "click SaveAsButton", "click /..", "click /Levels", "click /SinOfDamnation_SE", "click FileName", "type Mission 1", "click OKButton", "quit");
 		string level = Path.Combine(dir, "Resources", "Data", "Levels", "SinOfDamnation_SE", "Mission 1.xml");
 		string saved = File.ReadAllText(level);
-		Assert.Contains("<tiles m=\"2\" n=\"3\"", saved);
-		// the editor has no squad setup dialog (GUIPrefabs.SpaceMarineSquadSetupPrefab names no class): it writes no squad,
-		// and a level without one stops in SHModel.InitTerminatorsDeploy; the squad as the shipped mission gives it
+		Assert.Contains("<Meta ID=\"GSSpawnpoint_1\" enabled=\"True\" tileId=\"0\"", saved);
+		// the editor has no squad setup dialog (GUIPrefabs.SpaceMarineSquadSetupPrefab names no class) and no tool that
+		// gives a zone its tiles: the designer's edit of the file gives the squad and the deploy zone's two tiles
 		Assert.Contains("<Squads />", saved);
-		File.WriteAllText(level, saved.Replace("<Squads />", "<Squads><Squad><Unit uniqueID=\"_0\" /></Squad></Squads>"));
+		File.WriteAllText(level, saved.Replace("<Squads />", "<Squads><Squad><Unit uniqueID=\"_0\" /></Squad></Squads>")
+			.Replace("<Offsets />", "<Offsets><tile tileId=\"4\" /><tile tileId=\"5\" /></Offsets>"));
 
-		string root = Resources.RootPath;
-		Resources.RootPath = Path.Combine(dir, "Resources");
-		try
-		{
-			GarroTix.NetworkedCombatSystem.Model.SHModel model = Mission.Start();
-			Assert.Same(model.Grid, GameManager.Instance.Grid.Model);
-			Assert.Equal("2x3 4:True 2:True 0:False", model.Grid.M + "x" + model.Grid.N + " " + string.Join(" ", new[] { 4, 2, 0 }.Select(id => id + ":" + model.GetTile(id).IsGame)));
-		}
-		finally { Resources.RootPath = root; }
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string output = Run(dir, NewGameTests.ToHub.Concat(new[] { "click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3", "click PlayButton",
+			"wait 2", "click ConfirmButton", "wait 10", "show", "click tile 4", "wait 2", "show", "quit" }).ToArray());
+		AssertInOrder(output, "> show", "board SinOfDamnation_SE/Mission 1: Game", "action PlaceUnitActionView: tiles 4 5\n", "lurk zone tile 0: 2 blips",
+			"> show", "unit 1001", "(Sergeant, Faction1) tile 4", "action MoveActionView: tiles 0 3 4 5\n");
 	}
 }
