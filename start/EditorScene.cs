@@ -129,6 +129,8 @@ public static partial class GameScenes
 		menu.FileBrowserSavePrefab = FileBrowserTemplate("FileBrowserSave", false);
 		menu.FileBrowserLoadPrefab = FileBrowserTemplate("FileBrowserLoad", true);
 		deploy.GetComponent<DeployZoneMarker>().EditorPrefab = DeployZoneEditorTemplate();
+		// no trigger editor class is in the code: the trigger's inspector holds the editor without fields (its name, links)
+		trigger.GetComponent<TriggerMarker>().EditorPrefab = ComponentEditorTemplate("TriggerEditor", typeof(EmptyCompEditor));
 		editor.SetActive(true);
 	}
 

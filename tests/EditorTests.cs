@@ -49,17 +49,21 @@ public class EditorTests
 	}
 
 	[Fact]
-	public void DeployZoneDataSetInItsInspectorAndLinkedCopies()
+	public void DeployZoneDataSetInItsInspectorAndLinkedCopiesOfItAndOfATrigger()
 	{
 		string output = Editor(Fresh(), "click drag DeployZone to 3 3", "click viewport 3 3", "show",
 			"click Squad 2", "click OneUnitOnly", "show", "click UndoButton", "show",
-			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "quit");
+			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "click drag Trigger to 13 3", "click drag 13 3 to 15 3 shift ctrl", "show", "quit");
 		AssertInOrder(output, "DeployZoneMarker DeployZone_1 ForSquads=1111 OneUnitOnly=False", "DeployZoneCompEditor DeployZone_1", "checkbox Squad 2 [x]",
 			"> show", "ForSquads=1011 OneUnitOnly=True", "checkbox Squad 2 [ ]", "checkbox OneUnitOnly [x]",
 			"> show", "ForSquads=1011 OneUnitOnly=False",
 			"> show", "DeployZone_1 ForSquads=1011 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2",
 			"Deploy zone_1 Deploy zone at 7,0,3 rot 0 [selected]", "linked DeployZone_1,DeployZone_2",
-			"> show", "DeployZone_1 ForSquads=1101", "linked", "DeployZone_2 ForSquads=1101", "linked");
+			"> show", "DeployZone_1 ForSquads=1101", "linked", "DeployZone_2 ForSquads=1101", "linked",
+			// the trigger's inspector has no fields (no trigger editor class in the code); a linked copy shares its data
+			"> show", "TriggerMarker Trigger_1 OnTrigger=OnMissionStart Effect=False; Condition=False; IsEnabled=True linked Trigger_1,Trigger_2",
+			"Trigger at 15,0,3 rot 0 [selected]", "linked Trigger_1,Trigger_2", "EmptyCompEditor Trigger_2");
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
