@@ -49,6 +49,7 @@ static class BoardText
 		foreach (LevelObject o in model.LevelObjects.Values)
 			if (o is SHDoor door)
 				output.WriteLine("  door " + o.Id + " tile " + o.Tile?.Id + (door.Crashed ? " destroyed" : door.Opened ? " open" : " closed"));
+			else if (o is ForceBarrier) output.WriteLine("  force barrier " + o.Id + " tile " + o.Tile?.Id);
 		ActionView view = ActionManager.Instance is ActionManager actions ? actions.CurrentActionView : null;
 		if (view != null)
 		{

@@ -65,6 +65,29 @@ public class AbilitiesTests
 		Assert.True(Psi(prayer) > Psi(smite));
 	}
 
+	/// <summary>Job 1's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
+	/// the barrier on the board, the tile no longer open to moves, no second power that turn); Smite in a later turn (at most three games).</summary>
+	[Fact]
+	public void Job1_AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
+	{
+		for (int game = 0; ; game++)
+		{
+			using var s = new PlayMissionTests.Session();
+			string menu = s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).Concat(new[] { "click PSI", "wait 1", "show" }).ToArray());
+			StartTests.AssertInOrder(menu.Substring(menu.LastIndexOf("> show")), "turn 2, Faction1 to play", "button 2: Force barrier (2 Psi)\n");
+			string view = s.Send("click 2", "wait 1", "show");
+			Assert.Matches(@"action ForceBarrierActionView: tiles .*\b32\b", view);
+			string barrier = s.Send("click tile 32", "click tile 32", "wait 4", "show");
+			StartTests.AssertInOrder(barrier, "last action ForceBarrierAction: ForceBarrierEvent", "force barrier ", " tile 32", "action MoveActionView", "button PSI: Psychic powers [inactive]");
+			Assert.Equal(Psi(menu) - 2, Psi(barrier));
+			Assert.DoesNotMatch(@"action MoveActionView: .*\b32\b", barrier);
+			string smite = Smite(s);
+			if (smite == null && game < 2) continue;
+			Assert.NotNull(smite);
+			return;
+		}
+	}
+
 	static Dictionary<int, int> CP(string output) => Regex.Matches(output.Substring(output.LastIndexOf("> show")).Split("  command points ")[1].Split('\n')[0], @"(\d+) CP (\d+)")
 		.ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
 
