@@ -88,6 +88,37 @@ public class AbilitiesTests
 		}
 	}
 
+	/// <summary>Mission 2 (open once Mission 1 is won) with its static squad: the apothecary deployed on 21 facing the assault marine on 20, the
+	/// sergeant on 22 facing the corridor.</summary>
+	static readonly string[] ToMission2 = EndgameTests.Win.Concat(new[] { "click Mission2/StoryMission(Clone)", "click ConfirmButton", "wait 3", "click PlayButton",
+		"wait 2", "click ConfirmButton", "wait 10", "click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 20", "wait 1", "click Squad1/Unit 2",
+		"click tile 22", "wait 1", "click tile 22", "click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4",
+		"click tile 31", "wait 1", "click tile 31", "click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "show" }).ToArray();
+
+	/// <summary>Job 2: the apothecary leads Mission 2's squad (its skills button in the radial menu); the genestealers' first turn stuns the assault
+	/// marine (the level's trigger), and the apothecary revives it from the radial menu's Revive on the tile its view highlights (1 AP). At most
+	/// three games (the apothecary may fall first).</summary>
+	[Fact]
+	public void Job2_TheApothecaryRevivesAStunnedMarine()
+	{
+		for (int game = 0; ; game++)
+		{
+			using var s = new PlayMissionTests.Session();
+			string deployed = s.Send(ToMission2);
+			StartTests.AssertInOrder(deployed.Substring(deployed.LastIndexOf("> show")), "board SinOfDamnation_SE/Mission 2", "unit 1001 Apothecary (Apothecary, Faction1) tile 21 facing West",
+				"unit 1003 ", " tile 20 ", "button PSI: Apothecary skills");
+			string fallen = s.Send("key T", "click YesButton", "wait 60", "click Squad1/Unit 1", "show");
+			var units = PlayMissionTests.Session.Units(fallen);
+			if ((units[1001].Dead || units[1003].Dead) && game < 2) continue;
+			StartTests.AssertInOrder(fallen.Substring(fallen.LastIndexOf("> show")), "unit 1003 ", " tile 20 ", " AP 0 unconscious", "button Revive: Revive");
+			string revived = s.Send("click Revive", "wait 1", "show", "click tile 20", "wait 1", "click tile 20", "wait 3", "show");
+			StartTests.AssertInOrder(revived, "action UnitReviveActionView: tiles 20", "> click tile 20", "last action ReviveAction: UnitRevivedEvent");
+			Assert.DoesNotContain("unconscious", revived.Substring(revived.LastIndexOf("> show")));
+			Assert.Equal(units[1001].AP - 1, PlayMissionTests.Session.Units(revived)[1001].AP);
+			return;
+		}
+	}
+
 	static Dictionary<int, int> CP(string output) => Regex.Matches(output.Substring(output.LastIndexOf("> show")).Split("  command points ")[1].Split('\n')[0], @"(\d+) CP (\d+)")
 		.ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
 
