@@ -45,6 +45,8 @@ static class BoardText
 			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId
 				+ " facing " + unit.Direction + " AP " + unit.AP + state);
 		}
+		foreach (SHUnit o in model.ObjectUnits.OfType<SHUnit>().Where(u => u.SafeTileId >= 0))
+			output.WriteLine("  object " + o.Id + " " + o.GetObjectId() + " tile " + o.SafeTileId + " facing " + o.Direction + (o.OverwatchMode ? " overwatch" : ""));
 		output.WriteLine("  command points " + string.Join(", ", model.Units.OfType<SHUnit>().Where(u => u.Faction == UnitFaction.Faction1 && u.SafeTileId >= 0 && !u.IsDead()).Select(u => u.Id + " CP " + u.CP)));
 		foreach (LevelObject o in model.LevelObjects.Values)
 			if (o is SHDoor door)
