@@ -119,6 +119,52 @@ public class AbilitiesTests
 		}
 	}
 
+	/// <summary>A Blood Angels game (their first-level kits: the assault marine's sentry gun, the ranged marines' servo skull) deployed facing the
+	/// corridor: the sergeant on 21, the assault marine (1007) on 22, the ranged 1005 on 31, the heavy marine on 30; the assault marine selected.</summary>
+	static readonly string[] ToKits = PlayMissionTests.ToDeploy.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).Concat(new[] {
+		"click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 5", "click tile 22", "wait 1", "click tile 22",
+		"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "wait 1", "click tile 31",
+		"click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 2", "click tile 30", "wait 2", "click Squad1/Unit 5" }).ToArray();
+
+	/// <summary>Job 3: the assault marine's sentry gun from the radial menu's equipment, placed on a tile its view highlights (an overwatch object
+	/// on the board); the ranged marine's servo skull sent to the tile it faces; the alien turns until the sentry's heavy bolter fires at a
+	/// genestealer (at most three).</summary>
+	[Fact]
+	public void Job3_ASentryGunPlacedFiresInTheAlienTurnAndAServoSkullSent()
+	{
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(ToKits.Concat(new[] { "click Equipment", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
+		StartTests.AssertInOrder(view, "button 0: Sentry gun (1 AP)", "> show", "action ActivateItemActionView: tiles 23 24 33 34");
+		string sentry = s.Send("click tile 24", "wait 1", "click tile 24", "wait 3", "show");
+		StartTests.AssertInOrder(sentry, "last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1008 TarantulaSentryGun tile 24 facing East overwatch");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1007].AP - 1, PlayMissionTests.Session.Units(sentry)[1007].AP);
+		string skull = s.Send("click Squad1/Unit 4", "click Equipment", "wait 1", "show", "click 0", "wait 1", "show", "click tile 32", "wait 1", "click tile 32", "wait 3", "show");
+		StartTests.AssertInOrder(skull, "button 0: Servo skull (1 AP)", "action ActivateItemActionView: tiles 32", "> click tile 32",
+			"last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1004 ServoSkullScanner tile 32", "object 1008 TarantulaSentryGun tile 24");
+		string fired = null;
+		for (int turn = 0; turn < 3 && fired == null; turn++)
+		{
+			string alien = s.Send("key T", "click YesButton", "wait 60", "show");
+			if (alien.Substring(alien.LastIndexOf("> show")).Contains("Heavy bolter: Rolled ")) fired = alien;
+		}
+		Assert.NotNull(fired);
+	}
+
+	/// <summary>A mistake: the sentry gun's view refuses a tile it does not highlight (the sergeant's): the click drops the kit's view, nothing is
+	/// placed, no AP is spent.</summary>
+	[Fact]
+	public void Mistake_AKitOnARefusedTileIsRefused()
+	{
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(ToKits.Concat(new[] { "click Equipment", "wait 1", "click 0", "wait 1", "show" }).ToArray());
+		Assert.Contains("action ActivateItemActionView: tiles 23 24 33 34", view);
+		string refused = s.Send("click tile 21", "wait 1", "click tile 21", "wait 2", "show");
+		string board = refused.Substring(refused.LastIndexOf("> show"));
+		Assert.DoesNotContain("ActivateItemAction", board);
+		Assert.DoesNotContain("object 1008", board);
+		Assert.Equal(PlayMissionTests.Session.Units(view), PlayMissionTests.Session.Units(refused));
+	}
+
 	static Dictionary<int, int> CP(string output) => Regex.Matches(output.Substring(output.LastIndexOf("> show")).Split("  command points ")[1].Split('\n')[0], @"(\d+) CP (\d+)")
 		.ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
 
