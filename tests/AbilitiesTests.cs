@@ -150,6 +150,24 @@ public class AbilitiesTests
 		Assert.NotNull(fired);
 	}
 
+	/// <summary>Job 3's flamer: the Blood Angels' heavy marine takes the heavy flamer at the hub (its wargear), deployed on 22 facing the corridor it
+	/// burns a tile its attack view highlights (2 AP): the flames on the board.</summary>
+	[Fact]
+	public void Job3_TheHeavyFlamerBurnsATile()
+	{
+		string[] hub = NewGameTests.ToHub.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).ToArray();
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(hub.Concat(new[] { "click Unit2", "wait 1", "click Slot1", "wait 1", "click Item2", "wait 1", "click 6 MissionsButton", "wait 1" })
+			.Concat(PlayMissionTests.ToDeploy.Skip(hub.Length)).Concat(new[] { "click tile 21", "click Squad1/Unit 2", "click tile 22", "wait 1", "click tile 22",
+			"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5",
+			"click tile 30", "wait 2", "click Squad1/Unit 2", "click Attack", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
+		StartTests.AssertInOrder(view, "unit 1002 ", "(HeavyMarine, Faction1) tile 22 facing East", "button 0: Heavy flamer (2 AP)", "> show",
+			"action ActivateItemActionView: tiles 23 24 25");
+		string burnt = s.Send("click tile 25", "wait 1", "click tile 25", "wait 4", "show");
+		StartTests.AssertInOrder(burnt, "input: UserInput", "last action ActivateItemAction: AttackEvent", "attack by 1002 with Heavy flamer on tile 25", "flames on tiles 25 (Normal)");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1002].AP - 2, PlayMissionTests.Session.Units(burnt)[1002].AP);
+	}
+
 	/// <summary>A mistake: the sentry gun's view refuses a tile it does not highlight (the sergeant's): the click drops the kit's view, nothing is
 	/// placed, no AP is spent.</summary>
 	[Fact]
