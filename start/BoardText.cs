@@ -37,7 +37,7 @@ static class BoardText
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{
 			SHWeapon weapon = unit.SelectedWeapon;
-			string state = (unit.IsDead() ? " dead" : "") + (unit.Unconscious ? " unconscious" : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
+			string state = (unit.IsDead() ? " dead" : "") + (unit.Unconscious ? " unconscious" : "") + (unit.GetMissionItem() != null ? " carries " + unit.GetMissionItem().Id : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
 				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
 				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.Ammo : "")
 				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "");

@@ -88,12 +88,12 @@ public class AbilitiesTests
 		}
 	}
 
-	/// <summary>Mission 2 (open once Mission 1 is won) with its static squad: the apothecary deployed on 21 facing the assault marine on 20, the
-	/// sergeant on 22 facing the corridor.</summary>
+	/// <summary>Mission 2 (open once Mission 1 is won) with its static squad deployed: the apothecary on 31 facing the assault marine on 30, the
+	/// sergeant on 21 facing the vital component on 22, the ranged marine on 23 (the console's action zone), the heavy marine on 20.</summary>
 	static readonly string[] ToMission2 = EndgameTests.Win.Concat(new[] { "click Mission2/StoryMission(Clone)", "click ConfirmButton", "wait 3", "click PlayButton",
-		"wait 2", "click ConfirmButton", "wait 10", "click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 20", "wait 1", "click Squad1/Unit 2",
-		"click tile 22", "wait 1", "click tile 22", "click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4",
-		"click tile 31", "wait 1", "click tile 31", "click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "show" }).ToArray();
+		"wait 2", "click ConfirmButton", "wait 10", "click tile 31", "wait 1", "click tile 31", "click tile 31", "click tile 30", "wait 1", "click Squad1/Unit 2",
+		"click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 3", "click tile 30", "click Squad1/Unit 4",
+		"click tile 23", "click Squad1/Unit 5", "click tile 20", "wait 2", "click Squad1/Unit 1", "show" }).ToArray();
 
 	/// <summary>Job 2: the apothecary leads Mission 2's squad (its skills button in the radial menu); the genestealers' first turn stuns the assault
 	/// marine (the level's trigger), and the apothecary revives it from the radial menu's Revive on the tile its view highlights (1 AP). At most
@@ -105,16 +105,44 @@ public class AbilitiesTests
 		{
 			using var s = new PlayMissionTests.Session();
 			string deployed = s.Send(ToMission2);
-			StartTests.AssertInOrder(deployed.Substring(deployed.LastIndexOf("> show")), "board SinOfDamnation_SE/Mission 2", "unit 1001 Apothecary (Apothecary, Faction1) tile 21 facing West",
-				"unit 1003 ", " tile 20 ", "button PSI: Apothecary skills");
+			StartTests.AssertInOrder(deployed.Substring(deployed.LastIndexOf("> show")), "board SinOfDamnation_SE/Mission 2", "unit 1001 Apothecary (Apothecary, Faction1) tile 31 facing West",
+				"unit 1003 ", " tile 30 ", "button PSI: Apothecary skills");
 			string fallen = s.Send("key T", "click YesButton", "wait 60", "click Squad1/Unit 1", "show");
 			var units = PlayMissionTests.Session.Units(fallen);
 			if ((units[1001].Dead || units[1003].Dead) && game < 2) continue;
-			StartTests.AssertInOrder(fallen.Substring(fallen.LastIndexOf("> show")), "unit 1003 ", " tile 20 ", " AP 0 unconscious", "button Revive: Revive");
-			string revived = s.Send("click Revive", "wait 1", "show", "click tile 20", "wait 1", "click tile 20", "wait 3", "show");
-			StartTests.AssertInOrder(revived, "action UnitReviveActionView: tiles 20", "> click tile 20", "last action ReviveAction: UnitRevivedEvent");
+			StartTests.AssertInOrder(fallen.Substring(fallen.LastIndexOf("> show")), "unit 1003 ", " tile 30 ", " AP 0 unconscious", "button Revive: Revive");
+			string revived = s.Send("click Revive", "wait 1", "show", "click tile 30", "wait 1", "click tile 30", "wait 3", "show");
+			StartTests.AssertInOrder(revived, "action UnitReviveActionView: tiles 30", "> click tile 30", "last action ReviveAction: UnitRevivedEvent");
 			Assert.DoesNotContain("unconscious", revived.Substring(revived.LastIndexOf("> show")));
 			Assert.Equal(units[1001].AP - 1, PlayMissionTests.Session.Units(revived)[1001].AP);
+			return;
+		}
+	}
+
+	/// <summary>Job 4: in Mission 2 the sergeant walks onto the vital component (picked up), passes it from the radial menu to the ranged marine it
+	/// faces, who fits it into the console from the action zone's button: the level's trigger sets the third objective. The sergeant's AP come
+	/// from rolls: a new game (at most three) until it has the two it needs.</summary>
+	[Fact]
+	public void Job4_AnObjectPickedUpPassedAndUsedInTheActionZone()
+	{
+		for (int game = 0; ; game++)
+		{
+			using var s = new PlayMissionTests.Session();
+			string deployed = s.Send(ToMission2.Concat(new[] { "click Squad1/Unit 2", "show" }).ToArray());
+			StartTests.AssertInOrder(deployed.Substring(deployed.LastIndexOf("> show")), "unit 1002 Sergeant (Sergeant, Faction1) tile 21 facing East",
+				"object 1006 VitalComponent tile 22", "3. Bring the vital component to the console: 0 of 1 used");
+			if (PlayMissionTests.Session.Units(deployed)[1002].AP < 2 && game < 2) continue;
+			string picked = s.Send("click tile 22", "click tile 22", "click tile 22", "wait 3", "show");
+			StartTests.AssertInOrder(picked, "last action SHMoveAction: MoveOKEvent", "unit 1002 Sergeant (Sergeant, Faction1) tile 22 facing East AP ", " carries VitalComponent",
+				"button PassObject: Pass the object");
+			Assert.DoesNotContain("object 1006", picked);
+			string passed = s.Send("click PassObject", "wait 3", "show");
+			StartTests.AssertInOrder(passed, "last action PassObjectAction: ActionOKEvent", "unit 1004 Marine (RangedMarine, Faction1) tile 23 ", " carries VitalComponent");
+			Assert.DoesNotMatch("unit 1002 .* carries", passed);
+			string used = s.Send("click Squad1/Unit 4", "show", "click ActionZone", "wait 3", "show");
+			StartTests.AssertInOrder(used, "button ActionZone: Fit the vital component into the console (1 AP)", "> click ActionZone", "last action CustomAction: ActionOKEvent",
+				"3. Bring the vital component to the console: 1 of 1 used", "button ActionZone: Fit the vital component into the console (1 AP) [inactive]");
+			Assert.DoesNotContain("carries", used.Substring(used.LastIndexOf("> show")));
 			return;
 		}
 	}
