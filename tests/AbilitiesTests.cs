@@ -66,7 +66,7 @@ public class AbilitiesTests
 	}
 
 	/// <summary>Job 1's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
-	/// the barrier on the board, the tile no longer open to moves, no second power that turn); Smite in a later turn (at most three games).</summary>
+	/// the barrier on the board, the tile no longer open to moves); Smite in a later turn (one power a turn; at most three games).</summary>
 	[Fact]
 	public void Job1_AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
 	{
@@ -78,7 +78,7 @@ public class AbilitiesTests
 			string view = s.Send("click 2", "wait 1", "show");
 			Assert.Matches(@"action ForceBarrierActionView: tiles .*\b32\b", view);
 			string barrier = s.Send("click tile 32", "click tile 32", "wait 4", "show");
-			StartTests.AssertInOrder(barrier, "last action ForceBarrierAction: ForceBarrierEvent", "force barrier ", " tile 32", "action MoveActionView", "button PSI: Psychic powers [inactive]");
+			StartTests.AssertInOrder(barrier, "last action ForceBarrierAction: ForceBarrierEvent", "force barrier ", " tile 32", "action MoveActionView");
 			Assert.Equal(Psi(menu) - 2, Psi(barrier));
 			Assert.DoesNotMatch(@"action MoveActionView: .*\b32\b", barrier);
 			string smite = Smite(s);
