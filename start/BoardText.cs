@@ -37,7 +37,7 @@ static class BoardText
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{
 			SHWeapon weapon = unit.SelectedWeapon;
-			string state = (unit.IsDead() ? " dead" : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
+			string state = (unit.IsDead() ? " dead" : "") + (unit.Unconscious ? " unconscious" : "") + (unit.GetMissionItem() != null ? " carries " + unit.GetMissionItem().Id : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
 				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
 				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.Ammo : "")
 				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "");
@@ -45,10 +45,15 @@ static class BoardText
 			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId
 				+ " facing " + unit.Direction + " AP " + unit.AP + state);
 		}
+		foreach (SHUnit o in model.ObjectUnits.OfType<SHUnit>().Where(u => u.SafeTileId >= 0))
+			output.WriteLine("  object " + o.Id + " " + o.GetObjectId() + " tile " + o.SafeTileId + " facing " + o.Direction + (o.OverwatchMode ? " overwatch" : ""));
 		output.WriteLine("  command points " + string.Join(", ", model.Units.OfType<SHUnit>().Where(u => u.Faction == UnitFaction.Faction1 && u.SafeTileId >= 0 && !u.IsDead()).Select(u => u.Id + " CP " + u.CP)));
 		foreach (LevelObject o in model.LevelObjects.Values)
 			if (o is SHDoor door)
 				output.WriteLine("  door " + o.Id + " tile " + o.Tile?.Id + (door.Crashed ? " destroyed" : door.Opened ? " open" : " closed"));
+			else if (o is ForceBarrier) output.WriteLine("  force barrier " + o.Id + " tile " + o.Tile?.Id);
+		var flamed = model.Grid.Tiles.OfType<SHTileModel>().Where(t => t.Flamed).ToList();
+		if (flamed.Count > 0) output.WriteLine("  flames on tiles " + string.Join(" ", flamed.Select(t => t.Id + " (" + t.FlameType + ")")));
 		ActionView view = ActionManager.Instance is ActionManager actions ? actions.CurrentActionView : null;
 		if (view != null)
 		{

@@ -65,6 +65,152 @@ public class AbilitiesTests
 		Assert.True(Psi(prayer) > Psi(smite));
 	}
 
+	/// <summary>Job 1's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
+	/// the barrier on the board, the tile no longer open to moves); Smite in a later turn (one power a turn; at most three games).</summary>
+	[Fact]
+	public void Job1_AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
+	{
+		for (int game = 0; ; game++)
+		{
+			using var s = new PlayMissionTests.Session();
+			string menu = s.Send(ToDeployWithLibrarian.Concat(PlayMissionTests.DeployFacingEast).Concat(new[] { "click PSI", "wait 1", "show" }).ToArray());
+			StartTests.AssertInOrder(menu.Substring(menu.LastIndexOf("> show")), "turn 2, Faction1 to play", "button 2: Force barrier (2 Psi)\n");
+			string view = s.Send("click 2", "wait 1", "show");
+			Assert.Matches(@"action ForceBarrierActionView: tiles .*\b32\b", view);
+			string barrier = s.Send("click tile 32", "click tile 32", "wait 4", "show");
+			StartTests.AssertInOrder(barrier, "last action ForceBarrierAction: ForceBarrierEvent", "force barrier ", " tile 32", "action MoveActionView");
+			Assert.Equal(Psi(menu) - 2, Psi(barrier));
+			Assert.DoesNotMatch(@"action MoveActionView: .*\b32\b", barrier);
+			string smite = Smite(s);
+			if (smite == null && game < 2) continue;
+			Assert.NotNull(smite);
+			return;
+		}
+	}
+
+	/// <summary>Mission 2 (open once Mission 1 is won) with its static squad deployed: the apothecary on 31 facing the assault marine on 30, the
+	/// sergeant on 21 facing the vital component on 22, the ranged marine on 23 (the console's action zone), the heavy marine on 20.</summary>
+	static readonly string[] ToMission2 = EndgameTests.Win.Concat(new[] { "click Mission2/StoryMission(Clone)", "click ConfirmButton", "wait 3", "click PlayButton",
+		"wait 2", "click ConfirmButton", "wait 10", "click tile 31", "wait 1", "click tile 31", "click tile 31", "click tile 30", "wait 1", "click Squad1/Unit 2",
+		"click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 3", "click tile 30", "click Squad1/Unit 4",
+		"click tile 23", "click Squad1/Unit 5", "click tile 20", "wait 2", "click Squad1/Unit 1", "show" }).ToArray();
+
+	/// <summary>Job 2: the apothecary leads Mission 2's squad (its skills button in the radial menu); the genestealers' first turn stuns the assault
+	/// marine (the level's trigger), and the apothecary revives it from the radial menu's Revive on the tile its view highlights (1 AP). At most
+	/// three games (the apothecary may fall first).</summary>
+	[Fact]
+	public void Job2_TheApothecaryRevivesAStunnedMarine()
+	{
+		for (int game = 0; ; game++)
+		{
+			using var s = new PlayMissionTests.Session();
+			string deployed = s.Send(ToMission2);
+			StartTests.AssertInOrder(deployed.Substring(deployed.LastIndexOf("> show")), "board SinOfDamnation_SE/Mission 2", "unit 1001 Apothecary (Apothecary, Faction1) tile 31 facing West",
+				"unit 1003 ", " tile 30 ", "button PSI: Apothecary skills");
+			string fallen = s.Send("key T", "click YesButton", "wait 60", "click Squad1/Unit 1", "show");
+			var units = PlayMissionTests.Session.Units(fallen);
+			if ((units[1001].Dead || units[1003].Dead) && game < 2) continue;
+			StartTests.AssertInOrder(fallen.Substring(fallen.LastIndexOf("> show")), "unit 1003 ", " tile 30 ", " AP 0 unconscious", "button Revive: Revive");
+			string revived = s.Send("click Revive", "wait 1", "show", "click tile 30", "wait 1", "click tile 30", "wait 3", "show");
+			StartTests.AssertInOrder(revived, "action UnitReviveActionView: tiles 30", "> click tile 30", "last action ReviveAction: UnitRevivedEvent");
+			Assert.DoesNotContain("unconscious", revived.Substring(revived.LastIndexOf("> show")));
+			Assert.Equal(units[1001].AP - 1, PlayMissionTests.Session.Units(revived)[1001].AP);
+			return;
+		}
+	}
+
+	/// <summary>Job 4: in Mission 2 the sergeant walks onto the vital component (picked up), passes it from the radial menu to the ranged marine it
+	/// faces, who fits it into the console from the action zone's button: the level's trigger sets the third objective. The sergeant's AP come
+	/// from rolls: a new game (at most three) until it has the two it needs.</summary>
+	[Fact]
+	public void Job4_AnObjectPickedUpPassedAndUsedInTheActionZone()
+	{
+		for (int game = 0; ; game++)
+		{
+			using var s = new PlayMissionTests.Session();
+			string deployed = s.Send(ToMission2.Concat(new[] { "click Squad1/Unit 2", "show" }).ToArray());
+			StartTests.AssertInOrder(deployed.Substring(deployed.LastIndexOf("> show")), "unit 1002 Sergeant (Sergeant, Faction1) tile 21 facing East",
+				"object 1006 VitalComponent tile 22", "3. Bring the vital component to the console: 0 of 1 used");
+			if (PlayMissionTests.Session.Units(deployed)[1002].AP < 2 && game < 2) continue;
+			string picked = s.Send("click tile 22", "click tile 22", "click tile 22", "wait 3", "show");
+			StartTests.AssertInOrder(picked, "last action SHMoveAction: MoveOKEvent", "unit 1002 Sergeant (Sergeant, Faction1) tile 22 facing East AP ", " carries VitalComponent",
+				"button PassObject: Pass the object");
+			Assert.DoesNotContain("object 1006", picked);
+			string passed = s.Send("click PassObject", "wait 3", "show");
+			StartTests.AssertInOrder(passed, "last action PassObjectAction: ActionOKEvent", "unit 1004 Marine (RangedMarine, Faction1) tile 23 ", " carries VitalComponent");
+			Assert.DoesNotMatch("unit 1002 .* carries", passed);
+			string used = s.Send("click Squad1/Unit 4", "show", "click ActionZone", "wait 3", "show");
+			StartTests.AssertInOrder(used, "button ActionZone: Fit the vital component into the console (1 AP)", "> click ActionZone", "last action CustomAction: ActionOKEvent",
+				"3. Bring the vital component to the console: 1 of 1 used", "button ActionZone: Fit the vital component into the console (1 AP) [inactive]");
+			Assert.DoesNotContain("carries", used.Substring(used.LastIndexOf("> show")));
+			return;
+		}
+	}
+
+	/// <summary>A Blood Angels game (their first-level kits: the assault marine's sentry gun, the ranged marines' servo skull) deployed facing the
+	/// corridor: the sergeant on 21, the assault marine (1007) on 22, the ranged 1005 on 31, the heavy marine on 30; the assault marine selected.</summary>
+	static readonly string[] ToKits = PlayMissionTests.ToDeploy.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).Concat(new[] {
+		"click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 5", "click tile 22", "wait 1", "click tile 22",
+		"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "wait 1", "click tile 31",
+		"click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 2", "click tile 30", "wait 2", "click Squad1/Unit 5" }).ToArray();
+
+	/// <summary>Job 3: the assault marine's sentry gun from the radial menu's equipment, placed on a tile its view highlights (an overwatch object
+	/// on the board); the ranged marine's servo skull sent to the tile it faces; the alien turns until the sentry's heavy bolter fires at a
+	/// genestealer (at most three).</summary>
+	[Fact]
+	public void Job3_ASentryGunPlacedFiresInTheAlienTurnAndAServoSkullSent()
+	{
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(ToKits.Concat(new[] { "click Equipment", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
+		StartTests.AssertInOrder(view, "button 0: Sentry gun (1 AP)", "> show", "action ActivateItemActionView: tiles 23 24 33 34");
+		string sentry = s.Send("click tile 24", "wait 1", "click tile 24", "wait 3", "show");
+		StartTests.AssertInOrder(sentry, "last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1008 TarantulaSentryGun tile 24 facing East overwatch");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1007].AP - 1, PlayMissionTests.Session.Units(sentry)[1007].AP);
+		string skull = s.Send("click Squad1/Unit 4", "click Equipment", "wait 1", "show", "click 0", "wait 1", "show", "click tile 32", "wait 1", "click tile 32", "wait 3", "show");
+		StartTests.AssertInOrder(skull, "button 0: Servo skull (1 AP)", "action ActivateItemActionView: tiles 32", "> click tile 32",
+			"last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1004 ServoSkullScanner tile 32", "object 1008 TarantulaSentryGun tile 24");
+		string fired = null;
+		for (int turn = 0; turn < 3 && fired == null; turn++)
+		{
+			string alien = s.Send("key T", "click YesButton", "wait 60", "show");
+			if (alien.Substring(alien.LastIndexOf("> show")).Contains("Heavy bolter: Rolled ")) fired = alien;
+		}
+		Assert.NotNull(fired);
+	}
+
+	/// <summary>Job 3's flamer: the Blood Angels' heavy marine takes the heavy flamer at the hub (its wargear), deployed on 22 facing the corridor it
+	/// burns a tile its attack view highlights (2 AP): the flames on the board.</summary>
+	[Fact]
+	public void Job3_TheHeavyFlamerBurnsATile()
+	{
+		string[] hub = NewGameTests.ToHub.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).ToArray();
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(hub.Concat(new[] { "click Unit2", "wait 1", "click Slot1", "wait 1", "click Item2", "wait 1", "click 6 MissionsButton", "wait 1" })
+			.Concat(PlayMissionTests.ToDeploy.Skip(hub.Length)).Concat(new[] { "click tile 21", "click Squad1/Unit 2", "click tile 22", "wait 1", "click tile 22",
+			"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5",
+			"click tile 30", "wait 2", "click Squad1/Unit 2", "click Attack", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
+		StartTests.AssertInOrder(view, "unit 1002 ", "(HeavyMarine, Faction1) tile 22 facing East", "button 0: Heavy flamer (2 AP)", "> show",
+			"action ActivateItemActionView: tiles 23 24 25");
+		string burnt = s.Send("click tile 25", "wait 1", "click tile 25", "wait 4", "show");
+		StartTests.AssertInOrder(burnt, "input: UserInput", "last action ActivateItemAction: AttackEvent", "attack by 1002 with Heavy flamer on tile 25", "flames on tiles 25 (Normal)");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1002].AP - 2, PlayMissionTests.Session.Units(burnt)[1002].AP);
+	}
+
+	/// <summary>A mistake: the sentry gun's view refuses a tile it does not highlight (the sergeant's): the click drops the kit's view, nothing is
+	/// placed, no AP is spent.</summary>
+	[Fact]
+	public void Mistake_AKitOnARefusedTileIsRefused()
+	{
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(ToKits.Concat(new[] { "click Equipment", "wait 1", "click 0", "wait 1", "show" }).ToArray());
+		Assert.Contains("action ActivateItemActionView: tiles 23 24 33 34", view);
+		string refused = s.Send("click tile 21", "wait 1", "click tile 21", "wait 2", "show");
+		string board = refused.Substring(refused.LastIndexOf("> show"));
+		Assert.DoesNotContain("ActivateItemAction", board);
+		Assert.DoesNotContain("object 1008", board);
+		Assert.Equal(PlayMissionTests.Session.Units(view), PlayMissionTests.Session.Units(refused));
+	}
+
 	static Dictionary<int, int> CP(string output) => Regex.Matches(output.Substring(output.LastIndexOf("> show")).Split("  command points ")[1].Split('\n')[0], @"(\d+) CP (\d+)")
 		.ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
 
