@@ -25,10 +25,7 @@ static class BoardText
 			var rolls = model.GameLog.AsEnumerable().Reverse().SkipWhile(l => !l.Contains(": Rolled ")).TakeWhile(l => l.Contains(": Rolled "))
 				.Select(l => l.Substring(l.IndexOf(": Rolled ") + 2)).Reverse();
 			foreach (AttackEvent attack in Combat.ActionResolver.ResultEvents.OfType<AttackEvent>())
-				output.WriteLine("    " + (attack.CloseAttack ? "melee" : "attack") + " by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
-					+ (attack.Targets.Any(t => t.Killed || t.Wounded) ? "hit" : "miss") + string.Concat(attack.Targets.Select(t => ", " + (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
-					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " not hit"))) + (attack.Jammed ? ", jammed" : "")
-					+ " (" + string.Join("; ", rolls) + ")");
+				output.WriteLine("    " + Attack(attack) + " (" + string.Join("; ", rolls) + ")");
 		}
 		if (model.CurrentGameMode == GameMode.Endless && model.EndlessModel is EndlessModeModel e)
 			output.WriteLine("  endless " + e.ProfileName + " seed " + e.FirstSeed + ", " + e.M + "x" + e.N + ": " + string.Join(", ", e.Pieces.Select(p => p.Id + " " + p.Definition.Name + " " + p.IPos + ":" + p.JPos + " " + p.Direction))
@@ -56,5 +53,13 @@ static class BoardText
 			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).OrderBy(i => i)) : ""));
 		}
 		BoardViews.Show(output);
+	}
+
+	/// <summary>An attack's result: by whom, with what, on which tile, hit or miss and what became of each target.</summary>
+	public static string Attack(AttackEvent attack)
+	{
+		return (attack.CloseAttack ? "melee" : "attack") + " by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
+			+ (attack.Targets.Any(t => t.Killed || t.Wounded) ? "hit" : "miss") + string.Concat(attack.Targets.Select(t => ", " + (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
+			+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " not hit"))) + (attack.Jammed ? ", jammed" : "");
 	}
 }

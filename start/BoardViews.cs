@@ -16,6 +16,8 @@ static class BoardViews
 	static readonly List<string> played = new List<string>();
 	// the events being played: the EventManager's current one, and those a unit still plays after its view handed them over
 	static readonly Dictionary<IResultEvent, KeyValuePair<string, float>> playing = new Dictionary<IResultEvent, KeyValuePair<string, float>>();
+	// the units' overwatch handlers firing (a mover's overwatch shots are played by the shooter's handler, not by an event view of their own)
+	static readonly Dictionary<OverwatchHandler, float> firing = new Dictionary<OverwatchHandler, float>();
 	static int shownSounds;
 
 	static string Seconds(float t) { return t.ToString("0.0", CultureInfo.InvariantCulture); }
@@ -33,8 +35,19 @@ static class BoardViews
 			string id = evt.GetType().Name;
 			id = (id.EndsWith("Event") ? id.Substring(0, id.Length - 5) : id) + "EventView";
 			played.Add(evt.GetType().Name + " (" + (typeof(EventView).Assembly.GetType(id) != null ? id : "itself") + playing[evt].Key + " "
-				+ Seconds(playing[evt].Value) + "-" + Seconds(Time.time) + " s)");
+				+ Seconds(playing[evt].Value) + "-" + Seconds(Time.time) + " s)" + (evt is MoveOKEvent move && move.HasOverwatchEvent()
+				? " with overwatch: " + string.Join(", ", move.MoveNodes.Cast<GamePathNode>().SelectMany(n => n.GetAllOverwatchEvents()).Select(BoardText.Attack)) : ""));
 			playing.Remove(evt);
+		}
+		foreach (UnitManager unit in UnitManager.All)
+		{
+			OverwatchHandler handler = unit != null ? unit.OverwatchHandler : null;
+			if (handler != null && handler.PlayingAnimation && !firing.ContainsKey(handler)) firing[handler] = Time.time;
+			else if (handler != null && !handler.PlayingAnimation && firing.TryGetValue(handler, out float from))
+			{
+				played.Add("overwatch fire (OverwatchHandler, by " + unit.Unit?.Name + " " + Seconds(from) + "-" + Seconds(Time.time) + " s)");
+				firing.Remove(handler);
+			}
 		}
 		foreach (var evt in now)
 			if (!playing.ContainsKey(evt.Key)) playing[evt.Key] = new KeyValuePair<string, float>(evt.Value, Time.time);

@@ -716,8 +716,9 @@ namespace GarroTix.NetworkedCombatSystem
     }
 
     /// <summary>
-    /// Overwatch fires at a unit or door in the facing sector, in line of sight and within the
-    /// weapon's range (at most OverwatchRange).
+    /// Overwatch fires at a living unit or a door in the facing sector, in line of sight and within
+    /// the weapon's range (at most OverwatchRange). A unit killed by an earlier overwatch shot is no
+    /// target: Activate would refuse the shot and give no events.
     /// </summary>
     public bool CanDoOverwatchAttack(object target)
     {
@@ -729,7 +730,7 @@ namespace GarroTix.NetworkedCombatSystem
       SHUnit targetUnit = target as SHUnit;
       SHDoor targetDoor = target as SHDoor;
       SHTileModel targetTile = targetUnit != null ? targetUnit.SafeTile : (targetDoor != null ? targetDoor.Tile : null);
-      if (targetTile == null)
+      if (targetTile == null || (targetUnit != null && targetUnit.IsDead()))
       {
         return false;
       }
