@@ -36,7 +36,7 @@ static class BoardText
 			SHWeapon weapon = unit.SelectedWeapon;
 			string state = (unit.IsDead() ? " dead" : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
 				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
-				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.Ammo : "")
+				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.LoadedAmmo + "/" + weapon.Ammo + " clips " + weapon.RemainClips : "")
 				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "");
 			string kind = unit.ClassID == UnitClassID.Blip ? "blip" : "unit";
 			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId

@@ -48,7 +48,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>Mission 1's own scene (its art, loaded additively under the game by SceneManager.LoadSceneAsync; once it is in, the
-	/// level's camera bounds are set): the level's root with LevelSetupData and its effects holder, and its door Door1 (tile 26) with the door's mesh, animation and status icon.</summary>
+	/// level's camera bounds are set): the level's root with LevelSetupData and its effects holder, and its door Door1 (tile 26) with the door's mesh, animation, status icon and effects.</summary>
 	static void Mission1()
 	{
 		GameObject root = new GameObject("SinOfDamnation_Mission1", typeof(LevelSetupData));
@@ -65,5 +65,10 @@ public static partial class GameScenes
 		foreach (string clip in new[] { "DoorOpenAnim", "DoorJammedAnim", "DoorDestroyAnim" }) comp.doorAnimation.AddClip(new AnimationClip { name = clip }, clip);
 		Child(door, "Door_01", typeof(MeshRenderer));
 		comp.statusObject = Child(door, "statusObject", typeof(MeshRenderer));
+		// the door's jam sparks, and its destruction effect's prefab (an active child of an inactive holder): particle systems both
+		comp.jammedFX = Child(door, "jammedFX", typeof(ParticleSystem));
+		GameObject templates = Child(door, "Templates");
+		comp.destroyedFX = Child(templates, "DoorDestroyedFX", typeof(ParticleSystem));
+		templates.SetActive(false);
 	}
 }

@@ -308,8 +308,8 @@ namespace EvteLio.SpaceHulk.GUI
         }
 
         /// <summary>
-        /// Hotkeys fire on key release and only in the UserInput state. Interact wins when both
-        /// keys are released in the same frame.
+        /// Hotkeys fire on key release and only in the UserInput state. Of keys released in the
+        /// same frame the first listed wins (Interact, Overwatch, Reload, Deheat).
         /// </summary>
         private void HotKeyInput()
         {
@@ -322,6 +322,14 @@ namespace EvteLio.SpaceHulk.GUI
                 else if (cInput.GetKeyUp(GameKeys.Overwatch))
                 {
                     this.OnOverwatchPressed();
+                }
+                else if (cInput.GetKeyUp(GameKeys.Reload))
+                {
+                    this.OnReloadPressed();
+                }
+                else if (cInput.GetKeyUp(GameKeys.Deheat))
+                {
+                    this.OnUnJamPressed();
                 }
             }
         }
