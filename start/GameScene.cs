@@ -55,7 +55,7 @@ public static partial class GameScenes
 		turn.tileInfo = Child(turn, "tileInfo", typeof(TileInfoView)).GetComponent<TileInfoView>();
 		turn.gameObject.SetActive(false);
 		GameObject managers = new GameObject("GameManager", typeof(GameManager), typeof(SceneManager), typeof(ActionManager), typeof(ViewManager),
-			typeof(EventManager), typeof(InputManager), typeof(EffectsManager), typeof(AmbientManager), typeof(HideRendererManager),
+			typeof(EventManager), typeof(InputManager), typeof(EffectsManager), typeof(CombatVFXModule), typeof(AmbientManager), typeof(HideRendererManager),
 			typeof(EvteLio.Tx.View.DefaultInputSetup));
 		GameObject lurkZone = Child(managers, "LurkZone", typeof(LurkZoneObject));
 		Child(lurkZone, "indicatorPosition");
