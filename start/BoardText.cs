@@ -34,7 +34,7 @@ static class BoardText
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{
 			SHWeapon weapon = unit.SelectedWeapon;
-			string state = (unit.IsDead() ? " dead" : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
+			string state = (unit.ExitedMap ? " exited" : unit.IsDead() ? " dead" : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
 				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
 				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.LoadedAmmo + "/" + weapon.Ammo + " clips " + weapon.RemainClips : "")
 				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "");
@@ -50,7 +50,7 @@ static class BoardText
 		if (view != null)
 		{
 			ArrayList tiles = view.UsableTiles;
-			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).OrderBy(i => i)) : ""));
+			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).Distinct().OrderBy(i => i)) : ""));
 		}
 		BoardViews.Show(output);
 	}
