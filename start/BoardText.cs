@@ -21,9 +21,8 @@ static class BoardText
 		if (last != null)
 		{
 			output.WriteLine("  last action " + last.GetType().Name + ": " + string.Join(" ", Combat.ActionResolver.ResultEvents.Select(e => e.GetType().Name)));
-			// an attack's result as the renderer shows it: the rolls (the game log's latest), the targets hit, killed or defended, or a miss
-			var rolls = model.GameLog.AsEnumerable().Reverse().SkipWhile(l => !l.Contains(": Rolled ")).TakeWhile(l => l.Contains(": Rolled "))
-				.Select(l => l.Substring(l.IndexOf(": Rolled ") + 2)).Reverse();
+			// an attack's result as the renderer shows it: the rolls (the game log's lines since the action began), the targets hit, killed or defended, or a miss
+			var rolls = model.GameLog.Skip(BoardViews.ActionLogStart).Where(l => l.Contains(": Rolled ")).Select(l => l.Substring(l.IndexOf(": Rolled ") + 2));
 			foreach (AttackEvent attack in Combat.ActionResolver.ResultEvents.OfType<AttackEvent>())
 				output.WriteLine("    " + Attack(attack) + " (" + string.Join("; ", rolls) + ")");
 		}

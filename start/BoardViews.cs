@@ -1,6 +1,7 @@
 // The renderer's and the speakers' stand-in for the game scene, beside BoardText: the view the cameras give, the sounds
 // asked of the audio stand-in and the result events the EventManager's views played since the last show (watched after
 // every frame on the stand-in clock), the blips waiting in the lurk zones, and the mission's outcome once it is set.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -19,12 +20,23 @@ static class BoardViews
 	// the units' overwatch handlers firing (a mover's overwatch shots are played by the shooter's handler, not by an event view of their own)
 	static readonly Dictionary<OverwatchHandler, float> firing = new Dictionary<OverwatchHandler, float>();
 	static int shownSounds;
+	// the game log's length at the end of the last frame, and where the current action's lines (its rolls) begin
+	static int logSeen;
+	static IAction watchedAction;
+	public static int ActionLogStart { get; private set; }
 
 	static string Seconds(float t) { return t.ToString("0.0", CultureInfo.InvariantCulture); }
 
 	/// <summary>After each frame: the events being played, each with the view that plays it (and the unit), from its start to its end on the clock.</summary>
 	public static void Watch()
 	{
+		List<string> log = SHModel.Instance != null ? SHModel.Instance.GameLog : null;
+		if (log != null && Combat.ActionResolver?.CurrentAction != watchedAction)
+		{
+			watchedAction = Combat.ActionResolver.CurrentAction;
+			ActionLogStart = Math.Min(logSeen, log.Count);
+		}
+		logSeen = log != null ? log.Count : 0;
 		var now = new Dictionary<IResultEvent, string>();
 		foreach (UnitManager unit in UnitManager.All)
 			if (unit != null && unit.AsyncEvent != null) now[unit.AsyncEvent] = ", by " + unit.Unit?.Name;

@@ -47,7 +47,7 @@ public class MissionActionsTests
 	public void Job1_AMarineFightsAGenestealerInCloseCombat()
 	{
 		string melee = null;
-		for (int attempt = 0; attempt < 3 && melee == null; attempt++)
+		for (int attempt = 0; attempt < 4 && melee == null; attempt++)
 		{
 			using Session s = new Session();
 			try
@@ -56,6 +56,14 @@ public class MissionActionsTests
 				for (int round = 0; round < 3 && melee == null; round++)
 				{
 					if (EndTurn(s).Contains(": Finished, turn")) break;
+					// a genestealer in front of a marine, else one beside a marine that turns to face it (tiles: rows of 10)
+					melee = PlayMissionTests.Attack(s, true, false);
+					var units = Session.Units(s.Send("show")).Where(u => !u.Value.Dead && u.Value.Tile >= 0).ToList();
+					var beside = units.Where(m => m.Value.Faction == "Faction1").SelectMany(m => units.Where(g => g.Value.Faction == "Faction2"
+						&& (Math.Abs(g.Value.Tile - m.Value.Tile) == 10 || Math.Abs(g.Value.Tile - m.Value.Tile) == 1 && g.Value.Tile / 10 == m.Value.Tile / 10))
+						.Select(g => new[] { m.Key - 1000, m.Value.Tile, g.Value.Tile })).FirstOrDefault();
+					if (melee != null || beside == null) continue;
+					s.Send("click Squad1/Unit " + beside[0], "click tile " + beside[1], "click tile " + beside[1], "click tile " + beside[2], "wait 2");
 					melee = PlayMissionTests.Attack(s, true, false);
 				}
 			}
