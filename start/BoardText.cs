@@ -21,14 +21,10 @@ static class BoardText
 		if (last != null)
 		{
 			output.WriteLine("  last action " + last.GetType().Name + ": " + string.Join(" ", Combat.ActionResolver.ResultEvents.Select(e => e.GetType().Name)));
-			// an attack's result as the renderer shows it: the rolls (the game log's latest), the targets hit, killed or defended, or a miss
-			var rolls = model.GameLog.AsEnumerable().Reverse().SkipWhile(l => !l.Contains(": Rolled ")).TakeWhile(l => l.Contains(": Rolled "))
-				.Select(l => l.Substring(l.IndexOf(": Rolled ") + 2)).Reverse();
+			// an attack's result as the renderer shows it: the rolls (the game log's lines since the action began), the targets hit, killed or defended, or a miss
+			var rolls = model.GameLog.Skip(BoardViews.ActionLogStart).Where(l => l.Contains(": Rolled ")).Select(l => l.Substring(l.IndexOf(": Rolled ") + 2));
 			foreach (AttackEvent attack in Combat.ActionResolver.ResultEvents.OfType<AttackEvent>())
-				output.WriteLine("    " + (attack.CloseAttack ? "melee" : "attack") + " by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
-					+ (attack.Targets.Any(t => t.Killed || t.Wounded) ? "hit" : "miss") + string.Concat(attack.Targets.Select(t => ", " + (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
-					+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " not hit"))) + (attack.Jammed ? ", jammed" : "")
-					+ " (" + string.Join("; ", rolls) + ")");
+				output.WriteLine("    " + Attack(attack) + " (" + string.Join("; ", rolls) + ")");
 		}
 		if (model.CurrentGameMode == GameMode.Endless && model.EndlessModel is EndlessModeModel e)
 			output.WriteLine("  endless " + e.ProfileName + " seed " + e.FirstSeed + ", " + e.M + "x" + e.N + ": " + string.Join(", ", e.Pieces.Select(p => p.Id + " " + p.Definition.Name + " " + p.IPos + ":" + p.JPos + " " + p.Direction))
@@ -37,9 +33,9 @@ static class BoardText
 		foreach (SHUnit unit in model.Units.OfType<SHUnit>().Where(u => u.SafeTileId >= 0 || u.IsDead()))
 		{
 			SHWeapon weapon = unit.SelectedWeapon;
-			string state = (unit.IsDead() ? " dead" : "") + (unit.Unconscious ? " unconscious" : "") + (unit.GetMissionItem() != null ? " carries " + unit.GetMissionItem().Id : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
+			string state = (unit.ExitedMap ? " exited" : unit.IsDead() ? " dead" : "") + (unit.Unconscious ? " unconscious" : "") + (unit.GetMissionItem() != null ? " carries " + unit.GetMissionItem().Id : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
 				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
-				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.Ammo : "")
+				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.LoadedAmmo + "/" + weapon.Ammo + " clips " + weapon.RemainClips : "")
 				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "");
 			string kind = unit.ClassID == UnitClassID.Blip ? "blip" : "unit";
 			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId
@@ -58,8 +54,16 @@ static class BoardText
 		if (view != null)
 		{
 			ArrayList tiles = view.UsableTiles;
-			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).OrderBy(i => i)) : ""));
+			output.WriteLine("  action " + view.GetType().Name + (tiles.Count > 0 ? ": tiles " + string.Join(" ", tiles.OfType<TileModel>().Select(t => t.Id).Distinct().OrderBy(i => i)) : ""));
 		}
 		BoardViews.Show(output);
+	}
+
+	/// <summary>An attack's result: by whom, with what, on which tile, hit or miss and what became of each target.</summary>
+	public static string Attack(AttackEvent attack)
+	{
+		return (attack.CloseAttack ? "melee" : "attack") + " by " + attack.Attacker?.Id + " with " + attack.Weapon?.Name + " on tile " + attack.TargetTile?.Id + ": "
+			+ (attack.Targets.Any(t => t.Killed || t.Wounded) ? "hit" : "miss") + string.Concat(attack.Targets.Select(t => ", " + (t.IsDoor() ? "door " + t.Door.Id : "unit " + t.Unit.Id)
+			+ (t.Killed ? " killed" : t.Defended ? " defended" : t.Wounded ? " wounded" : " not hit"))) + (attack.Jammed ? ", jammed" : "");
 	}
 }
