@@ -78,9 +78,12 @@ public class UnitWeaponManager : MonoBehaviour
 		Type fxType = string.IsNullOrEmpty(kit.ShortName) ? null : Type.GetType(kit.ShortName + "WeaponFX");
 		if (fxType != null && typeof(Component).IsAssignableFrom(fxType) && go.GetComponentInChildren(fxType) == null)
 		{
+			bool active = go.activeSelf;
+			go.SetActive(false); // its Awake waits until the placeholder is bound, as a prefab's would
 			Component fx = go.AddComponent(fxType);
 			if (prefab == null)
 				BindBlanks(fx);
+			go.SetActive(active);
 		}
 		return go;
 	}
