@@ -80,6 +80,8 @@ public static partial class GameScenes
 		GameObject audio = new GameObject("Audio", typeof(AudioHandler), typeof(MusicHandler), typeof(CombatSFXModule), typeof(WeaponAttackSFXModule),
 			typeof(FootstepModule), typeof(VoiceOverAudioManager), typeof(GUIAudio));
 		audio.GetComponent<AudioHandler>().audioSourcePrefab = Child(audio, "AudioSource", typeof(AudioSource));
+		// the quick save and quick load keys (F5, F9); the object stays over scene loads
+		new GameObject("SaveLoadSystemTester", typeof(SaveLoadSystemTester));
 
 		GameObject ui = new GameObject("GUI 2D", typeof(UIRoot), typeof(UIPanel), typeof(IngameGUIManager), typeof(CursorManager), typeof(GUIGlobalColorManager));
 		IngameGUIManager gui = ui.GetComponent<IngameGUIManager>();

@@ -1,16 +1,10 @@
 using System.IO;
 using System.Linq;
-using EvteLio.SpaceHulk.GUI;
-using GarroTix.NetworkedCombatSystem;
-using GarroTix.NetworkedCombatSystem.GameActions;
-using GarroTix.NetworkedCombatSystem.Model;
-using UnityEngine;
 using Xunit;
-using static Mission;
 
 /// <summary>The mission's end and the campaign after it, saving and loading a game, the profile across restarts: Mission 1
-/// played from the start (its exit zone on tile 32 wins it), the defeat on the Mission fixture (the aliens killing every
-/// marine takes too long to script), the in-mission save loaded from the main menu, the campaign after a restart.</summary>
+/// played from the start (its exit zone on tile 32 wins it; the squad facing the walls falls to the genestealers), the quick save
+/// keys and the in-mission save loaded from the main menu, the campaign after a restart.</summary>
 public class EndgameTests
 {
 	/// <summary>The squad deployed, no marine selected yet.</summary>
@@ -42,40 +36,47 @@ public class EndgameTests
 			l => Assert.True(float.Parse(l.Substring(l.LastIndexOf('=') + 1), System.Globalization.CultureInfo.InvariantCulture) > 0.3f, l));
 	}
 
+	/// <summary>The squad deployed, each marine turned to face a wall (a unit selected, its tile clicked twice, the wall's side): a genestealer
+	/// can never stand in front of one, so no marine strikes back and no genestealer dies (no win by kills).</summary>
+	static readonly string[] FacingWalls = ToDeploy.Concat(new[] { 22, 21, 20, 31, 30 }.SelectMany((tile, i) => new[] { "click Squad1/Unit " + (i + 1),
+		"click tile " + tile, "wait 1", "click tile " + tile, "click tile " + (tile < 30 ? tile - 10 : tile + 10), "wait 1" })).ToArray();
+
 	[Fact]
-	public void Job2_EveryMarineDeadShowsTheDefeatWithReplayAndKeepsTheMissionOpen()
+	public void Job2_EveryMarineDeadShowsTheDefeatAndContinueLeavesTheMissionOpen()
 	{
-		SHModel model = MarineTurn();
-		// the mission as the campaign screen starts it (CampaignModel.StartMission)
-		WorldModel.Instance.CurrentCampaignKey = "SinOfDamnation";
-		WorldModel.Instance.CurrentCampaign.SetInGameMission(WorldModel.Instance.CurrentCampaign.GetMission(model.LevelName).HashIndex);
-		Deploy(1001, 22);
-		foreach (SHUnit marine in model.GetAliveGameUnits(UnitFaction.Faction1))
-			marine.KillUnit();
-		Do(new NextTurnAction());
-		EngineLoop.Run(15f); // the game scene plays the end: the mission end screen and the debriefing
-		Assert.True(IngameGUIManager.Instance.IsMissionEnded);
-		string[] labels = Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.gameObject.name + ": " + l.text).ToArray();
-		Assert.Contains("titleLabel: Mission failed", labels);
-		Assert.Contains("headingUILabel: Defeated", labels);
-		Assert.Contains("Label: Replay", labels);
-		Assert.False(WorldModel.Instance.CurrentCampaign.InGameMission.Completed);
+		// the marines end their turns until the genestealers have killed them all (two or three of their turns; ten are allowed)
+		string output = StartTests.Run(NewDir(), FacingWalls.Concat(new[] { "show" }).Concat(Enumerable.Repeat(new[] { "key T", "click YesButton", "wait 25" }, 10)
+			.SelectMany(c => c)).Concat(new[] { "show", "click ContinueButton", "wait 5", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> show", " tile 22 facing North", " tile 21 facing North", " tile 20 facing North", " tile 31 facing South",
+			" tile 30 facing South", "> show", ": Finished, turn", "label titleLabel: Mission failed", "label headingUILabel: Defeated",
+			"button replayButton: Replay", "button nextMissionButton: Next mission [Inactive]", "button MainMenuButton: Main menu", "label Kills: 0",
+			"label Survivors: 0/5", "> click ContinueButton", "> show", "scene MainMenu", "Mission1/StoryMission(Clone): Mission 1: Boarding (available)",
+			"Mission2/StoryMission(Clone): Mission 2 (locked)");
+		string end = output.Substring(output.LastIndexOf("> show", output.IndexOf("> click ContinueButton")));
+		Assert.Equal(5, end.Split('\n').Count(l => l.Contains("Faction1) tile -1 ") && l.Contains(" dead")));
 	}
 
 	[Fact]
 	public void Job3_ASaveInTheMissionIsListedLoadedAsItWasAndDeleted()
 	{
-		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 3",
-			"key Escape", "click SaveButton", "click CreateNewButton", "show", "key Escape", "click QuitButton", "click YesButton", "wait 3", "show",
-			"click LoadGameButton", "show", "click SaveGameSlot(Clone)", "click SaveLoadButton", "wait 5", "show",
+		// the quick load key with no quick save does nothing; the quick save key, a move, the quick load key: the mission as quick saved
+		string[] move = { "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 3" };
+		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "key F9", "wait 3", "show", "key F5" }).Concat(move).Concat(new[] { "show", "key F9",
+			"wait 8", "show" }).Concat(move).Concat(new[] { "key Escape", "click SaveButton", "click CreateNewButton", "show", "key Escape", "click QuitButton", "click YesButton", "wait 3", "show",
+			"click LoadGameButton", "click SaveLoadButton", "show", "click SaveGameSlot(Clone)", "click SaveLoadButton", "wait 5", "show",
 			"key Escape", "click QuitButton", "click YesButton", "wait 3", "click LoadGameButton", "click SaveGameSlot(Clone)", "click DeleteButton",
 			"click YesButton", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> key F9", "> show", "scene game", "turn 2, Faction1 to play", " tile 22 ", "> key F5", "> show",
+			"unit 1001 ", " tile 23 ", "> key F9", "> show", "scene game", "input: UserInput", "unit 1001 ", " tile 22 ");
+		string quick = output.Substring(output.IndexOf("> key F5"));
+		Assert.Equal(Board(output, output.IndexOf("> key F9")).Split('\n').Where(l => l.Contains("unit ")), Board(quick, quick.IndexOf("> key F9")).Split('\n').Where(l => l.Contains("unit ")));
 		StartTests.AssertInOrder(output, "> click CreateNewButton", "> show", "turn 2, Faction1 to play", "unit 1001 ", " tile 23 ",
 			"> click YesButton", "> show", "scene MainMenu", "button ContinueLatestGameButton: Continue", "button LoadGameButton: Load game",
-			"> click LoadGameButton", "> show", "LoadGameScreen", "button SaveGameSlot(Clone): Save", "> click SaveLoadButton", "> show", "scene game",
+			"> click LoadGameButton", "> click SaveLoadButton", "> show", "LoadGameScreen", "button SaveLoadButton: Load [Inactive]",
+			"button SaveGameSlot(Clone): Save", "button SaveGameSlot(Clone): Quicksave", "button SaveGameSlot(Clone): Autosave", "> click SaveGameSlot", "> click SaveLoadButton", "> show", "scene game",
 			"turn 2, Faction1 to play", "input: UserInput", "unit 1001 ", " tile 23 ", "button Unit 1:");
 		// the loaded mission is the saved one: the sergeant's facing and AP as saved
-		string saved = Board(output, output.IndexOf("> click CreateNewButton")), loaded = Board(output, output.IndexOf("> click SaveLoadButton"));
+		string saved = Board(output, output.IndexOf("> click CreateNewButton")), loaded = Board(output, output.IndexOf("> click SaveLoadButton", output.IndexOf("> click SaveGameSlot")));
 		Assert.Equal(saved.Split('\n').Where(l => l.Contains("unit ")), loaded.Split('\n').Where(l => l.Contains("unit ")));
 		string list = output.Substring(output.IndexOf("> click LoadGameButton"));
 		int before = Count(list.Substring(0, list.IndexOf("> click SaveGameSlot")), "button SaveGameSlot(Clone)");
