@@ -52,7 +52,6 @@ public static partial class GameScenes
 		foreach (string[] b in new[] { new[] { "LoginButton", "login" }, new[] { "CreateAccountButton", "login" }, new[] { "CreateButton", "create" },
 			new[] { "LogoutButton", "in" }, new[] { "SyncToButton", "in" }, new[] { "SyncFromButton", "in" } })
 			AddButton((b[1] == "login" ? login : b[1] == "create" ? create : loggedIn).transform, b[0], "MENU_BUTTON_ACCOUNT_" + b[0].Replace("Button", "").ToUpperInvariant(), account, "OnButtonClicked");
-		Child(ui, "GlobalNotification", typeof(GlobalNotification));
 		NewGamePanels(ui, lobby, prefabs, player, refs);
 		lobby.gameObject.SetActive(false);
 	}

@@ -14,6 +14,9 @@ public class EndgameTests
 	internal static readonly string[] Win = ToDeploy.Concat(new[] { "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 3", "show",
 		"wait 25", "show", "click ContinueButton", "wait 5", "show" }).ToArray();
 
+	/// <summary>From the hub to the main menu through the Esc menu.</summary>
+	static readonly string[] ToMainMenu = { "key Escape", "click MainMenuButton", "wait 2", "show", "wait 7", "show", "quit" };
+
 	static string NewDir()
 	{
 		string dir = Directory.CreateTempSubdirectory("endgame").FullName;
@@ -24,12 +27,15 @@ public class EndgameTests
 	[Fact]
 	public void Job1_AMarineInTheExitZoneWinsAndTheCampaignUnlocksTheNextMission()
 	{
-		string output = StartTests.Run(NewDir(), Win.Concat(new[] { "quit" }).ToArray());
+		string output = StartTests.Run(NewDir(), Win.Concat(ToMainMenu).ToArray());
 		StartTests.AssertInOrder(output, "> show", "Finished, turn 2", "tile -1", "label titleLabel: Mission completed",
 			"label missionNameLabel: Mission 1: Boarding", "button ContinueButton: Continue", "slider xpBar:", "label headingUILabel: Victory",
 			"button replayButton: Replay", "button nextMissionButton: Next mission", "label Survivors: 5/5",
 			"> show", "label label3: 0 XP", "> click ContinueButton", "> show", "scene MainMenu", "GameScreen", "SquadButtons",
-			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)");
+			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
+			// the campaign banner's unlock, queued by the debriefing, is shown once the main menu is in (after a personal banner part's, if one came)
+			"> click MainMenuButton", "> show", "MainMenuScreen", "GlobalNotification", "label headingLabel: Banner",
+			"label subHeadingLabel: Campaign banner progress", "label descriptionLabel: Mission 1: Boarding");
 		// the XP bars filled with the mission's XP
 		string end = output.Substring(output.IndexOf("> wait 25"));
 		Assert.All(end.Substring(0, end.IndexOf("> click ContinueButton")).Split('\n').Where(l => l.Contains("slider xpBar:")),
@@ -85,18 +91,31 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job4_AfterARestartContinueBringsBackTheCampaignWithItsSquad()
+	public void Job4_AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
 	{
 		string dir = NewDir();
-		string first = StartTests.Run(dir, Win.Concat(new[] { "quit" }).ToArray());
-		string hub = first.Substring(first.LastIndexOf("> show"));
+		string first = StartTests.Run(dir, Win.Concat(new[] { "click Unit1", "wait 2", "show", "quit" }).ToArray());
+		string hub = first.Substring(first.LastIndexOf("> click ContinueButton"), first.IndexOf("> click Unit1") - first.LastIndexOf("> click ContinueButton"));
 		string[] squad = hub.Split('\n').Where(l => l.Contains("button Unit")).ToArray();
 		Assert.Equal(10, squad.Length);
-		string second = StartTests.Run(dir, "show", "click ContinueLatestGameButton", "wait 5", "show", "quit");
+		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again unlocks no banner progress
+		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show",
+			"click 6 MissionsButton" }.Concat(Win.Skip(NewGameTests.ToHub.Length)).Concat(ToMainMenu).ToArray());
 		StartTests.AssertInOrder(second, "scene MainMenu", "button ContinueLatestGameButton: Continue", "> show", "GameScreen", "SquadButtons",
-			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)");
+			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
+			"> click Unit1", "> show", "UnitScreen", "label titleLabel: Mission completed", "> click MainMenuButton", "> show", "MainMenuScreen");
 		Assert.DoesNotContain("StartTutorialPopup", second);
 		Assert.All(squad, unit => Assert.Contains(unit, second));
+		Assert.Equal(3, Sergeant(first).Length);
+		Assert.Equal(Sergeant(first), Sergeant(second));
+		Assert.DoesNotContain("Campaign banner progress", second.Substring(second.LastIndexOf("> click MainMenuButton")));
+	}
+
+	/// <summary>The unit screen's rank, level and XP lines after the first click on Unit1.</summary>
+	static string[] Sergeant(string output)
+	{
+		string screen = output.Substring(output.IndexOf("UnitScreen", output.IndexOf("> click Unit1")));
+		return screen.Split('\n').TakeWhile(l => !l.StartsWith(">")).Where(l => l.Contains("rankLabel") || l.Contains("levelLabel") || l.Contains("xpSlider")).ToArray();
 	}
 
 	static string Board(string output, int from)
