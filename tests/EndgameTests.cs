@@ -1,6 +1,13 @@
 using System.IO;
 using System.Linq;
+using EvteLio.MissionControlSystem;
+using EvteLio.SpaceHulk.GUI;
+using GarroTix.NetworkedCombatSystem;
+using GarroTix.NetworkedCombatSystem.GameActions;
+using GarroTix.NetworkedCombatSystem.Model;
+using UnityEngine;
 using Xunit;
+using static Mission;
 
 /// <summary>The mission's end and the campaign after it, saving and loading a game, the profile across restarts: Mission 1
 /// played from the start (its exit zone on tile 32 wins it; the squad facing the walls falls to the genestealers), the quick save
@@ -60,6 +67,24 @@ public class EndgameTests
 			"Mission2/StoryMission(Clone): Mission 2 (locked)");
 		string end = output.Substring(output.LastIndexOf("> show", output.IndexOf("> click ContinueButton")));
 		Assert.Equal(5, end.Split('\n').Count(l => l.Contains("Faction1) tile -1 ") && l.Contains(" dead")));
+	}
+
+	[Fact]
+	public void Rules_TheObjectivesTheWinningActionCompletesPayTheirXp()
+	{
+		SHModel model = MarineTurn();
+		WorldModel.Instance.CurrentCampaignKey = "SinOfDamnation";
+		WorldModel.Instance.CurrentCampaign.SetInGameMission(WorldModel.Instance.CurrentCampaign.GetMission(model.LevelName).HashIndex);
+		// the reinforcements came (objective 1) and two genestealers died: the kills' trigger completes objective 2 and wins
+		// in the action that follows
+		Expression.Parse("Var2=1").Execute();
+		foreach (SHUnit alien in model.GetAliveGameUnits(UnitFaction.Faction2).Cast<SHUnit>().Where(u => u.ClassID != UnitClassID.Blip).Take(2))
+			alien.KillUnit();
+		Do(new TurnUnitAction((SHUnit)model.GetAliveGameUnits(UnitFaction.Faction1)[0], TurnType.Left));
+		EngineLoop.Run(15f);
+		Assert.True(IngameGUIManager.Instance.IsMissionEnded);
+		Assert.Equal(new[] { 1, 2 }, model.ObjectiveXP.Keys.OrderBy(k => k));
+		Assert.All(model.GetAliveGameUnits(UnitFaction.Faction1).Cast<SHUnit>(), u => Assert.Equal(200, model.GetEndMissionUnitData(u).ObjectiveXp.Values.Sum()));
 	}
 
 	[Fact]

@@ -336,6 +336,9 @@ public class GameManager : MonoBehaviour
 			// is completed in its campaign (its unlocks)
 			if (Combat.CombatType == CombatTypes.Single)
 			{
+				// the objectives read again first: the action that won may have completed one (its XP)
+				if (ObjectivesList.Instance != null)
+					ObjectivesList.Instance.Reinit();
 				SHModel.Instance.ApplyMissionEndStats(victory);
 				if (victory && SHModel.Instance.CurrentGameMode == GameMode.Normal && WorldModel.Instance.CurrentCampaignHasBeenSelected())
 					WorldModel.Instance.CurrentCampaign.CompleteInGameMission();
