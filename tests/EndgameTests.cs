@@ -123,13 +123,14 @@ public class EndgameTests
 		string hub = first.Substring(first.LastIndexOf("> click ContinueButton"), first.IndexOf("> click Unit1") - first.LastIndexOf("> click ContinueButton"));
 		string[] squad = hub.Split('\n').Where(l => l.Contains("button Unit")).ToArray();
 		Assert.Equal(10, squad.Length);
-		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again unlocks no banner progress
+		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again brings no banner progress
 		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show",
-			"click 6 MissionsButton" }.Concat(Win.Skip(NewGameTests.ToHub.Length)).Concat(ToMainMenu).ToArray());
+			"click 6 MissionsButton" }.Concat(Win.Skip(NewGameTests.ToHub.Length)).Concat(ToMainMenu.SkipLast(1)).Concat(new[] { "click NewGameButton", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(second, "scene MainMenu", "button ContinueLatestGameButton: Continue", "> show", "GameScreen", "SquadButtons",
 			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
-			"> click Unit1", "> show", "UnitScreen", "label titleLabel: Mission completed", "> click MainMenuButton", "> show", "MainMenuScreen");
-		Assert.DoesNotContain("StartTutorialPopup", second);
+			"> click Unit1", "> show", "UnitScreen", "label titleLabel: Mission completed", "> click MainMenuButton", "> show", "MainMenuScreen",
+			// the tutorial seen: a new game offers it no more
+			"> click NewGameButton", "> show", "label titlePanelLabel: Choose your chapter");
 		Assert.All(squad, unit => Assert.Contains(unit, second));
 		Assert.Equal(3, Sergeant(first).Length);
 		Assert.Equal(Sergeant(first), Sergeant(second));
