@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using EvteLio.MissionControlSystem;
 using EvteLio.SpaceHulk.GUI;
 using GarroTix.NetworkedCombatSystem;
 using GarroTix.NetworkedCombatSystem.GameActions;
@@ -9,8 +10,8 @@ using Xunit;
 using static Mission;
 
 /// <summary>The mission's end and the campaign after it, saving and loading a game, the profile across restarts: Mission 1
-/// played from the start (its exit zone on tile 32 wins it), the defeat on the Mission fixture (the aliens killing every
-/// marine takes too long to script), the in-mission save loaded from the main menu, the campaign after a restart.</summary>
+/// played from the start (its exit zone on tile 32 wins it; the squad facing the walls falls to the genestealers), the quick save
+/// keys and the in-mission save loaded from the main menu, the campaign after a restart.</summary>
 public class EndgameTests
 {
 	/// <summary>The squad deployed, no marine selected yet.</summary>
@@ -19,6 +20,9 @@ public class EndgameTests
 	/// <summary>A marine walks into the exit zone: the mission end screen with the XP, continue, the campaign screen.</summary>
 	internal static readonly string[] Win = ToDeploy.Concat(new[] { "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 3", "show",
 		"wait 25", "show", "click ContinueButton", "wait 5", "show" }).ToArray();
+
+	/// <summary>From the hub to the main menu through the Esc menu.</summary>
+	static readonly string[] ToMainMenu = { "key Escape", "click MainMenuButton", "wait 2", "show", "wait 7", "show", "quit" };
 
 	static string NewDir()
 	{
@@ -30,52 +34,80 @@ public class EndgameTests
 	[Fact]
 	public void Job1_AMarineInTheExitZoneWinsAndTheCampaignUnlocksTheNextMission()
 	{
-		string output = StartTests.Run(NewDir(), Win.Concat(new[] { "quit" }).ToArray());
+		string output = StartTests.Run(NewDir(), Win.Concat(ToMainMenu).ToArray());
 		StartTests.AssertInOrder(output, "> show", "Finished, turn 2", "tile -1", "label titleLabel: Mission completed",
 			"label missionNameLabel: Mission 1: Boarding", "button ContinueButton: Continue", "slider xpBar:", "label headingUILabel: Victory",
 			"button replayButton: Replay", "button nextMissionButton: Next mission", "label Survivors: 5/5",
 			"> show", "label label3: 0 XP", "> click ContinueButton", "> show", "scene MainMenu", "GameScreen", "SquadButtons",
-			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)");
+			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
+			// the campaign banner's unlock, queued by the debriefing, is shown once the main menu is in (after a personal banner part's, if one came)
+			"> click MainMenuButton", "> show", "MainMenuScreen", "GlobalNotification", "label headingLabel: Banner",
+			"label subHeadingLabel: Campaign banner progress", "label descriptionLabel: Mission 1: Boarding");
 		// the XP bars filled with the mission's XP
 		string end = output.Substring(output.IndexOf("> wait 25"));
 		Assert.All(end.Substring(0, end.IndexOf("> click ContinueButton")).Split('\n').Where(l => l.Contains("slider xpBar:")),
 			l => Assert.True(float.Parse(l.Substring(l.LastIndexOf('=') + 1), System.Globalization.CultureInfo.InvariantCulture) > 0.3f, l));
 	}
 
+	/// <summary>The squad deployed, each marine turned to face a wall (a unit selected, its tile clicked twice, the wall's side): a genestealer
+	/// can never stand in front of one, so no marine strikes back and no genestealer dies (no win by kills).</summary>
+	static readonly string[] FacingWalls = ToDeploy.Concat(new[] { 22, 21, 20, 31, 30 }.SelectMany((tile, i) => new[] { "click Squad1/Unit " + (i + 1),
+		"click tile " + tile, "wait 1", "click tile " + tile, "click tile " + (tile < 30 ? tile - 10 : tile + 10), "wait 1" })).ToArray();
+
 	[Fact]
-	public void Job2_EveryMarineDeadShowsTheDefeatWithReplayAndKeepsTheMissionOpen()
+	public void Job2_EveryMarineDeadShowsTheDefeatAndContinueLeavesTheMissionOpen()
+	{
+		// the marines end their turns until the genestealers have killed them all (two or three of their turns; ten are allowed)
+		string output = StartTests.Run(NewDir(), FacingWalls.Concat(new[] { "show" }).Concat(Enumerable.Repeat(new[] { "key T", "click YesButton", "wait 25" }, 10)
+			.SelectMany(c => c)).Concat(new[] { "show", "click ContinueButton", "wait 5", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> show", " tile 22 facing North", " tile 21 facing North", " tile 20 facing North", " tile 31 facing South",
+			" tile 30 facing South", "> show", ": Finished, turn", "label titleLabel: Mission failed", "label headingUILabel: Defeated",
+			"button replayButton: Replay", "button nextMissionButton: Next mission [Inactive]", "button MainMenuButton: Main menu", "label Kills: 0",
+			"label Survivors: 0/5", "> click ContinueButton", "> show", "scene MainMenu", "Mission1/StoryMission(Clone): Mission 1: Boarding (available)",
+			"Mission2/StoryMission(Clone): Mission 2 (locked)");
+		string end = output.Substring(output.LastIndexOf("> show", output.IndexOf("> click ContinueButton")));
+		Assert.Equal(5, end.Split('\n').Count(l => l.Contains("Faction1) tile -1 ") && l.Contains(" dead")));
+	}
+
+	[Fact]
+	public void Rules_TheObjectivesTheWinningActionCompletesPayTheirXp()
 	{
 		SHModel model = MarineTurn();
-		// the mission as the campaign screen starts it (CampaignModel.StartMission)
 		WorldModel.Instance.CurrentCampaignKey = "SinOfDamnation";
 		WorldModel.Instance.CurrentCampaign.SetInGameMission(WorldModel.Instance.CurrentCampaign.GetMission(model.LevelName).HashIndex);
-		Deploy(1001, 22);
-		foreach (SHUnit marine in model.GetAliveGameUnits(UnitFaction.Faction1))
-			marine.KillUnit();
-		Do(new NextTurnAction());
-		EngineLoop.Run(15f); // the game scene plays the end: the mission end screen and the debriefing
+		// the reinforcements came (objective 1) and two genestealers died: the kills' trigger completes objective 2 and wins
+		// in the action that follows
+		Expression.Parse("Var2=1").Execute();
+		foreach (SHUnit alien in model.GetAliveGameUnits(UnitFaction.Faction2).Cast<SHUnit>().Where(u => u.ClassID != UnitClassID.Blip).Take(2))
+			alien.KillUnit();
+		Do(new TurnUnitAction((SHUnit)model.GetAliveGameUnits(UnitFaction.Faction1)[0], TurnType.Left));
+		EngineLoop.Run(15f);
 		Assert.True(IngameGUIManager.Instance.IsMissionEnded);
-		string[] labels = Object.FindObjectsOfType<UILabel>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.gameObject.name + ": " + l.text).ToArray();
-		Assert.Contains("titleLabel: Mission failed", labels);
-		Assert.Contains("headingUILabel: Defeated", labels);
-		Assert.Contains("Label: Replay", labels);
-		Assert.False(WorldModel.Instance.CurrentCampaign.InGameMission.Completed);
+		Assert.Equal(new[] { 1, 2 }, model.ObjectiveXP.Keys.OrderBy(k => k));
+		Assert.All(model.GetAliveGameUnits(UnitFaction.Faction1).Cast<SHUnit>(), u => Assert.Equal(200, model.GetEndMissionUnitData(u).ObjectiveXp.Values.Sum()));
 	}
 
 	[Fact]
 	public void Job3_ASaveInTheMissionIsListedLoadedAsItWasAndDeleted()
 	{
-		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 3",
-			"key Escape", "click SaveButton", "click CreateNewButton", "show", "key Escape", "click QuitButton", "click YesButton", "wait 3", "show",
-			"click LoadGameButton", "show", "click SaveGameSlot(Clone)", "click SaveLoadButton", "wait 5", "show",
+		// the quick load key with no quick save does nothing; the quick save key, a move, the quick load key: the mission as quick saved
+		string[] move = { "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 3" };
+		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "key F9", "wait 3", "show", "key F5" }).Concat(move).Concat(new[] { "show", "key F9",
+			"wait 8", "show" }).Concat(move).Concat(new[] { "key Escape", "click SaveButton", "click CreateNewButton", "show", "key Escape", "click QuitButton", "click YesButton", "wait 3", "show",
+			"click LoadGameButton", "click SaveLoadButton", "show", "click SaveGameSlot(Clone)", "click SaveLoadButton", "wait 5", "show",
 			"key Escape", "click QuitButton", "click YesButton", "wait 3", "click LoadGameButton", "click SaveGameSlot(Clone)", "click DeleteButton",
 			"click YesButton", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> key F9", "> show", "scene game", "turn 2, Faction1 to play", " tile 22 ", "> key F5", "> show",
+			"unit 1001 ", " tile 23 ", "> key F9", "> show", "scene game", "input: UserInput", "unit 1001 ", " tile 22 ");
+		string quick = output.Substring(output.IndexOf("> key F5"));
+		Assert.Equal(Board(output, output.IndexOf("> key F9")).Split('\n').Where(l => l.Contains("unit ")), Board(quick, quick.IndexOf("> key F9")).Split('\n').Where(l => l.Contains("unit ")));
 		StartTests.AssertInOrder(output, "> click CreateNewButton", "> show", "turn 2, Faction1 to play", "unit 1001 ", " tile 23 ",
 			"> click YesButton", "> show", "scene MainMenu", "button ContinueLatestGameButton: Continue", "button LoadGameButton: Load game",
-			"> click LoadGameButton", "> show", "LoadGameScreen", "button SaveGameSlot(Clone): Save", "> click SaveLoadButton", "> show", "scene game",
+			"> click LoadGameButton", "> click SaveLoadButton", "> show", "LoadGameScreen", "button SaveLoadButton: Load [Inactive]",
+			"button SaveGameSlot(Clone): Save", "button SaveGameSlot(Clone): Quicksave", "button SaveGameSlot(Clone): Autosave", "> click SaveGameSlot", "> click SaveLoadButton", "> show", "scene game",
 			"turn 2, Faction1 to play", "input: UserInput", "unit 1001 ", " tile 23 ", "button Unit 1:");
 		// the loaded mission is the saved one: the sergeant's facing and AP as saved
-		string saved = Board(output, output.IndexOf("> click CreateNewButton")), loaded = Board(output, output.IndexOf("> click SaveLoadButton"));
+		string saved = Board(output, output.IndexOf("> click CreateNewButton")), loaded = Board(output, output.IndexOf("> click SaveLoadButton", output.IndexOf("> click SaveGameSlot")));
 		Assert.Equal(saved.Split('\n').Where(l => l.Contains("unit ")), loaded.Split('\n').Where(l => l.Contains("unit ")));
 		string list = output.Substring(output.IndexOf("> click LoadGameButton"));
 		int before = Count(list.Substring(0, list.IndexOf("> click SaveGameSlot")), "button SaveGameSlot(Clone)");
@@ -84,18 +116,32 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job4_AfterARestartContinueBringsBackTheCampaignWithItsSquad()
+	public void Job4_AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
 	{
 		string dir = NewDir();
-		string first = StartTests.Run(dir, Win.Concat(new[] { "quit" }).ToArray());
-		string hub = first.Substring(first.LastIndexOf("> show"));
+		string first = StartTests.Run(dir, Win.Concat(new[] { "click Unit1", "wait 2", "show", "quit" }).ToArray());
+		string hub = first.Substring(first.LastIndexOf("> click ContinueButton"), first.IndexOf("> click Unit1") - first.LastIndexOf("> click ContinueButton"));
 		string[] squad = hub.Split('\n').Where(l => l.Contains("button Unit")).ToArray();
 		Assert.Equal(10, squad.Length);
-		string second = StartTests.Run(dir, "show", "click ContinueLatestGameButton", "wait 5", "show", "quit");
+		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again brings no banner progress
+		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show",
+			"click 6 MissionsButton" }.Concat(Win.Skip(NewGameTests.ToHub.Length)).Concat(ToMainMenu.SkipLast(1)).Concat(new[] { "click NewGameButton", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(second, "scene MainMenu", "button ContinueLatestGameButton: Continue", "> show", "GameScreen", "SquadButtons",
-			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)");
-		Assert.DoesNotContain("StartTutorialPopup", second);
+			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
+			"> click Unit1", "> show", "UnitScreen", "label titleLabel: Mission completed", "> click MainMenuButton", "> show", "MainMenuScreen",
+			// the tutorial seen: a new game offers it no more
+			"> click NewGameButton", "> show", "label titlePanelLabel: Choose your chapter");
 		Assert.All(squad, unit => Assert.Contains(unit, second));
+		Assert.Equal(3, Sergeant(first).Length);
+		Assert.Equal(Sergeant(first), Sergeant(second));
+		Assert.DoesNotContain("Campaign banner progress", second.Substring(second.LastIndexOf("> click MainMenuButton")));
+	}
+
+	/// <summary>The unit screen's rank, level and XP lines after the first click on Unit1.</summary>
+	static string[] Sergeant(string output)
+	{
+		string screen = output.Substring(output.IndexOf("UnitScreen", output.IndexOf("> click Unit1")));
+		return screen.Split('\n').TakeWhile(l => !l.StartsWith(">")).Where(l => l.Contains("rankLabel") || l.Contains("levelLabel") || l.Contains("xpSlider")).ToArray();
 	}
 
 	static string Board(string output, int from)
