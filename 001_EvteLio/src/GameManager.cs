@@ -339,6 +339,12 @@ public class GameManager : MonoBehaviour
 				SHModel.Instance.ApplyMissionEndStats(victory);
 				if (victory && SHModel.Instance.CurrentGameMode == GameMode.Normal && WorldModel.Instance.CurrentCampaignHasBeenSelected())
 					WorldModel.Instance.CurrentCampaign.CompleteInGameMission();
+				// a won tutorial mission leads to the hub's next tutorial phase (GameScreen: phase 2 after Intro 1 ... 5 after Intro 4)
+				if (victory && WorldModel.Instance.TutorialOn)
+				{
+					WorldModel.Instance.TutorialPhase++;
+					WorldModel.Instance.TutorialMenuIndex = 0;
+				}
 			}
 			if (IngameGUIManager.Instance != null)
 				IngameGUIManager.Instance.ShowMissionEnd(victory);
