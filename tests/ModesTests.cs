@@ -1,3 +1,4 @@
+using System.Linq;
 using System.IO;
 using Xunit;
 
@@ -11,22 +12,52 @@ public class ModesTests
 		return StartTests.Run(dir, commands);
 	}
 
-	/// <summary>Yes on the first game's popup leads into the tutorial's first mission; its hints show and are closed; the
-	/// move step waits while a marine walks elsewhere and advances once one stands on the marked tiles.</summary>
+	/// <summary>A tutorial mission from its deploy to the won end (a marine one step past the deploy zone), Continue into the hub.</summary>
+	static readonly string[] TutorialMission = { "click PlayButton", "wait 3", "click CloseTutorialButton", "click ConfirmButton", "wait 10",
+		"click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31",
+		"click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 6",
+		"click tile 23", "click tile 23", "click tile 23", "wait 8", "show", "click ContinueButton", "wait 6", "show" };
+
+	/// <summary>Yes on the first game's popup leads into the tutorial's first mission; its hints show and are closed; the move step
+	/// waits while a marine walks elsewhere and advances once one stands on the marked tiles; the mission is won at the corridor's end.
+	/// Each won tutorial mission leads to the hub's next phase and its steps (wargear, attributes, the missions; the psyker swapped in)
+	/// up to the closing message after Intro 4, which returns to the main menu; the settings applied, after a restart New game brings
+	/// no first-game popup.</summary>
 	[Fact]
-	public void Job1_TutorialFromTheFirstGamePopupToItsFirstMissionAndAHintAdvancing()
+	public void Job1_TheTutorialPlayedToItsEndAndNoFirstGamePopupAfterARestart()
 	{
-		string output = Run("click LanguageButtonUS", "click NewGameButton", "show", "click StartTutorialPopup/YesButton", "wait 3", "show",
+		string dir = Directory.CreateTempSubdirectory("modes").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string[] commands = new[] { "click LanguageButtonUS", "click NewGameButton", "show", "click StartTutorialPopup/YesButton", "wait 3", "show",
 			"click PlayButton", "wait 3", "show", "click CloseTutorialButton", "click ConfirmButton", "wait 10", "show", "click CloseTutorialButton",
 			"click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31",
 			"click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 6", "show",
-			"click tile 24", "click tile 24", "click tile 24", "wait 6", "show", "quit");
+			"click tile 24", "click tile 24", "click tile 24", "wait 6", "show", "click CloseTutorialButton", "key T", "click YesButton", "wait 20",
+			"click tile 28", "click tile 28", "click tile 28", "wait 8", "show", "click ContinueButton", "wait 6", "show",
+			"click CloseTutorialButton", "click Mission2/StoryMission(Clone)", "click ConfirmButton", "wait 3" }
+			.Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "click Slot1", "show", "click CloseTutorialButton", "click StatsButton", "show",
+			"click CloseTutorialButton", "click 6 MissionsButton", "show", "click CloseTutorialButton", "click Mission3/StoryMission(Clone)",
+			"click ConfirmButton", "wait 3" }).Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "click Reserve1", "click Unit1/Unit1SwapButton",
+			"show", "click CloseTutorialButton", "click 6 MissionsButton", "click Mission4/StoryMission(Clone)", "click ConfirmButton", "wait 3" })
+			.Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "wait 4", "show", "click OptionsButton", "click ApplyButton", "click BackButton", "quit" }).ToArray();
+		string output = StartTests.Run(dir, commands);
 		StartTests.AssertInOrder(output, "button YesButton: Yes", "> show", "scene loadingProgress", "label MissionNameLabel: Tutorial 1: First steps",
 			"> show", "scene game", "board Tutorial/Intro 1", "label Text: Deploy your marines", "button CloseTutorialButton: Continue",
 			"> show", "label Text: Move a marine", "> show", "unit 1001 ", " tile 23 ", "> click tile 24", "> show", " tile 24 ",
-			"label Text: Well done. Now walk a marine to the end of the corridor.", "button CloseTutorialButton: Continue");
+			"label Text: Well done. Now walk a marine to the end of the corridor.", "button CloseTutorialButton: Continue",
+			"> show", "board Tutorial/Intro 1: Finished", " tile 28 ", "mission over: Faction1 won", "label headingUILabel: Victory",
+			"> show", "GameScreen", "label Text: This is the hub", "Mission2/StoryMission(Clone): Tutorial 2: Both squads (available)",
+			"board Tutorial/Intro 2", "> show", "label Text: Open the wargear of a marine.", "> show", "label Text: Open the attributes of a marine.",
+			"> show", "label Text: Spend a point on an attribute.", "button 6 MissionsButton: Missions", "> show", "label Text: Pick the next mission on the map.",
+			"Mission3/StoryMission(Clone): Tutorial 3: Cleansing (available)", "board Tutorial/Intro 3", "> show", "label Text: Swap a psyker into your squad.",
+			"> show", "label Text: A psyker can use psychic powers in a mission.", "button 6 MissionsButton: Missions", "board Tutorial/Intro 4",
+			"> show", "label Text: You have finished the tutorial.", "> show", "MainMenuScreen", "button NewGameButton: New game");
 		string waiting = output.Substring(output.IndexOf("> click tile 23"), output.IndexOf("> click tile 24") - output.IndexOf("> click tile 23"));
 		Assert.DoesNotContain("label Text:", waiting);
+
+		string restarted = StartTests.Run(dir, "click NewGameButton", "show", "quit");
+		StartTests.AssertInOrder(restarted, "> show", "NewGameScreen", "button UltraMarinesButton: Ultramarines");
+		Assert.DoesNotContain("button YesButton", restarted);
 	}
 
 	/// <summary>The Game mode button opens the endless mode screen, which takes a seed and offers a new squad.</summary>
