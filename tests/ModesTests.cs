@@ -33,7 +33,7 @@ public class ModesTests
 			"click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31",
 			"click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 6", "show",
 			"click tile 24", "click tile 24", "click tile 24", "wait 6", "show", "click CloseTutorialButton", "key T", "click YesButton", "wait 20",
-			"click tile 28", "click tile 28", "click tile 28", "wait 8", "show", "click ContinueButton", "wait 6", "show",
+			"click tile 26", "click tile 26", "click tile 26", "wait 8", "show", "click ContinueButton", "wait 6", "show",
 			"click CloseTutorialButton", "click Mission2/StoryMission(Clone)", "click ConfirmButton", "wait 3" }
 			.Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "click Slot1", "show", "click CloseTutorialButton", "click StatsButton", "show",
 			"click CloseTutorialButton", "click 6 MissionsButton", "show", "click CloseTutorialButton", "click Mission3/StoryMission(Clone)",
@@ -45,7 +45,7 @@ public class ModesTests
 			"> show", "scene game", "board Tutorial/Intro 1", "label Text: Deploy your marines", "button CloseTutorialButton: Continue",
 			"> show", "label Text: Move a marine", "> show", "unit 1001 ", " tile 23 ", "> click tile 24", "> show", " tile 24 ",
 			"label Text: Well done. Now walk a marine to the end of the corridor.", "button CloseTutorialButton: Continue",
-			"> show", "board Tutorial/Intro 1: Finished", " tile 28 ", "mission over: Faction1 won", "label headingUILabel: Victory",
+			"> show", "board Tutorial/Intro 1: Finished", " tile 26 ", "mission over: Faction1 won", "label headingUILabel: Victory",
 			"> show", "GameScreen", "label Text: This is the hub", "Mission2/StoryMission(Clone): Tutorial 2: Both squads (available)",
 			"board Tutorial/Intro 2", "> show", "label Text: Open the wargear of a marine.", "> show", "label Text: Open the attributes of a marine.",
 			"> show", "label Text: Spend a point on an attribute.", "button 6 MissionsButton: Missions", "> show", "label Text: Pick the next mission on the map.",
