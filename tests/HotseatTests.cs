@@ -39,7 +39,7 @@ public class HotseatTests
 		// after a restart: slot 1 holds the running game, which resumes where it was saved
 		string second = StartTests.Run(dir, "click LanguageButtonUS", "click HotseatButton", "show", "click Slot1", "show", "click PlaySelectedSlotButton",
 			"wait 4", "click PlayButton", "wait 3", "show", "quit");
-		StartTests.AssertInOrder(second, "HotseatScreen", "button Slot1: Hotseat", "> click Slot1", "> show", "label existingGameSlotLabel: Mission: ", "Last activity: ",
+		StartTests.AssertInOrder(second, "HotseatScreen", "button Slot1: Mission 1: Boarding", "> click Slot1", "> show", "label existingGameSlotLabel: Mission: Mission 1: Boarding", "Last activity: ",
 			"button PlaySelectedSlotButton: Play", "> show", "board SinOfDamnation_SE/Mission 1: Game", "unit 1001 ", " tile 22 ");
 	}
 }

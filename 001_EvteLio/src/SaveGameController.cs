@@ -150,6 +150,12 @@ public class SaveGameController
             slot.InMission = true;
             slot.MissionKey = world.CurrentCampaign.InGameMission.Data.MissionKey;
         }
+        else if (world.SHModel != null)
+        {
+            // a game started without a campaign (hotseat): the mission is the running model's level
+            slot.InMission = true;
+            slot.MissionKey = world.SHModel.LevelName;
+        }
         else
         {
             slot.MissionKey = string.Empty;
