@@ -355,11 +355,10 @@ public class GameManager : MonoBehaviour
 		bool newTurn = player != lastPlayer;
 		lastPlayer = player;
 
-		if (IngameGUIManager.Instance != null)
-			IngameGUIManager.Instance.UpdateGUI();
-
 		if (player.Controller == UnitControllerType.AI)
 		{
+			if (IngameGUIManager.Instance != null)
+				IngameGUIManager.Instance.UpdateGUI();
 			if (StateManager.State != GameStates.AIInput)
 				StateManager.Apply(GameTransitions.AIControls);
 			if (newTurn)
@@ -369,6 +368,9 @@ public class GameManager : MonoBehaviour
 		else
 		{
 			StateManager.Apply(GameTransitions.UserControls);
+			// the panels are redrawn once the input is the user's (the genestealers' panel greys its actions out while it is not)
+			if (IngameGUIManager.Instance != null)
+				IngameGUIManager.Instance.UpdateGUI();
 			if (ActionManager.Instance != null)
 			{
 				if (newTurn)
