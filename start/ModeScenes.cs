@@ -1,6 +1,7 @@
 // The MainMenu scene's objects of the tutorial and the endless mode, as the scene file and its prefabs hold them: the tutorial
 // popups TutorialManager loads (Resources Tutorials/US/Default/<key>: a panel with the step's text and its close button), the
-// Game mode screen (EndlessModeScreen with its seed input and squad buttons) and the endless mode's UI manager.
+// Game mode screen (EndlessModeScreen with its seed input and squad buttons), the endless mode's UI manager and its continuation
+// (EndlessModeContinue).
 using System.Linq;
 using EvteLio.SpaceHulk.GUI;
 using UnityEngine;
@@ -26,6 +27,8 @@ public static partial class GameScenes
 		}
 
 		new GameObject("EndlessModeUIManager", typeof(EndlessModeUIManager));
+		// starts the run's next level when the scene loads after a won endless mission (FadeScreenController.ContinueEndlessMode)
+		new GameObject("EndlessModeContinue", typeof(EndlessModeContinue));
 		EndlessModeScreen endless = Child(ui, "EndlessModeScreen", typeof(EndlessModeScreen)).GetComponent<EndlessModeScreen>();
 		Set(menu, "gamemodeScreen", endless);
 		Label(endless, "Title", "MENU_TEXT_ENDLESS_TITLE");

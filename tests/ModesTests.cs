@@ -1,5 +1,6 @@
 using System.Linq;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The tutorial and the endless mode from the start, through the program's own scene list.</summary>
@@ -91,6 +92,31 @@ public class ModesTests
 		Assert.NotEqual(first, EndlessLevel("999").Replace("seed 999", "seed 12345"));
 	}
 
+	/// <summary>An endless level's deploy (the genestealers' blips placed by the AI, the marines on the entrance room's tiles) and the
+	/// sergeant walked two tiles on into the exit zone.</summary>
+	static string[] EndlessMission(string tiles, string exit) => new[] { "click ConfirmButton", "wait 10" }.Concat(tiles.Split(' ').Select((t, i) =>
+		(i == 0 ? "" : "click Squad1/Unit " + (i + 1) + "\n") + "click tile " + t)).SelectMany(c => c.Split('\n')).Concat(new[] { "wait 2",
+		"click Squad1/Unit 1" }).Concat(Enumerable.Repeat("click tile " + exit, 3)).Concat(new[] { "wait 6" })
+		.Concat(Enumerable.Repeat("click tile " + exit, 3)).Concat(new[] { "wait 10", "show" }).ToArray();
+
+	/// <summary>Seed 999 played to the end of its run: the first level won when a marine leaves through the exit; Continue generates
+	/// the next level from the run's next seed; it is won too, which completes the run: the mission end screen shows each mission's
+	/// score (EndlessModeScore) and the total, submitted to the store's leaderboard for the seed and read back (a new high score).</summary>
+	[Fact]
+	public void Job2_AnEndlessRunPlayedToItsEndAndItsScoreOnTheLeaderboard()
+	{
+		string output = Run(new[] { "click LanguageButtonUS", "click GameMode", "click SeedInput", "type 999", "click RandomSquadButton", "wait 3",
+			"click PlayButton", "wait 3" }.Concat(EndlessMission("2 1 0 7 6", "4")).Concat(new[] { "click ContinueButton", "wait 8", "show",
+			"click PlayButton", "wait 3" }).Concat(EndlessMission("7 8 9 3 4", "5")).Concat(new[] { "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "endless Profile_1 seed 999, 2x5: Ent_1 EntranceRoom 0:0 North, Exit_3 ExitRoom 0:3 North; exit tiles 4 9",
+			"(Sergeant, Faction1) tile -1 ", "mission over: Faction1 won", "label titleLabel: Mission completed",
+			"button ContinueButton: Continue", "> show", "scene loadingProgress", "label MissionNameLabel: Endless mode",
+			"endless Profile_2 seed 999, 2x5: Ent_1 EntranceRoom 0:2 South, Exit_3 ExitRoom 0:0 South; exit tiles 5 0",
+			"mission over: Faction1 won", "label titleLabel: Endless mode completed", "label endlessModeComplete: Scored in the missions: ",
+			" * ", "TOTAL: ", ". New high score reached!");
+		Assert.Equal(2, Regex.Matches(output, "mission over: Faction1 won").Count);
+	}
+
 	/// <summary>The leaderboard, ready on its first use, takes a score only for a seed of Profiles/LeaderboardSeeds; the store keeps the best and it is read back.</summary>
 	[Fact]
 	public void Job2_TheLeaderboardRefusesASeedNotInItsListAndKeepsTheBestScoreOfAListedOne()
@@ -99,7 +125,7 @@ public class ModesTests
 		EndlessModeLeaderboard board = EndlessModeLeaderboard.Instance;
 		Assert.Equal(EndlessModeLeaderboard.States.Ready, board.State);
 		ManagedSteam.Stats stats = Steamworks.SteamInterface.Stats;
-		board.SubmitScore(999, 5000);
+		board.SubmitScore(4, 5000);
 		Assert.Equal(EndlessModeLeaderboard.States.Ready, board.State);
 		Assert.False(board.SubmittedNewScore);
 		foreach (int score in new[] { 3000, 2000 })
@@ -116,7 +142,7 @@ public class ModesTests
 		stats.FindLeaderboard("seed_12345");
 		Steamworks.SteamInterface.Update();
 		Assert.Equal("seed_12345 1", found);
-		stats.FindLeaderboard("seed_999");
+		stats.FindLeaderboard("seed_4");
 		Steamworks.SteamInterface.Update();
 		Assert.Equal(" 0", found);
 	}
