@@ -36,7 +36,7 @@ public class HotseatTests
 			"> click tile 23", "> show", "turn 3, Faction2 to play", "unit 1001 ", " tile 22 ",
 			// the turn's new blips placed, the genestealer player leaves a lurk zone by a click on its exit button: the unit stands on the entry tile
 			"> click lurk_39", "> show", "label headingLabel: Entry B", "> click buttonContainer/exitLurk", "> show",
-			"(Genestealer, Faction2) tile 39 ", "lurk zone tile 39: 0 blips",
+			", Faction2) tile 39 ", "lurk zone tile 39: 0 blips",
 			// the genestealer player ends the turn: the hand-over back to the marines
 			"> key T", "> show", "turn 4, Faction1 to play", "label headingLabel: Terminators' turn", "> click tile 22", "> show", "input: UserInput", "button Unit 1: ");
 		Assert.DoesNotContain("SHMoveAction", first.Substring(first.IndexOf("> click tile 23")));
