@@ -342,6 +342,12 @@ public class GameManager : MonoBehaviour
 				SHModel.Instance.ApplyMissionEndStats(victory);
 				if (victory && SHModel.Instance.CurrentGameMode == GameMode.Normal && WorldModel.Instance.CurrentCampaignHasBeenSelected())
 					WorldModel.Instance.CurrentCampaign.CompleteInGameMission();
+				// a won tutorial mission leads to the hub's next tutorial phase (GameScreen: phase 2 after Intro 1 ... 5 after Intro 4)
+				if (victory && WorldModel.Instance.TutorialOn)
+				{
+					WorldModel.Instance.TutorialPhase++;
+					WorldModel.Instance.TutorialMenuIndex = 0;
+				}
 			}
 			if (IngameGUIManager.Instance != null)
 				IngameGUIManager.Instance.ShowMissionEnd(victory);
@@ -352,11 +358,10 @@ public class GameManager : MonoBehaviour
 		bool newTurn = player != lastPlayer;
 		lastPlayer = player;
 
-		if (IngameGUIManager.Instance != null)
-			IngameGUIManager.Instance.UpdateGUI();
-
 		if (player.Controller == UnitControllerType.AI)
 		{
+			if (IngameGUIManager.Instance != null)
+				IngameGUIManager.Instance.UpdateGUI();
 			if (StateManager.State != GameStates.AIInput)
 				StateManager.Apply(GameTransitions.AIControls);
 			if (newTurn)
@@ -366,6 +371,9 @@ public class GameManager : MonoBehaviour
 		else
 		{
 			StateManager.Apply(GameTransitions.UserControls);
+			// the panels are redrawn once the input is the user's (the genestealers' panel greys its actions out while it is not)
+			if (IngameGUIManager.Instance != null)
+				IngameGUIManager.Instance.UpdateGUI();
 			if (ActionManager.Instance != null)
 			{
 				if (newTurn)
