@@ -40,7 +40,7 @@ public class ModesTests
 			"click CloseTutorialButton", "click 6 MissionsButton", "show", "click CloseTutorialButton", "click Mission3/StoryMission(Clone)",
 			"click ConfirmButton", "wait 3" }).Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "click Reserve1", "click Unit1/Unit1SwapButton",
 			"show", "click CloseTutorialButton", "click 6 MissionsButton", "click Mission4/StoryMission(Clone)", "click ConfirmButton", "wait 3" })
-			.Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "wait 4", "show", "click OptionsButton", "click ApplyButton", "click BackButton", "quit" }).ToArray();
+			.Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "wait 4", "show", "quit" }).ToArray();
 		string output = StartTests.Run(dir, commands);
 		StartTests.AssertInOrder(output, "button YesButton: Yes", "> show", "scene loadingProgress", "label MissionNameLabel: Tutorial 1: First steps",
 			"> show", "scene game", "board Tutorial/Intro 1", "label Text: Deploy your marines", "button CloseTutorialButton: Continue",

@@ -209,7 +209,8 @@ public class SystemSettings
     public bool LanguageChosen { get; private set; }
 
     public UnitChapter Chapter { get; set; }
-    public bool FirstGame { get; set; }
+    /// <summary>Kept at once: the tutorial's end clears it with no options save after it.</summary>
+    public bool FirstGame { get { return GetBool("FirstGame", true); } set { SetBool("FirstGame", value); PlayerPrefs.Save(); } }
     public bool SpaceWolvesFirstTry { get; set; }
 
     #endregion
@@ -263,7 +264,6 @@ public class SystemSettings
         PlayerPrefs.SetString("PreferredLanguage", PreferredLanguage);
         LanguageChosen = true;
         PlayerPrefs.SetInt("Chapter", (int)Chapter);
-        SetBool("FirstGame", FirstGame);
         SetBool("SpaceWolvesFirstTry", SpaceWolvesFirstTry);
 
         PlayerPrefs.Save();
@@ -309,7 +309,6 @@ public class SystemSettings
         LanguageChosen = PlayerPrefs.HasKey("PreferredLanguage");
         PreferredLanguage = PlayerPrefs.GetString("PreferredLanguage", DefaultLanguage);
         Chapter = (UnitChapter)PlayerPrefs.GetInt("Chapter", (int)UnitChapter.BloodAngels);
-        FirstGame = GetBool("FirstGame", true);
         SpaceWolvesFirstTry = GetBool("SpaceWolvesFirstTry", true);
     }
 
