@@ -40,6 +40,10 @@ public static partial class GameScenes
 		}
 		AddButton(log, "quitButton", "MENU_BUTTON_MAINMENU_QUIT", log, "OnQuitButtonClicked");
 		BattleLogNetwork(log);
+		GameObject chatOnly = Child(log, "chatOnly");
+		UIInput chatInput = TextInput(chatOnly, "ChatInput");
+		chatInput.onSubmit.Add(new EventDelegate(log, "OnSubmit"));
+		Set(log, "inputField", chatInput);
 
 		// the in-mission menu (Escape): its buttons, the options, save, load and confirm panels, the input blocker behind it
 		GameObject blocker = Child(uiCamera, "CaptureMouseEvents", typeof(BoxCollider), typeof(CaptureMouseEvents));

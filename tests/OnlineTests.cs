@@ -98,9 +98,10 @@ public class OnlineTests : IDisposable
 
 	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission; the
 	/// marines' player confirms the deployment, which ends the turn: the other player gets that state from the server, replays it
-	/// and has the turn.</summary>
+	/// and has the turn; the genestealers' player places a blip in each lurk zone, which ends that turn, and the marines' player
+	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player.</summary>
 	[Fact]
-	public void MatchMissionLoadsAndATurnReachesTheOtherPlayer()
+	public void MatchMissionTurnsBothWaysAndInGameChat()
 	{
 		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
 		{
@@ -130,6 +131,22 @@ public class OnlineTests : IDisposable
 			}
 			StartTests.AssertInOrder(polled.Substring(joined.Length), "Action state case", "Performing replay", "Finished replay",
 				"Current player: Faction2", "> show", "turn 1, Faction2 to play", "input: UserInput", "label networkStatusLabel: Your turn");
+			b.Send("click tile 7", "wait 2", "click tile 39", "wait 5", "show", "wait 0.5");
+			StartTests.AssertInOrder(b.Until("> wait 0.5").Substring(polled.Length), "> click tile 7", "Sending user action to server", "> click tile 39",
+				"Sending user action to server", "> show", "turn 2, Faction1 to play", "lurk zone tile 7: 1 blips", "lurk zone tile 39: 1 blips", "Waiting for the opponent");
+			string mine = a.Until("> wait 0.4");
+			polled = mine;
+			for (int i = 1; i <= 20 && !polled.Substring(mine.Length).Contains("input: UserInput"); i++)
+			{
+				a.Send("wait 2", "show", "wait 0.0" + i.ToString("00"));
+				polled = a.Until("> wait 0.0" + i.ToString("00"));
+			}
+			StartTests.AssertInOrder(polled.Substring(mine.Length), "Performing replay", "Current player: Faction2", "Performing replay", "Current player: Faction1",
+				"> show", "turn 2, Faction1 to play", "input: UserInput", "lurk zone tile 7: 1 blips", "lurk zone tile 39: 1 blips", "label networkStatusLabel: Your turn");
+			a.Send("click ChatInput", "type hello from a", "key Return", "wait 1", "show", "wait 0.7");
+			StartTests.AssertInOrder(a.Until("> wait 0.7").Substring(polled.Length), "> show", "label label: [6CffB7]Me:[-] hello from a");
+			b.Send("wait 2", "show", "wait 0.6");
+			StartTests.AssertInOrder(b.Until("> wait 0.6"), "> wait 0.5", "> show", "label label: [870000]:[-] hello from a");
 		}
 	}
 

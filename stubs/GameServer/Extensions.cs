@@ -17,7 +17,7 @@ namespace GameServerStandIn
 
 		void Extension(Session s, string cmd, ISFSObject p, SRoom room)
 		{
-			SFSObject r = new SFSObject();
+			ISFSObject r = new SFSObject();
 			if (cmd == "RequestId")
 			{
 				Account a = NewAccount("anon" + nextId, Guid.NewGuid().ToString("N").Substring(0, 12), "");
@@ -116,7 +116,56 @@ namespace GameServerStandIn
 				r.PutBool("exist", s.Account != null && s.Account.Cloud != null);
 				if (r.GetBool("exist")) r.PutSFSObject("data", s.Account.Cloud);
 			}
-			else if (cmd == "KeepAlive" || cmd == "CreateInvitation" || cmd == "UserAcknowledge")
+			else if (cmd == "GetUserSlots" || cmd == "RequestSlots") r = Slots(s.Account);
+			else if (cmd == "CreateInvitation")
+			{
+				Account to = accounts.Find(x => x.UserName == p.GetUtfString("friendName"));
+				if (to == null || room == null || room.Match == null) { Reply(s, cmd, Failed("No such player"), room); return; }
+				Request inv = Invite(s.Account, to, room.Id, room.Vars.ContainsKey("missionKey") ? (string)room.Vars["missionKey"] : "", room.Match.Revoke);
+				room.Match.Invites[p.GetInt("playerIndex")] = inv.Id;
+				MatchUpdate(room);
+				return;
+			}
+			else if (cmd == "DeclineInvitation" || cmd == "AcceptFriendRequest" || cmd == "DeclineFriendRequest")
+			{
+				Request inv = invites.Find(x => x.To == s.Account && (cmd == "DeclineInvitation" ? x.Id == p.GetInt("requestId") : x.RoomId < 0 && x.From.Id == p.GetInt("buddyId")));
+				if (inv == null) { Reply(s, cmd, Failed("No such request"), room); return; }
+				Drop(inv);
+				if (cmd == "AcceptFriendRequest") { inv.From.Buddies.Add(s.Account.Id); s.Account.Buddies.Add(inv.From.Id); }
+				if (cmd == "DeclineInvitation") Notify(inv.From, "InviteDeclined", inv.Id + "," + s.Account.NickName + ",false");
+			}
+			else if (cmd == "CreateFriendRequest")
+			{
+				Session u = sessions.Find(x => x.Id == p.GetInt("friendId"));
+				Account to = u != null ? u.Account : accounts.Find(x => x.UserName == p.GetUtfString("friendName"));
+				if (to == null || to == s.Account) { Reply(s, cmd, Failed("No such player"), room); return; }
+				Invite(s.Account, to, -1, "", 0);
+			}
+			else if (cmd == "RemoveBuddy")
+			{
+				s.Account.Buddies.Remove(p.GetInt("buddyId"));
+				Account other = accounts.Find(x => x.Id == p.GetInt("buddyId"));
+				if (other != null) other.Buddies.Remove(s.Account.Id);
+				r = Slots(s.Account);
+			}
+			else if (cmd == "DeleteGame" && games.ContainsKey(p.GetUtfString("gameUUID"))) games[p.GetUtfString("gameUUID")].Deleted.Add(s.Account.Id);
+			else if (cmd == "ChatMessage" || cmd == "AddBuddyIngame")
+			{
+				SRoom game = rooms.Find(x => x.Name == "g_" + p.GetUtfString("gameUUID") && x.Zone == s.Zone);
+				if (game == null || s.Account == null) return;
+				if (cmd == "ChatMessage")
+				{
+					ISFSObject line = Class("dk.evtelio.sh.data.ChatMessage", "message", p.GetUtfString("message"), "senderId", s.Account.Id, "sender", Player(s.Account, 0));
+					foreach (Session u in game.Users) if (u != s) Reply(u, "ChatMessageReceived", Obj("message", line), game);
+					return;
+				}
+				Account other = accounts.Find(x => x.UserName == p.GetUtfString("buddyName"));
+				if (other == null) return;
+				if (!s.Account.Buddies.Contains(other.Id)) { s.Account.Buddies.Add(other.Id); other.Buddies.Add(s.Account.Id); }
+				foreach (Session u in game.Users) if (u.Account != null) Reply(u, "AddBuddyIngameConfirmed", Obj("buddies", Slots(u.Account).GetSFSArray("buddies")), game);
+				return;
+			}
+			else if (cmd == "KeepAlive" || cmd == "UserAcknowledge")
 			{
 				return;
 			}
@@ -126,10 +175,67 @@ namespace GameServerStandIn
 		// ------------------------------------------------------------------ games
 
 		/// <summary>A game (its GameData object) and the states its players sent, each forwarded once to every other player.</summary>
-		class Game { public ISFSObject Data; public List<GameState> States = new List<GameState>(); public HashSet<string> Confirmed = new HashSet<string>(); }
+		class Game { public ISFSObject Data; public HashSet<int> Deleted = new HashSet<int>(); public List<GameState> States = new List<GameState>(); public HashSet<string> Confirmed = new HashSet<string>(); }
 		class GameState { public int Id, From; public Sfs2X.Util.ByteArray Initial, Actions; }
 
 		readonly Dictionary<string, Game> games = new Dictionary<string, Game>();
+
+		// ------------------------------------------------------------------ slots: games, invitations, friends
+
+		/// <summary>An invitation to a lobby match room (RoomId), else (-1) a friend request, from one account to another.</summary>
+		class Request { public int Id, RoomId, Revoke; public Account From, To; public string Mission; public long Time; }
+
+		readonly List<Request> invites = new List<Request>();
+
+		/// <summary>Stores an invitation and tells its receiver through a web notification (the lobby then fetches its slots).</summary>
+		Request Invite(Account from, Account to, int roomId, string mission, int revoke)
+		{
+			Request inv = new Request { Id = nextId++, From = from, To = to, RoomId = roomId, Mission = mission, Revoke = revoke, Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() };
+			invites.Add(inv);
+			Notify(to, "InviteReceived", inv.Id + "," + from.NickName);
+			return inv;
+		}
+
+		void Drop(Request inv)
+		{
+			invites.Remove(inv);
+			SRoom room = rooms.Find(x => x.Id == inv.RoomId && x.Match != null);
+			if (room == null) return;
+			int seat = Array.IndexOf(room.Match.Invites, inv.Id);
+			if (seat >= 0) room.Match.Invites[seat] = -1;
+			MatchUpdate(room);
+		}
+
+		void Notify(Account to, string type, string args)
+		{
+			to.Notifications.Add("#not:" + nextId++ + ":" + type + ":" + args);
+		}
+
+		/// <summary>The account's slots as MultiplayerData reads them: its games, the invitations sent to it and its friends.</summary>
+		ISFSObject Slots(Account a)
+		{
+			SFSArray list = new SFSArray(), inv = new SFSArray(), buddies = new SFSArray();
+			int id = a == null ? -1 : a.Id;
+			foreach (Game g in games.Values)
+				if (!g.Deleted.Contains(id) && Participants(g.Data).Any(x => x.GetSFSObject("$F").GetInt("id") == id)) list.AddSFSObject(g.Data);
+			foreach (Request i in invites.Where(x => x.To == a))
+				inv.AddSFSObject(Class("dk.evtelio.sh.data.GameRequest", "id", i.Id, "player", Player(i.From, 0), "friend", true, "friendData", Player(a, 0), "desiredMission", i.Mission,
+					"online", false, "autoRevokeMinutes", i.Revoke, "timestamp", i.Time, "roomId", i.RoomId));
+			foreach (Account b in accounts.Where(x => a != null && a.Buddies.Contains(x.Id))) buddies.AddSFSObject(Player(b, 0));
+			return Obj("games", list, "requests", new SFSArray(), "invites", inv, "buddies", buddies);
+		}
+
+		static IEnumerable<ISFSObject> Participants(ISFSObject game)
+		{
+			ISFSArray a = game.GetSFSObject("$F").GetSFSArray("participants");
+			for (int i = 0; i < a.Size(); i++) yield return a.GetSFSObject(i);
+		}
+
+		static ISFSObject Player(Account a, int faction, int chapter = 0, string banner = "")
+		{
+			return Class("dk.evtelio.sh.data.PlayerData", "id", a == null ? -1 : a.Id, "userName", a == null ? "" : a.UserName, "nickName", a == null ? "" : a.NickName,
+				"anonymous", a == null || a.UserName.StartsWith("anon"), "faction", faction, "chapter", chapter, "banner", banner, "state", 0, "touched", false);
+		}
 
 		// ------------------------------------------------------------------ match rooms
 
@@ -142,6 +248,13 @@ namespace GameServerStandIn
 			int seat = Array.IndexOf(m.Ids, enter ? -1 : s.Id);
 			if (enter && room.Name.Split('_')[1] == s.Id.ToString()) seat = 0;
 			else if (enter && seat == 0) seat = Array.IndexOf(m.Ids, -1, 1);
+			Request inv = enter && s.Account != null ? invites.Find(x => x.RoomId == room.Id && x.To == s.Account) : null;
+			if (inv != null)
+			{
+				invites.Remove(inv);
+				int invited = Array.IndexOf(m.Invites, inv.Id);
+				if (invited >= 0) { m.Invites[invited] = -1; if (m.Ids[invited] < 0) seat = invited; }
+			}
 			if (seat < 0) return;
 			m.Ids[seat] = enter ? s.Id : -1;
 			m.Squads[seat] = 0;
@@ -172,9 +285,7 @@ namespace GameServerStandIn
 			foreach (int i in seats)
 			{
 				Session u = room.Users.Find(x => x.Id == m.Ids[i]);
-				Account a = u == null ? null : u.Account;
-				players.AddSFSObject(Class("dk.evtelio.sh.data.PlayerData", "id", a == null ? -1 : a.Id, "userName", a == null ? "" : a.UserName, "nickName", a == null ? "" : a.NickName,
-					"anonymous", a == null || a.UserName.StartsWith("anon"), "faction", i == aliens ? 2 : 1, "chapter", m.Chapter, "banner", m.Banners[i] ?? "", "state", 0, "touched", false));
+				players.AddSFSObject(Player(u == null ? null : u.Account, i == aliens ? 2 : 1, m.Chapter, m.Banners[i] ?? ""));
 			}
 			string uuid = Guid.NewGuid().ToString();
 			return (games[uuid] = new Game { Data = Class("dk.evtelio.sh.data.GameData", "id", nextId++, "uuid", uuid, "state", 1, "mission", mission, "chapter", m.Chapter, "coop", !m.Vs,
