@@ -54,6 +54,7 @@ public static partial class GameScenes
 			AddButton((b[1] == "login" ? login : b[1] == "create" ? create : loggedIn).transform, b[0], "MENU_BUTTON_ACCOUNT_" + b[0].Replace("Button", "").ToUpperInvariant(), account, "OnButtonClicked");
 		Child(ui, "GlobalNotification", typeof(GlobalNotification));
 		NewGamePanels(ui, lobby, prefabs, player, refs);
+		LobbyLists(lobby, prefabs, player);
 		lobby.gameObject.SetActive(false);
 	}
 
@@ -140,6 +141,38 @@ public static partial class GameScenes
 		AddButton(briefing, "ContinueButton", "MENU_BUTTON_CONTINUE", briefing, "OnButtonClicked");
 		foreach (string label in new[] { "header", "mainbrief", "objective", "maptext" }) Set(briefing, label, Label(briefing, label, null));
 		briefing.gameObject.SetActive(false);
+	}
+
+	/// <summary>The lobby's friends, friend requests and invitations lists (the players list's button template) with their info
+	/// panels: a player to ask as a friend, a friend or request (accept, remove or reject), an invitation (accept, reject).</summary>
+	static void LobbyLists(LobbyScreen lobby, GameObject prefabs, FriendButton player)
+	{
+		MonoBehaviour[] lists = { Child(lobby, "FriendsListPanel", typeof(FriendsListPanel)).GetComponent<FriendsListPanel>(), Child(lobby, "FriendRequestsList", typeof(FriendRequestsList)).GetComponent<FriendRequestsList>() };
+		Set(lobby, "friendsListPanel", lists[0]);
+		Set(lobby, "friendRequestsList", lists[1]);
+		foreach (MonoBehaviour list in lists)
+		{
+			Set(list, "friendsList", Child(list, "FriendsList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+			Set(list, "friendButtonPrefab", player);
+		}
+		InvitesPanel invites = Child(lobby, "InvitesPanel", typeof(InvitesPanel)).GetComponent<InvitesPanel>();
+		Set(lobby, "invitesPanel", invites);
+		Set(invites, "invitesSlotList", Child(invites, "InvitesList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		Set(invites, "inviteButtonPrefab", AddButton(prefabs.transform, "InviteButton", null, invites, "OnButtonClicked"));
+		FriendInfoPanel friend = Child(lobby, "FriendInfoPanel", typeof(FriendInfoPanel)).GetComponent<FriendInfoPanel>();
+		Set(lobby, "friendInfoPanel", friend);
+		foreach (string label in new[] { "headerLabel", "descLabel", "friendName", "friendEmail" }) Set(friend, label, Label(friend, label, null));
+		Set(friend, "acceptFriendRequestButton", AddButton(friend, "AcceptFriendRequestButton", "MENU_BUTTON_MP_ACCEPTINVITE", friend, "OnButtonClicked"));
+		Set(friend, "deleteFriendButton", AddButton(friend, "DeleteFriendButton", null, friend, "OnButtonClicked"));
+		AddFriendInfoPanel add = Child(lobby, "AddFriendInfoPanel", typeof(AddFriendInfoPanel)).GetComponent<AddFriendInfoPanel>();
+		Set(lobby, "addFriendInfoPanel", add);
+		Set(add, "friendName", Label(add, "friendName", null));
+		Set(add, "friendEmail", TextInput(add.gameObject, "FriendEmailInput"));
+		AddButton(add, "AddInvite", "MENU_BUTTON_MP_ADDFRIEND", add, "OnButtonClicked");
+		InviteInfoPanel invite = Child(lobby, "InviteInfoPanel", typeof(InviteInfoPanel)).GetComponent<InviteInfoPanel>();
+		Set(lobby, "inviteInfoPanel", invite);
+		foreach (string label in new[] { "senderLabel", "missionLabel", "revokeTimeLabel", "receivedLabel" }) Set(invite, label, Label(invite, label, null));
+		foreach (string b in new[] { "AcceptInvite", "RejectInvite" }) AddButton(invite, b, "MENU_BUTTON_MP_" + b.ToUpperInvariant(), invite, "OnButtonClicked");
 	}
 
 	/// <summary>The battle log's online status lines of the other players (three at most).</summary>
