@@ -150,6 +150,41 @@ public class OnlineTests : IDisposable
 		}
 	}
 
+	/// <summary>Friends and an invitation in the lobby: B asks A as a friend, A accepts the request (told by a web notification);
+	/// A opens a versus match room with a mission and the marines and invites B; B rejects it, is invited again, accepts and
+	/// sits in the room; B, back in the lobby, removes A from the friends list.</summary>
+	[Fact]
+	public void LobbyFriendsAndAMatchInvitation()
+	{
+		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show");
+			a.Until("PlayerButton(Clone)");
+			b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click PlayersList/PlayerButton(Clone)", "wait 1", "show", "click AddInvite", "wait 1", "show", "wait 0.1");
+			StartTests.AssertInOrder(b.Until("> wait 0.1"), "> click PlayersList", "> show", "label friendName: Anonymous#", "button AddInvite: Ask as friend", "> click AddInvite");
+			a.Send("wait 16", "click FriendRequestsButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click AcceptFriendRequestButton", "wait 1",
+				"click FriendsButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 999_SinOfDamnation", "click 999_SinOfDamnation_SE/Mission 1", "wait 1",
+				"click Player1Button", "click Terminator1Button", "wait 1", "click Player2InviteButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "wait 0.1");
+			string owner = a.Until("> wait 0.1");
+			StartTests.AssertInOrder(owner, "Received notification", "InviteReceived", "> show", "label headerLabel: Friend request", "label friendEmail: anon",
+				"button AcceptFriendRequestButton: Accept", "> click CreateNewGame", "> show", "CreateGameScreen", "label missionLabel: Mission 1: Boarding", "button Player1Button: Terminators 1",
+				"label Name: Empty", "button Player2InviteButton: Invite [Inactive]");
+			b.Send("wait 16", "click Invites", "wait 1", "click InvitesList/InviteButton(Clone)", "wait 1", "show", "click RejectInvite", "wait 1", "show", "wait 0.2");
+			string shown = b.Until("> wait 0.2");
+			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.1")), "InviteReceived", "> show", "button InviteButton(Clone)", "label missionLabel: SinOfDamnation_SE/Mission 1",
+				"button AcceptInvite: Accept", "> click RejectInvite", "> show", "LobbyScreen", "> wait 0.2");
+			Assert.DoesNotContain("InviteButton(Clone)", shown.Substring(shown.IndexOf("> click RejectInvite")));
+			a.Send("wait 1", "show", "click Player2InviteButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "wait 0.2");
+			StartTests.AssertInOrder(a.Until("> wait 0.2").Substring(owner.Length), "> show", "button Player2InviteButton: Invite\n");
+			b.Send("wait 16", "click InvitesList/InviteButton(Clone)", "wait 1", "click AcceptInvite", "wait 2", "show", "click BackButton", "wait 1", "click FriendsButton", "wait 1",
+				"click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click DeleteFriendButton", "wait 1", "click FriendsButton", "wait 1", "show", "wait 0.3");
+			shown = b.Until("> wait 0.3");
+			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.2")), "> click AcceptInvite", "Joined room: game_", "> show", "CreateGameScreen", "label missionLabel: Mission 1: Boarding",
+				"label Name: *Anonymous#", "label Name: Anonymous#", "> show", "label headerLabel: Friend", "button DeleteFriendButton: Remove", "> click DeleteFriendButton", "> show", "LobbyScreen");
+			Assert.DoesNotContain("PlayerButton(Clone): \n", shown.Substring(shown.LastIndexOf("> show")).Replace("\r", ""));
+		}
+	}
+
 	/// <summary>A run of the program fed commands one by one, its output read as it comes.</summary>
 	sealed class Player : IDisposable
 	{
