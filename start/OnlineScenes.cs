@@ -1,4 +1,4 @@
-// The MainMenu scene's online screens, as the scene file holds them: the lobby the Multiplayer button opens, with its
+// The MainMenu scene's online screens, as the scene file holds them: the main menu's news ticker, the lobby the Multiplayer button opens, with its
 // chat panel (scroll view and input), players list (its button template), account panels (login, create account,
 // logged in, with their inputs and buttons) and the left, middle and right panel buttons.
 using EvteLio.SpaceHulk.GUI;
@@ -9,6 +9,9 @@ public static partial class GameScenes
 	static void OnlineScreens(GameObject ui, MainMenuScreen menu)
 	{
 		new GameObject("NotificationsReader", typeof(NotificationsReader));
+		NewsTicker news = Child(menu, "NewsTicker", typeof(NewsTicker)).GetComponent<NewsTicker>();
+		Set(news, "textLabel", Label(news, "NewsText", null));
+		Set(menu, "newsTickerContainer", news);
 		GameObject prefabs = new GameObject("OnlinePrefabs");
 		prefabs.SetActive(false);
 		MultiplayerScreen mp = Child(ui, "MultiplayerScreen", typeof(MultiplayerScreen)).GetComponent<MultiplayerScreen>();

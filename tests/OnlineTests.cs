@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -182,6 +183,26 @@ public class OnlineTests : IDisposable
 			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.2")), "> click AcceptInvite", "Joined room: game_", "> show", "CreateGameScreen", "label missionLabel: Mission 1: Boarding",
 				"label Name: *Anonymous#", "label Name: Anonymous#", "> show", "label headerLabel: Friend", "button DeleteFriendButton: Remove", "> click DeleteFriendButton", "> show", "LobbyScreen");
 			Assert.DoesNotContain("PlayerButton(Clone): \n", shown.Substring(shown.LastIndexOf("> show")).Replace("\r", ""));
+		}
+	}
+
+	/// <summary>A notification put on the web stand-in for a player in the lobby is read (the lobby fetches its slots again) and
+	/// confirmed, so the web stand-in lists it no more; back in the main menu the news ticker shows the stand-in's news.</summary>
+	[Fact]
+	public void NotificationReadAndConfirmedNewsInTheMenu()
+	{
+		using (Player a = new Player(PlayerDir()))
+		using (HttpClient web = new HttpClient())
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click AccountButton", "click CreateAccountButton", "click NewUserNameInput", "type bob@example.com",
+				"click NickNameInput", "type Bob", "click Password1Input", "type secret2", "click Password2Input", "type secret2", "click CreateButton", "wait 1", "show", "wait 0.1");
+			a.Until("> wait 0.1");
+			string site = "http://127.0.0.1:" + webPort + "/";
+			web.GetStringAsync(site + "putNotification.jsp?userName=bob@example.com&type=TurnStarted&args=7").Wait();
+			Assert.Contains(":TurnStarted:7", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
+			a.Send("wait 16", "click BackButton", "click BackButton", "wait 16", "show", "wait 0.2");
+			StartTests.AssertInOrder(a.Until("> wait 0.2"), "> wait 0.1", "Received notification: ", ":TurnStarted", "arg: 7", "> show", "MainMenuScreen", "label NewsText: Welcome to the online games");
+			Assert.DoesNotContain("#not:", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
 		}
 	}
 

@@ -317,7 +317,8 @@ namespace GameServerStandIn
 
 		// ------------------------------------------------------------------ web service
 
-		/// <summary>GET /notifications.jsp?userName=U (lines "#not:id:type:args" and "#news:text"), /confirmNotifications.jsp.</summary>
+		/// <summary>GET /notifications.jsp?userName=U (lines "#not:id:type:args" and "#news:text"), /confirmNotifications.jsp?userName=U&amp;ids=1,2;
+		/// /putNotification.jsp?userName=U&amp;type=T&amp;args=A puts a notification for U (as the game's services would).</summary>
 		public void ListenWeb(int port)
 		{
 			web = new HttpListener();
@@ -334,7 +335,11 @@ namespace GameServerStandIn
 					{
 						string user = (c.Request.QueryString["userName"] ?? "").ToLowerInvariant();
 						Account a = accounts.Find(x => x.UserName.ToLowerInvariant() == user);
-						if (c.Request.Url.AbsolutePath.EndsWith("confirmNotifications.jsp"))
+						if (c.Request.Url.AbsolutePath.EndsWith("putNotification.jsp"))
+						{
+							if (a != null) Notify(a, c.Request.QueryString["type"], c.Request.QueryString["args"] ?? "");
+						}
+						else if (c.Request.Url.AbsolutePath.EndsWith("confirmNotifications.jsp"))
 						{
 							foreach (string id in (c.Request.QueryString["ids"] ?? "").Split(','))
 								if (a != null) a.Notifications.RemoveAll(n => n.StartsWith("#not:" + id + ":"));
