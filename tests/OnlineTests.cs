@@ -100,7 +100,9 @@ public class OnlineTests : IDisposable
 	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission; the
 	/// marines' player confirms the deployment, which ends the turn: the other player gets that state from the server, replays it
 	/// and has the turn; the genestealers' player places a blip in each lurk zone, which ends that turn, and the marines' player
-	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player.</summary>
+	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player; the
+	/// genestealers' player leaves and the marines' player, quitting with the opponent offline, ends the game (a forfeit won) and
+	/// gets the mission end screen.</summary>
 	[Fact]
 	public void MatchMissionTurnsBothWaysAndInGameChat()
 	{
@@ -148,6 +150,12 @@ public class OnlineTests : IDisposable
 			StartTests.AssertInOrder(a.Until("> wait 0.7").Substring(polled.Length), "> show", "label label: [6CffB7]Me:[-] hello from a");
 			b.Send("wait 2", "show", "wait 0.6");
 			StartTests.AssertInOrder(b.Until("> wait 0.6"), "> wait 0.5", "> show", "label label: [870000]:[-] hello from a");
+			b.Send("quit");
+			Thread.Sleep(3000);
+			a.Send("wait 3", "key Escape", "click QuitButton", "show", "click YesButton", "wait 5", "show", "wait 0.8");
+			StartTests.AssertInOrder(a.Until("> wait 0.8").Substring(polled.Length), "> show", "label Opponent1: Opponent (offline)", "label areYouSureLabel: Leave the mission? Your opponent is offline",
+				"> click YesButton", "Send finish state online in sync mode", "Forcing the win", "Game is finished", "> show", "Finished, turn 2", "mission over: Faction1 won",
+				"label networkStatusLabel: The game is over", "button ContinueButton: Continue");
 		}
 	}
 

@@ -87,14 +87,14 @@ namespace GameServerStandIn
 				r.PutInt("port", port);
 			}
 			else if (cmd == "RequestGameRoom") r.PutUtfString("roomName", "g_" + p.GetUtfString("gameUUID"));
-			else if (cmd == "SendInitialState" || cmd == "SendState" || cmd == "RequestState" || cmd == "ConfirmState" || cmd == "SendFinish")
+			else if (cmd == "SendInitialState" || cmd == "SendState" || cmd == "RequestState" || cmd == "ConfirmState" || cmd == "SendFinish" || cmd == "SendFinishOnline")
 			{
 				Game g;
 				if (!games.TryGetValue(p.GetUtfString("gameUUID") ?? "", out g)) { Reply(s, cmd, Failed("No such game"), room); return; }
 				int me = s.Account == null ? -1 : s.Account.Id;
 				ISFSObject fields = g.Data.GetSFSObject("$F");
 				if (p.ContainsKey("currentTurnId")) fields.PutInt("currentTurnId", p.GetInt("currentTurnId"));
-				if (cmd == "SendFinish") fields.PutInt("state", 3);
+				if (cmd.StartsWith("SendFinish")) fields.PutInt("state", 3);
 				else if (cmd != "RequestState" && cmd != "ConfirmState") fields.PutInt("state", 2);
 				if (cmd == "SendState" || (cmd == "SendInitialState" && g.States.Count == 0))
 					g.States.Add(new GameState { Id = g.States.Count + 1, From = me, Initial = p.GetByteArray("i_state"), Actions = p.GetByteArray("a_state") });
@@ -289,7 +289,7 @@ namespace GameServerStandIn
 			}
 			string uuid = Guid.NewGuid().ToString();
 			return (games[uuid] = new Game { Data = Class("dk.evtelio.sh.data.GameData", "id", nextId++, "uuid", uuid, "state", 1, "mission", mission, "chapter", m.Chapter, "coop", !m.Vs,
-				"ai", aliens < 0, "online", false, "autoRevokeMinutes", m.Revoke, "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "currentTurnId", -1, "participants", players) }).Data;
+				"ai", aliens < 0, "online", true, "autoRevokeMinutes", m.Revoke, "timestamp", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), "currentTurnId", -1, "participants", players) }).Data;
 		}
 
 		/// <summary>A class object of the game's own data (as the client's serializer writes one): its class name and fields.</summary>
