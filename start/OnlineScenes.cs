@@ -158,6 +158,19 @@ public static partial class GameScenes
 			Set(list, "friendsList", Child(list, "FriendsList", typeof(UIScrollView)).GetComponent<UIScrollView>());
 			Set(list, "friendButtonPrefab", player);
 		}
+		CurrentGamesListPanel games = Child(lobby, "CurrentGamesListPanel", typeof(CurrentGamesListPanel)).GetComponent<CurrentGamesListPanel>();
+		Set(lobby, "currentGamesPanel", games);
+		Set(games, "currentGamesSlotList", Child(games, "CurrentGamesList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		NetworkSlotButton slot = Child(prefabs, "CurrentGameButton", typeof(BoxCollider), typeof(NetworkSlotButton)).GetComponent<NetworkSlotButton>();
+		Set(slot, "label", Label(slot, "Label", null));
+		Set(slot, "onReleased", new ForwardEvent());
+		Set(slot, "gameContent", Child(slot, "GameContent"));
+		foreach (string label in new[] { "missionNameLabel", "otherNameLabel", "lastActivityLabel" }) Set(slot, label, Label(slot.transform.Find("GameContent").gameObject, label, null));
+		Set(games, "currentGameButtonPrefab", slot);
+		CurrentGameInfoPanel game = Child(lobby, "CurrentGameInfoPanel", typeof(CurrentGameInfoPanel)).GetComponent<CurrentGameInfoPanel>();
+		Set(lobby, "currentGameInfoPanel", game);
+		Set(game, "label", Label(game, "label", null));
+		foreach (string b in new[] { "PlaySelectedSlotButton", "DeleteSelectedSlotButton" }) AddButton(game, b, "MENU_BUTTON_MP_" + b.Replace("SelectedSlotButton", "").ToUpperInvariant(), game, "OnButtonClicked");
 		InvitesPanel invites = Child(lobby, "InvitesPanel", typeof(InvitesPanel)).GetComponent<InvitesPanel>();
 		Set(lobby, "invitesPanel", invites);
 		Set(invites, "invitesSlotList", Child(invites, "InvitesList", typeof(UIScrollView)).GetComponent<UIScrollView>());

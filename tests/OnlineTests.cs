@@ -102,11 +102,13 @@ public class OnlineTests : IDisposable
 	/// and has the turn; the genestealers' player places a blip in each lurk zone, which ends that turn, and the marines' player
 	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player; the
 	/// genestealers' player leaves and the marines' player, quitting with the opponent offline, ends the game (a forfeit won) and
-	/// gets the mission end screen.</summary>
+	/// gets the mission end screen; the other player, started again, opens the game from the lobby's current games and is told the
+	/// game is over (the mission end screen).</summary>
 	[Fact]
 	public void MatchMissionTurnsBothWaysAndInGameChat()
 	{
-		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		string bDir = PlayerDir();
+		using (Player a = new Player(PlayerDir()), b = new Player(bDir))
 		{
 			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 998_AnyButton", "wait 1", "show", "wait 0.1");
 			a.Until("> wait 0.1");
@@ -156,6 +158,13 @@ public class OnlineTests : IDisposable
 			StartTests.AssertInOrder(a.Until("> wait 0.8").Substring(polled.Length), "> show", "label Opponent1: Opponent (offline)", "label areYouSureLabel: Leave the mission? Your opponent is offline",
 				"> click YesButton", "Send finish state online in sync mode", "Forcing the win", "Game is finished", "> show", "Finished, turn 2", "mission over: Faction1 won",
 				"label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+			using (Player again = new Player(bDir))
+			{
+				again.Send("click MultiplayerButton", "wait 1", "click CurrentGame", "wait 1", "click CurrentGamesList/CurrentGameButton(Clone)", "wait 1", "show", "click PlaySelectedSlotButton",
+					"wait 1", "click ContinueButton", "wait 3", "click PlayButton", "wait 5", "show", "wait 0.9");
+				StartTests.AssertInOrder(again.Until("> wait 0.9"), "button CurrentGameButton(Clone): Mission 1: Boarding", "button PlaySelectedSlotButton: Play", "> click PlaySelectedSlotButton",
+					"Joined the game room", "> show", "scene game", "Finished", "mission over: Faction1 won", "label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+			}
 		}
 	}
 

@@ -99,6 +99,8 @@ namespace GameServerStandIn
 				if (cmd == "SendState" || (cmd == "SendInitialState" && g.States.Count == 0))
 					g.States.Add(new GameState { Id = g.States.Count + 1, From = me, Initial = p.GetByteArray("i_state"), Actions = p.GetByteArray("a_state") });
 				if (cmd == "ConfirmState") g.Confirmed.Add(me + ":" + p.GetInt("stateId"));
+				if (cmd == "SendFinishOnline") g.Revoked = Participants(g.Data).Select(x => x.GetSFSObject("$F").GetInt("id")).First(x => x != me);
+				if (cmd == "RequestState" && g.Revoked >= 0) r.PutInt("playerRevoked", g.Revoked);
 				GameState next = g.States.Find(x => x.From != me && x.Actions != null && !g.Confirmed.Contains(me + ":" + x.Id));
 				if (cmd == "RequestState" && next == null) r.PutBool("emptyStateUpdate", true);
 				else if (cmd == "RequestState")
@@ -174,8 +176,9 @@ namespace GameServerStandIn
 
 		// ------------------------------------------------------------------ games
 
-		/// <summary>A game (its GameData object) and the states its players sent, each forwarded once to every other player.</summary>
-		class Game { public ISFSObject Data; public HashSet<int> Deleted = new HashSet<int>(); public List<GameState> States = new List<GameState>(); public HashSet<string> Confirmed = new HashSet<string>(); }
+		/// <summary>A game (its GameData object), the states its players sent, each forwarded once to every other player, and
+		/// the player who lost it by a forfeit (SendFinishOnline: the one left offline), told to whoever asks for a state next.</summary>
+		class Game { public ISFSObject Data; public int Revoked = -1; public HashSet<int> Deleted = new HashSet<int>(); public List<GameState> States = new List<GameState>(); public HashSet<string> Confirmed = new HashSet<string>(); }
 		class GameState { public int Id, From; public Sfs2X.Util.ByteArray Initial, Actions; }
 
 		readonly Dictionary<string, Game> games = new Dictionary<string, Game>();
