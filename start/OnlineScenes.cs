@@ -114,6 +114,7 @@ public static partial class GameScenes
 			squads[i] = AddButton(seats[i].transform, seat + "Button", null, match, "OnButtonClicked");
 			invites[i] = AddButton(seats[i].transform, seat + "InviteButton", "MENU_BUTTON_MP_INVITE", match, "OnButtonClicked");
 			bans[i] = Child(seats[i], seat + "BanButton", typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			bans[i].onReleased = new ForwardEvent { Target = match.gameObject, FunctionName = "OnButtonClicked" };
 			ready[i] = Child(seats[i], "Ready", typeof(UISprite)).GetComponent<UISprite>();
 		}
 		Set(match, "playerGameObjects", seats);

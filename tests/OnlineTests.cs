@@ -170,7 +170,7 @@ public class OnlineTests : IDisposable
 
 	/// <summary>Friends and an invitation in the lobby: B asks A as a friend, A accepts the request (told by a web notification);
 	/// A opens a versus match room with a mission and the marines and invites B; B rejects it, is invited again, accepts and
-	/// sits in the room; B, back in the lobby, removes A from the friends list.</summary>
+	/// sits in the room; A kicks B, who is back in the lobby and removes A from the friends list.</summary>
 	[Fact]
 	public void LobbyFriendsAndAMatchInvitation()
 	{
@@ -194,11 +194,17 @@ public class OnlineTests : IDisposable
 			Assert.DoesNotContain("InviteButton(Clone)", shown.Substring(shown.IndexOf("> click RejectInvite")));
 			a.Send("wait 1", "show", "click Player2InviteButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "wait 0.2");
 			StartTests.AssertInOrder(a.Until("> wait 0.2").Substring(owner.Length), "> show", "button Player2InviteButton: Invite\n");
-			b.Send("wait 16", "click InvitesList/InviteButton(Clone)", "wait 1", "click AcceptInvite", "wait 2", "show", "click BackButton", "wait 1", "click FriendsButton", "wait 1",
-				"click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click DeleteFriendButton", "wait 1", "click FriendsButton", "wait 1", "show", "wait 0.3");
+			b.Send("wait 16", "click InvitesList/InviteButton(Clone)", "wait 1", "click AcceptInvite", "wait 2", "show", "wait 0.3");
 			shown = b.Until("> wait 0.3");
 			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.2")), "> click AcceptInvite", "Joined room: game_", "> show", "CreateGameScreen", "label missionLabel: Mission 1: Boarding",
-				"label Name: *Anonymous#", "label Name: Anonymous#", "> show", "label headerLabel: Friend", "button DeleteFriendButton: Remove", "> click DeleteFriendButton", "> show", "LobbyScreen");
+				"label Name: *Anonymous#", "label Name: Anonymous#");
+			a.Send("wait 1", "click Player2BanButton", "wait 1", "show", "wait 0.3");
+			string kicked = a.Until("> wait 0.3");
+			StartTests.AssertInOrder(kicked.Substring(kicked.IndexOf("> click Player2BanButton")), "> show", "CreateGameScreen", ":[-] was removed from the game", "label Name: Empty", "button Player2InviteButton: Invite");
+			b.Send("wait 1", "show", "click FriendsButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click DeleteFriendButton", "wait 1", "click FriendsButton", "wait 1", "show", "wait 0.4");
+			shown = b.Until("> wait 0.4");
+			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.3")), "> show", "LobbyScreen", ":[-] was removed from the game", "> show", "label headerLabel: Friend",
+				"button DeleteFriendButton: Remove", "> click DeleteFriendButton", "> show", "LobbyScreen");
 			Assert.DoesNotContain("PlayerButton(Clone): \n", shown.Substring(shown.LastIndexOf("> show")).Replace("\r", ""));
 		}
 	}
