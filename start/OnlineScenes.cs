@@ -192,11 +192,18 @@ public static partial class GameScenes
 		foreach (string b in new[] { "AcceptInvite", "RejectInvite" }) AddButton(invite, b, "MENU_BUTTON_MP_" + b.ToUpperInvariant(), invite, "OnButtonClicked");
 	}
 
-	/// <summary>The battle log's online status lines of the other players (three at most).</summary>
+	/// <summary>The battle log's online status lines of the other players (three at most), each with its add-as-friend button.</summary>
 	static void BattleLogNetwork(BattleLogPanel log)
 	{
 		GameObject status = Child(log, "NetworkStatus");
 		Set(log, "otherPlayersNetworkStatusLabels", new[] { Label(status, "Opponent1", null), Label(status, "Opponent2", null), Label(status, "Opponent3", null) });
+		Button[] add = new Button[3];
+		for (int i = 0; i < 3; i++)
+		{
+			add[i] = Child(status, "AddAsFriend" + (i + 1), typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			add[i].onReleased = new ForwardEvent { Target = log.gameObject, FunctionName = "OnButtonClicked", IncludeParameter = true, Parameter = "AddAsFriend" + (i + 1) };
+		}
+		Set(log, "otherPlayersAddFriendButtons", add);
 	}
 
 	static UIInput TextInput(GameObject parent, string name)

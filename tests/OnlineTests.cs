@@ -100,7 +100,7 @@ public class OnlineTests : IDisposable
 	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission; the
 	/// marines' player confirms the deployment, which ends the turn: the other player gets that state from the server, replays it
 	/// and has the turn; the genestealers' player places a blip in each lurk zone, which ends that turn, and the marines' player
-	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player; the
+	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player, who adds the first as a friend there; the
 	/// genestealers' player leaves and the marines' player, quitting with the opponent offline, ends the game (a forfeit won) and
 	/// gets the mission end screen; the other player, started again, opens the game from the lobby's current games and is told the
 	/// game is over (the mission end screen).</summary>
@@ -152,12 +152,15 @@ public class OnlineTests : IDisposable
 			StartTests.AssertInOrder(a.Until("> wait 0.7").Substring(polled.Length), "> show", "label label: [6CffB7]Me:[-] hello from a");
 			b.Send("wait 2", "show", "wait 0.6");
 			StartTests.AssertInOrder(b.Until("> wait 0.6"), "> wait 0.5", "> show", "label label: [870000]:[-] hello from a");
+			b.Send("click AddAsFriend1", "wait 1", "show", "wait 0.65");
+			StartTests.AssertInOrder(b.Until("> wait 0.65"), "> click AddAsFriend1", "> show", "Server:[-] The other player added to your friends list");
 			b.Send("quit");
 			Thread.Sleep(3000);
 			a.Send("wait 3", "key Escape", "click QuitButton", "show", "click YesButton", "wait 5", "show", "wait 0.8");
 			StartTests.AssertInOrder(a.Until("> wait 0.8").Substring(polled.Length), "> show", "label Opponent1: Opponent (offline)", "label areYouSureLabel: Leave the mission? Your opponent is offline",
 				"> click YesButton", "Send finish state online in sync mode", "Forcing the win", "Game is finished", "> show", "Finished, turn 2", "mission over: Faction1 won",
 				"label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+			Assert.Contains("Server:[-] The other player added to your friends list", a.Until("> wait 0.8").Substring(polled.Length));
 			using (Player again = new Player(bDir))
 			{
 				again.Send("click MultiplayerButton", "wait 1", "click CurrentGame", "wait 1", "click CurrentGamesList/CurrentGameButton(Clone)", "wait 1", "show", "click PlaySelectedSlotButton",
