@@ -1,4 +1,4 @@
-// The MainMenu scene's online screens, as the scene file holds them: the lobby the Multiplayer button opens, with its
+// The MainMenu scene's online screens, as the scene file holds them: the main menu's news ticker, the lobby the Multiplayer button opens, with its
 // chat panel (scroll view and input), players list (its button template), account panels (login, create account,
 // logged in, with their inputs and buttons) and the left, middle and right panel buttons.
 using EvteLio.SpaceHulk.GUI;
@@ -9,6 +9,9 @@ public static partial class GameScenes
 	static void OnlineScreens(GameObject ui, MainMenuScreen menu)
 	{
 		new GameObject("NotificationsReader", typeof(NotificationsReader));
+		NewsTicker news = Child(menu, "NewsTicker", typeof(NewsTicker)).GetComponent<NewsTicker>();
+		Set(news, "textLabel", Label(news, "NewsText", null));
+		Set(menu, "newsTickerContainer", news);
 		GameObject prefabs = new GameObject("OnlinePrefabs");
 		prefabs.SetActive(false);
 		MultiplayerScreen mp = Child(ui, "MultiplayerScreen", typeof(MultiplayerScreen)).GetComponent<MultiplayerScreen>();
@@ -53,6 +56,7 @@ public static partial class GameScenes
 			new[] { "LogoutButton", "in" }, new[] { "SyncToButton", "in" }, new[] { "SyncFromButton", "in" } })
 			AddButton((b[1] == "login" ? login : b[1] == "create" ? create : loggedIn).transform, b[0], "MENU_BUTTON_ACCOUNT_" + b[0].Replace("Button", "").ToUpperInvariant(), account, "OnButtonClicked");
 		NewGamePanels(ui, lobby, prefabs, player, refs);
+		LobbyLists(lobby, prefabs, player);
 		lobby.gameObject.SetActive(false);
 	}
 
@@ -109,6 +113,7 @@ public static partial class GameScenes
 			squads[i] = AddButton(seats[i].transform, seat + "Button", null, match, "OnButtonClicked");
 			invites[i] = AddButton(seats[i].transform, seat + "InviteButton", "MENU_BUTTON_MP_INVITE", match, "OnButtonClicked");
 			bans[i] = Child(seats[i], seat + "BanButton", typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			bans[i].onReleased = new ForwardEvent { Target = match.gameObject, FunctionName = "OnButtonClicked" };
 			ready[i] = Child(seats[i], "Ready", typeof(UISprite)).GetComponent<UISprite>();
 		}
 		Set(match, "playerGameObjects", seats);
@@ -141,11 +146,63 @@ public static partial class GameScenes
 		briefing.gameObject.SetActive(false);
 	}
 
-	/// <summary>The battle log's online status lines of the other players (three at most).</summary>
+	/// <summary>The lobby's friends, friend requests and invitations lists (the players list's button template) with their info
+	/// panels: a player to ask as a friend, a friend or request (accept, remove or reject), an invitation (accept, reject).</summary>
+	static void LobbyLists(LobbyScreen lobby, GameObject prefabs, FriendButton player)
+	{
+		MonoBehaviour[] lists = { Child(lobby, "FriendsListPanel", typeof(FriendsListPanel)).GetComponent<FriendsListPanel>(), Child(lobby, "FriendRequestsList", typeof(FriendRequestsList)).GetComponent<FriendRequestsList>() };
+		Set(lobby, "friendsListPanel", lists[0]);
+		Set(lobby, "friendRequestsList", lists[1]);
+		foreach (MonoBehaviour list in lists)
+		{
+			Set(list, "friendsList", Child(list, "FriendsList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+			Set(list, "friendButtonPrefab", player);
+		}
+		CurrentGamesListPanel games = Child(lobby, "CurrentGamesListPanel", typeof(CurrentGamesListPanel)).GetComponent<CurrentGamesListPanel>();
+		Set(lobby, "currentGamesPanel", games);
+		Set(games, "currentGamesSlotList", Child(games, "CurrentGamesList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		NetworkSlotButton slot = Child(prefabs, "CurrentGameButton", typeof(BoxCollider), typeof(NetworkSlotButton)).GetComponent<NetworkSlotButton>();
+		Set(slot, "label", Label(slot, "Label", null));
+		Set(slot, "onReleased", new ForwardEvent());
+		Set(slot, "gameContent", Child(slot, "GameContent"));
+		foreach (string label in new[] { "missionNameLabel", "otherNameLabel", "lastActivityLabel" }) Set(slot, label, Label(slot.transform.Find("GameContent").gameObject, label, null));
+		Set(games, "currentGameButtonPrefab", slot);
+		CurrentGameInfoPanel game = Child(lobby, "CurrentGameInfoPanel", typeof(CurrentGameInfoPanel)).GetComponent<CurrentGameInfoPanel>();
+		Set(lobby, "currentGameInfoPanel", game);
+		Set(game, "label", Label(game, "label", null));
+		foreach (string b in new[] { "PlaySelectedSlotButton", "DeleteSelectedSlotButton" }) AddButton(game, b, "MENU_BUTTON_MP_" + b.Replace("SelectedSlotButton", "").ToUpperInvariant(), game, "OnButtonClicked");
+		InvitesPanel invites = Child(lobby, "InvitesPanel", typeof(InvitesPanel)).GetComponent<InvitesPanel>();
+		Set(lobby, "invitesPanel", invites);
+		Set(invites, "invitesSlotList", Child(invites, "InvitesList", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		Set(invites, "inviteButtonPrefab", AddButton(prefabs.transform, "InviteButton", null, invites, "OnButtonClicked"));
+		FriendInfoPanel friend = Child(lobby, "FriendInfoPanel", typeof(FriendInfoPanel)).GetComponent<FriendInfoPanel>();
+		Set(lobby, "friendInfoPanel", friend);
+		foreach (string label in new[] { "headerLabel", "descLabel", "friendName", "friendEmail" }) Set(friend, label, Label(friend, label, null));
+		Set(friend, "acceptFriendRequestButton", AddButton(friend, "AcceptFriendRequestButton", "MENU_BUTTON_MP_ACCEPTINVITE", friend, "OnButtonClicked"));
+		Set(friend, "deleteFriendButton", AddButton(friend, "DeleteFriendButton", null, friend, "OnButtonClicked"));
+		AddFriendInfoPanel add = Child(lobby, "AddFriendInfoPanel", typeof(AddFriendInfoPanel)).GetComponent<AddFriendInfoPanel>();
+		Set(lobby, "addFriendInfoPanel", add);
+		Set(add, "friendName", Label(add, "friendName", null));
+		Set(add, "friendEmail", TextInput(add.gameObject, "FriendEmailInput"));
+		AddButton(add, "AddInvite", "MENU_BUTTON_MP_ADDFRIEND", add, "OnButtonClicked");
+		InviteInfoPanel invite = Child(lobby, "InviteInfoPanel", typeof(InviteInfoPanel)).GetComponent<InviteInfoPanel>();
+		Set(lobby, "inviteInfoPanel", invite);
+		foreach (string label in new[] { "senderLabel", "missionLabel", "revokeTimeLabel", "receivedLabel" }) Set(invite, label, Label(invite, label, null));
+		foreach (string b in new[] { "AcceptInvite", "RejectInvite" }) AddButton(invite, b, "MENU_BUTTON_MP_" + b.ToUpperInvariant(), invite, "OnButtonClicked");
+	}
+
+	/// <summary>The battle log's online status lines of the other players (three at most), each with its add-as-friend button.</summary>
 	static void BattleLogNetwork(BattleLogPanel log)
 	{
 		GameObject status = Child(log, "NetworkStatus");
 		Set(log, "otherPlayersNetworkStatusLabels", new[] { Label(status, "Opponent1", null), Label(status, "Opponent2", null), Label(status, "Opponent3", null) });
+		Button[] add = new Button[3];
+		for (int i = 0; i < 3; i++)
+		{
+			add[i] = Child(status, "AddAsFriend" + (i + 1), typeof(BoxCollider), typeof(Button)).GetComponent<Button>();
+			add[i].onReleased = new ForwardEvent { Target = log.gameObject, FunctionName = "OnButtonClicked", IncludeParameter = true, Parameter = "AddAsFriend" + (i + 1) };
+		}
+		Set(log, "otherPlayersAddFriendButtons", add);
 	}
 
 	static UIInput TextInput(GameObject parent, string name)

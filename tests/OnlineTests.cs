@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -98,11 +99,16 @@ public class OnlineTests : IDisposable
 
 	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission; the
 	/// marines' player confirms the deployment, which ends the turn: the other player gets that state from the server, replays it
-	/// and has the turn.</summary>
+	/// and has the turn; the genestealers' player places a blip in each lurk zone, which ends that turn, and the marines' player
+	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player, who adds the first as a friend there; the
+	/// genestealers' player leaves and the marines' player, quitting with the opponent offline, ends the game (a forfeit won) and
+	/// gets the mission end screen; the other player, started again, opens the game from the lobby's current games and is told the
+	/// game is over (the mission end screen).</summary>
 	[Fact]
-	public void MatchMissionLoadsAndATurnReachesTheOtherPlayer()
+	public void MatchMissionTurnsBothWaysAndInGameChat()
 	{
-		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		string bDir = PlayerDir();
+		using (Player a = new Player(PlayerDir()), b = new Player(bDir))
 		{
 			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 998_AnyButton", "wait 1", "show", "wait 0.1");
 			a.Until("> wait 0.1");
@@ -130,6 +136,99 @@ public class OnlineTests : IDisposable
 			}
 			StartTests.AssertInOrder(polled.Substring(joined.Length), "Action state case", "Performing replay", "Finished replay",
 				"Current player: Faction2", "> show", "turn 1, Faction2 to play", "input: UserInput", "label networkStatusLabel: Your turn");
+			b.Send("click tile 7", "wait 2", "click tile 39", "wait 5", "show", "wait 0.5");
+			StartTests.AssertInOrder(b.Until("> wait 0.5").Substring(polled.Length), "> click tile 7", "Sending user action to server", "> click tile 39",
+				"Sending user action to server", "> show", "turn 2, Faction1 to play", "lurk zone tile 7: 1 blips", "lurk zone tile 39: 1 blips", "Waiting for the opponent");
+			string mine = a.Until("> wait 0.4");
+			polled = mine;
+			for (int i = 1; i <= 20 && !polled.Substring(mine.Length).Contains("input: UserInput"); i++)
+			{
+				a.Send("wait 2", "show", "wait 0.0" + i.ToString("00"));
+				polled = a.Until("> wait 0.0" + i.ToString("00"));
+			}
+			StartTests.AssertInOrder(polled.Substring(mine.Length), "Performing replay", "Current player: Faction2", "Performing replay", "Current player: Faction1",
+				"> show", "turn 2, Faction1 to play", "input: UserInput", "lurk zone tile 7: 1 blips", "lurk zone tile 39: 1 blips", "label networkStatusLabel: Your turn");
+			a.Send("click ChatInput", "type hello from a", "key Return", "wait 1", "show", "wait 0.7");
+			StartTests.AssertInOrder(a.Until("> wait 0.7").Substring(polled.Length), "> show", "label label: [6CffB7]Me:[-] hello from a");
+			b.Send("wait 2", "show", "wait 0.6");
+			StartTests.AssertInOrder(b.Until("> wait 0.6"), "> wait 0.5", "> show", "label label: [870000]:[-] hello from a");
+			b.Send("click AddAsFriend1", "wait 1", "show", "wait 0.65");
+			StartTests.AssertInOrder(b.Until("> wait 0.65"), "> click AddAsFriend1", "> show", "Server:[-] The other player added to your friends list");
+			b.Send("quit");
+			Thread.Sleep(3000);
+			a.Send("wait 3", "key Escape", "click QuitButton", "show", "click YesButton", "wait 5", "show", "wait 0.8");
+			StartTests.AssertInOrder(a.Until("> wait 0.8").Substring(polled.Length), "> show", "label Opponent1: Opponent (offline)", "label areYouSureLabel: Leave the mission? Your opponent is offline",
+				"> click YesButton", "Send finish state online in sync mode", "Forcing the win", "Game is finished", "> show", "Finished, turn 2", "mission over: Faction1 won",
+				"label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+			Assert.Contains("Server:[-] The other player added to your friends list", a.Until("> wait 0.8").Substring(polled.Length));
+			using (Player again = new Player(bDir))
+			{
+				again.Send("click MultiplayerButton", "wait 1", "click CurrentGame", "wait 1", "click CurrentGamesList/CurrentGameButton(Clone)", "wait 1", "show", "click PlaySelectedSlotButton",
+					"wait 1", "click ContinueButton", "wait 3", "click PlayButton", "wait 5", "show", "wait 0.9");
+				StartTests.AssertInOrder(again.Until("> wait 0.9"), "button CurrentGameButton(Clone): Mission 1: Boarding", "button PlaySelectedSlotButton: Play", "> click PlaySelectedSlotButton",
+					"Joined the game room", "> show", "scene game", "Finished", "mission over: Faction1 won", "label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+			}
+		}
+	}
+
+	/// <summary>Friends and an invitation in the lobby: B asks A as a friend, A accepts the request (told by a web notification);
+	/// A opens a versus match room with a mission and the marines and invites B; B rejects it, is invited again, accepts and
+	/// sits in the room; A kicks B, who is back in the lobby and removes A from the friends list.</summary>
+	[Fact]
+	public void LobbyFriendsAndAMatchInvitation()
+	{
+		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show");
+			a.Until("PlayerButton(Clone)");
+			b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click PlayersList/PlayerButton(Clone)", "wait 1", "show", "click AddInvite", "wait 1", "show", "wait 0.1");
+			StartTests.AssertInOrder(b.Until("> wait 0.1"), "> click PlayersList", "> show", "label friendName: Anonymous#", "button AddInvite: Ask as friend", "> click AddInvite");
+			a.Send("wait 16", "click FriendRequestsButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click AcceptFriendRequestButton", "wait 1",
+				"click FriendsButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 999_SinOfDamnation", "click 999_SinOfDamnation_SE/Mission 1", "wait 1",
+				"click Player1Button", "click Terminator1Button", "wait 1", "click Player2InviteButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "wait 0.1");
+			string owner = a.Until("> wait 0.1");
+			StartTests.AssertInOrder(owner, "Received notification", "InviteReceived", "> show", "label headerLabel: Friend request", "label friendEmail: anon",
+				"button AcceptFriendRequestButton: Accept", "> click CreateNewGame", "> show", "CreateGameScreen", "label missionLabel: Mission 1: Boarding", "button Player1Button: Terminators 1",
+				"label Name: Empty", "button Player2InviteButton: Invite [Inactive]");
+			b.Send("wait 16", "click Invites", "wait 1", "click InvitesList/InviteButton(Clone)", "wait 1", "show", "click RejectInvite", "wait 1", "show", "wait 0.2");
+			string shown = b.Until("> wait 0.2");
+			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.1")), "InviteReceived", "> show", "button InviteButton(Clone)", "label missionLabel: SinOfDamnation_SE/Mission 1",
+				"button AcceptInvite: Accept", "> click RejectInvite", "> show", "LobbyScreen", "> wait 0.2");
+			Assert.DoesNotContain("InviteButton(Clone)", shown.Substring(shown.IndexOf("> click RejectInvite")));
+			a.Send("wait 1", "show", "click Player2InviteButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "wait 0.2");
+			StartTests.AssertInOrder(a.Until("> wait 0.2").Substring(owner.Length), "> show", "button Player2InviteButton: Invite\n");
+			b.Send("wait 16", "click InvitesList/InviteButton(Clone)", "wait 1", "click AcceptInvite", "wait 2", "show", "wait 0.3");
+			shown = b.Until("> wait 0.3");
+			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.2")), "> click AcceptInvite", "Joined room: game_", "> show", "CreateGameScreen", "label missionLabel: Mission 1: Boarding",
+				"label Name: *Anonymous#", "label Name: Anonymous#");
+			a.Send("wait 1", "click Player2BanButton", "wait 1", "show", "wait 0.3");
+			string kicked = a.Until("> wait 0.3");
+			StartTests.AssertInOrder(kicked.Substring(kicked.IndexOf("> click Player2BanButton")), "> show", "CreateGameScreen", ":[-] was removed from the game", "label Name: Empty", "button Player2InviteButton: Invite");
+			b.Send("wait 1", "show", "click FriendsButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click DeleteFriendButton", "wait 1", "click FriendsButton", "wait 1", "show", "wait 0.4");
+			shown = b.Until("> wait 0.4");
+			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.3")), "> show", "LobbyScreen", ":[-] was removed from the game", "> show", "label headerLabel: Friend",
+				"button DeleteFriendButton: Remove", "> click DeleteFriendButton", "> show", "LobbyScreen");
+			Assert.DoesNotContain("PlayerButton(Clone): \n", shown.Substring(shown.LastIndexOf("> show")).Replace("\r", ""));
+		}
+	}
+
+	/// <summary>A notification put on the web stand-in for a player in the lobby is read (the lobby fetches its slots again) and
+	/// confirmed, so the web stand-in lists it no more; back in the main menu the news ticker shows the stand-in's news.</summary>
+	[Fact]
+	public void NotificationReadAndConfirmedNewsInTheMenu()
+	{
+		using (Player a = new Player(PlayerDir()))
+		using (HttpClient web = new HttpClient())
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click AccountButton", "click CreateAccountButton", "click NewUserNameInput", "type bob@example.com",
+				"click NickNameInput", "type Bob", "click Password1Input", "type secret2", "click Password2Input", "type secret2", "click CreateButton", "wait 1", "show", "wait 0.1");
+			a.Until("> wait 0.1");
+			string site = "http://127.0.0.1:" + webPort + "/";
+			web.GetStringAsync(site + "putNotification.jsp?userName=bob@example.com&type=TurnStarted&args=7").Wait();
+			Assert.Contains(":TurnStarted:7", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
+			a.Send("wait 16", "click BackButton", "click BackButton", "wait 16", "show", "wait 0.2");
+			StartTests.AssertInOrder(a.Until("> wait 0.2"), "> wait 0.1", "Received notification: ", ":TurnStarted", "arg: 7", "> show", "MainMenuScreen", "label NewsText: Welcome to the online games");
+			Assert.DoesNotContain("#not:", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
 		}
 	}
 
