@@ -8,11 +8,13 @@ public static partial class GameScenes
 {
 	static readonly string[] AttributeNames = { "WeaponSkill", "BallisticSkill", "Toughness", "Agility", "Perception", "Willpower" };
 
-	/// <summary>UnitScreen with its tab buttons, name panel, tooltip and tabs; the level-up notification it clears.</summary>
+	/// <summary>UnitScreen with its tab buttons, name panel, tooltip and tabs; the level-up notification it clears (its appear/disappear clips on its own Animation).</summary>
 	static void UnitScreens(GameScreen hub)
 	{
-		LevelUpNotification notification = Child(hub.transform.Find("In front of everything"), "LevelUpNotification", typeof(UIPanel), typeof(LevelUpNotification)).GetComponent<LevelUpNotification>();
+		LevelUpNotification notification = Child(hub.transform.Find("In front of everything"), "LevelUpNotification", typeof(UIPanel), typeof(Animation), typeof(LevelUpNotification)).GetComponent<LevelUpNotification>();
 		Set(notification, "panel", notification.GetComponent<UIPanel>());
+		foreach (string label in new[] { "titleLabel", "descriptionLabel" }) Label(notification, label, null);
+		Child(notification, "iconSprite", typeof(UISprite));
 		UnitScreen unit = Child(hub, "UnitScreen", typeof(UnitScreen)).GetComponent<UnitScreen>();
 		Set(hub, "unitScreen", unit);
 		foreach (string[] b in new[] { new[] { "StatsButton", "STATS", "OnStatsButtonPressed" }, new[] { "LoadoutButton", "LOADOUT", "OnLoadoutButtonPressed" },
