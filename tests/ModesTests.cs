@@ -22,8 +22,8 @@ public class ModesTests
 	/// <summary>Yes on the first game's popup leads into the tutorial's first mission; its hints show and are closed; the move step
 	/// waits while a marine walks elsewhere and advances once one stands on the marked tiles; the mission is won at the corridor's end.
 	/// Each won tutorial mission leads to the hub's next phase and its steps (wargear, attributes, the missions; the psyker swapped in)
-	/// up to the closing message after Intro 4, which returns to the main menu; the settings applied, after a restart New game brings
-	/// no first-game popup.</summary>
+	/// (the level-up forced in phase 3 shows its unlock notices one after the other) up to the closing message after Intro 4, which
+	/// returns to the main menu; the settings applied, after a restart New game brings no first-game popup.</summary>
 	[Fact]
 	public void Job1_TheTutorialPlayedToItsEndAndNoFirstGamePopupAfterARestart()
 	{
@@ -48,8 +48,10 @@ public class ModesTests
 			"label Text: Well done. Now walk a marine to the end of the corridor.", "button CloseTutorialButton: Continue",
 			"> show", "board Tutorial/Intro 1: Finished", " tile 26 ", "mission over: Faction1 won", "label headingUILabel: Victory",
 			"> show", "GameScreen", "label Text: This is the hub", "Mission2/StoryMission(Clone): Tutorial 2: Both squads (available)",
-			"board Tutorial/Intro 2", "> show", "label Text: Open the wargear of a marine.", "> show", "label Text: Open the attributes of a marine.",
-			"> show", "label Text: Spend a point on an attribute.", "button 6 MissionsButton: Missions", "> show", "label Text: Pick the next mission on the map.",
+			"board Tutorial/Intro 2", "> show", "label titleLabel: New skill unlocked", "label descriptionLabel: Quick turn",
+			"label Text: Open the wargear of a marine.", "> show", "label Text: Open the attributes of a marine.",
+			"> show", "label titleLabel: New equipment unlocked", "label descriptionLabel: Motion detector", "label Text: Spend a point on an attribute.",
+			"button 6 MissionsButton: Missions", "> show", "label Text: Pick the next mission on the map.",
 			"Mission3/StoryMission(Clone): Tutorial 3: Cleansing (available)", "board Tutorial/Intro 3", "> show", "label Text: Swap a psyker into your squad.",
 			"> show", "label Text: A psyker can use psychic powers in a mission.", "button 6 MissionsButton: Missions", "board Tutorial/Intro 4",
 			"> show", "label Text: You have finished the tutorial.", "> show", "MainMenuScreen", "button NewGameButton: New game");
