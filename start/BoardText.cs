@@ -1,5 +1,5 @@
 // The renderer's stand-in for the game scene: what the board view shows, as text (the turn, the units with side, tile,
-// facing, AP and state, the blips, the doors, and the tiles the current action highlights).
+// facing, AP and state (a genestealer hidden or only noted), the blips, the doors, and the tiles the current action highlights).
 using System.Collections;
 using System.IO;
 using System.Linq;
@@ -36,13 +36,15 @@ static class BoardText
 			string state = (unit.ExitedMap ? " exited" : unit.IsDead() ? " dead" : "") + (unit.Unconscious ? " unconscious" : "") + (unit.GetMissionItem() != null ? " carries " + unit.GetMissionItem().Id : "") + (unit.OverwatchMode ? " overwatch" : "") + (unit.GuardMode ? " guard" : "")
 				+ (weapon != null && weapon.Overheat > 0 ? " heat " + weapon.Heat + "/" + weapon.Overheat : "")
 				+ (weapon != null && weapon.Ammo > 0 ? " ammo " + weapon.LoadedAmmo + "/" + weapon.Ammo + " clips " + weapon.RemainClips : "")
-				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "");
+				+ (unit.ClassID == UnitClassID.Librarian || unit.ClassID == UnitClassID.Apothecary ? " psi " + unit.PsiPoints + "/" + unit.MaxPsiPoints : "")
+				+ (unit.Faction == UnitFaction.Faction2 && unit.Visibility != UnitVisibility.Visible ? " " + unit.Visibility.ToString().ToLowerInvariant() : "");
 			string kind = unit.ClassID == UnitClassID.Blip ? "blip" : "unit";
 			output.WriteLine("  " + kind + " " + unit.Id + " " + unit.Name + " (" + unit.ClassID + ", " + unit.Faction + ") tile " + unit.SafeTileId
 				+ " facing " + unit.Direction + " AP " + unit.AP + state);
 		}
 		foreach (SHUnit o in model.ObjectUnits.OfType<SHUnit>().Where(u => u.SafeTileId >= 0))
-			output.WriteLine("  object " + o.Id + " " + o.GetObjectId() + " tile " + o.SafeTileId + " facing " + o.Direction + (o.OverwatchMode ? " overwatch" : ""));
+			output.WriteLine("  object " + o.Id + " " + o.GetObjectId() + " tile " + o.SafeTileId + " facing " + o.Direction + (o.OverwatchMode ? " overwatch" : "")
+				+ (o.SHID == UnitSHID.ServoSkullScanner ? " scanning " + o.PerceptionRange + " tiles" : ""));
 		output.WriteLine("  command points " + string.Join(", ", model.Units.OfType<SHUnit>().Where(u => u.Faction == UnitFaction.Faction1 && u.SafeTileId >= 0 && !u.IsDead()).Select(u => u.Id + " CP " + u.CP)));
 		foreach (LevelObject o in model.LevelObjects.Values)
 			if (o is SHDoor door)

@@ -155,7 +155,7 @@ public class AbilitiesTests
 		"click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 2", "click tile 30", "wait 2", "click Squad1/Unit 5" }).ToArray();
 
 	/// <summary>Job 3: the assault marine's sentry gun from the radial menu's equipment, placed on a tile its view highlights (an overwatch object
-	/// on the board); the ranged marine's servo skull sent to the tile it faces; the alien turns until the sentry's heavy bolter fires at a
+	/// on the board); the ranged marine's servo skull sent to the tile it faces, scanning 8 tiles (no genestealer there stays hidden); the alien turns until the sentry's heavy bolter fires at a
 	/// genestealer (at most three).</summary>
 	[Fact]
 	public void Job3_ASentryGunPlacedFiresInTheAlienTurnAndAServoSkullSent()
@@ -168,11 +168,13 @@ public class AbilitiesTests
 		Assert.Equal(PlayMissionTests.Session.Units(view)[1007].AP - 1, PlayMissionTests.Session.Units(sentry)[1007].AP);
 		string skull = s.Send("click Squad1/Unit 4", "click Equipment", "wait 1", "show", "click 0", "wait 1", "show", "click tile 32", "wait 1", "click tile 32", "wait 3", "show");
 		StartTests.AssertInOrder(skull, "button 0: Servo skull (1 AP)", "action ActivateItemActionView: tiles 32", "> click tile 32",
-			"last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1004 ServoSkullScanner tile 32", "object 1008 TarantulaSentryGun tile 24");
+			"last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1004 ServoSkullScanner tile 32 facing East scanning 8 tiles", "object 1008 TarantulaSentryGun tile 24");
 		string fired = null;
 		for (int turn = 0; turn < 3 && fired == null; turn++)
 		{
 			string alien = s.Send("key T", "click YesButton", "wait 60", "show");
+			// the skull's scan (8 tiles from 32: the whole corridor and side room) leaves no genestealer on the board hidden: noted at least
+			Assert.DoesNotMatch(@"unit 2\d+ .*tile \d+ .* hidden", alien.Substring(alien.LastIndexOf("> show")));
 			if (alien.Substring(alien.LastIndexOf("> show")).Contains("Heavy bolter: Rolled ")) fired = alien;
 		}
 		Assert.NotNull(fired);
