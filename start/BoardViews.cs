@@ -47,7 +47,7 @@ static class BoardViews
 			string id = evt.GetType().Name;
 			id = (id.EndsWith("Event") ? id.Substring(0, id.Length - 5) : id) + "EventView";
 			played.Add(evt.GetType().Name + " (" + (typeof(EventView).Assembly.GetType(id) != null ? id : "itself") + playing[evt].Key + " "
-				+ Seconds(playing[evt].Value) + "-" + Seconds(Time.time) + " s)" + (evt is MoveOKEvent move && move.HasOverwatchEvent()
+				+ Seconds(playing[evt].Value) + "-" + Seconds(Time.time) + " s)" + (evt is AttackEvent attack ? ": " + BoardText.Attack(attack) : "") + (evt is MoveOKEvent move && move.HasOverwatchEvent()
 				? " with overwatch: " + string.Join(", ", move.MoveNodes.Cast<GamePathNode>().SelectMany(n => n.GetAllOverwatchEvents()).Select(BoardText.Attack)) : ""));
 			playing.Remove(evt);
 		}

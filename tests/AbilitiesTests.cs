@@ -148,7 +148,7 @@ public class AbilitiesTests
 	}
 
 	/// <summary>A Blood Angels game (their first-level kits: the assault marine's sentry gun, the ranged marines' servo skull) deployed facing the
-	/// corridor: the sergeant on 21, the assault marine (1007) on 22, the ranged 1005 on 31, the heavy marine on 30; the assault marine selected.</summary>
+	/// corridor: the sergeant on 21, the assault marine (1008) on 22, the ranged 1006 on 31, the heavy marine on 30; the assault marine selected.</summary>
 	static readonly string[] ToKits = PlayMissionTests.ToDeploy.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).Concat(new[] {
 		"click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 5", "click tile 22", "wait 1", "click tile 22",
 		"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "wait 1", "click tile 31",
@@ -164,11 +164,11 @@ public class AbilitiesTests
 		string view = s.Send(ToKits.Concat(new[] { "click Equipment", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
 		StartTests.AssertInOrder(view, "button 0: Sentry gun (1 AP)", "> show", "action ActivateItemActionView: tiles 23 24 33 34");
 		string sentry = s.Send("click tile 24", "wait 1", "click tile 24", "wait 3", "show");
-		StartTests.AssertInOrder(sentry, "last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1008 TarantulaSentryGun tile 24 facing East overwatch");
-		Assert.Equal(PlayMissionTests.Session.Units(view)[1007].AP - 1, PlayMissionTests.Session.Units(sentry)[1007].AP);
+		StartTests.AssertInOrder(sentry, "last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1009 TarantulaSentryGun tile 24 facing East overwatch");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1008].AP - 1, PlayMissionTests.Session.Units(sentry)[1008].AP);
 		string skull = s.Send("click Squad1/Unit 4", "click Equipment", "wait 1", "show", "click 0", "wait 1", "show", "click tile 32", "wait 1", "click tile 32", "wait 3", "show");
 		StartTests.AssertInOrder(skull, "button 0: Servo skull (1 AP)", "action ActivateItemActionView: tiles 32", "> click tile 32",
-			"last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1004 ServoSkullScanner tile 32 facing East scanning 8 tiles", "object 1008 TarantulaSentryGun tile 24");
+			"last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1005 ServoSkullScanner tile 32 facing East scanning 8 tiles", "object 1009 TarantulaSentryGun tile 24");
 		string fired = null;
 		for (int turn = 0; turn < 3 && fired == null; turn++)
 		{
@@ -178,6 +178,29 @@ public class AbilitiesTests
 			if (alien.Substring(alien.LastIndexOf("> show")).Contains("Heavy bolter: Rolled ")) fired = alien;
 		}
 		Assert.NotNull(fired);
+	}
+
+	/// <summary>Job 3's proximity mine (the Blood Angels sergeant's first-level kit): deployed on 22 facing the corridor, the sergeant sets it on 23,
+	/// the tile its view offers (1 AP); armed from the next turn, it blasts when a genestealer comes next to it in an alien turn (at most three):
+	/// its attack played, the mine gone from the board.</summary>
+	[Fact]
+	public void Job3_AProximityMineBlastsInTheAlienTurn()
+	{
+		using var s = new PlayMissionTests.Session();
+		string view = s.Send(PlayMissionTests.ToDeploy.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).Concat(PlayMissionTests.DeployFacingEast)
+			.Concat(new[] { "click Equipment", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
+		StartTests.AssertInOrder(view, "unit 1001 ", "(Sergeant, Faction1) tile 22 facing East", "button 0: Proximity mine (1 AP)", "> show", "action ActivateItemActionView: tiles 23\n");
+		string mine = s.Send("click tile 23", "wait 1", "click tile 23", "wait 3", "show");
+		StartTests.AssertInOrder(mine, "last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1002 ProximityMineFrag tile 23");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1001].AP - 1, PlayMissionTests.Session.Units(mine)[1001].AP);
+		string blast = null;
+		for (int turn = 0; turn < 3 && blast == null; turn++)
+		{
+			string alien = s.Send("key T", "click YesButton", "wait 60", "show");
+			if (alien.Contains("AttackEvent (AttackEventView ") && Regex.IsMatch(alien, @"s\): attack by 1002 with  on tile 23: ")) blast = alien.Substring(alien.LastIndexOf("> show"));
+		}
+		Assert.NotNull(blast);
+		Assert.DoesNotContain("object 1002 ", blast);
 	}
 
 	/// <summary>Job 3's flamer: the Blood Angels' heavy marine takes the heavy flamer at the hub (its wargear), deployed on 22 facing the corridor it
@@ -191,11 +214,11 @@ public class AbilitiesTests
 			.Concat(PlayMissionTests.ToDeploy.Skip(hub.Length)).Concat(new[] { "click tile 21", "click Squad1/Unit 2", "click tile 22", "wait 1", "click tile 22",
 			"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5",
 			"click tile 30", "wait 2", "click Squad1/Unit 2", "click Attack", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
-		StartTests.AssertInOrder(view, "unit 1002 ", "(HeavyMarine, Faction1) tile 22 facing East", "button 0: Heavy flamer (2 AP)", "> show",
+		StartTests.AssertInOrder(view, "unit 1003 ", "(HeavyMarine, Faction1) tile 22 facing East", "button 0: Heavy flamer (2 AP)", "> show",
 			"action ActivateItemActionView: tiles 23 24 25");
 		string burnt = s.Send("click tile 25", "wait 1", "click tile 25", "wait 4", "show");
-		StartTests.AssertInOrder(burnt, "input: UserInput", "last action ActivateItemAction: AttackEvent", "attack by 1002 with Heavy flamer on tile 25", "flames on tiles 25 (Normal)");
-		Assert.Equal(PlayMissionTests.Session.Units(view)[1002].AP - 2, PlayMissionTests.Session.Units(burnt)[1002].AP);
+		StartTests.AssertInOrder(burnt, "input: UserInput", "last action ActivateItemAction: AttackEvent", "attack by 1003 with Heavy flamer on tile 25", "flames on tiles 25 (Normal)");
+		Assert.Equal(PlayMissionTests.Session.Units(view)[1003].AP - 2, PlayMissionTests.Session.Units(burnt)[1003].AP);
 	}
 
 	/// <summary>A mistake: the sentry gun's view refuses a tile it does not highlight (the sergeant's): the click drops the kit's view, nothing is
@@ -209,7 +232,7 @@ public class AbilitiesTests
 		string refused = s.Send("click tile 21", "wait 1", "click tile 21", "wait 2", "show");
 		string board = refused.Substring(refused.LastIndexOf("> show"));
 		Assert.DoesNotContain("ActivateItemAction", board);
-		Assert.DoesNotContain("object 1008", board);
+		Assert.DoesNotContain("object 1009", board);
 		Assert.Equal(PlayMissionTests.Session.Units(view), PlayMissionTests.Session.Units(refused));
 	}
 

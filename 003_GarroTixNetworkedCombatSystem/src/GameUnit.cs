@@ -17,7 +17,9 @@ namespace GarroTix.NetworkedCombatSystem
         protected string name = "";
         protected string unitClass = "";
         protected string prefab = "";
-        protected int life = 0;
+        // A new unit is alive with one wound until its game sets its life: object units (the game's AddObjectUnit sets none) must
+        // not count as dead once placed, as the servo skull's perception and the mines' logic skip dead ones.
+        protected int life = 1;
         protected int ap = 0;
         protected UnitFaction faction = UnitFaction.None;
         protected UnitControllerType controller = UnitControllerType.None;
