@@ -189,7 +189,7 @@ public class AbilitiesTests
 		using var s = new PlayMissionTests.Session();
 		string view = s.Send(PlayMissionTests.ToDeploy.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).Concat(PlayMissionTests.DeployFacingEast)
 			.Concat(new[] { "click Equipment", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
-		StartTests.AssertInOrder(view, "unit 1001 ", "(Sergeant, Faction1) tile 22 facing East", "button 0: Proximity mine (1 AP)", "> show", "action ActivateItemActionView: tiles 23\n");
+		StartTests.AssertInOrder(view, "unit 1001 ", "(Sergeant, Faction1) tile 22 facing East", "button 0: Frag mine (1 AP)", "> show", "action ActivateItemActionView: tiles 23\n");
 		string mine = s.Send("click tile 23", "wait 1", "click tile 23", "wait 3", "show");
 		StartTests.AssertInOrder(mine, "last action ActivateItemAction: ObjectUnitActivatedEvent", "object 1002 ProximityMineFrag tile 23");
 		Assert.Equal(PlayMissionTests.Session.Units(view)[1001].AP - 1, PlayMissionTests.Session.Units(mine)[1001].AP);
