@@ -7,7 +7,8 @@ using UnityEngine;
 public static partial class GameScenes
 {
 	/// <summary>The banner configurator (part buttons, shape arrows, colour samples, its preview banner) and the personal banner
-	/// the hub shows, which the configurator updates when it saves. In the hub the screen is left by the hub's main buttons,
+	/// model, which the configurator updates when it saves; the model stands in the menu's 3D scene (a root, as the terminator
+	/// models), not in a screen: the account panels' cloud load finds it by name (GameObject.Find) while the lobby shows. In the hub the screen is left by the hub's main buttons,
 	/// and hiding saves; its SaveButton/BackButton (GotoPreviousState) would leave the hub for the main menu.</summary>
 	static void BannerScreen(GameScreen hub)
 	{
@@ -34,7 +35,7 @@ public static partial class GameScenes
 			Child(button, "colorSample", typeof(UISprite));
 			return button.gameObject;
 		}).ToList());
-		Set(screen, "slaveBanners", new List<PersonalBannerConfigurator> { BannerModel(hub.gameObject, "Banner_Personal") });
+		Set(screen, "slaveBanners", new List<PersonalBannerConfigurator> { BannerModel(null, "Banner_Personal") });
 		screen.gameObject.SetActive(false);
 	}
 

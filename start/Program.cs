@@ -131,6 +131,9 @@ public static class Program
 		string stats = string.Join(", ", Steamworks.SteamInterface.Stats.StoredStats.OrderBy(s => s.Key).Select(s => s.Key + "=" + s.Value)); if (stats != shownStats) output.WriteLine("store stats: " + (shownStats = stats));
 		shownURLs = Application.openedURLs.Count;
 		shownOverlays = ManagedSteam.Friends.OverlayRequests.Count;
+		// the banner models standing in the menu's 3D scene, outside the screens
+		foreach (PersonalBannerConfigurator banner in UnityEngine.Object.FindObjectsOfType<PersonalBannerConfigurator>().Where(b => b.transform.parent == null))
+			output.WriteLine("banner " + banner.name + ": " + string.Join(", ", banner.poles.Where(p => p.activeSelf).Select(p => p.name)));
 		foreach (GUIScreen screen in UnityEngine.Object.FindObjectsOfType<GUIScreen>())
 			if (screen.State == ScreenStates.In || screen.State == ScreenStates.TransitioningIn)
 			{
