@@ -38,19 +38,26 @@ public class OnlineTests : IDisposable
 	}
 
 	/// <summary>Anonymous id and the lobby on the first Multiplayer click, then an account created in the lobby's account
-	/// panel; after a restart the lobby is joined under that account.</summary>
+	/// panel and the profile (a guidon chosen in the hub) saved to the cloud; after a restart the lobby is joined under that
+	/// account; another data folder logged in to the account loads the profile from the cloud (the banner model shows it).</summary>
 	[Fact]
-	public void AccountCreatedInLobbyAndKeptAfterRestart()
+	public void AccountCreatedInLobbyAndKeptAfterRestartProfileSyncedThroughTheCloud()
 	{
 		string dir = PlayerDir();
-		string first = StartTests.Run(dir, "click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show", "click AccountButton", "click CreateAccountButton",
+		string first = StartTests.Run(dir, "click LanguageButtonUS", "click NewGameButton", "click NoButton", "click UltraMarinesButton", "click Normal",
+			"wait 3", "click SinOfDamnation", "click ConfirmButton", "wait 1", "click 1 CustomizeBannerButton", "click GuidonsButton", "click NextShapeButton",
+			"click 6 MissionsButton", "key Escape", "click MainMenuButton", "wait 2", "click MultiplayerButton", "wait 1", "show", "click AccountButton", "click CreateAccountButton",
 			"click NewUserNameInput", "type alice@example.com", "click NickNameInput", "type Alice", "click Password1Input", "type secret1",
-			"click Password2Input", "type secret1", "click CreateButton", "wait 1", "show", "quit");
-		StartTests.AssertInOrder(first, "> show", "LobbyScreen", "PlayerButton(Clone): Anonymous#",
+			"click Password2Input", "type secret1", "click CreateButton", "wait 1", "show", "click SyncToButton", "wait 1", "quit");
+		StartTests.AssertInOrder(first, "> show", "banner Banner_Personal: Guidon2", "LobbyScreen", "PlayerButton(Clone): Anonymous#",
 			"> click CreateButton", "> show", "PlayerButton(Clone): Alice#", "label UserName: alice@example.com / Alice", "button LogoutButton");
 		string second = StartTests.Run(dir, "click MultiplayerButton", "wait 1", "show", "quit");
 		Assert.DoesNotContain("Anonymous#", second);
 		StartTests.AssertInOrder(second, "> show", "LobbyScreen", "PlayerButton(Clone): Alice#");
+		string other = StartTests.Run(PlayerDir(), "click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click AccountButton", "click UserNameInput",
+			"type alice@example.com", "click PasswordInput", "type secret1", "click LoginButton", "wait 1", "show", "click SyncFromButton", "wait 1", "show", "quit");
+		Assert.DoesNotContain("Exception", other);
+		StartTests.AssertInOrder(other, "> show", "banner Banner_Personal: Guidon1", "label UserName: alice@example.com", "> click SyncFromButton", "> show", "banner Banner_Personal: Guidon2");
 	}
 
 	/// <summary>Two players in the lobby: each sees the other in the players list, and a chat line one sends reaches both.</summary>
