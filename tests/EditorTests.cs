@@ -30,8 +30,11 @@ public class EditorTests
 	{
 		string output = Editor(Fresh(), "show", "click drag Floor to 4.3 6.2", "show", "click drag Door to 9 3", "show",
 			"click viewport 5 7", "click drag 5 7 to 11 7", "show", "key LeftArrow", "show", "click UndoButton", "show", "click RedoButton", "show",
-			"click viewport 9 3 shift", "show", "click GroupButton", "show", "click UndoButton", "show",
+			"click viewport 9 3 shift", "show", "click GroupButton", "show", "click UndoButton", "show", "click RedoButton", "show",
+			"click UngroupButton", "click UndoButton", "show", "click DeleteButton", "click UndoButton", "show", "click UndoButton", "show",
 			"click viewport 9 3", "click DeleteButton", "show", "click UndoButton", "show", "click RedoButton", "show", "quit");
+		// the group alone, its parts gone from the scene
+		string group = "placed:\n  _2  group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]\n    TileComp  \n    DoorComp Door_2 Open=False Jammed=False Destroyed=False\nInspector";
 		AssertInOrder(output, "scene editor", "Assets Panel: Floor (Floor), Door (Door)",
 			"> show", "Floor_0 Floor at 5,0,7 rot 0 [selected]",
 			"> show", "Door_1 Door at 9,0,3 rot 0 [selected]", "DoorComp Door_1",
@@ -40,8 +43,12 @@ public class EditorTests
 			"> show", "Floor_0 Floor at 11,0,7 rot 0 [selected]",
 			"> show", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
 			"> show", "Door_1 Door at 9,0,3 rot 0 [selected]", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
-			"> show", "group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]",
-			"> show", "Floor at 11,0,7 rot 270", "Door at 9,0,3 rot 0",
+			"> show", group,
+			"> show", "placed:\n  Floor_0 Floor at 11,0,7 rot 270 [selected]", "Door_1 Door at 9,0,3 rot 0 [selected]",
+			// a redo groups the parts the undo put back; an undo of an ungroup puts the group back in place of the parts
+			"> show", group, "> click UndoButton", "> show", group,
+			"> show", "Delete objects  - redoable  - stackCursor", "placed:\n  _2  group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]\n    TileComp",
+			"> show", "placed:\n  Floor_0 Floor at 11,0,7 rot 270 [selected]\n    TileComp  \n  Door_1 Door at 9,0,3 rot 0 [selected]\n    DoorComp Door_2 Open=False Jammed=False Destroyed=False\nInspector",
 			"> show", "Delete objects", "placed:", "Floor", "> click UndoButton",
 			"> show", "Door at 9,0,3 rot 0 [selected]",
 			"> show", "CanRedo: False");

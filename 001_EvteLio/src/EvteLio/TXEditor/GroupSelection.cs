@@ -7,12 +7,15 @@ namespace EvteLio.TXEditor
 	{
 		/// <summary>
 		/// Groups the selection, or ungroups a single selected group, based on the selection
-		/// captured when the command is built.
+		/// captured when the command is built. The first run makes the group (or the parts); an
+		/// undo or redo puts the same assets back, so the other commands on the stack still find
+		/// them.
 		/// </summary>
 		public class GroupSelection : ICommand, IRedoableCommand, IUndoableCommand
 		{
 			SceneState sceneState;
 			SceneAsset newGroup;
+			SceneAsset[] parts;
 			bool isUngroup;
 
 			public GroupSelection(bool isUngroup)
@@ -28,6 +31,8 @@ namespace EvteLio.TXEditor
                     CommandName = "Ungroup selection";
                 }
                 sceneState = SceneState.Create();
+                if (!isUngroup) parts = sceneState.SelectedSceneAssets;
+                else if (sceneState.SelectedSceneAssets.Length == 1) newGroup = sceneState.SelectedSceneAssets[0];
 			}
 
 			public void Execute()
@@ -41,9 +46,9 @@ namespace EvteLio.TXEditor
                 {
                     Group();
                 }
-                else if (sceneState.SelectedSceneAssets.Length == 1)
+                else if (newGroup != null)
                 {
-                    Ungroup(sceneState.SelectedSceneAssets[0]);
+                    Ungroup();
                 }
                 else
                 {
@@ -55,10 +60,10 @@ namespace EvteLio.TXEditor
 			{
                 if (!isUngroup)
                 {
-                    Ungroup(newGroup);
+                    Ungroup();
                     SelectionManager.Instance.SelectSceneAssets(sceneState.SelectedSceneAssets, false);
                 }
-                else
+                else if (parts != null)
                 {
                     Group();
                 }
@@ -67,17 +72,25 @@ namespace EvteLio.TXEditor
 
 			private void Group()
 			{
-                // A redo creates a new group object and replaces the one kept from the previous
-                // run.
-                newGroup = SceneAssetTools.GroupAssets(sceneState.SelectedSceneAssets);
+                if (newGroup == null) newGroup = SceneAssetTools.GroupAssets(parts);
+                else
+                {
+                    foreach (SceneAsset part in parts) part.RemoveFromScene();
+                    newGroup.PutToScene();
+                }
 				SelectionManager.Instance.SelectSceneAsset(newGroup, false);
 				ViewportToolManager.Instance.SetViewportTool(ViewportToolManager.Tools.Selector);
 			}
 
-			private void Ungroup(SceneAsset selected)
+			private void Ungroup()
 			{
-				
-				SceneAssetTools.UngroupAsset(selected);
+				// a selected asset that is no group stays as it is (no parts)
+				if (parts == null) parts = SceneAssetTools.UngroupAsset(newGroup);
+				else
+				{
+					newGroup.RemoveFromScene();
+					foreach (SceneAsset part in parts) part.PutToScene();
+				}
 				SelectionManager.Instance.RemoveAllSceneAssetsFromSelection();
 				ViewportToolManager.Instance.SetViewportTool(ViewportToolManager.Tools.Selector);
 			}
