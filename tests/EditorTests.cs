@@ -60,13 +60,18 @@ public class EditorTests
 	{
 		string output = Editor(Fresh(), "click drag DeployZone to 3 3", "click viewport 3 3", "show",
 			"click Squad 2", "click OneUnitOnly", "show", "click UndoButton", "show",
-			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "click drag Trigger to 13 3", "click drag 13 3 to 15 3 shift ctrl", "show", "quit");
+			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "click OneSquadOnly", "click drag 7 3 to 11 3 shift", "show",
+			"click Squad 1", "show", "click drag Trigger to 13 3", "click drag 13 3 to 15 3 shift ctrl", "show", "quit");
 		AssertInOrder(output, "DeployZoneMarker DeployZone_1 ForSquads=1111 OneUnitOnly=False", "DeployZoneCompEditor DeployZone_1", "checkbox Squad 2 [x]",
 			"> show", "ForSquads=1011 OneUnitOnly=True", "checkbox Squad 2 [ ]", "checkbox OneUnitOnly [x]",
 			"> show", "ForSquads=1011 OneUnitOnly=False",
 			"> show", "DeployZone_1 ForSquads=1011 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2",
-			"Deploy zone_1 Deploy zone at 7,0,3 rot 0 [selected]", "linked DeployZone_1,DeployZone_2",
-			"> show", "DeployZone_1 ForSquads=1101", "linked", "DeployZone_2 ForSquads=1101", "linked",
+			"Deploy zone_1 Deploy zone at 7,0,3 rot 0 [selected]", "DeployZone_2 ForSquads=1011 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2",
+			"> show", "DeployZone_1 ForSquads=1001", "linked", "DeployZone_2 ForSquads=1001", "linked",
+			// a plain copy of a linked zone starts at its values, outside its links: a change on it stays on it
+			"> show", "DeployZone_2 ForSquads=1001 OneUnitOnly=False OneSquadOnly=True linked DeployZone_1,DeployZone_2",
+			"Deploy zone_2 Deploy zone at 11,0,3 rot 0 [selected]\n    DeployZoneMarker DeployZone_3 ForSquads=1001 OneUnitOnly=False OneSquadOnly=True\n",
+			"> show", "DeployZone_1 ForSquads=1001 OneUnitOnly=False OneSquadOnly=True", "DeployZone_2 ForSquads=1001", "DeployZone_3 ForSquads=0001 OneUnitOnly=False OneSquadOnly=True\n",
 			// the trigger's inspector has no fields (no trigger editor class in the code); a linked copy shares its data
 			"> show", "TriggerMarker Trigger_1 OnTrigger=OnMissionStart Effect=False; Condition=False; IsEnabled=True linked Trigger_1,Trigger_2",
 			"Trigger at 15,0,3 rot 0 [selected]", "linked Trigger_1,Trigger_2", "EmptyCompEditor Trigger_2");

@@ -27,7 +27,8 @@ public class DeployZoneMarker : SceneComponent, EvteLio.TXEditor.IEditableCompon
         Manager.IDManager.RegisterObject(this);
         if (!Manager.SceneManager.IsInGame)
         {
-            if (deployZoneEntity == null || string.IsNullOrEmpty(deployZoneEntity.Name))
+            // a copy's state is set before its Init, on an entity with no name yet: it is kept
+            if (deployZoneEntity == null)
             {
                 deployZoneEntity = new DeployZoneEntity(ID);
             }

@@ -232,8 +232,11 @@ namespace EvteLio.TXEditor
                 assetCont.SceneAsset = clone; // this is not good but SceneAssetContainer needs SceneAsset in its clones
                 assetCont.transform.name = clone.UId;
                 // Component state is copied only when the source is in the scene, because
-                // GetComponentsData returns null without a container.
-                clone.SetComponentsData(GetComponentsData());
+                // GetComponentsData returns null without a container; the copy is linked to the
+                // source's group only by LinkToComponents (shift and ctrl).
+                var data = GetComponentsData();
+                foreach (var state in data.Values) state.Remove("Linked");
+                clone.SetComponentsData(data);
             }
             
             return clone;
