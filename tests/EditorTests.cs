@@ -30,8 +30,11 @@ public class EditorTests
 	{
 		string output = Editor(Fresh(), "show", "click drag Floor to 4.3 6.2", "show", "click drag Door to 9 3", "show",
 			"click viewport 5 7", "click drag 5 7 to 11 7", "show", "key LeftArrow", "show", "click UndoButton", "show", "click RedoButton", "show",
-			"click viewport 9 3 shift", "show", "click GroupButton", "show", "click UndoButton", "show",
+			"click viewport 9 3 shift", "show", "click GroupButton", "show", "click UndoButton", "show", "click RedoButton", "show",
+			"click UngroupButton", "click UndoButton", "show", "click DeleteButton", "click UndoButton", "show", "click UndoButton", "show",
 			"click viewport 9 3", "click DeleteButton", "show", "click UndoButton", "show", "click RedoButton", "show", "quit");
+		// the group alone, its parts gone from the scene
+		string group = "placed:\n  _2  group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]\n    TileComp  \n    DoorComp Door_2 Open=False Jammed=False Destroyed=False\nInspector";
 		AssertInOrder(output, "scene editor", "Assets Panel: Floor (Floor), Door (Door)",
 			"> show", "Floor_0 Floor at 5,0,7 rot 0 [selected]",
 			"> show", "Door_1 Door at 9,0,3 rot 0 [selected]", "DoorComp Door_1",
@@ -40,8 +43,12 @@ public class EditorTests
 			"> show", "Floor_0 Floor at 11,0,7 rot 0 [selected]",
 			"> show", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
 			"> show", "Door_1 Door at 9,0,3 rot 0 [selected]", "Floor_0 Floor at 11,0,7 rot 270 [selected]",
-			"> show", "group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]",
-			"> show", "Floor at 11,0,7 rot 270", "Door at 9,0,3 rot 0",
+			"> show", group,
+			"> show", "placed:\n  Floor_0 Floor at 11,0,7 rot 270 [selected]", "Door_1 Door at 9,0,3 rot 0 [selected]",
+			// a redo groups the parts the undo put back; an undo of an ungroup puts the group back in place of the parts
+			"> show", group, "> click UndoButton", "> show", group,
+			"> show", "Delete objects  - redoable  - stackCursor", "placed:\n  _2  group of Floor at 0,0, Door at -2,-4 at 11,0,7 rot 0 [selected]\n    TileComp",
+			"> show", "placed:\n  Floor_0 Floor at 11,0,7 rot 270 [selected]\n    TileComp  \n  Door_1 Door at 9,0,3 rot 0 [selected]\n    DoorComp Door_2 Open=False Jammed=False Destroyed=False\nInspector",
 			"> show", "Delete objects", "placed:", "Floor", "> click UndoButton",
 			"> show", "Door at 9,0,3 rot 0 [selected]",
 			"> show", "CanRedo: False");
@@ -53,13 +60,18 @@ public class EditorTests
 	{
 		string output = Editor(Fresh(), "click drag DeployZone to 3 3", "click viewport 3 3", "show",
 			"click Squad 2", "click OneUnitOnly", "show", "click UndoButton", "show",
-			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "click drag Trigger to 13 3", "click drag 13 3 to 15 3 shift ctrl", "show", "quit");
+			"click drag 3 3 to 7 3 shift ctrl", "show", "click Squad 3", "show", "click OneSquadOnly", "click drag 7 3 to 11 3 shift", "show",
+			"click Squad 1", "show", "click drag Trigger to 13 3", "click drag 13 3 to 15 3 shift ctrl", "show", "quit");
 		AssertInOrder(output, "DeployZoneMarker DeployZone_1 ForSquads=1111 OneUnitOnly=False", "DeployZoneCompEditor DeployZone_1", "checkbox Squad 2 [x]",
 			"> show", "ForSquads=1011 OneUnitOnly=True", "checkbox Squad 2 [ ]", "checkbox OneUnitOnly [x]",
 			"> show", "ForSquads=1011 OneUnitOnly=False",
 			"> show", "DeployZone_1 ForSquads=1011 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2",
-			"Deploy zone_1 Deploy zone at 7,0,3 rot 0 [selected]", "linked DeployZone_1,DeployZone_2",
-			"> show", "DeployZone_1 ForSquads=1101", "linked", "DeployZone_2 ForSquads=1101", "linked",
+			"Deploy zone_1 Deploy zone at 7,0,3 rot 0 [selected]", "DeployZone_2 ForSquads=1011 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2",
+			"> show", "DeployZone_1 ForSquads=1001", "linked", "DeployZone_2 ForSquads=1001", "linked",
+			// a plain copy of a linked zone starts at its values, outside its links: a change on it stays on it
+			"> show", "DeployZone_2 ForSquads=1001 OneUnitOnly=False OneSquadOnly=True linked DeployZone_1,DeployZone_2",
+			"Deploy zone_2 Deploy zone at 11,0,3 rot 0 [selected]\n    DeployZoneMarker DeployZone_3 ForSquads=1001 OneUnitOnly=False OneSquadOnly=True\n",
+			"> show", "DeployZone_1 ForSquads=1001 OneUnitOnly=False OneSquadOnly=True", "DeployZone_2 ForSquads=1001", "DeployZone_3 ForSquads=0001 OneUnitOnly=False OneSquadOnly=True\n",
 			// the trigger's inspector has no fields (no trigger editor class in the code); a linked copy shares its data
 			"> show", "TriggerMarker Trigger_1 OnTrigger=OnMissionStart Effect=False; Condition=False; IsEnabled=True linked Trigger_1,Trigger_2",
 			"Trigger at 15,0,3 rot 0 [selected]", "linked Trigger_1,Trigger_2", "EmptyCompEditor Trigger_2");
