@@ -75,10 +75,12 @@ public class EndgameTests
 		SHModel model = MarineTurn();
 		WorldModel.Instance.CurrentCampaignKey = "SinOfDamnation";
 		WorldModel.Instance.CurrentCampaign.SetInGameMission(WorldModel.Instance.CurrentCampaign.GetMission(model.LevelName).HashIndex);
-		// the reinforcements came (objective 1) and two genestealers died: the kills' trigger completes objective 2 and wins
-		// in the action that follows
-		Expression.Parse("Var2=1").Execute();
-		foreach (SHUnit alien in model.GetAliveGameUnits(UnitFaction.Faction2).Cast<SHUnit>().Where(u => u.ClassID != UnitClassID.Blip).Take(2))
+		// the reinforcements came (objective 1, as the level's trigger brings them) and both died: the kills' trigger completes
+		// objective 2 and wins in the action that follows
+		int[] before = model.GetAliveGameUnits(UnitFaction.Faction2).Cast<SHUnit>().Select(u => u.Id).ToArray();
+		foreach (string effect in new[] { "Level.Zone_Corridor.Spawn.Genestealers=1", "Level.Zone_Corridor2.Spawn.Genestealers=1", "Var2=1" })
+			Expression.Parse(effect).Execute();
+		foreach (SHUnit alien in model.GetAliveGameUnits(UnitFaction.Faction2).Cast<SHUnit>().Where(u => !before.Contains(u.Id)))
 			alien.KillUnit();
 		Do(new TurnUnitAction((SHUnit)model.GetAliveGameUnits(UnitFaction.Faction1)[0], TurnType.Left));
 		EngineLoop.Run(15f);

@@ -46,8 +46,8 @@ public class MissionControlTests
         MarineTurn();
         LoadTriggers(
             "Count", "whenToExecute='OnAfterAction' enabled='True' priority='1'", Code("condition", "Var1<2;") + Code("effect", "Var1=Var1+1;"),
-            "AddOne", "whenToExecute='OnAfterAction' enabled='True' priority='3'", Code("effect", "Var3=Var3+1;"),
-            "TimesTen", "whenToExecute='OnAfterAction' enabled='True' priority='2'", Code("effect", "Var3=Var3*10;"),
+            "AddOne", "whenToExecute='OnAfterAction' enabled='True' priority='3'", Code("effect", "Var6=Var6+1;"),
+            "TimesTen", "whenToExecute='OnAfterAction' enabled='True' priority='2'", Code("effect", "Var6=Var6*10;"),
             "Off", "whenToExecute='OnAfterAction' enabled='False'", Code("effect", "Var2=7;"),
             "Start", "whenToExecute='OnMissionStart' enabled='True'", Code("effect", "Var4=1;"));
 
@@ -56,7 +56,7 @@ public class MissionControlTests
         AnyAction();
         AnyAction();
         Assert.Equal(2, Value("Var1"));
-        Assert.Equal(111, Value("Var3")); // *10 (priority 2) before +1 (priority 3) each time
+        Assert.Equal(111, Value("Var6")); // *10 (priority 2) before +1 (priority 3) each time
         Assert.Equal(0, Value("Var2"));
         Assert.Equal(0, Value("Var4"));
 

@@ -33,7 +33,7 @@ public class MissionHudTests
 	static string[] Objectives() { return ObjectivesList.Instance.ObjectiveHudItems.Select(item => item.GetComponentInChildren<UILabel>(true).text).ToArray(); }
 
 	[Fact]
-	public void TheSecondGenestealerTurnBringsReinforcementsIntoTheCorridorAndKillingTwoWinsTheMission()
+	public void TheSecondGenestealerTurnBringsReinforcementsIntoTheCorridorAndKillingBothOfThemWinsTheMission()
 	{
 		SHModel model = MarineTurn();
 		Assert.Equal(new[] { "1. Hold the corridor until the reinforcements come: 0 of 1 waves entered", "2. Kill the genestealers that came: 0 of 2 killed" }, Objectives());
@@ -43,6 +43,11 @@ public class MissionHudTests
 		Do(new NextTurnAction());
 		RunAI();
 		Assert.Equal(0f, Expression.Parse("Var2").Value); // nobody came in the first genestealer turn
+		// two genestealers die in the side room before the reinforcements come: they are not the ones the objective counts
+		int[] room = new[] { 6, 16, 7, 17 }.Where(t => Tile(t).CanPlaceUnit()).Take(2).ToArray();
+		Assert.Equal(2, room.Length);
+		foreach (int tile in room)
+			model.SpawnUnit(UnitSHID.Genestealer_Small, Tile(tile)).KillUnit();
 
 		int[] before = model.GetAliveGameUnits(UnitFaction.Faction2).Cast<SHUnit>().Select(u => u.Id).ToArray();
 		Do(new NextTurnAction());
@@ -54,10 +59,14 @@ public class MissionHudTests
 		Assert.Equal(MissionControlManager.GameWinStates.None, Manager.MissionControlManager.GameWinState);
 		Assert.Equal("1. Hold the corridor until the reinforcements come: 1 of 1 waves entered", Objectives()[0]);
 		Assert.True(ObjectivesList.Instance.GetObjectiveData(1).Completed);
+		Assert.Equal("2. Kill the genestealers that came: 0 of 2 killed", Objectives()[1]);
 		Assert.False(ObjectivesList.Instance.GetObjectiveData(2).Completed);
 
-		foreach (SHUnit gs in spawned)
-			gs.KillUnit();
+		// one of them dead: the other still lives, so the mission goes on
+		spawned[0].KillUnit();
+		Do(new SelectUnitAction(model.GetUnit(1001), false));
+		Assert.Equal(MissionControlManager.GameWinStates.None, Manager.MissionControlManager.GameWinState);
+		spawned[1].KillUnit();
 		Do(new SelectUnitAction(model.GetUnit(1001), false));
 		Assert.Equal(MissionControlManager.GameWinStates.SpaceMarines, Manager.MissionControlManager.GameWinState);
 		Assert.Equal(UnitFaction.Faction1, Combat.PlayerManager.GetWinner().Faction);
