@@ -48,12 +48,18 @@ public static partial class GameScenes
 	}
 
 	/// <summary>Mission 1's own scene (its art, loaded additively under the game by SceneManager.LoadSceneAsync; once it is in, the
-	/// level's camera bounds are set): the level's root with LevelSetupData and its effects holder, and its door Door1 (tile 26) with the door's mesh, animation, status icon and effects.</summary>
+	/// level's camera bounds are set): the level's root, and its door Door1 (tile 26) with the door's mesh, animation, status icon and effects.</summary>
 	static void Mission1()
 	{
-		GameObject root = new GameObject("SinOfDamnation_Mission1", typeof(LevelSetupData));
+		Door(MissionRoot("SinOfDamnation_Mission1"), "Door1");
+	}
+
+	/// <summary>A mission scene's root with LevelSetupData and its effects holder (the whole scene of a level without doors).</summary>
+	static GameObject MissionRoot(string name)
+	{
+		GameObject root = new GameObject(name, typeof(LevelSetupData));
 		root.GetComponent<LevelSetupData>().vfx = Child(root, "vfx");
-		Door(root, "Door1");
+		return root;
 	}
 
 	static void Door(GameObject root, string id)

@@ -10,6 +10,8 @@ public static partial class GameScenes
 		SceneRegistry.Register(Scenes.Loading, Loading);
 		SceneRegistry.Register(Scenes.Game, Game);
 		SceneRegistry.Register("SinOfDamnation_Mission1", Mission1);
+		SceneRegistry.Register("FallOfJotunheim_Mission1", () => MissionRoot("FallOfJotunheim_Mission1"));
+		SceneRegistry.Register("OfMenAndHonour_Mission1", () => MissionRoot("OfMenAndHonour_Mission1"));
 	}
 
 	/// <summary>The loading screen: mission name, image and brief, the loading panel and the Play button shown when the game is ready.</summary>

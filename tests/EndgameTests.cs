@@ -11,7 +11,7 @@ using static Mission;
 
 /// <summary>The mission's end and the campaign after it, saving and loading a game, the profile across restarts: Mission 1
 /// played from the start (its exit zone on tile 32 wins it; the squad facing the walls falls to the genestealers), the quick save
-/// keys and the in-mission save loaded from the main menu, the campaign after a restart.</summary>
+/// keys and the in-mission save loaded from the main menu, the campaign after a restart; Fall of Jotunheim's first mission won from the hub.</summary>
 public class EndgameTests
 {
 	/// <summary>The squad deployed, no marine selected yet.</summary>
@@ -47,6 +47,23 @@ public class EndgameTests
 		string end = output.Substring(output.IndexOf("> wait 25"));
 		Assert.All(end.Substring(0, end.IndexOf("> click ContinueButton")).Split('\n').Where(l => l.Contains("slider xpBar:")),
 			l => Assert.True(float.Parse(l.Substring(l.LastIndexOf('=') + 1), System.Globalization.CultureInfo.InvariantCulture) > 0.3f, l));
+	}
+
+	[Fact]
+	public void Job5_FallOfJotunheimsFirstMissionIsPlayedFromTheHubToItsWin()
+	{
+		// its own level and scene: the squad deployed on 10-12/21-22, the marine on 22 walks into the lift (tile 32)
+		string output = StartTests.Run(NewDir(), NewGameTests.ToHub.Select(c => c == "click SinOfDamnation" ? "click FallOfJotunheim" : c).Concat(new[] {
+			"click Mission1/StoryMission(Clone)", "click ConfirmButton", "wait 3", "show", "click PlayButton", "wait 2", "click ConfirmButton", "wait 10", "show",
+			"click tile 12", "click Squad1/Unit 2", "click tile 11", "click Squad1/Unit 3", "click tile 10", "click Squad1/Unit 4", "click tile 22",
+			"click Squad1/Unit 5", "click tile 21", "wait 2", "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 3", "show",
+			"wait 25", "click ContinueButton", "wait 5", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "scene loadingProgress", "label objectivesLabel: Get a marine into the lift.",
+			"button PlayButton: Play", "> show", "board FallOfJotunheim_SE/Mission 1: Game, turn 2, Faction1 to play", "action PlaceUnitActionView: tiles 10 11 12 21 22",
+			"label label: 1. Reach the lift: 0 of 1 marines in the lift", "> show", "Finished, turn 2", "unit 1004 ", " tile -1 ", " exited",
+			"mission over: Faction1 won", "label label: 1. Reach the lift: 1 of 1 marines in the lift", "label titleLabel: Mission completed",
+			"label headingUILabel: Victory", "label Survivors: 5/5", "> click ContinueButton", "> show", "scene MainMenu", "MissionSelectScreenFOJ",
+			"Mission1/StoryMission(Clone): ", " (completed)", "Mission2/StoryMission(Clone): ", " (available)");
 	}
 
 	/// <summary>The squad deployed, each marine turned to face a wall (a unit selected, its tile clicked twice, the wall's side): a genestealer
