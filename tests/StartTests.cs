@@ -4,8 +4,8 @@ using System.IO;
 using Xunit;
 
 /// <summary>Runs the start program (its own scene list) twice on a fresh profile: intro, first-start language, main
-/// menu, options, music volume lowered and applied, back; after the restart (no_movie) the menu comes at once and the
-/// options show the applied volume.</summary>
+/// menu, options, music volume lowered and applied, the video defaults (full screen), back; after the restart (no_movie)
+/// the menu comes at once and the options show the applied volume and full screen.</summary>
 public class StartTests
 {
 	[Fact]
@@ -13,14 +13,15 @@ public class StartTests
 	{
 		string dir = Directory.CreateTempSubdirectory("start").FullName;
 		string first = Run(dir, "show", "wait 53", "show", "click LanguageButtonUS", "show", "click OptionsButton", "show",
-			"click MusicSlider", "key LeftArrow", "click ApplyButton", "click BackButton", "show", "quit");
+			"click MusicSlider", "key LeftArrow", "click ApplyButton", "click VideoButton", "show", "click DefaultButton", "click BackButton", "show", "quit");
 		AssertInOrder(first, "scene intromovie, 0.5 s", "scene MainMenu", "button LanguageButtonUS: English", "MainMenuScreen",
-			"button OptionsButton: Options", "OptionsScreen", "slider MusicSlider: Music volume = 0.80", "> show", "MainMenuScreen");
+			"button OptionsButton: Options", "OptionsScreen", "slider MusicSlider: Music volume = 0.80", "> show", "button fullScreenCheckBox: Fullscreen [ ]",
+			"> show", "MainMenuScreen");
 
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
-		string second = Run(dir, "show", "click OptionsButton", "show", "click BackButton", "show");
+		string second = Run(dir, "show", "click OptionsButton", "show", "click VideoButton", "show", "click BackButton", "show");
 		AssertInOrder(second, "scene MainMenu, 0.5 s", "button OptionsButton: Options", "slider MusicSlider: Music volume = 0.70",
-			"> show", "MainMenuScreen");
+			"> show", "button fullScreenCheckBox: Fullscreen [x]", "> show", "MainMenuScreen");
 	}
 
 	internal static string Run(string dir, params string[] commands) { return RunProgram(dir, "", commands); }

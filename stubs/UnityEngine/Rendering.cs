@@ -352,7 +352,12 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = PlayerPrefs.GetInt("Screenmanager Resolution Width", 1280);
 		public static int height { get; private set; } = PlayerPrefs.GetInt("Screenmanager Resolution Height", 720);
-		public static bool fullScreen { get; set; } = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 0) == 1;
+		static bool fullScreenMode = PlayerPrefs.GetInt("Screenmanager Is Fullscreen mode", 0) == 1;
+		public static bool fullScreen
+		{
+			get { return fullScreenMode; }
+			set { SetResolution(width, height, value); }
+		}
 		public static float dpi { get { return 96f; } }
 		public static bool showCursor { get; set; } = true;
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Landscape;
@@ -364,7 +369,7 @@ namespace UnityEngine
 		}
 		public static void SetResolution(int w, int h, bool full)
 		{
-			width = w; height = h; fullScreen = full;
+			width = w; height = h; fullScreenMode = full;
 			PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
 			PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
 			PlayerPrefs.SetInt("Screenmanager Is Fullscreen mode", full ? 1 : 0);
