@@ -171,6 +171,7 @@ public static partial class GameScenes
 		Set(story, "onHover", new ForwardEvent { FunctionName = "OnButtonMouseIn" });
 		Set(story, "onLeave", new ForwardEvent { FunctionName = "OnButtonMouseOut" });
 		Set(story.gameObject.AddComponent<MissionMenuButton>(), "typeSprite", Child(story, "Type", typeof(UISprite)).GetComponent<UISprite>());
+		story.gameObject.AddComponent<NGUIAlphaFader>();
 		foreach (MissionSelectScreen screen in hub.GetComponentsInChildren<MissionSelectScreen>(true)) Set(screen, "storyMissionPrefab", story.gameObject);
 
 		Brief(hub.gameObject).gameObject.SetActive(false);

@@ -34,12 +34,15 @@ public class EndgameTests
 	[Fact]
 	public void Job1_AMarineInTheExitZoneWinsAndTheCampaignUnlocksTheNextMission()
 	{
-		string output = StartTests.Run(NewDir(), Win.Concat(ToMainMenu).ToArray());
+		// on the map: a locked mission hovered fades the other paths, a completed one then a marine fade them back
+		string output = StartTests.Run(NewDir(), Win.Concat(new[] { "click Mission3/StoryMission(Clone)", "click Mission1/StoryMission(Clone)", "click Unit1",
+			"wait 1", "show" }).Concat(ToMainMenu).ToArray());
 		StartTests.AssertInOrder(output, "> show", "Finished, turn 2", "tile -1", "label titleLabel: Mission completed",
 			"label missionNameLabel: Mission 1: Boarding", "button ContinueButton: Continue", "slider xpBar:", "label headingUILabel: Victory",
 			"button replayButton: Replay", "button nextMissionButton: Next mission", "label Survivors: 5/5",
 			"> show", "label label3: 0 XP", "> click ContinueButton", "> show", "scene MainMenu", "GameScreen", "SquadButtons",
 			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
+			"> click Unit1", "> show", "UnitScreen", "label nameLabel: Sergeant ",
 			// the campaign banner's unlock, queued by the debriefing, is shown once the main menu is in (after a personal banner part's, if one came)
 			"> click MainMenuButton", "> show", "MainMenuScreen", "GlobalNotification", "label headingLabel: Banner",
 			"label subHeadingLabel: Campaign banner progress", "label descriptionLabel: Mission 1: Boarding");
