@@ -82,12 +82,12 @@ public static partial class GameScenes
 		Child(models, "Container");
 		foreach (string view in new[] { "Ultramarine", "BloodAngel", "SpaceWolf", "ImperialFist", "Salamander", "DarkAngel", "CrimsonFist", "NovaMarine", "FleshTearer", "AngelOfRedemption" })
 		{
-			// the model's parts (art): blank placeholders, as many as the configurations index
+			// the model's parts (art): blank placeholders, as many as the configurations index (a Space Wolf's head up to 7)
 			TerminatorCustomizerView parts = Child(models, view, typeof(TerminatorCustomizerView)).GetComponent<TerminatorCustomizerView>();
 			for (int i = 0; i < 9; i++)
 			{
 				if (i < 6) parts.BodiesTerminator.Add(Child(parts, "Body" + i));
-				if (i < 6) parts.Heads.Add(Child(parts, "Head" + i));
+				if (i < (view == "SpaceWolf" ? 8 : 6)) parts.Heads.Add(Child(parts, "Head" + i));
 				parts.AdornCombos.Add(Child(parts, "Adornment" + i));
 			}
 		}

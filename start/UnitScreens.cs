@@ -35,7 +35,10 @@ public static partial class GameScenes
 		Set(tooltip, "buttonsPanel", Child(tooltip, "Buttons", typeof(UIWidget)).GetComponent<UIWidget>());
 		Set(tooltip, "panelFadeSpeed", 5f);
 
-		UnitStatsScreen stats = Child(unit, "StatsTab", typeof(UnitStatsScreen)).GetComponent<UnitStatsScreen>();
+		// the screen opens on the loadout tab: the stats tab is off, it wakes (and follows the marine's changes) when first opened
+		GameObject statsTab = Child(unit, "StatsTab");
+		statsTab.SetActive(false);
+		UnitStatsScreen stats = statsTab.AddComponent<UnitStatsScreen>();
 		Set(stats, "tooltip", tooltip);
 		Set(stats, "allowLevelUp", true);
 		Label(stats, "skillPointsLabel", null);
