@@ -81,9 +81,8 @@ public static class Program
 		GameObject target = null;
 		if (name.Length > 0)
 		{
-			target = UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled).Select(c => c.gameObject)
-				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase)
-					|| g.transform.parent != null && string.Equals(g.transform.parent.name + "/" + g.name, name, StringComparison.OrdinalIgnoreCase));
+			target = UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && !Hidden(c.transform)).Select(c => c.gameObject)
+				.OrderBy(g => g.name == name ? 0 : 1).FirstOrDefault(g => Named(g, name));
 			if (target == null) { output.WriteLine("nothing named " + name + " to click"); return false; }
 			// an object on the board's scene-UI layer (a lurk entry) is clicked through the game camera, as a tile is
 			if (target.layer == 19 && CameraManager.Instance != null) return ClickBoardAt(target.transform.position);
@@ -93,6 +92,26 @@ public static class Program
 		EngineLoop.Run(1.5f * FrameTime, FrameTime);
 		UICamera.Click(target);
 		return true;
+	}
+
+	/// <summary>The object's name, or its parent's name and its own; a row of like-named copies (the controls' key rows) is also
+	/// named by its first label, as show prints it: "Overwatch/PrimaryBind".</summary>
+	static bool Named(GameObject g, string name)
+	{
+		if (string.Equals(g.name, name, StringComparison.OrdinalIgnoreCase)) return true;
+		int slash = name.LastIndexOf('/');
+		Transform parent = g.transform.parent;
+		if (slash < 0 || parent == null || !string.Equals(g.name, name.Substring(slash + 1), StringComparison.OrdinalIgnoreCase)) return false;
+		string prefix = name.Substring(0, slash);
+		return string.Equals(parent.name, prefix, StringComparison.OrdinalIgnoreCase) || string.Equals(prefix,
+			parent.GetComponentsInChildren<UILabel>().Select(l => l.text).FirstOrDefault(t => !string.IsNullOrEmpty(t)), StringComparison.OrdinalIgnoreCase);
+	}
+
+	/// <summary>As in NGUI: an object whose widget, or a widget or panel above it, is at alpha 0 is not drawn and takes no click.</summary>
+	static bool Hidden(Transform t)
+	{
+		for (; t != null; t = t.parent) if (t.GetComponents<UIRect>().Any(r => r.alpha == 0f)) return true;
+		return false;
 	}
 
 	/// <summary>A left click on a board tile: the mouse over the tile's centre as the game's active camera sees it, the button
@@ -157,7 +176,7 @@ public static class Program
 			GameObject go = child.gameObject;
 			// a screen shown on its own is listed on its own; one only switched on inside its parent (the librarium's manual) is part of it
 			GUIScreen inner = go.GetComponent<GUIScreen>();
-			if (!go.activeInHierarchy || inner != null && inner.State != ScreenStates.Out || go.GetComponent<UIPanel>()?.alpha == 0f) continue;
+			if (!go.activeInHierarchy || inner != null && inner.State != ScreenStates.Out || go.GetComponents<UIRect>().Any(r => r.alpha == 0f)) continue;
 			Collider collider = go.GetComponent<Collider>();
 			UIProgressBar bar = go.GetComponent<UIProgressBar>();
 			string text = go.GetComponentsInChildren<UILabel>().Select(l => l.text).FirstOrDefault(t => !string.IsNullOrEmpty(t)) ?? "";

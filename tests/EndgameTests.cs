@@ -122,16 +122,22 @@ public class EndgameTests
 	public void Job4_AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
 	{
 		string dir = NewDir();
-		string first = StartTests.Run(dir, Win.Concat(new[] { "click Unit1", "wait 2", "show", "quit" }).ToArray());
+		// a quick save before the winning move (a won mission is not offered again on the map)
+		string first = StartTests.Run(dir, ToDeploy.Concat(new[] { "key F5" }).Concat(Win.Skip(ToDeploy.Length))
+			.Concat(new[] { "click Unit1", "wait 2", "show", "quit" }).ToArray());
 		string hub = first.Substring(first.LastIndexOf("> click ContinueButton"), first.IndexOf("> click Unit1") - first.LastIndexOf("> click ContinueButton"));
 		string[] squad = hub.Split('\n').Where(l => l.Contains("button Unit")).ToArray();
 		Assert.Equal(10, squad.Length);
-		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again brings no banner progress
-		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show",
-			"click 6 MissionsButton" }.Concat(Win.Skip(NewGameTests.ToHub.Length)).Concat(ToMainMenu.SkipLast(1)).Concat(new[] { "click NewGameButton", "show", "quit" }).ToArray());
+		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again from the quick save (the
+		// autosave after the win deleted) brings no banner progress
+		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show" }
+			.Concat(ToMainMenu.SkipLast(1)).Concat(new[] { "click LoadGameButton", "click SaveGameSlot(Clone)", "click DeleteButton", "click YesButton",
+			"click SaveLoadButton", "wait 8" }).Concat(Win.Skip(ToDeploy.Length)).Concat(ToMainMenu.SkipLast(1))
+			.Concat(new[] { "click NewGameButton", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(second, "scene MainMenu", "button ContinueLatestGameButton: Continue", "> show", "GameScreen", "SquadButtons",
 			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
-			"> click Unit1", "> show", "UnitScreen", "label titleLabel: Mission completed", "> click MainMenuButton", "> show", "MainMenuScreen",
+			"> click Unit1", "> show", "UnitScreen", "> click SaveLoadButton", "label titleLabel: Mission completed", "> click MainMenuButton", "> show",
+			"MainMenuScreen",
 			// the tutorial seen: a new game offers it no more
 			"> click NewGameButton", "> show", "label titlePanelLabel: Choose your chapter");
 		Assert.All(squad, unit => Assert.Contains(unit, second));

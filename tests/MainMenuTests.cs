@@ -16,10 +16,13 @@ public class MainMenuTests
 	public void ShopAndLockedChapterAndCampaignOpenTheStoreAndStayLocked()
 	{
 		string output = StartTests.Run(Dir("store"), "click LanguageButtonUS", "click ShopButton", "show", "click NewGameButton", "click NoButton",
-			"click ImperialFistsButton", "show", "click UltraMarinesButton", "click Normal", "wait 3", "click BorrowedShield", "show", "quit");
+			"click ImperialFistsButton", "show", "click UltraMarinesButton", "click Normal", "wait 3", "click BorrowedShield", "show", "click ConfirmButton", "wait 3", "show", "quit");
 		StartTests.AssertInOrder(output, "> click ShopButton", "store overlay: store page of app 0", "> click ImperialFistsButton",
 			"store overlay: store page of app 0", "label titlePanelLabel: Choose your chapter", "label ifBuyLabel: Imperial Fists: with the Borrowed Shield DLC",
-			"> click BorrowedShield", "store overlay: store page of app 0", "CampaignSelectScreen", "label ifBuyLabel: Borrowed Shield: DLC, in the store");
+			"> click BorrowedShield", "store overlay: store page of app 0", "CampaignSelectScreen", "label ifBuyLabel: Borrowed Shield: DLC, in the store",
+			// the campaign's tooltip opens without its Confirm: nothing loads
+			"nothing named ConfirmButton to click", "> show", "scene MainMenu", "CampaignSelectScreen", "label titleLabel: Borrowed Shield");
+		Assert.DoesNotContain("MissionSelectScreen", output.Substring(output.IndexOf("> click BorrowedShield")));
 	}
 
 	[Fact]
@@ -60,14 +63,15 @@ public class MainMenuTests
 		StartTests.Run(dir, "click LanguageButtonUS", "click OptionsButton", "click VideoButton", "click resolutionBar/nextButton", "click fullScreenCheckBox",
 			"click qualityBar/nextButton", "click ApplyButton", "click vsyncBar/nextButton", "click GameplayButton", "click animationSpeed/nextButton",
 			"click plasmaColorBar/nextButton", "click timerCheckBox", "click ApplyButton", "click VideoAdvancedButton", "click gammaSlider", "key RightArrow",
-			"click ApplyButton", "click InputButton", "click PrimaryBind", "key K", "quit");
+			"click ApplyButton", "click InputButton", "click PrimaryBind", "key K", "click Overwatch/PrimaryBind", "key L", "quit");
 
 		string second = StartTests.Run(dir, "click OptionsButton", "click VideoButton", "show", "click DefaultButton", "show", "click GameplayButton", "show",
 			"click VideoAdvancedButton", "show", "click InputButton", "show", "click DefaultButton", "show", "quit");
 		StartTests.AssertInOrder(second, "switch resolutionBar: Resolution = 1920x1080", "button fullScreenCheckBox: Fullscreen [x]",
 			"switch qualityBar: Quality = Beautiful", "switch vsyncBar: VSync = 1", "> show", "switch qualityBar: Quality = Good", "> show",
 			"switch animationSpeed: Animation speed = Fast", "switch plasmaColorBar: Plasma colour = Green", "button timerCheckBox: Turn timer [x]",
-			"> show", "slider gammaSlider: Gamma = 0.60", "> show", "label NameLabel: Camera Pan Button", "button PrimaryBind: K", "> show",
-			"label NameLabel: Camera Pan Button", "button PrimaryBind: Mouse1");
+			"> show", "slider gammaSlider: Gamma = 0.60", "> show", "label NameLabel: Camera Pan Button", "button PrimaryBind: K",
+			"label NameLabel: Overwatch", "button PrimaryBind: L", "> show", "label NameLabel: Camera Pan Button", "button PrimaryBind: Mouse1",
+			"label NameLabel: Overwatch", "button PrimaryBind: O");
 	}
 }
