@@ -82,12 +82,12 @@ public static partial class GameScenes
 		Child(models, "Container");
 		foreach (string view in new[] { "Ultramarine", "BloodAngel", "SpaceWolf", "ImperialFist", "Salamander", "DarkAngel", "CrimsonFist", "NovaMarine", "FleshTearer", "AngelOfRedemption" })
 		{
-			// the model's parts (art): blank placeholders, as many as the configurations index
+			// the model's parts (art): blank placeholders, as many as the configurations index (a Space Wolf's head up to 7)
 			TerminatorCustomizerView parts = Child(models, view, typeof(TerminatorCustomizerView)).GetComponent<TerminatorCustomizerView>();
 			for (int i = 0; i < 9; i++)
 			{
 				if (i < 6) parts.BodiesTerminator.Add(Child(parts, "Body" + i));
-				if (i < 6) parts.Heads.Add(Child(parts, "Head" + i));
+				if (i < (view == "SpaceWolf" ? 8 : 6)) parts.Heads.Add(Child(parts, "Head" + i));
 				parts.AdornCombos.Add(Child(parts, "Adornment" + i));
 			}
 		}
@@ -171,6 +171,7 @@ public static partial class GameScenes
 		Set(story, "onHover", new ForwardEvent { FunctionName = "OnButtonMouseIn" });
 		Set(story, "onLeave", new ForwardEvent { FunctionName = "OnButtonMouseOut" });
 		Set(story.gameObject.AddComponent<MissionMenuButton>(), "typeSprite", Child(story, "Type", typeof(UISprite)).GetComponent<UISprite>());
+		story.gameObject.AddComponent<NGUIAlphaFader>();
 		foreach (MissionSelectScreen screen in hub.GetComponentsInChildren<MissionSelectScreen>(true)) Set(screen, "storyMissionPrefab", story.gameObject);
 
 		Brief(hub.gameObject).gameObject.SetActive(false);

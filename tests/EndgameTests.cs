@@ -34,12 +34,15 @@ public class EndgameTests
 	[Fact]
 	public void Job1_AMarineInTheExitZoneWinsAndTheCampaignUnlocksTheNextMission()
 	{
-		string output = StartTests.Run(NewDir(), Win.Concat(ToMainMenu).ToArray());
+		// on the map: a locked mission hovered fades the other paths, a completed one then a marine fade them back
+		string output = StartTests.Run(NewDir(), Win.Concat(new[] { "click Mission3/StoryMission(Clone)", "click Mission1/StoryMission(Clone)", "click Unit1",
+			"wait 1", "show" }).Concat(ToMainMenu).ToArray());
 		StartTests.AssertInOrder(output, "> show", "Finished, turn 2", "tile -1", "label titleLabel: Mission completed",
 			"label missionNameLabel: Mission 1: Boarding", "button ContinueButton: Continue", "slider xpBar:", "label headingUILabel: Victory",
 			"button replayButton: Replay", "button nextMissionButton: Next mission", "label Survivors: 5/5",
 			"> show", "label label3: 0 XP", "> click ContinueButton", "> show", "scene MainMenu", "GameScreen", "SquadButtons",
 			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
+			"> click Unit1", "> show", "UnitScreen", "label nameLabel: Sergeant ",
 			// the campaign banner's unlock, queued by the debriefing, is shown once the main menu is in (after a personal banner part's, if one came)
 			"> click MainMenuButton", "> show", "MainMenuScreen", "GlobalNotification", "label headingLabel: Banner",
 			"label subHeadingLabel: Campaign banner progress", "label descriptionLabel: Mission 1: Boarding");
@@ -138,16 +141,22 @@ public class EndgameTests
 	public void Job4_AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
 	{
 		string dir = NewDir();
-		string first = StartTests.Run(dir, Win.Concat(new[] { "click Unit1", "wait 2", "show", "quit" }).ToArray());
+		// a quick save before the winning move (a won mission is not offered again on the map)
+		string first = StartTests.Run(dir, ToDeploy.Concat(new[] { "key F5" }).Concat(Win.Skip(ToDeploy.Length))
+			.Concat(new[] { "click Unit1", "wait 2", "show", "quit" }).ToArray());
 		string hub = first.Substring(first.LastIndexOf("> click ContinueButton"), first.IndexOf("> click Unit1") - first.LastIndexOf("> click ContinueButton"));
 		string[] squad = hub.Split('\n').Where(l => l.Contains("button Unit")).ToArray();
 		Assert.Equal(10, squad.Length);
-		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again brings no banner progress
-		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show",
-			"click 6 MissionsButton" }.Concat(Win.Skip(NewGameTests.ToHub.Length)).Concat(ToMainMenu.SkipLast(1)).Concat(new[] { "click NewGameButton", "show", "quit" }).ToArray());
+		// after the restart: the campaign, the squad, the sergeant's rank, level and XP; Mission 1 won again from the quick save (the
+		// autosave after the win deleted) brings no banner progress
+		string second = StartTests.Run(dir, new[] { "show", "click ContinueLatestGameButton", "wait 5", "show", "click Unit1", "wait 2", "show" }
+			.Concat(ToMainMenu.SkipLast(1)).Concat(new[] { "click LoadGameButton", "click SaveGameSlot(Clone)", "click DeleteButton", "click YesButton",
+			"click SaveLoadButton", "wait 8" }).Concat(Win.Skip(ToDeploy.Length)).Concat(ToMainMenu.SkipLast(1))
+			.Concat(new[] { "click NewGameButton", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(second, "scene MainMenu", "button ContinueLatestGameButton: Continue", "> show", "GameScreen", "SquadButtons",
 			"Mission1/StoryMission(Clone): Mission 1: Boarding (completed)", "Mission2/StoryMission(Clone): Mission 2 (available)",
-			"> click Unit1", "> show", "UnitScreen", "label titleLabel: Mission completed", "> click MainMenuButton", "> show", "MainMenuScreen",
+			"> click Unit1", "> show", "UnitScreen", "> click SaveLoadButton", "label titleLabel: Mission completed", "> click MainMenuButton", "> show",
+			"MainMenuScreen",
 			// the tutorial seen: a new game offers it no more
 			"> click NewGameButton", "> show", "label titlePanelLabel: Choose your chapter");
 		Assert.All(squad, unit => Assert.Contains(unit, second));
