@@ -23,6 +23,25 @@ public class StartTests
 			"> show", "MainMenuScreen");
 	}
 
+	/// <summary>First start in German: the main menu, the new game screens and the hub show the German texts; after a
+	/// restart the menu comes in German at once.</summary>
+	[Fact]
+	public void GermanChosenOnFirstStartIsKeptAfterRestart()
+	{
+		string dir = Directory.CreateTempSubdirectory("german").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string first = Run(dir, "click LanguageButtonDE", "show", "click NewGameButton", "click NoButton", "show", "click UltraMarinesButton",
+			"show", "click Normal", "wait 3", "click SinOfDamnation", "click ConfirmButton", "wait 1", "show", "quit");
+		AssertInOrder(first, "MainMenuScreen", "button NewGameButton: Neues Spiel", "button OptionsButton: Optionen", "NewGameScreen",
+			"label titlePanelLabel: Wähle deinen Orden", "label titlePanelLabel: Wähle den Schwierigkeitsgrad", "button Hard: Schwer",
+			"button 6 MissionsButton: Missionen", "Mission1/StoryMission(Clone): Mission 1: Das Entern",
+			"label campaignObjectiveLabel: Entere das Wrack und säubere es von den Symbionten.");
+		Assert.DoesNotContain("Localization file not found", first);
+
+		string second = Run(dir, "show", "quit");
+		AssertInOrder(second, "scene MainMenu", "MainMenuScreen", "button NewGameButton: Neues Spiel", "button ContinueLatestGameButton: Fortsetzen");
+	}
+
 	internal static string Run(string dir, params string[] commands) { return RunProgram(dir, "", commands); }
 
 	/// <summary>Runs the program with its command line arguments; a Resources folder in dir is the game's data (and dir its data path).</summary>
