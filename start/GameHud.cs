@@ -14,7 +14,7 @@ public static partial class GameScenes
 		Child(objective, "checkmark", typeof(UISprite));
 		GameObject saveSlot = Child(templates, "SaveSlotButton", typeof(BoxCollider), typeof(MenuButton));
 		Set(saveSlot.GetComponent<MenuButton>(), "label", Label(saveSlot, "Label", null));
-		Set(saveSlot.GetComponent<MenuButton>(), "onReleased", new ForwardEvent());
+		Set(saveSlot.GetComponent<MenuButton>(), "onReleased", new ForwardEvent { IncludeParameter = true });
 
 		// the objectives list (IngameGUIManager.objectivesList): the mission's texts, a header and one line per objective
 		ObjectivesList objectives = Child(hud, "ObjectivesList", typeof(UIPanel), typeof(ObjectivesList)).GetComponent<ObjectivesList>();

@@ -93,7 +93,8 @@ public class EndgameTests
 		// the quick load key with no quick save does nothing; the quick save key, a move, the quick load key: the mission as quick saved
 		string[] move = { "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 3" };
 		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "key F9", "wait 3", "show", "key F5" }).Concat(move).Concat(new[] { "show", "key F9",
-			"wait 8", "show" }).Concat(move).Concat(new[] { "key Escape", "click SaveButton", "click CreateNewButton", "show", "key Escape", "click QuitButton", "click YesButton", "wait 3", "show",
+			"wait 8", "show" }).Concat(move).Concat(new[] { "key Escape", "click SaveButton", "click CreateNewButton", "show", "key Escape", "click LoadButton",
+			"click SaveSlotButton(Clone)", "show", "click loadGameButton", "wait 5", "show", "key Escape", "click QuitButton", "click YesButton", "wait 3", "show",
 			"click LoadGameButton", "click SaveLoadButton", "show", "click SaveGameSlot(Clone)", "click SaveLoadButton", "wait 5", "show",
 			"key Escape", "click QuitButton", "click YesButton", "wait 3", "click LoadGameButton", "click SaveGameSlot(Clone)", "click DeleteButton",
 			"click YesButton", "show", "quit" }).ToArray());
@@ -102,6 +103,9 @@ public class EndgameTests
 		string quick = output.Substring(output.IndexOf("> key F5"));
 		Assert.Equal(Board(output, output.IndexOf("> key F9")).Split('\n').Where(l => l.Contains("unit ")), Board(quick, quick.IndexOf("> key F9")).Split('\n').Where(l => l.Contains("unit ")));
 		StartTests.AssertInOrder(output, "> click CreateNewButton", "> show", "turn 2, Faction1 to play", "unit 1001 ", " tile 23 ",
+			// in the mission, Load: a slot clicked is selected and the load button activated, which loads it
+			"> click SaveSlotButton(Clone)", "> show", "button SaveSlotButton(Clone): Mission 1: Boarding [Selected]", "button loadGameButton: Load\n",
+			"> click loadGameButton", "> show", "scene game", "input: UserInput", "unit 1001 ", " tile 23 ",
 			"> click YesButton", "> show", "scene MainMenu", "button ContinueLatestGameButton: Continue", "button LoadGameButton: Load game",
 			"> click LoadGameButton", "> click SaveLoadButton", "> show", "LoadGameScreen", "button SaveLoadButton: Load [Inactive]",
 			"button SaveGameSlot(Clone): Save", "button SaveGameSlot(Clone): Quicksave", "button SaveGameSlot(Clone): Autosave", "> click SaveGameSlot", "> click SaveLoadButton", "> show", "scene game",

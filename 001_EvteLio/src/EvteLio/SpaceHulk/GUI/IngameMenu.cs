@@ -362,6 +362,8 @@ namespace EvteLio.SpaceHulk.GUI
 			if (this.loadCurrentSelectedSlot != null)
 				this.loadCurrentSelectedSlot.State = MenuButton.ButtonState.Active;
 			this.loadCurrentSelectedSlot = (MenuButton)parameters.Sender;
+			this.loadCurrentSelectedSlot.State = MenuButton.ButtonState.Selected;
+			this.loadGameButton.State = MenuButton.ButtonState.Active;
 		}
 
 		private void OnDisable()
