@@ -37,6 +37,8 @@ public static partial class GameScenes
 		seed.onChange.Add(new EventDelegate(endless, "OnInputChange"));
 		Set(endless, "seedInput", seed);
 		Child(endless, "saveSlotsContentPanel");
+		// the save slots list the load game screen's slot template (the same prefab)
+		Set(endless, "saveGameSlotPrefab", ui.transform.Find("LoadGameScreen/Templates/SaveGameSlot").GetComponent<SaveGameSlot>());
 		Set(endless, "squad1Button", AddButton(endless, "Squad1Button", null, endless, "OnSquad1ButtonClicked"));
 		Set(endless, "squad2Button", AddButton(endless, "Squad2Button", null, endless, "OnSquad2ButtonClicked"));
 		AddButton(endless, "RandomSquadButton", "MENU_BUTTON_ENDLESS_RANDOMSQUAD", endless, "OnRandomSquadButtonClicked");

@@ -26,7 +26,8 @@ public class EndlessModeContinue : MonoBehaviour
     {
         // Generate sets the static isLast that StartGame later copies into Model.Complete, so it
         // must run before StartGame. On a false return the main menu is already loading and
-        // nothing here runs.
+        // nothing here runs. A new run starts from the first profile, not after a finished run's.
+        ModelGame = null;
         if (!Generate(seed, seed, out isLast))
             return;
         WorldModel.Instance.Reset();

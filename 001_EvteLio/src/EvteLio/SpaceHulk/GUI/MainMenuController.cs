@@ -82,9 +82,10 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 StartBriefing();
             }
-            else if (WorldModel.IsInitialized && WorldModel.Instance.SHModel == null && WorldModel.Instance.CurrentCampaignHasBeenSelected())
+            else if (WorldModel.IsInitialized && WorldModel.Instance.SHModel == null && WorldModel.Instance.CurrentCampaignHasBeenSelected()
+                && WorldModel.Instance.CurrentCampaignKey != "EndlessModeCampaign")
             {
-                // back from a finished campaign mission: its campaign screen
+                // back from a finished campaign mission (not an endless run's): its campaign screen
                 GoToGameScreen();
             }
             else
