@@ -5,8 +5,8 @@ using Xunit;
 /// <summary>A hotseat game from the start: the Hotseat button, a new game in slot 1 (the campaign's first mission), the marines'
 /// squad confirmed, the hand-over (a click on the turn notice), the genestealer player placing the blips by clicks on the lurk
 /// zones' entries through the deploy panel, the marines deployed and their turn ended, the genestealer player's turn with its
-/// panels, where a click on the marines' side changes nothing and a genestealer leaves its lurk zone by the exit button, the
-/// hand-over back; the game saved in its slot is listed and resumed after a restart (a second run on the same data folder).
+/// panels, where a click on the marines' side changes nothing and a genestealer leaves its lurk zone by the exit button, is confirmed
+/// on its entry tile by the deploy panel and moves; the hand-over back, a marine moves; the game saved in its slot is listed and resumed after a restart (a second run on the same data folder).
 /// Rolls are not asserted.</summary>
 public class HotseatTests
 {
@@ -23,7 +23,9 @@ public class HotseatTests
 			"click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31",
 			"click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "key T", "click YesButton", "wait 5", "show", "click tile 22", "wait 2",
 			"show", "click tile 23", "wait 2", "show", "click lurk_7", "click lurk_7", "wait 2", "click lurk_39", "wait 1",
-			"show", "click buttonContainer/exitLurk", "wait 3", "show", "key T", "click YesButton", "wait 5", "show", "click tile 22", "wait 2", "show", "quit" }).ToArray());
+			"show", "click buttonContainer/exitLurk", "wait 3", "show", "click ConfirmButton", "wait 2", "show", "click tile 38", "click tile 38", "click tile 38", "wait 3",
+			"show", "key T", "click YesButton", "wait 5", "show", "click tile 22", "wait 2", "show", "click tile 23",
+			"click tile 23", "click tile 23", "wait 3", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(first, "HotseatScreen", "button Slot1: Empty slot",
 			// the marines confirmed their squad: the genestealer player's turn waits for a click
 			"> show", "turn 1, Faction2 to play", "label headingLabel: Genestealers' turn", "label pressAnyKeyLabel: Press any key to continue",
@@ -36,10 +38,15 @@ public class HotseatTests
 			"> click tile 23", "> show", "turn 3, Faction2 to play", "unit 1001 ", " tile 22 ",
 			// the turn's new blips placed, the genestealer player leaves a lurk zone by a click on its exit button: the unit stands on the entry tile
 			"> click lurk_39", "> show", "label headingLabel: Entry B", "> click buttonContainer/exitLurk", "> show",
-			", Faction2) tile 39 ", "lurk zone tile 39: 0 blips",
-			// the genestealer player ends the turn: the hand-over back to the marines
-			"> key T", "> show", "turn 4, Faction1 to play", "label headingLabel: Terminators' turn", "> click tile 22", "> show", "input: UserInput", "button Unit 1: ");
-		Assert.DoesNotContain("SHMoveAction", first.Substring(first.IndexOf("> click tile 23")));
+			", Faction2) tile 39 ", "action PlaceUnitActionView: tiles 39", "lurk zone tile 39: 0 blips", "button ConfirmButton: Confirm deployment",
+			// the deploy panel's confirm ends its placement: it moves by clicks
+			"> click ConfirmButton", "> show", "action MoveActionView: ", "> click tile 38", "> show", ", Faction2) tile 38 ",
+			// the genestealer player ends the turn: the hand-over back to the marines, who move by clicks
+			"> key T", "> show", "turn 4, Faction1 to play", "label headingLabel: Terminators' turn", "> click tile 22", "> show", "input: UserInput",
+			"action MoveActionView: ", "button Unit 1: ", "> click tile 23", "> show", "last action SHMoveAction: MoveOKEvent", "unit 1001 ", " tile 23 ");
+		Assert.DoesNotContain("Exception", first);
+		int click = first.IndexOf("> click tile 23");
+		Assert.DoesNotContain("SHMoveAction", first.Substring(click, first.IndexOf("> click lurk_7", click) - click));
 
 		// after a restart: slot 1 holds the running game, which resumes where it was saved
 		string second = StartTests.Run(dir, "click LanguageButtonUS", "click HotseatButton", "show", "click Slot1", "show", "click PlaySelectedSlotButton",
