@@ -49,7 +49,7 @@ static class BoardText
 		foreach (LevelObject o in model.LevelObjects.Values)
 			if (o is SHDoor door)
 				output.WriteLine("  door " + o.Id + " tile " + o.Tile?.Id + (door.Crashed ? " destroyed" : door.Opened ? " open" : " closed"));
-			else if (o is ForceBarrier) output.WriteLine("  force barrier " + o.Id + " tile " + o.Tile?.Id);
+			else if (o is ForceBarrier && !o.IsFree()) output.WriteLine("  force barrier " + o.Id + " tile " + o.Tile?.Id);
 		var flamed = model.Grid.Tiles.OfType<SHTileModel>().Where(t => t.Flamed).ToList();
 		if (flamed.Count > 0) output.WriteLine("  flames on tiles " + string.Join(" ", flamed.Select(t => t.Id + " (" + t.FlameType + ")")));
 		ActionView view = ActionManager.Instance is ActionManager actions ? actions.CurrentActionView : null;

@@ -66,7 +66,8 @@ public class AbilitiesTests
 	}
 
 	/// <summary>Job 1's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
-	/// the barrier on the board, the tile no longer open to moves); Smite in a later turn (one power a turn; at most three games).</summary>
+	/// the barrier on the board, the tile no longer open to moves; gone from the board once the turns go on); Smite in a later turn (one power
+	/// a turn; at most three games).</summary>
 	[Fact]
 	public void Job1_AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
 	{
@@ -82,6 +83,10 @@ public class AbilitiesTests
 			Assert.Equal(Psi(menu) - 2, Psi(barrier));
 			Assert.DoesNotMatch(@"action MoveActionView: .*\b32\b", barrier);
 			string smite = Smite(s);
+			// the barrier is cleared when the mission phase ends: the boards after the turn ends list it no more, with no error
+			string later = s.All.ToString().Substring(s.All.ToString().IndexOf("> key T"));
+			Assert.DoesNotContain("  force barrier ", later);
+			Assert.DoesNotContain("wrong id", later);
 			if (smite == null && game < 2) continue;
 			Assert.NotNull(smite);
 			return;
