@@ -77,6 +77,32 @@ public class MissionActionsTests
 		Assert.True(after.Contains("input: UserInput") || after.Contains(": Finished, turn"), after);
 	}
 
+	/// <summary>Mission 2's static assault marine (storm shield and thunder hammer, 1003, 4 AP) deployed on 23 walks to the door: the radial menu's
+	/// Attack offers the hammer beside the shield, and the hammer strikes the door. A new game (at most four) while its deploy facing (West) leaves
+	/// it no AP for the blow.</summary>
+	[Fact]
+	public void Job1_TheThunderHammerIsOfferedUnderAttackAndStrikes()
+	{
+		for (int game = 0; ; game++)
+		{
+			using Session s = new Session();
+			try
+			{
+				string menu = s.Send(EndgameTests.Win.Concat(new[] { "click Mission2/StoryMission(Clone)", "click ConfirmButton", "wait 3", "click PlayButton",
+					"wait 2", "click ConfirmButton", "wait 10", "click tile 31", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 23",
+					"click Squad1/Unit 4", "click tile 30", "click Squad1/Unit 5", "click tile 20", "wait 2", "click Squad1/Unit 3", "click tile 25", "click tile 25",
+					"click tile 25", "wait 3", "click Attack", "show" }).ToArray());
+				if (Session.Units(menu)[1003].AP < 1 && game < 3) continue;
+				StartTests.AssertInOrder(menu.Substring(menu.LastIndexOf("> show")), "unit 1003 Assault marine (MeleeMarine, Faction1) tile 25 facing East",
+					"button 0: Storm shield", "button 1: Thunder hammer (1 AP)\n");
+				string struck = s.Send("click 1", "click tile 26", "wait 1", "click tile 26", "wait 3", "show");
+				StartTests.AssertInOrder(struck, "last action ActivateItemAction: AttackEvent", "melee by 1003 with Thunder hammer on tile 26: ");
+				return;
+			}
+			catch (Exception e) { throw new Exception(e.Message + "\n" + s.All, e); }
+		}
+	}
+
 	[Fact]
 	public void Job1_TheAssaultCannonIsUnjammedByKeyCAndReloadedByKeyR()
 	{

@@ -170,7 +170,9 @@ public class PlayMissionTests
 			// a marine turns in place: its own tile, then a neighbour it does not face (north of tile 20 is 10, south 30)
 			var before = Session.Units(s.Send("click Squad1/Unit 3", "show"))[1003];
 			string turned = s.Send("click tile 20", "click tile 20", "click tile " + (before.Facing == "North" ? 30 : 10), "wait 2", "show");
-			StartTests.AssertInOrder(turned, "last action TurnUnitAction: TurnUnitEvent", "unit 1003 ", " tile 20 facing " + (before.Facing == "North" ? "South" : "North"));
+			StartTests.AssertInOrder(turned, "last action TurnUnitAction: TurnUnitEvent", "unit 1003 ", " tile 20 facing " + (before.Facing == "North" ? "South" : "North"),
+				// once its turn has played, its squad button and radial menu are back
+				"button Unit 3:  [Selected]", "button Overwatch: Overwatch");
 			Assert.True(Session.Units(turned)[1003].AP < before.AP);
 			// overwatch from the radial menu: 2 AP, the unit's state and the button's
 			int ap = Session.Units(s.Send("click Squad1/Unit 5", "show"))[1005].AP;

@@ -287,6 +287,9 @@ public class UnitManager : MonoBehaviour
 	public void ResetAsyncEvent()
 	{
 		asyncEvent = null;
+		// the unit's squad button and menu waited for its event (a turn in place is played after the input came back)
+		if (StateManager.State == GameStates.UserInput && EvteLio.SpaceHulk.GUI.IngameGUIManager.Instance != null && EvteLio.SpaceHulk.GUI.IngameGUIManager.Instance.IsVisible)
+			EvteLio.SpaceHulk.GUI.IngameGUIManager.Instance.UpdateGUI();
 	}
 
 	#endregion

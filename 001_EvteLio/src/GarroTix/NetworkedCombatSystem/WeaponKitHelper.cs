@@ -128,23 +128,22 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         /// <summary>
-        /// The right hand carries the main weapon: a ranged weapon, or the hammer or claws of a
-        /// close combat Terminator.
+        /// The right hand carries the main weapon: a ranged weapon, the claws, or the shield of a
+        /// close combat Terminator (GeneratedUnit.SetWeaponKit pairs a hammer in the left hand with it).
         /// </summary>
         public static bool IsRightHandWeapon(string weaponId)
         {
             WeaponKit kit = WeaponKitsLoader.Instance.GetWeaponKit(weaponId);
-            if (kit == null || kit.Type != WeaponKitsLoader.WeaponType || IsShoulderWeapon(weaponId))
+            if (kit == null || IsShoulderWeapon(weaponId))
             {
                 return false;
             }
-            return kit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1 || IsHammer(weaponId) ||
-                   Is(weaponId, WeaponKitID.LightningClaws, WeaponKitID.WolfClaws);
+            return kit.Type == WeaponKitsLoader.ShieldType || (kit.Type == WeaponKitsLoader.WeaponType &&
+                   (kit.Stats.GetIntValue(WeaponKitStatsBase.Range) > 1 || Is(weaponId, WeaponKitID.LightningClaws, WeaponKitID.WolfClaws)));
         }
 
         /// <summary>
-        /// The left hand carries the close combat weapon or the shield; claws go in either hand,
-        /// a hammer only in the right one.
+        /// The left hand carries the close combat weapon, the hammer too; claws go in either hand.
         /// </summary>
         public static bool IsLeftHandWeapon(string weaponId)
         {
@@ -153,8 +152,7 @@ namespace GarroTix.NetworkedCombatSystem
             {
                 return false;
             }
-            return kit.Type == WeaponKitsLoader.ShieldType
-                || (kit.Type == WeaponKitsLoader.WeaponType && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) == 1 && !IsHammer(weaponId));
+            return kit.Type == WeaponKitsLoader.WeaponType && kit.Stats.GetIntValue(WeaponKitStatsBase.Range) == 1;
         }
     }
 }
