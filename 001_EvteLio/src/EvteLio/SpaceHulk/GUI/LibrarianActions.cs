@@ -4,8 +4,8 @@ namespace EvteLio.SpaceHulk.GUI
 {
     /// <summary>
     /// Psychic powers and apothecary abilities: each skill names the action view that carries it
-    /// out (SkillData.ViewClass); availability and use go through the ActionManager with the skill
-    /// as argument.
+    /// out (SkillData.ViewClass); availability and use go through the ActionManager with the skill's
+    /// id as argument (the views that need the skill read its id from their last argument).
     /// </summary>
     public class LibrarianActions
     {
@@ -26,7 +26,7 @@ namespace EvteLio.SpaceHulk.GUI
         public bool IsAvailable(SkillData ability)
         {
             Type viewType = GetViewType(ability);
-            return viewType != null && ActionManager.Instance.IsAvaliable(viewType, ability);
+            return viewType != null && ActionManager.Instance.IsAvaliable(viewType, ability.Id);
         }
 
         public void PerformAction(SkillData ability)
@@ -34,7 +34,7 @@ namespace EvteLio.SpaceHulk.GUI
             Type viewType = GetViewType(ability);
             if (viewType != null)
             {
-                ActionManager.Instance.SafeSelectAction(viewType, ability);
+                ActionManager.Instance.SafeSelectAction(viewType, ability.Id);
             }
         }
 
