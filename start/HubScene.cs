@@ -75,7 +75,8 @@ public static partial class GameScenes
 		}
 		SquadLoadoutScreen reserve = Child(hub, "ReserveScreen", typeof(SquadLoadoutScreen)).GetComponent<SquadLoadoutScreen>();
 		Set(hub, "reserveUnitsScreen", reserve);
-		TerminatorUnitMenuButton[] reserveButtons = new TerminatorUnitMenuButton[5];
+		// as many as the largest roster's reserve: 17 units less the two squads' 10
+		TerminatorUnitMenuButton[] reserveButtons = new TerminatorUnitMenuButton[7];
 		for (int i = 0; i < reserveButtons.Length; i++) reserveButtons[i] = UnitButton(reserve.gameObject, "Reserve" + (i + 1), hub, "OnUnitReserveButtonClicked");
 		Set(reserve, "UnitButtons", reserveButtons);
 		GameObject models = new GameObject("TerminatorModels", typeof(MainMenuTerminatorModelHandler));
