@@ -18,11 +18,19 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		return Run(args, Console.In, Console.Out, Console.IsInputRedirected);
+	}
+
+	/// <summary>The program on the given input and output: Main's console, or a test's own script in the test's process.</summary>
+	public static int Run(string[] args, TextReader input, TextWriter output, bool echo)
+	{
 		GameScenes.Register();
 		EngineLoop.FrameEnded += BoardViews.Watch;
 		Application.LoadLevel(args.Length > 0 && args[0] == GameScenes.EditorScene ? GameScenes.EditorScene : Scenes.Intro);
 		EngineLoop.Run(SettleTime, FrameTime);
-		return Run(Console.In, Console.Out, Console.IsInputRedirected);
+		try { return Run(input, output, echo); }
+		// in a test's process the engine goes on after the program
+		finally { EngineLoop.FrameEnded -= BoardViews.Watch; }
 	}
 
 	/// <summary>Reads commands until quit, the end of the input or Application.Quit; echo repeats each command (for piped runs).</summary>
