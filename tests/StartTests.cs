@@ -45,12 +45,13 @@ public class StartTests
 
 	internal static string Run(string dir, params string[] commands) { return RunProgram(dir, "", commands); }
 
-	/// <summary>Runs the program with its command line arguments; a Resources folder in dir is the game's data (and dir its data path).</summary>
+	/// <summary>Runs the program with its command line arguments; a Resources folder in dir is the game's data (and dir its data path).
+	/// The engine's log (standard error, where exceptions are printed) follows the standard output.</summary>
 	internal static string RunProgram(string dir, string arguments, params string[] commands)
 	{
 		string program = Path.Combine(AppContext.BaseDirectory, "Start.dll");
 		ProcessStartInfo start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet", "\"" + program + "\" " + arguments)
-		{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		{ WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
 		start.Environment["ENGINE_PERSISTENT_DATA_PATH"] = dir;
 		start.Environment["XDG_CONFIG_HOME"] = dir;
 		if (Directory.Exists(Path.Combine(dir, "Resources"))) start.Environment["ENGINE_RESOURCES_PATH"] = Path.Combine(dir, "Resources");
@@ -58,9 +59,10 @@ public class StartTests
 		{
 			process.StandardInput.Write(string.Join("\n", commands) + "\n");
 			process.StandardInput.Close();
+			var log = process.StandardError.ReadToEndAsync();
 			string output = process.StandardOutput.ReadToEnd();
 			process.WaitForExit();
-			return output;
+			return output + "\n" + log.Result;
 		}
 	}
 
