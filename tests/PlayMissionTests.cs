@@ -144,14 +144,14 @@ public class PlayMissionTests
 
 	static string EndTurn(Session s) { return s.Send("key T", "click YesButton", "wait 60", "show"); }
 
-	/// <summary>A session at the marines' first turn, the squad deployed facing East; a new one (at most five) until the sergeant has
-	/// the AP (unseeded rolls) to walk the three tiles to the door and open it.</summary>
+	/// <summary>A session at the marines' first turn, the squad deployed facing East; a new one (at most fifteen) until the sergeant has
+	/// the AP (his agility, an unseeded roll that is high in one squad of three) to walk the three tiles to the door and open it.</summary>
 	static Session AtFirstTurn(int sergeantAP)
 	{
 		for (int attempt = 0; ; attempt++)
 		{
 			Session s = new Session();
-			if (Session.Units(s.Send(ToDeploy.Concat(DeployFacingEast).Concat(new[] { "show" }).ToArray()))[1001].AP >= sergeantAP || attempt == 4) return s;
+			if (Session.Units(s.Send(ToDeploy.Concat(DeployFacingEast).Concat(new[] { "show" }).ToArray()))[1001].AP >= sergeantAP || attempt == 14) return s;
 			s.Dispose();
 		}
 	}
