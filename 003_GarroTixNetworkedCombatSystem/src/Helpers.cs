@@ -200,7 +200,9 @@ public static class SerializationHelper
                 object[] arr = null;
                 if (TryGetValue(info, fld.Name, out arr))
                 {
-                    fld.SetValue(obj, new ArrayList(arr));
+                    ArrayList list = new ArrayList(arr);
+                    Fill(() => { for (int i = 0; i < arr.Length; i++) list[i] = arr[i]; });
+                    fld.SetValue(obj, list);
                 }
                 // When the entry is missing, the field keeps the value set by its initializer.
                 continue;
@@ -221,6 +223,7 @@ public static class SerializationHelper
                     object val = vals[i];
                     ht[key] = val;
                 }
+                Fill(() => { for (int i = 0; i < keys.Length; i++) ht[keys[i]] = vals[i]; });
                 fld.SetValue(obj, ht);
                 continue;
             }

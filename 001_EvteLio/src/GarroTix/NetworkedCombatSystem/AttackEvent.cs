@@ -50,7 +50,8 @@ namespace GarroTix.NetworkedCombatSystem
             this.targets = SerializationHelper.DeserializeList<AttackTarget>(info, "targets");
             this.explodedTargets = SerializationHelper.DeserializeList<AttackTarget>(info, "explodedTargets");
             this.volatileTargets = SerializationHelper.DeserializeList<AttackTarget>(info, "volatileTargets");
-            this.flamedTiles = SerializationHelper.DeserializeList<SHTileModel>(info, "flamedTiles");
+            // the flamed tiles travel by id, as the target tile does (tiles are the level's, not serialized)
+            this.flamedTiles = SerializationHelper.DeserializeList<int>(info, "flamedTiles").ConvertAll(id => SHModel.Instance.GetTile(id));
         }
 
         /// <summary>
@@ -95,7 +96,7 @@ namespace GarroTix.NetworkedCombatSystem
             SerializationHelper.SerializeList<AttackTarget>(info, "targets", this.targets);            
             SerializationHelper.SerializeList<AttackTarget>(info, "explodedTargets", this.explodedTargets);
             SerializationHelper.SerializeList<AttackTarget>(info, "volatileTargets", this.volatileTargets);
-            SerializationHelper.SerializeList<SHTileModel>(info, "flamedTiles", this.flamedTiles);            
+            SerializationHelper.SerializeList<int>(info, "flamedTiles", this.flamedTiles.ConvertAll(tile => tile.Id));
         }
 
         // Attacker
