@@ -145,6 +145,13 @@ public class GameController
 		SHModel model = SHSerializer.LoadModel<SHModel>(state);
 		model.SoftLoadAfterDeserialization(SHModel.Instance);
 		Combat.Model = model;
+		// the unit views and the squad panel's buttons show the new model's units from now on
+		foreach (UnitManager um in UnitManager.All)
+			um.Rebind(model);
+		if (SquadPanel.Instance != null)
+			foreach (TerminatorUnitMenuButton button in SquadPanel.Instance.UnitButtonsContainer.AllActiveUnitButtons)
+				if (button.ShUnit != null && model.GetUnit(button.ShUnit.Id) != null)
+					button.SetTerminator(model.GetUnit(button.ShUnit.Id));
 		Manager.MissionControlManager.Deserialize(model.MissionControlData);
 
 		if (innocent)

@@ -219,6 +219,16 @@ public class UnitManager : MonoBehaviour
 		get { return unit; }
 	}
 
+	/// <summary>
+	/// Takes the unit of the same id from a model that replaced the running one (a state received
+	/// in an online game); a unit the model does not hold is kept.
+	/// </summary>
+	public void Rebind(SHModel model)
+	{
+		if (unit != null && model.GetUnit(unit.Id) != null)
+			unit = model.GetUnit(unit.Id);
+	}
+
 	public Animator Animator
 	{
 		get { return animator; }
