@@ -209,6 +209,12 @@ namespace EvteLio.SpaceHulk.GUI
                 SetActive(toolsPanel.gameObject, true);
                 toolsPanel.UpdateViewFaction2();
             }
+            // a genestealer that left its lurk zone stands on the entry until the player confirms it there (turned by the arrows)
+            else if (toolsPanel != null && SHModel.Instance != null && SHModel.Instance.IsPhase<GarroTix.NetworkedCombatSystem.Model.Phases.EnterFromLurkZonePhase>() && IsPlayersTurn(UnitFaction.Faction2))
+            {
+                SetActive(toolsPanel.gameObject, true);
+                toolsPanel.UpdateEnterLurkZone();
+            }
             else if (toolsPanel != null && toolsPanel.gameObject.activeInHierarchy)
             {
                 // the deploy panel belongs to the placement phase (its Init reads PlaceUnitsPhase)
@@ -321,7 +327,9 @@ namespace EvteLio.SpaceHulk.GUI
 
         public void ShowUnitMenu(SHUnit unit)
         {
-            unitRadialMenu.ShowMenu(unit);
+            // the radial menu is the marines' (it reads the marine's generated unit); a genestealer acts through the genestealer player's panel
+            if (unit.Faction == UnitFaction.Faction1)
+                unitRadialMenu.ShowMenu(unit);
         }
 
         public void HideUnitMenu()
