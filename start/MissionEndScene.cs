@@ -1,6 +1,7 @@
 // The game scene's mission end, built as the scene file holds it: the mission end screen (title, mission name and result,
 // its section buttons with their panels and rows, one XP bar per squad button) and the debriefing panel (heading,
-// statistics, unlocks, replay, next mission and main menu buttons, the campaign banner); the unlock notices over them.
+// statistics, unlocks, replay, next mission and main menu buttons, the campaign banner, the players' banners); the unlock notices over them.
+using System.Linq;
 using EvteLio.SpaceHulk.GUI;
 using UnityEngine;
 
@@ -74,6 +75,9 @@ public static partial class GameScenes
 		var unlocks = new DebriefingPanel.UnlocksView { rootContainer = Child(debriefing, "Unlocks") };
 		Label(unlocks.rootContainer, "Label", "GAME_TEXT_DEBRIEFING_UNLOCKS");
 		Set(debriefing, "unlocksView", unlocks);
+		// the players' banner models on the debriefing's two sides (three slots a side: a versus game shows the middle ones)
+		foreach (string side in new[] { "left", "right" })
+			Set(debriefing, side + "PersonalBanners", Enumerable.Range(0, 3).Select(i => BannerModel(debriefing.gameObject, side + "PersonalBanner" + i)).ToArray());
 		debriefing.gameObject.SetActive(false);
 
 		// the unlock notices (a campaign banner, a banner part) queue through the notification manager

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -107,10 +108,12 @@ public class OnlineTests : IDisposable
 	/// <summary>A started versus match: both players continue from the briefing, join the game room and load the mission; the
 	/// marines' player confirms the deployment, which ends the turn: the other player gets that state from the server, replays it
 	/// and has the turn; the genestealers' player places a blip in each lurk zone, which ends that turn, and the marines' player
-	/// replays both and has the next one; a chat line the marines' player types in the battle log shows at the other player, who adds the first as a friend there; the
-	/// genestealers' player leaves and the marines' player, quitting with the opponent offline, ends the game (a forfeit won) and
-	/// gets the mission end screen; the other player, started again, opens the game from the lobby's current games and is told the
-	/// game is over (the mission end screen).</summary>
+	/// replays both and has the next one; in the second round the marines' player deploys, moves two marines, shoots and turns one,
+	/// the other replays it, brings a genestealer out of a lurk zone and moves it, and the marines' player replays that; a chat line
+	/// the marines' player types in the battle log shows at the other player, who adds the first as a friend there; the
+	/// genestealers' player leaves and the marines' player, quitting from the strategic view with the opponent offline, ends the game
+	/// (a forfeit won) and gets the mission end screen (the squad's XP, the debriefing); the other player, started again, opens the
+	/// game from the lobby's current games and is told the game is over (the mission end screen). No exception on the way.</summary>
 	[Fact]
 	public void MatchMissionTurnsBothWaysAndInGameChat()
 	{
@@ -155,6 +158,41 @@ public class OnlineTests : IDisposable
 			}
 			StartTests.AssertInOrder(polled.Substring(mine.Length), "Performing replay", "Current player: Faction2", "Performing replay", "Current player: Faction1",
 				"> show", "turn 2, Faction1 to play", "input: UserInput", "lurk zone tile 7: 1 blips", "lurk zone tile 39: 1 blips", "label networkStatusLabel: Your turn");
+			// the second round: the marines' player deploys, the sergeant (turned to the door if it does not face it) shoots at the door,
+			// it and the heavy marine move a tile each, a marine turns in place (to a side it does not face); the other player replays it
+			// all and has the turn (facings come from unseeded rolls)
+			a.Send("click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5",
+				"click tile 30", "wait 2", "click Squad1/Unit 1", "wait 1", "show", "wait 0.30");
+			bool east = PlayMissionTests.Session.Units(a.Until("> wait 0.30"))[1001].Facing == "East";
+			// (after its turn the sergeant is selected again through another marine: its own button waits while it turns); the target
+			// takes a click, or two while the camera still pans to it
+			a.Send((east ? new string[0] : new[] { "click tile 22", "click tile 22", "click tile 23", "wait 3", "click Squad1/Unit 2", "wait 1", "click Squad1/Unit 1", "wait 1" })
+				.Concat(new[] { "click Attack", "wait 1", "click 0", "wait 1", "click tile 26", "wait 4", "show", "wait 0.301" }).ToArray());
+			if (!a.Until("> wait 0.301").Substring(polled.Length).Contains("last action ActivateItemAction: AttackEvent"))
+				a.Send("click tile 26", "wait 4");
+			a.Send("click tile 23", "wait 1", "click tile 23", "click tile 23", "wait 3", "click Squad1/Unit 2", "wait 1", "click tile 22", "wait 1", "click tile 22",
+				"click tile 22", "wait 3", "click Squad1/Unit 3", "wait 1", "show", "wait 0.31");
+			string played = a.Until("> wait 0.31").Substring(polled.Length);
+			StartTests.AssertInOrder(played, "last action ActivateItemAction: AttackEvent", "attack by 1001 with Storm bolter on tile 26", "> click tile 23", "> show",
+				"unit 1001 ", " tile 23 facing East", "unit 1002 ", " tile 22 ");
+			string facing = PlayMissionTests.Session.Units(played)[1003].Facing;
+			a.Send("click tile 20", "click tile 20", "click tile " + (facing == "East" ? 10 : 21), "wait 3", "show", "key T", "click YesButton", "wait 5", "show", "wait 0.32");
+			StartTests.AssertInOrder(a.Until("> wait 0.32").Substring(polled.Length), "> show", "last action TurnUnitAction: TurnUnitEvent", "unit 1003 ",
+				" tile 20 facing " + (facing == "East" ? "North" : "East"), "> key T", "> show", "turn 3, Faction2 to play", "label networkStatusLabel: Waiting for the opponent");
+			string replayed = b.Poll("input: UserInput", "0.33");
+			StartTests.AssertInOrder(replayed, "Performing replay", "AttackEvent (AttackEventView", "TurnUnitEvent (TurnUnitEventView", "> show", "turn 3, Faction2 to play",
+				"input: UserInput", "unit 1001 ", " tile 23 facing East", "unit 1002 ", " tile 22 ");
+			// the genestealers' player places the turn's blips, brings a genestealer out of a lurk zone (its exit button, the entry
+			// confirmed), moves it a tile and ends the turn; the marines' player replays that
+			int shown = b.Until("> wait 0.33").Length;
+			b.Send("click lurk_7", "wait 2", "click lurk_39", "wait 2", "click buttonContainer/exitLurk", "wait 1", "click buttonContainer/exitLurk", "wait 3", "show",
+				"click ConfirmButton", "wait 3", "click tile 38", "wait 1", "click tile 38", "click tile 38", "wait 3", "show", "key T", "click YesButton", "wait 5", "show", "wait 0.34");
+			StartTests.AssertInOrder(b.Until("> wait 0.34").Substring(shown), "> show", "last action PlaceUnitAction: PlaceUnitOkEvent PoseUnitEvent",
+				", Faction2) tile 39 ", "button ConfirmButton: Confirm deployment", "> show", "last action SHMoveAction: MoveOKEvent", ", Faction2) tile 38 ",
+				"MoveOKEvent (MoveOKEventView, by Genestealer", "> key T", "> show", "turn 4, Faction1 to play");
+			StartTests.AssertInOrder(a.Poll("input: UserInput", "0.35"), "Performing replay", "PoseUnitEvent (PoseUnitEventView", "MoveOKEvent (MoveOKEventView, by Genestealer",
+				"> show", "turn 4, Faction1 to play", "input: UserInput", ", Faction2) tile 38 ", "label networkStatusLabel: Your turn");
+			polled = a.Until("> wait 0.35");
 			a.Send("click ChatInput", "type hello from a", "key Return", "wait 1", "show", "wait 0.7");
 			StartTests.AssertInOrder(a.Until("> wait 0.7").Substring(polled.Length), "> show", "label label: [6CffB7]Me:[-] hello from a");
 			b.Send("wait 2", "show", "wait 0.6");
@@ -163,17 +201,19 @@ public class OnlineTests : IDisposable
 			StartTests.AssertInOrder(b.Until("> wait 0.65"), "> click AddAsFriend1", "> show", "Server:[-] The other player added to your friends list");
 			b.Send("quit");
 			Thread.Sleep(3000);
-			a.Send("wait 3", "key Escape", "click QuitButton", "show", "click YesButton", "wait 5", "show", "wait 0.8");
+			a.Send("wait 3", "click StrategicViewButton", "wait 1", "key Escape", "click QuitButton", "show", "click YesButton", "wait 5", "show", "wait 0.8");
 			StartTests.AssertInOrder(a.Until("> wait 0.8").Substring(polled.Length), "> show", "label Opponent1: Opponent (offline)", "label areYouSureLabel: Leave the mission? Your opponent is offline",
-				"> click YesButton", "Send finish state online in sync mode", "Forcing the win", "Game is finished", "> show", "Finished, turn 2", "mission over: Faction1 won",
-				"label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+				"> click YesButton", "Send finish state online in sync mode", "Forcing the win", "Game is finished", "> show", "Finished, turn 4", "mission over: Faction1 won",
+				"label titleLabel: Mission completed", "button ContinueButton: Continue", "slider xpBar", "label headingUILabel: Victory");
+			Assert.DoesNotContain("Exception", a.Until("> wait 0.8") + b.Until("> wait 0.65"));
 			Assert.Contains("Server:[-] The other player added to your friends list", a.Until("> wait 0.8").Substring(polled.Length));
 			using (Player again = new Player(bDir))
 			{
 				again.Send("click MultiplayerButton", "wait 1", "click CurrentGame", "wait 1", "click CurrentGamesList/CurrentGameButton(Clone)", "wait 1", "show", "click PlaySelectedSlotButton",
 					"wait 1", "click ContinueButton", "wait 3", "click PlayButton", "wait 5", "show", "wait 0.9");
 				StartTests.AssertInOrder(again.Until("> wait 0.9"), "button CurrentGameButton(Clone): Mission 1: Boarding", "button PlaySelectedSlotButton: Play", "> click PlaySelectedSlotButton",
-					"Joined the game room", "> show", "scene game", "Finished", "mission over: Faction1 won", "label networkStatusLabel: The game is over", "button ContinueButton: Continue");
+					"Joined the game room", "> show", "scene game", "Finished", "mission over: Faction1 won", "button ContinueButton: Continue", "label headingUILabel: Defeated");
+				Assert.DoesNotContain("Exception", again.Until("> wait 0.9"));
 			}
 		}
 	}
@@ -262,6 +302,21 @@ public class OnlineTests : IDisposable
 		{
 			foreach (string c in commands) process.StandardInput.WriteLine(c);
 			process.StandardInput.Flush();
+		}
+
+		/// <summary>The output from now on once a board shown holds text: two seconds run and the board shown at a time (25 times at
+		/// most), each time marked by a wait of mark and the count.</summary>
+		public string Poll(string text, string mark)
+		{
+			int from;
+			lock (output) from = output.Length;
+			string polled = "";
+			for (int i = 1; i <= 25 && !polled.Contains(text); i++)
+			{
+				Send("wait 2", "show", "wait " + mark + i.ToString("00"));
+				polled = Until("> wait " + mark + i.ToString("00")).Substring(from);
+			}
+			return polled;
 		}
 
 		/// <summary>The output once it holds text (60 s at most).</summary>

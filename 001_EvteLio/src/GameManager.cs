@@ -332,14 +332,14 @@ public class GameManager : MonoBehaviour
 			missionEnded = true;
 			Player winner = Combat.PlayerManager.GetWinner();
 			bool victory = winner != null && winner.BelongsToMe();
-			// a campaign mission's end: the squad's XP, gains and replacements go to the world model, a won mission
-			// is completed in its campaign (its unlocks)
+			// the units' end data (XP, kills) the mission end screen shows; the objectives read again first: the action
+			// that won may have completed one (its XP). A campaign mission's end also brings the squad's XP, gains and
+			// replacements to the world model, and a won mission is completed in its campaign (its unlocks)
+			if (ObjectivesList.Instance != null)
+				ObjectivesList.Instance.Reinit();
+			SHModel.Instance.ApplyMissionEndStats(victory);
 			if (Combat.CombatType == CombatTypes.Single)
 			{
-				// the objectives read again first: the action that won may have completed one (its XP)
-				if (ObjectivesList.Instance != null)
-					ObjectivesList.Instance.Reinit();
-				SHModel.Instance.ApplyMissionEndStats(victory);
 				if (victory && SHModel.Instance.CurrentGameMode == GameMode.Normal && WorldModel.Instance.CurrentCampaignHasBeenSelected())
 					WorldModel.Instance.CurrentCampaign.CompleteInGameMission();
 				// a won tutorial mission leads to the hub's next tutorial phase (GameScreen: phase 2 after Intro 1 ... 5 after Intro 4)

@@ -2893,6 +2893,10 @@ namespace GarroTix.NetworkedCombatSystem.Model
                 }
             }
 			
+			// a network game's squad is the match's own: nothing goes back to the world model
+			if (Combat.CombatType == CombatTypes.Multiplayer)
+				return;
+
 			//Apply Character back to World.Units (effect that sh_units is a reference)
 			int squadIndex = 0;
 			int squadCount = Instance.ActiveSquads.Count;
