@@ -260,22 +260,33 @@ public class OnlineTests : IDisposable
 	}
 
 	/// <summary>A notification put on the web stand-in for a player in the lobby is read (the lobby fetches its slots again) and
-	/// confirmed, so the web stand-in lists it no more; back in the main menu the news ticker shows the stand-in's news.</summary>
+	/// confirmed, so the web stand-in lists it no more; back in the main menu the news ticker shows the stand-in's news. After a
+	/// restart, still logged in, the player reads the next one in the main menu without going online.</summary>
 	[Fact]
 	public void NotificationReadAndConfirmedNewsInTheMenu()
 	{
-		using (Player a = new Player(PlayerDir()))
+		string dir = PlayerDir(), site = "http://127.0.0.1:" + webPort + "/";
 		using (HttpClient web = new HttpClient())
 		{
-			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click AccountButton", "click CreateAccountButton", "click NewUserNameInput", "type bob@example.com",
-				"click NickNameInput", "type Bob", "click Password1Input", "type secret2", "click Password2Input", "type secret2", "click CreateButton", "wait 1", "show", "wait 0.1");
-			a.Until("> wait 0.1");
-			string site = "http://127.0.0.1:" + webPort + "/";
-			web.GetStringAsync(site + "putNotification.jsp?userName=bob@example.com&type=TurnStarted&args=7").Wait();
-			Assert.Contains(":TurnStarted:7", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
-			a.Send("wait 16", "click BackButton", "click BackButton", "wait 16", "show", "wait 0.2");
-			StartTests.AssertInOrder(a.Until("> wait 0.2"), "> wait 0.1", "Received notification: ", ":TurnStarted", "arg: 7", "> show", "MainMenuScreen", "label NewsText: Welcome to the online games");
-			Assert.DoesNotContain("#not:", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
+			using (Player a = new Player(dir))
+			{
+				a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click AccountButton", "click CreateAccountButton", "click NewUserNameInput", "type bob@example.com",
+					"click NickNameInput", "type Bob", "click Password1Input", "type secret2", "click Password2Input", "type secret2", "click CreateButton", "wait 1", "show", "wait 0.1");
+				a.Until("> wait 0.1");
+				web.GetStringAsync(site + "putNotification.jsp?userName=bob@example.com&type=TurnStarted&args=7").Wait();
+				Assert.Contains(":TurnStarted:7", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
+				a.Send("wait 16", "click BackButton", "click BackButton", "wait 16", "show", "wait 0.2");
+				StartTests.AssertInOrder(a.Until("> wait 0.2"), "> wait 0.1", "Received notification: ", ":TurnStarted", "arg: 7", "> show", "MainMenuScreen", "label NewsText: Welcome to the online games");
+				Assert.DoesNotContain("#not:", web.GetStringAsync(site + "notifications.jsp?userName=bob@example.com").Result);
+			}
+			using (Player again = new Player(dir))
+			{
+				again.Send("wait 1", "show", "wait 0.3");
+				Assert.DoesNotContain("Received notification", again.Until("> wait 0.3"));
+				web.GetStringAsync(site + "putNotification.jsp?userName=bob@example.com&type=TurnStarted&args=8").Wait();
+				again.Send("wait 16", "show", "wait 0.4");
+				StartTests.AssertInOrder(again.Until("> wait 0.4"), "> wait 0.3", "Received notification: ", ":TurnStarted", "arg: 8", "> show", "MainMenuScreen");
+			}
 		}
 	}
 

@@ -117,6 +117,8 @@ namespace EvteLio.SpaceHulk.GUI
         private void Start()
         {
             GameController.InitGlobal();
+            // a player logged in before (credentials in the profile) reads the notifications and news from the start
+            NotificationsReader.Instance.TryStartRead();
             
 			Screen.showCursor = true;
             hotseatScreen.Hide();
