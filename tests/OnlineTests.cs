@@ -220,7 +220,8 @@ public class OnlineTests : IDisposable
 
 	/// <summary>Friends and an invitation in the lobby: B asks A as a friend, A accepts the request (told by a web notification);
 	/// A opens a versus match room with a mission and the marines and invites B; B rejects it, is invited again, accepts and
-	/// sits in the room; A kicks B, who is back in the lobby and removes A from the friends list.</summary>
+	/// sits in the room; A kicks B and goes back to the lobby too; B removes A from the friends list, and A finds B gone from its
+	/// own friends list.</summary>
 	[Fact]
 	public void LobbyFriendsAndAMatchInvitation()
 	{
@@ -251,10 +252,17 @@ public class OnlineTests : IDisposable
 			a.Send("wait 1", "click Player2BanButton", "wait 1", "show", "wait 0.3");
 			string kicked = a.Until("> wait 0.3");
 			StartTests.AssertInOrder(kicked.Substring(kicked.IndexOf("> click Player2BanButton")), "> show", "CreateGameScreen", ":[-] was removed from the game", "label Name: Empty", "button Player2InviteButton: Invite");
+			a.Send("click CreateGameScreen/BackButton", "wait 1", "click FriendsButton", "wait 1", "show", "wait 0.45");
+			StartTests.AssertInOrder(a.Until("> wait 0.45").Substring(kicked.Length), "> show", "LobbyScreen", "button PlayerButton(Clone): \n");
 			b.Send("wait 1", "show", "click FriendsButton", "wait 1", "click FriendsList/PlayerButton(Clone)", "wait 1", "show", "click DeleteFriendButton", "wait 1", "click FriendsButton", "wait 1", "show", "wait 0.4");
 			shown = b.Until("> wait 0.4");
 			StartTests.AssertInOrder(shown.Substring(shown.IndexOf("> wait 0.3")), "> show", "LobbyScreen", ":[-] was removed from the game", "> show", "label headerLabel: Friend",
 				"button DeleteFriendButton: Remove", "> click DeleteFriendButton", "> show", "LobbyScreen");
+			Assert.DoesNotContain("PlayerButton(Clone): \n", shown.Substring(shown.LastIndexOf("> show")).Replace("\r", ""));
+			// A, in the lobby, finds B gone from its friends list too
+			a.Send("click FriendsButton", "wait 1", "show", "wait 0.5");
+			shown = a.Until("> wait 0.5");
+			StartTests.AssertInOrder(shown.Substring(shown.LastIndexOf("> wait 0.45")), "> click FriendsButton", "> show", "LobbyScreen", "> wait 0.5");
 			Assert.DoesNotContain("PlayerButton(Clone): \n", shown.Substring(shown.LastIndexOf("> show")).Replace("\r", ""));
 		}
 	}

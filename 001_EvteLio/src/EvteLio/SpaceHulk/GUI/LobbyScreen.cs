@@ -330,6 +330,8 @@ namespace EvteLio.SpaceHulk.GUI {
 				SelectMiddlePanel(accountPanels.gameObject);
 			} else if (sender.name == "FriendsButton") {
 				SelectRightPanel(friendsListPanel.gameObject);
+				// the list as the server holds it now: a friend may have removed this player (no notification tells of that)
+				LobbyManagerUtils.GetUserSlots();
 			} else if (sender.name == "SearchFriendButton") {
 				SelectMiddlePanel(addFriendInfoPanel.gameObject);
 				addFriendInfoPanel.ShowUser(-1);
