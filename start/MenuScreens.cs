@@ -16,7 +16,8 @@ public static partial class GameScenes
 	static void MenuScreens(GameObject ui, MainMenuScreen menu)
 	{
 		new GameObject("InputSetup", typeof(DefaultInputSetup));
-		NetworkNotification notice = Child(ui, "NetworkNotification", typeof(NetworkNotification)).GetComponent<NetworkNotification>();
+		// the notice's own panel (a pop-up over the screens: the refusals of a login or an account, the network errors)
+		NetworkNotification notice = Child(ui, "NetworkNotification", typeof(UIPanel), typeof(NetworkNotification)).GetComponent<NetworkNotification>();
 		Set(notice, "descriptionLabel", Label(notice, "descriptionLabel", null));
 		Set(notice, "pressAnyKeyLabel", Label(notice, "pressAnyKeyLabel", null));
 		// templates the screens instantiate (prefabs): active objects under an inactive holder

@@ -298,6 +298,23 @@ public class OnlineTests : IDisposable
 		}
 	}
 
+	/// <summary>The account panel's refusals pop up with their text: a login with a wrong password, a new account whose name is
+	/// not an e-mail address, and one whose name is taken (the player's own, after logging out).</summary>
+	[Fact]
+	public void LoginAndAccountRefusalsShowTheirText()
+	{
+		using (Player a = new Player(PlayerDir()))
+		{
+			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click AccountButton", "click UserNameInput", "type nobody@example.com", "click PasswordInput",
+				"type wrong", "click LoginButton", "wait 1", "show", "key Return", "wait 1", "click CreateAccountButton", "click NewUserNameInput", "type carol", "click NickNameInput",
+				"type Carol", "click Password1Input", "type pw", "click Password2Input", "type pw", "click CreateButton", "wait 1", "show", "key Return", "wait 1", "click NewUserNameInput",
+				"type carol@example.com", "click CreateButton", "wait 1", "click LogoutButton", "wait 2", "click CreateAccountButton", "click CreateButton", "wait 1", "show", "wait 0.1");
+			StartTests.AssertInOrder(a.Until("> wait 0.1"), "> click LoginButton", "> show", "NetworkNotification", "label descriptionLabel: Unknown user or wrong password",
+				"label pressAnyKeyLabel: Press any key to continue", "> click CreateButton", "> show", "NetworkNotification", "label descriptionLabel: The user name must be an e-mail address.",
+				"> click LogoutButton", "> click CreateButton", "> show", "button NewUserNameInput: carol@example.com", "NetworkNotification", "label descriptionLabel: The user name is taken");
+		}
+	}
+
 	/// <summary>A run of the program fed commands one by one, its output read as it comes.</summary>
 	sealed class Player : IDisposable
 	{
