@@ -54,4 +54,22 @@ public class HotseatTests
 		StartTests.AssertInOrder(second, "HotseatScreen", "button Slot1: Mission 1: Boarding", "> click Slot1", "> show", "label existingGameSlotLabel: Mission: Mission 1: Boarding", "Last activity: ",
 			"button PlaySelectedSlotButton: Play", "> show", "board SinOfDamnation_SE/Mission 1: Game", "unit 1001 ", " tile 22 ");
 	}
+
+	[Fact]
+	public void Job3_ATurnEndedBeforeAGenestealersEntryIsConfirmedLeavesTheMarinesTheirTurn()
+	{
+		string dir = Directory.CreateTempSubdirectory("hotseat").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		// the genestealer brought onto entry tile 39 and the turn ended without the deploy panel's confirm
+		string output = StartTests.Run(dir, ToGame.Concat(new[] { "click ConfirmButton", "wait 10", "click tile 22", "wait 1", "click lurk_7", "wait 2",
+			"click lurk_39", "wait 5", "click tile 22", "wait 3", "click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20",
+			"click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5", "click tile 30", "wait 2", "click Squad1/Unit 1", "key T", "click YesButton", "wait 5",
+			"click tile 22", "wait 2", "click lurk_7", "click lurk_7", "wait 2", "click lurk_39", "wait 1", "click buttonContainer/exitLurk", "wait 3", "show",
+			"key T", "click YesButton", "wait 5", "click tile 22", "wait 2", "show", "click tile 23", "click tile 23", "click tile 23", "wait 3", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> click buttonContainer/exitLurk", "> show", ", Faction2) tile 39 ", "action PlaceUnitActionView: tiles 39",
+			// the turn's end confirms it: the marines' turn offers the move view, the sergeant moves by clicks
+			"> key T", "> show", "turn 4, Faction1 to play", "input: UserInput", "action MoveActionView: ", "> click tile 23", "> show",
+			"last action SHMoveAction: MoveOKEvent", "unit 1001 ", " tile 23 ");
+		Assert.DoesNotContain("Exception", output);
+	}
 }

@@ -2631,6 +2631,13 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		
 		public override void OnNextPlayerTurn(Player oldPlayer, Player newPlayer, bool forced)
 		{
+			// A genestealer brought out of its lurk zone and not yet confirmed stays on its entry tile: the
+			// turn's end confirms it (as PlaceUnitAction's confirm does), so the next player plays in the game phase.
+			if (IsPhase<EnterFromLurkZonePhase>())
+			{
+				SetPhase(new GamePhase());
+			}
+			
 			// The turn-ended message is sent only when control actually passes to another player,
 			// and only once the mission turns have begun (TurnsCount has reached MissionTurn).
 			if ((oldPlayer != newPlayer) && (SHTurnController.Instance.TurnsCount >= SHTurnController.Instance.MissionTurn))
