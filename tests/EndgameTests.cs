@@ -142,6 +142,18 @@ public class EndgameTests
 	}
 
 	[Fact]
+	public void Job6_TheEndScreensCompletionTimeIsTheMissionsPlayTimeKeptInASave()
+	{
+		// a minute played, quick saved and quick loaded, then won: the time counts on from the save's
+		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "wait 60", "key F5", "key F9", "wait 8" }).Concat(Win.Skip(ToDeploy.Length))
+			.Concat(new[] { "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> key F9", "label titleLabel: Mission completed", "label CompletionTime: 0:0");
+		string time = output.Substring(output.IndexOf("label CompletionTime: ") + "label CompletionTime: ".Length).Split('\n')[0];
+		System.TimeSpan played = System.TimeSpan.Parse(time);
+		Assert.InRange(played.TotalSeconds, 70, 180);
+	}
+
+	[Fact]
 	public void Job4_AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
 	{
 		string dir = NewDir();

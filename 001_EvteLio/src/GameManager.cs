@@ -129,6 +129,16 @@ public class GameManager : MonoBehaviour
 		firstUpdate = false;
 	}
 
+	/// <summary>
+	/// The mission's play time (SHModel.GameDuration, which a saved game keeps and the debriefing shows) runs
+	/// from Play, behind the loading screen no more, until the game is over.
+	/// </summary>
+	private void Update()
+	{
+		if (SHModel.Instance != null && !LevelLoadingController.IsShown() && Combat.State != CombatState.Finished && Combat.State != CombatState.Draw)
+			SHModel.Instance.GameDuration += Time.deltaTime;
+	}
+
 	private static bool IsNetworkGame()
 	{
 		return SHModel.Instance.CurrentGameType == GameType.NetworkVS || SHModel.Instance.CurrentGameType == GameType.NetworkCOOP;
