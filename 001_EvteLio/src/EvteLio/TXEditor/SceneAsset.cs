@@ -270,6 +270,13 @@ namespace EvteLio.TXEditor
             node.Attributes.Append(doc.CreateAttribute("assetId")).Value = Asset.Id.ToString();
 
             node.Attributes.Append(doc.CreateAttribute("uid")).Value = UId;
+
+            // A group's asset is made in the editor, not read from Data/Assets, so it is saved
+            // with the scene asset that places it.
+            if (Asset.SubAssets.Length > 0)
+            {
+                node.AppendChild(Asset.ToXMLNode(doc));
+            }
             
             // tileId is written only in Piece mode, taken from the world position under Offset.
             if (MenuManager.Instance.Mode == EditorMode.Piece)
@@ -310,8 +317,10 @@ namespace EvteLio.TXEditor
         public static SceneAsset FromXML(XmlNode node)
         {
             // assetId must be a valid Guid string. uid is optional, and when it is missing a new
-            // UId is generated on first read.
-            SceneAsset result = new SceneAsset(Asset.GetAssetFromId(new Guid(node.Attributes["assetId"].Value)));
+            // UId is generated on first read. A group's asset is read (and registered) from its
+            // saved Asset node.
+            XmlNode assetNode = node.SelectSingleNode("Asset");
+            SceneAsset result = new SceneAsset(assetNode != null ? Asset.FromXML(assetNode) : Asset.GetAssetFromId(new Guid(node.Attributes["assetId"].Value)));
             
             if (node.Attributes["uid"] != null)
             {
