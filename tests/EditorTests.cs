@@ -97,6 +97,24 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void LevelWithAGroupAndLinkedComponentsLoadsBackAfterARestart()
+	{
+		string dir = Fresh();
+		string first = Editor(dir, "click drag DeployZone to 3 3", "click viewport 3 3", "click Squad 2", "click drag 3 3 to 5 3 shift ctrl",
+			"click drag Trigger to 7 1", "click drag 7 1 to 9 1 shift ctrl", "click drag GSEntry to 1 3", "click drag Floor to 1 1", "key LeftArrow",
+			"click drag Floor to 11 5", "click drag Door to 13 5", "click viewport 11 5", "click viewport 13 5 shift", "click GroupButton",
+			"click drag Floor to 15 5", "show", "click SaveAsButton", "click FileName", "type bastion_deck", "click OKButton", "quit");
+		string second = Editor(dir, "click LoadButton", "click bastion_deck.xml", "click OKButton", "show", "click viewport 5 3", "click Squad 3", "show", "quit");
+		Func<string, string> placed = o => o.Substring(o.IndexOf("placed:\n")).Split("\n> ")[0].Split("Inspector")[0].Replace(" [selected]", "").TrimEnd();
+		Assert.Contains("group of Floor at 0,0, Door at 2,0 at 11,0,5 rot 0\n    TileComp  \n    DoorComp Door_2", placed(first));
+		Assert.Equal(placed(first), placed(second));
+		// the links are live again: a change on the copy follows on the source
+		AssertInOrder(second, "file: Resources/Data/LevelSaves/bastion_deck,", "linked DeployZone_1,DeployZone_2", "linked Trigger_1,Trigger_2",
+			"> click Squad 3", "DeployZone_1 ForSquads=1001", "linked DeployZone_1,DeployZone_2", "DeployZone_2 ForSquads=1001");
+		Assert.DoesNotContain("Exception", first + second);
+	}
+
+	[Fact]
 	public void DeleteWithNothingSelectedAndLoadingAFileThatIsNotALevel()
 	{
 		string dir = Fresh();

@@ -820,7 +820,18 @@ public class SceneManager : MonoBehaviour
                 comp.FromXml(scNode);
             }
         }
-       
+
+        // Each list of linked component IDs, as SceneToXml writes it, links the others to the first.
+        SceneComponent[] components = SceneContainer.GetComponentsInChildren<SceneComponent>();
+        foreach (XmlNode linkedNode in sceneAssetNode.SelectNodes("LinkedComponents"))
+        {
+            string[] ids = linkedNode.InnerText.Split(',');
+            IEditableComponent source = System.Array.Find(components, c => c.ID == ids[0]) as IEditableComponent;
+            for (int i = 1; i < ids.Length; i++)
+            {
+                System.Array.Find(components, c => c.ID == ids[i]).LinkTo(source);
+            }
+        }
     }
 
     public void ResetScene(bool resetMissionControl)
