@@ -43,11 +43,13 @@ public static partial class GameScenes
 		Set(newGame, "continueButton", confirm);
 		Set(newGame, "continueButtonLabel", confirm.GetComponentInChildren<UILabel>());
 		CustomDifficultyScreen custom = Child(newGame, "customDifficultyPanel", typeof(UIPanel), typeof(CustomDifficultyScreen)).GetComponent<CustomDifficultyScreen>();
-		foreach (string options in new[] { "SpawnRateOptions", "CTHOptions", "APOptions", "ReinforcementOptions" })
+		string[] rows = { "SpawnRateOptions", "CTHOptions", "APOptions", "ReinforcementOptions" };
+		foreach (string options in rows)
 		{
 			GameObject row = Child(custom, options);
 			object boxes = Activator.CreateInstance(typeof(CustomDifficultyScreen).GetField(options, BindingFlags.Instance | BindingFlags.NonPublic).FieldType, true);
-			Set(boxes, "checkBoxes", Enumerable.Range(0, 4).Select(i => Label(Child(row, options + i, typeof(BoxCollider), typeof(UIToggle)), "Label", null).transform.parent.GetComponent<UIToggle>()).ToArray());
+			// a row is one choice: its four boxes share a group of their own
+			Set(boxes, "checkBoxes", Enumerable.Range(0, 4).Select(i => Toggle(row, options + i, Array.IndexOf(rows, options) + 1)).ToArray());
 			Set(custom, options, boxes);
 		}
 
@@ -184,5 +186,13 @@ public static partial class GameScenes
 		escape.gameObject.SetActive(false);
 		UnitScreens(hub);
 		BannerScreen(hub);
+	}
+
+	/// <summary>A checkbox with its label; the boxes of one non-zero group are one choice.</summary>
+	static UIToggle Toggle(GameObject parent, string name, int group)
+	{
+		UIToggle toggle = Label(Child(parent, name, typeof(BoxCollider), typeof(UIToggle)), "Label", null).transform.parent.GetComponent<UIToggle>();
+		toggle.group = group;
+		return toggle;
 	}
 }

@@ -205,6 +205,8 @@ public static class Program
 				if (action != null) text = action.ToolTipText.Replace("\n", " / ").Trim() + (action.Inactive ? " [inactive]" : "") + (action.Selected ? " [selected]" : "");
 				Checkbox checkbox = go.GetComponent<Checkbox>();
 				if (checkbox != null) state += checkbox.Checked ? " [x]" : " [ ]";
+				UIToggle toggle = go.GetComponent<UIToggle>();
+				if (toggle != null) state += toggle.value ? " [x]" : " [ ]";
 				output.WriteLine("  button " + (mission != null ? child.parent.name + "/" : "") + go.name + ": " + text + state);
 			}
 			else

@@ -126,6 +126,12 @@ public class UIToggle : MonoBehaviour
 			finally { current = prev; }
 		}
 	}
+
+	/// <summary>Sent by the UI camera on a click: checks the toggle, or unchecks it outside a group (a group's checked toggle stays checked).</summary>
+	void OnClick()
+	{
+		if (enabled && (group == 0 || !mIsActive)) value = !mIsActive;
+	}
 }
 
 public class UIInput : MonoBehaviour
