@@ -43,6 +43,7 @@ public static partial class GameScenes
 		Set(newGame, "continueButton", confirm);
 		Set(newGame, "continueButtonLabel", confirm.GetComponentInChildren<UILabel>());
 		CustomDifficultyScreen custom = Child(newGame, "customDifficultyPanel", typeof(UIPanel), typeof(CustomDifficultyScreen)).GetComponent<CustomDifficultyScreen>();
+		Set(custom, "panel", custom.GetComponent<UIPanel>());
 		string[] rows = { "SpawnRateOptions", "CTHOptions", "APOptions", "ReinforcementOptions" };
 		foreach (string options in rows)
 		{
@@ -52,6 +53,7 @@ public static partial class GameScenes
 			Set(boxes, "checkBoxes", Enumerable.Range(0, 4).Select(i => Toggle(row, options + i, Array.IndexOf(rows, options) + 1)).ToArray());
 			Set(custom, options, boxes);
 		}
+		Set(custom, "DisableSaveCheckbox", Toggle(custom.gameObject, "DisableSaveCheckbox", 0));
 
 		GameScreen hub = Child(ui, "GameScreen", typeof(GameScreen)).GetComponent<GameScreen>();
 		Set(newGame, "gameScreen", hub);

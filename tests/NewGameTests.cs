@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The new game path from the start: New game, no tutorial, chapter, difficulty, then the campaign hub with the
@@ -33,5 +34,25 @@ public class NewGameTests
 		StartTests.AssertInOrder(output, "MissionSelectScreenSOD", "label titleLabel: Mission 1: Boarding", "Objectives: / Hold the corridor",
 			"scene loadingProgress", "label MissionNameLabel: Mission 1: Boarding", "label objectivesLabel: Hold the corridor", "button PlayButton: Play",
 			"scene game", "GUI 2D", "button Unit 5", "button ConfirmButton: Confirm deployment");
+	}
+
+	/// <summary>Custom difficulty: its rows show on the Custom screen only, a row holds one choice, and with +2 AP clicked each marine
+	/// of the first mission has 2 AP above its agility (read on the hub's stats tab).</summary>
+	[Fact]
+	public void CustomDifficultyPlaysWithTheApClicked()
+	{
+		string dir = Directory.CreateTempSubdirectory("custom").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string output = StartTests.Run(dir, new[] { "click LanguageButtonUS", "click NewGameButton", "click NoButton", "click UltraMarinesButton", "show",
+			"click Custom", "click APOptions2", "click APOptions3", "click SpawnRateOptions0", "click CTHOptions2", "click ReinforcementOptions1",
+			"click DisableSaveCheckbox", "show", "click ContinueButton", "wait 3", "click Reserve1", "click Unit1", "wait 1", "click StatsButton", "show" }
+			.Concat(Enumerable.Range(2, 4).SelectMany(i => new[] { "click Unit" + i, "wait 1", "show" })).Concat(new[] { "click 3 CampaignButton", "wait 1" })
+			.Concat(PlayMissionTests.ToDeploy.Skip(ToHub.Length - 3)).Concat(PlayMissionTests.Deploy).Concat(new[] { "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "label titlePanelLabel: Choose the difficulty", "> click Custom", "label titlePanelLabel: Custom difficulty",
+			"button APOptions2: 1 [ ]", "button APOptions3: 2 [x]", "button DisableSaveCheckbox:  [x]");
+		Assert.DoesNotContain("APOptions", output.Substring(0, output.IndexOf("> click Custom")));
+		int[] agility = Regex.Matches(output, @"label AgilityValue: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+		var units = PlayMissionTests.Session.Units(output);
+		Assert.Equal(agility.Select(a => a + 2), Enumerable.Range(1001, 5).Select(id => units[id].AP));
 	}
 }
