@@ -66,8 +66,8 @@ public class AbilitiesTests
 	}
 
 	/// <summary>Job 1's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
-	/// the barrier on the board, the tile no longer open to moves; gone from the board once the turns go on); Smite in a later turn (one power
-	/// a turn; at most three games).</summary>
+	/// the barrier on the board, the tile no longer open to moves; gone from the board once the turns go on; the attack list then shows no psi
+	/// cost); Smite in a later turn (one power a turn; at most three games).</summary>
 	[Fact]
 	public void Job1_AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
 	{
@@ -82,6 +82,10 @@ public class AbilitiesTests
 			StartTests.AssertInOrder(barrier, "last action ForceBarrierAction: ForceBarrierEvent", "force barrier ", " tile 32", "action MoveActionView");
 			Assert.Equal(Psi(menu) - 2, Psi(barrier));
 			Assert.DoesNotMatch(@"action MoveActionView: .*\b32\b", barrier);
+			// the weapons, listed next on the buttons the powers had, carry no psi cost
+			string attack = s.Send("click Attack", "wait 1", "show");
+			StartTests.AssertInOrder(attack, "button 0: Storm bolter (1 AP)", "button 1: Force axe (1 AP)");
+			Assert.DoesNotContain("Psi)", attack);
 			string smite = Smite(s);
 			// the barrier is cleared when the mission phase ends: the boards after the turn ends list it no more, with no error
 			string later = s.All.ToString().Substring(s.All.ToString().IndexOf("> key T"));

@@ -759,8 +759,8 @@ namespace EvteLio.SpaceHulk.GUI
                 SkillData ability = currentUnit.GeneratedUnit.GetSelectedPsiOrAptAbility(i);
                 if (ability != null)
                 {
-                    button.PsiCost = ability.PSICost;
                     SetButtonStats(button, 0, ability);
+                    button.PsiCost = ability.PSICost;
 
                     button.Inactive = !LibrarianActions.Instance.IsAvailable(ability);
                     activeObjects.Add(button);
@@ -976,6 +976,7 @@ namespace EvteLio.SpaceHulk.GUI
         private void SetButtonStats(ActionButton button, int ap, ItemBaseData item)
         {
             button.APCost = ap;
+            button.PsiCost = 0;
             button.Icon = item.GameIcon;
             button.ToolTipText = Localizer.GetText(item.TooltipName);
             button.ExpandedToolTipText = Localizer.GetText(item.Tooltip);
