@@ -104,15 +104,16 @@ public class ModesTests
 	/// <summary>Seed 999 played to the end of its run: the first level won when a marine leaves through the exit; Continue generates
 	/// the next level from the run's next seed; it is won too, which completes the run: the mission end screen shows each mission's
 	/// score (EndlessModeScore) and the total, submitted to the store's leaderboard for the seed and read back (a new high score).
-	/// Continue returns to the main menu; Game mode lists the run's save, whose squads are offered once it is picked; a second run
-	/// with a new squad starts again from the first profile.</summary>
+	/// Continue returns to the main menu; Game mode lists the run's save, whose squads are offered once it is picked (squad 2 is deployed
+	/// under its own name); a second run with a new squad starts again from the first profile.</summary>
 	[Fact]
 	public void Job2_AnEndlessRunPlayedToItsEndAndItsScoreOnTheLeaderboard()
 	{
 		string output = Run(new[] { "click LanguageButtonUS", "click GameMode", "click SeedInput", "type 999", "click RandomSquadButton", "wait 3",
 			"click PlayButton", "wait 3" }.Concat(EndlessMission("2 1 0 7 6", "4")).Concat(new[] { "click ContinueButton", "wait 8", "show",
 			"click PlayButton", "wait 3" }).Concat(EndlessMission("7 8 9 3 4", "5")).Concat(new[] { "click ContinueButton", "wait 8", "show", "click GameMode", "show",
-			"click SaveGameSlot(Clone)", "show", "click SeedInput", "type 999", "click RandomSquadButton", "wait 3", "click PlayButton", "wait 3", "show", "quit" }).ToArray());
+			"click SaveGameSlot(Clone)", "show", "click Squad2Button", "wait 3", "click PlayButton", "wait 3", "show", "key Escape", "click QuitButton",
+			"click YesButton", "wait 5", "click GameMode", "click SeedInput", "type 999", "click RandomSquadButton", "wait 3", "click PlayButton", "wait 3", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(output, "endless Profile_1 seed 999, 2x5: Ent_1 EntranceRoom 0:0 North, Exit_3 ExitRoom 0:3 North; exit tiles 4 9",
 			"(Sergeant, Faction1) tile -1 ", "mission over: Faction1 won", "label titleLabel: Mission completed",
 			"button ContinueButton: Continue", "> show", "scene loadingProgress", "label MissionNameLabel: Endless mode",
@@ -122,6 +123,8 @@ public class ModesTests
 			"EndlessModeScreen", "button SaveGameSlot(Clone): Autosave", "> show", "button SaveGameSlot(Clone): Autosave [Selected]", "button Squad1Button: Play ",
 			"> click PlayButton", "> show", "endless Profile_1 seed 999, 2x5: Ent_1 EntranceRoom 0:0 North");
 		Assert.Equal(2, Regex.Matches(output, "mission over: Faction1 won").Count);
+		string squad2 = Regex.Match(output, "button Squad2Button: Play (.+)").Groups[1].Value;
+		StartTests.AssertInOrder(output, "> click Squad2Button", "label squadNameLabel: " + squad2.ToUpperInvariant() + "\n");
 		Assert.DoesNotContain("Exception", output);
 	}
 

@@ -924,26 +924,19 @@ namespace GarroTix.NetworkedCombatSystem.Model
 			foreach (XmlNode squadNode in squadsData)
 			{
 				indexInCampaign++;
+				int squadId = indexInCampaign;
 
 				string hasObjectId = XmlHelper.GetAttribute(squadNode, "hasObjectId", string.Empty);
 				bool halfTeamDeploy = XmlHelper.GetAttribute(squadNode, "halfTeamDeploy", false);
 				bool delayedDeploy = XmlHelper.GetAttribute(squadNode, "delayedDeploy", false);
 				bool staticSquad = XmlHelper.GetAttribute(squadNode, "staticSquad", false);
-				string squadName = !staticSquad ? WorldModel.Instance.SquadLayout.GetSquadName(indexInCampaign) : XmlHelper.GetAttribute(squadNode, "name", string.Empty);
-
-				var squad = new Squad(indexInCampaign, squadName, player.Id);
-				squad.DeployObjectId = hasObjectId;
-				squad.HalfTeamDeployMode = halfTeamDeploy;
-				squad.DelayedDeployMode = delayedDeploy;
-				squads.Add(squad);
 				
 				XmlNodeList unitNodes = squadNode.SelectNodes("Unit");
 				int units = unitNodes.Count;
 				if (CurrentGameMode == GameMode.Normal)
 				{
-					// The layout index is replaced only after this squad has been created with the
-					// original index; it affects which layout row the units are read from, not the
-					// squad id.
+					// The layout index is replaced before the squad is named; it affects which layout
+					// row the squad's name and units are read from, not the squad id.
 					if ((squadsData.Count == 1) && (String.IsNullOrEmpty(WorldModel.Instance.CurrentCampaignKey) == false))
 					{
 						if (WorldModel.Instance.CurrentCampaign.InGameSquadIndex == -1)
@@ -962,6 +955,13 @@ namespace GarroTix.NetworkedCombatSystem.Model
 				{
 					indexInCampaign = WorldModel.Instance.EndlessModeSquadIndex;
 				}
+				string squadName = !staticSquad ? WorldModel.Instance.SquadLayout.GetSquadName(indexInCampaign) : XmlHelper.GetAttribute(squadNode, "name", string.Empty);
+
+				var squad = new Squad(squadId, squadName, player.Id);
+				squad.DeployObjectId = hasObjectId;
+				squad.HalfTeamDeployMode = halfTeamDeploy;
+				squad.DelayedDeployMode = delayedDeploy;
+				squads.Add(squad);
 				
 				for (int i = 0; i < units; i++)
 				{
