@@ -42,13 +42,14 @@ public class ModesTests
 			"show", "click CloseTutorialButton", "click 6 MissionsButton", "click Mission4/StoryMission(Clone)", "click ConfirmButton", "wait 3" })
 			.Concat(TutorialMission).Concat(new[] { "click CloseTutorialButton", "wait 4", "show", "quit" }).ToArray();
 		string output = StartTests.Run(dir, commands);
-		StartTests.AssertInOrder(output, "button YesButton: Yes", "> show", "scene loadingProgress", "label MissionNameLabel: Tutorial 1: First steps",
-			"> show", "scene game", "board Tutorial/Intro 1", "label Text: Deploy your marines", "button CloseTutorialButton: Continue",
+		StartTests.AssertInOrder(output, "label Label: This is your first game. Do you want to play the tutorial first?", "button YesButton: Yes", "> show",
+			"scene loadingProgress", "label MissionNameLabel: Tutorial 1: First steps", "> show", "scene game", "board Tutorial/Intro 1",
+			"label label: 1. Reach the end of the corridor", "label Text: Deploy your marines", "button CloseTutorialButton: Continue",
 			"> show", "label Text: Move a marine", "> show", "unit 1001 ", " tile 23 ", "> click tile 24", "> show", " tile 24 ",
 			"label Text: Well done. Now walk a marine to the end of the corridor.", "button CloseTutorialButton: Continue",
 			"> show", "board Tutorial/Intro 1: Finished", " tile 26 ", "mission over: Faction1 won", "label headingUILabel: Victory",
 			"> show", "GameScreen", "label Text: This is the hub", "Mission2/StoryMission(Clone): Tutorial 2: Both squads (available)",
-			"board Tutorial/Intro 2", "> show", "label titleLabel: New skill unlocked", "label descriptionLabel: Quick turn",
+			"board Tutorial/Intro 2", "label label: 1. Step out of the deploy zone", "> show", "label titleLabel: New skill unlocked", "label descriptionLabel: Quick turn",
 			"label Text: Open the wargear of a marine.", "> show", "label Text: Open the attributes of a marine.",
 			"> show", "label titleLabel: New equipment unlocked", "label descriptionLabel: Motion detector", "label Text: Spend a point on an attribute.",
 			"button 6 MissionsButton: Missions", "> show", "label Text: Pick the next mission on the map.",
