@@ -8,10 +8,11 @@ using UnityEngine;
 
 public static partial class GameScenes
 {
-	/// <summary>The tutorial steps of the missions (TutorialManager.Update, the level's Tutorial.ShowIndex) and of the hub (GameScreen.UpdateTutorial).</summary>
+	/// <summary>The tutorial steps of the missions (TutorialManager.Update, the level's Tutorial.ShowIndex), of the hub (GameScreen.UpdateTutorial)
+	/// and the hint of a hotseat or online game's first turn (TutorialManager.Update).</summary>
 	static readonly string[] TutorialKeys = { "Tut-Deploy", "Tut-Deployment", "Tut-MovementNap", "Tut-MovementTurn", "Tut-DeployMore", "Tut-Cleanse",
 		"Tut-Bulkhead", "Tut-Menu-AfterLevel1", "Tut-Menu-AfterLevel2", "Tut-Menu-AfterLevel3", "Tut-Menu-AfterLevel4", "Tut-Menu-AttributesInfo",
-		"Tut-Menu-AttributesDescription", "Tut-Menu-MissionInfo", "Tut-Menu-PsykerSwap" };
+		"Tut-Menu-AttributesDescription", "Tut-Menu-MissionInfo", "Tut-Menu-PsykerSwap", "Turn0-Multiplayer" };
 
 	static void ModeScreens(GameObject ui, MainMenuScreen menu)
 	{
@@ -21,7 +22,7 @@ public static partial class GameScenes
 		foreach (string key in prefabs != null ? TutorialKeys : new string[0])
 		{
 			GameObject popup = Child(prefabs, key, typeof(UIPanel), typeof(TutorialPopup));
-			Label(popup, "Text", "TUTORIAL_" + key.Substring(4).Replace("-", "_").ToUpperInvariant());
+			Label(popup, "Text", "TUTORIAL_" + key.Replace("Tut-", "").Replace("-", "_").ToUpperInvariant());
 			AddButton(popup.transform, "CloseTutorialButton", "MENU_BUTTON_CONTINUE", popup.transform, "OnCloseButtonPressed");
 			Resources.Register("Tutorials/US/Default/" + key, popup);
 		}

@@ -31,6 +31,8 @@ public class HotseatTests
 			"> show", "turn 1, Faction2 to play", "label headingLabel: Genestealers' turn", "label pressAnyKeyLabel: Press any key to continue",
 			// a blip placed by a click on a lurk zone's entry; the genestealer player's panel lists it
 			"> click lurk_7", "> show", "last action PlaceUnitAction: PlaceUnitOkEvent", "label headingLabel: Entry A", "label nameLabel: GENESTEALER",
+			// the first turn's hint of a game between two players
+			"label Text: The players take turns",
 			// the marines deployed and their turn ended: the hand-over, then the genestealer player's turn
 			"> key T", "> show", "turn 3, Faction2 to play", "unit 1001 ", " tile 22 ", "label pressAnyKeyLabel: Press any key to continue",
 			"> click tile 22", "> show", "input: UserInput", "label headingLabel: Entry A",
