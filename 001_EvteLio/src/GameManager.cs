@@ -431,7 +431,10 @@ public class GameManager : MonoBehaviour
 		if (missionFinished && WorldModel.IsInitialized)
 			WorldModel.Instance.SHModel = null;
 
-		if (SHModel.Instance != null && IsNetworkGame())
+		// a network game's end is sent to the server first (the game is over there; the reply exits the game)
+		if (SHModel.Instance != null && IsNetworkGame() && missionFinished)
+			MPGameManager.Instance.SendFinishGame();
+		else if (SHModel.Instance != null && IsNetworkGame())
 			MultiplayerManager.Instance.ExitGame();
 		else
 			GameController.Instance.ExitGame();
