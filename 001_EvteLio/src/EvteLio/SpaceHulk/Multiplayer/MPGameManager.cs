@@ -261,7 +261,9 @@ namespace EvteLio.SpaceHulk.Multiplayer
 
 			Combat.NodeId = accountId.ToString();
 
-			// The level's squad takes its units from the squad layout: the match's chapter fields its squad, as in endless mode.
+			// The level's squad takes its units from the squad layout: the match's chapter fields its squad in a world model of
+			// its own, as in endless mode (a campaign's stays in its save: the game's end leads to the main menu, not its hub).
+			WorldModel.Instance.Reset();
 			WorldModel.Instance.Chapter = gameData.Chapter;
 			WorldModel.Instance.GenerateUnits();
 			Combat.Model = new SHModel();
