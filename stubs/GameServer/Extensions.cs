@@ -102,7 +102,14 @@ namespace GameServerStandIn
 				if (cmd == "SendFinishOnline") g.Revoked = Participants(g.Data).Select(x => x.GetSFSObject("$F").GetInt("id")).First(x => x != me);
 				if (cmd == "RequestState" && g.Revoked >= 0) r.PutInt("playerRevoked", g.Revoked);
 				GameState next = g.States.Find(x => x.From != me && x.Actions != null && !g.Confirmed.Contains(me + ":" + x.Id));
-				if (cmd == "RequestState" && next == null) r.PutBool("emptyStateUpdate", true);
+				// a player who opens the game again (first) gets it as it stands: its last state, with no action to replay
+				GameState last = cmd == "RequestState" && next == null && p.GetBool("first") ? g.States.LastOrDefault() : null;
+				if (last != null)
+				{
+					r.PutBool("innocent", true);
+					r.PutByteArray("i_state", last.Actions ?? last.Initial);
+				}
+				else if (cmd == "RequestState" && next == null) r.PutBool("emptyStateUpdate", true);
 				else if (cmd == "RequestState")
 				{
 					r.PutByteArray("i_state", next.Initial);
