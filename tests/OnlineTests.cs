@@ -218,6 +218,82 @@ public class OnlineTests : IDisposable
 		}
 	}
 
+	/// <summary>Both players from the lobby into a versus match on a random mission (a the marines, b the genestealers); the marines'
+	/// player confirms the deployment and the other replays it and has the turn: the first player's output then.</summary>
+	static string MatchToTheGenestealersTurn(Player a, Player b, params string[] before)
+	{
+		a.Send(new[] { "click LanguageButtonUS" }.Concat(before).Concat(new[] { "click MultiplayerButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 998_AnyButton", "wait 1", "wait 0.1" }).ToArray());
+		a.Until("> wait 0.1");
+		b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click PendingGameButton(Clone)", "wait 1", "click Player2Button", "click GenestealerButton", "wait 1", "click StartGame", "wait 1", "wait 0.1");
+		b.Until("> wait 0.1");
+		a.Send("wait 1", "click StartGame", "wait 1", "wait 0.15");
+		a.Until("> wait 0.15");
+		b.Send("wait 1", "wait 0.15");
+		b.Until("> wait 0.15");
+		a.Send("click ContinueButton", "wait 3", "click PlayButton", "wait 2", "click ConfirmButton", "wait 5", "show", "wait 0.2");
+		b.Send("click ContinueButton", "wait 3", "click PlayButton", "wait 2");
+		b.Poll("input: UserInput", "0.2");
+		return a.Until("> wait 0.2");
+	}
+
+	/// <summary>A match won through play: the marines' player, back from a campaign's hub, wins by a marine in the exit zone (tile 32)
+	/// and the other replays it; Continue on the mission end screen ends the game on the server and leads each to the main menu (not
+	/// into the campaign); the lobby's current games list it at both, and it opens on its end. No exception on the way.</summary>
+	[Fact]
+	public void MatchWonThroughPlayIsOverAtBothPlayers()
+	{
+		using (Player a = new Player(PlayerDir()), b = new Player(PlayerDir()))
+		{
+			StartTests.AssertInOrder(MatchToTheGenestealersTurn(a, b, "click NewGameButton", "click NoButton", "click UltraMarinesButton", "click Normal", "wait 3",
+				"click SinOfDamnation", "click ConfirmButton", "wait 1", "show", "key Escape", "click MainMenuButton", "wait 2"), "> show", "GameScreen", "> click MultiplayerButton");
+			b.Send("click tile 7", "wait 2", "click tile 39", "wait 5");
+			a.Poll("input: UserInput", "0.3");
+			a.Send("click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5",
+				"click tile 30", "wait 2", "click Squad1/Unit 4", "click tile 32", "click tile 32", "click tile 32", "wait 5", "show", "click ContinueButton", "wait 5", "show", "wait 0.4");
+			string won = a.Until("> wait 0.4");
+			StartTests.AssertInOrder(won, "> click Squad1/Unit 4", "> show", "mission over: Faction1 won", "label headingUILabel: Victory",
+				"> click ContinueButton", "Send finish request was successfull", "> show", "scene MainMenu", "MainMenuScreen", "> wait 0.4");
+			Assert.DoesNotContain("GameScreen", won.Substring(won.LastIndexOf("> show")));
+			StartTests.AssertInOrder(b.Poll("label headingUILabel", "0.5"), "mission over: Faction1 won", "label headingUILabel: Defeated");
+			b.Send("click ContinueButton", "wait 5", "show", "wait 0.6");
+			StartTests.AssertInOrder(b.Until("> wait 0.6"), "> click ContinueButton", "Send finish request was successfull", "> show", "scene MainMenu", "MainMenuScreen");
+			foreach (Player p in new[] { a, b })
+			{
+				p.Send("click MultiplayerButton", "wait 1", "click CurrentGame", "wait 1", "show", "click CurrentGamesList/CurrentGameButton(Clone)", "wait 1", "click PlaySelectedSlotButton",
+					"wait 1", "click ContinueButton", "wait 3", "click PlayButton", "wait 5", "show", "wait 0.7");
+				string opened = p.Until("> wait 0.7");
+				StartTests.AssertInOrder(opened.Substring(opened.LastIndexOf("> click MultiplayerButton")), "> show", "button CurrentGameButton(Clone): Mission 1: Boarding", "> click PlaySelectedSlotButton",
+					"Joined the game room", "> show", "scene game", "Finished", "mission over: Faction1 won", "label headingUILabel: " + (p == a ? "Victory" : "Defeated"));
+				Assert.DoesNotContain("Exception", opened);
+			}
+		}
+	}
+
+	/// <summary>A running match after both players started the program again: the genestealers' player, whose turn it is, opens it from the
+	/// lobby's current games and has the turn as it stood; the marines' player gets it waiting for the opponent, then replays the turn
+	/// that player ends and has the next.</summary>
+	[Fact]
+	public void RunningMatchResumedAfterARestart()
+	{
+		string aDir = PlayerDir(), bDir = PlayerDir();
+		using (Player a = new Player(aDir), b = new Player(bDir))
+			MatchToTheGenestealersTurn(a, b);
+		string[] open = { "click MultiplayerButton", "wait 1", "click CurrentGame", "wait 1", "click CurrentGamesList/CurrentGameButton(Clone)", "wait 1", "click PlaySelectedSlotButton",
+			"wait 1", "click ContinueButton", "wait 3", "click PlayButton", "wait 5", "show", "wait 0.1" };
+		using (Player a = new Player(aDir), b = new Player(bDir))
+		{
+			b.Send(open);
+			StartTests.AssertInOrder(b.Until("> wait 0.1"), "Joined the game room", "> show", "turn 1, Faction2 to play", "input: UserInput", "lurk zone tile 7: 0 blips",
+				"label networkStatusLabel: Your turn");
+			a.Send(open);
+			StartTests.AssertInOrder(a.Until("> wait 0.1"), "Joined the game room", "> show", "turn 1, Faction2 to play", "input: Processing", "label networkStatusLabel: Waiting for the opponent");
+			b.Send("click tile 7", "wait 2", "click tile 39", "wait 5");
+			StartTests.AssertInOrder(a.Poll("input: UserInput", "0.2"), "Performing replay", "> show", "turn 2, Faction1 to play", "input: UserInput", "lurk zone tile 7: 1 blips",
+				"lurk zone tile 39: 1 blips", "label networkStatusLabel: Your turn");
+			Assert.DoesNotContain("Exception", a.Until("> wait 0.1") + b.Until("> wait 0.1"));
+		}
+	}
+
 	/// <summary>Friends and an invitation in the lobby: B asks A as a friend, A accepts the request (told by a web notification);
 	/// A opens a versus match room with a mission and the marines and invites B; B rejects it, is invited again, accepts and
 	/// sits in the room; A kicks B and goes back to the lobby too; B removes A from the friends list, and A finds B gone from its
