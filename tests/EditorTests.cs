@@ -133,13 +133,15 @@ public class EditorTests
 		string piece = Path.Combine(dir, "Resources", "EndlessMode", "PieceData", "Room.xml");
 		File.WriteAllText(piece, File.ReadAllText(piece).Replace("type=\"Corridor\"", "type=\"Normal\""));
 		string first = Editor(dir, "click LoadPieceButton", "show", "click Room.prefab", "click OKButton", "show",
-			"click drag Connector to 3 1", "key LeftArrow", "key LeftArrow", "click viewport 7 3", "click DeleteButton", "click SavePieceButton", "quit");
+			"click drag Connector to 3 1", "key LeftArrow", "key LeftArrow", "click viewport 7 3", "click DeleteButton",
+			"click drag DeployZone to 5 1", "click drag 5 1 to 5 3 shift ctrl", "click SavePieceButton", "quit");
 		AssertInOrder(first, "window Load piece", "item Room.prefab: Room", "> show", "mode Piece, piece Room (Normal)",
 			"Connector_1 Connector at 1,0,3 rot 270", "ConnectorType=Entrance", "Connector_2 Connector at 7,0,3 rot 90", "ConnectorType=Exit");
 
 		string second = Editor(dir, "click LoadPieceButton", "click Room.prefab", "click OKButton", "show", "quit");
 		AssertInOrder(second, "> show", "mode Piece, piece Room (Normal)", "Connector_1 Connector at 1,0,3 rot 270", "ConnectorType=Entrance",
-			"Connector_3 Connector at 3,0,1 rot 180", "ConnectorType=Any");
+			"Connector_3 Connector at 3,0,1 rot 180", "ConnectorType=Any",
+			"DeployZone_1 ForSquads=1111 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2", "DeployZone_2 ForSquads=1111 OneUnitOnly=False OneSquadOnly=False linked DeployZone_1,DeployZone_2");
 		Assert.DoesNotContain("Connector_2", second);
 
 		// the endless mode's builder reads its piece groups through EndlessModeManager from Resources/EndlessMode/PieceData

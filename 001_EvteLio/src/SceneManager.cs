@@ -682,6 +682,7 @@ public class SceneManager : MonoBehaviour
                 comp.FromXml(scNode);
             }
         }
+        this.LinkComponentsFromXml(sceneNode);
 
         // Door and bridge states are applied a frame later, once the IDs registered during
         // instantiation can be looked up.
@@ -821,9 +822,16 @@ public class SceneManager : MonoBehaviour
             }
         }
 
-        // Each list of linked component IDs, as SceneToXml writes it, links the others to the first.
+        this.LinkComponentsFromXml(sceneAssetNode);
+    }
+
+    /// <summary>
+    /// Each list of linked component IDs, as SceneToXml writes it, links the others to the first.
+    /// </summary>
+    private void LinkComponentsFromXml(XmlNode sceneNode)
+    {
         SceneComponent[] components = SceneContainer.GetComponentsInChildren<SceneComponent>();
-        foreach (XmlNode linkedNode in sceneAssetNode.SelectNodes("LinkedComponents"))
+        foreach (XmlNode linkedNode in sceneNode.SelectNodes("LinkedComponents"))
         {
             string[] ids = linkedNode.InnerText.Split(',');
             IEditableComponent source = System.Array.Find(components, c => c.ID == ids[0]) as IEditableComponent;
