@@ -182,8 +182,9 @@ public static partial class GameScenes
 		Brief(hub.gameObject).gameObject.SetActive(false);
 		EscapeMenu escape = Child(hub, "EscapeMenu", typeof(EscapeMenu)).GetComponent<EscapeMenu>();
 		Set(hub, "escMenu", escape);
-		foreach (string[] b in new[] { new[] { "ResumeButton", "MENU_BUTTON_RESUME" }, new[] { "OptionsButton", "MENU_BUTTON_MAINMENU_OPTIONS" },
-			new[] { "MainMenuButton", "MENU_BUTTON_MAINMENU" }, new[] { "QuitButton", "MENU_BUTTON_MAINMENU_QUIT" } })
+		foreach (string[] b in new[] { new[] { "ResumeButton", "MENU_BUTTON_RESUME" }, new[] { "SaveGameButton", "MENU_TEXT_CAMPAIGN_LOAD_SAVEGAME" },
+			new[] { "LoadGameButton", "MENU_BUTTON_MAINMENU_LOADGAME" }, new[] { "OptionsButton", "MENU_BUTTON_MAINMENU_OPTIONS" },
+			new[] { "LibrariumButton", "MENU_BUTTON_MAINMENU_MANUAL" }, new[] { "MainMenuButton", "MENU_BUTTON_MAINMENU" }, new[] { "QuitButton", "MENU_BUTTON_MAINMENU_QUIT" } })
 			AddButton(escape, b[0], b[1], escape, "OnButtonClicked");
 		escape.gameObject.SetActive(false);
 		UnitScreens(hub);

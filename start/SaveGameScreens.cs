@@ -1,13 +1,24 @@
-// The main menu's save list (SaveLoadGameMenu in its load state): the slot list with its slot template, the name, delete and
-// overwrite popup; the unlock notices that the main menu's notification manager reads.
+// The main menu's save lists (SaveLoadGameMenu in its load state, and in its save state for the hub's Escape menu): the slot
+// list with its slot template, the name, delete and overwrite popup; the unlock notices that the main menu's notification manager reads.
 using EvteLio.SpaceHulk.GUI;
 using UnityEngine;
 
 public static partial class GameScenes
 {
-	static void SaveLoadSlots(SaveLoadGameMenu menu)
+	/// <summary>A save list in the given state ("Load" or "Save"): its save/load, delete and back buttons and its slots.</summary>
+	static SaveLoadGameMenu SaveLoadScreen(GameObject ui, string name, string state)
 	{
-		Set(menu, "state", System.Enum.Parse(typeof(SaveLoadGameMenu).GetNestedType("MenuState", System.Reflection.BindingFlags.NonPublic), "Load"));
+		SaveLoadGameMenu menu = Child(ui, name, typeof(SaveLoadGameMenu)).GetComponent<SaveLoadGameMenu>();
+		AddButton(menu, "SaveLoadButton", "GAME_BUTTON_OPTIONS_" + state.ToUpperInvariant(), menu, "OnSaveLoadButtonPressed");
+		AddButton(menu, "DeleteButton", "MENU_BUTTON_DELETE", menu, "OnDeleteButtonPressed");
+		AddButton(menu, "BackButton", "MENU_BUTTON_BACK", menu, "OnBackButtonPressed");
+		SaveLoadSlots(menu, state);
+		return menu;
+	}
+
+	static void SaveLoadSlots(SaveLoadGameMenu menu, string state)
+	{
+		Set(menu, "state", System.Enum.Parse(typeof(SaveLoadGameMenu).GetNestedType("MenuState", System.Reflection.BindingFlags.NonPublic), state));
 		Label(menu, "titleLabel", null);
 		Child(menu, "scrollView", typeof(UIPanel), typeof(UIScrollView));
 		Child(menu, "contentPanel");

@@ -55,4 +55,29 @@ public class NewGameTests
 		var units = PlayMissionTests.Session.Units(output);
 		Assert.Equal(agility.Select(a => a + 2), Enumerable.Range(1001, 5).Select(id => units[id].AP));
 	}
+
+	/// <summary>The hub's Escape menu: a campaign saved under a typed name is listed under it (saving over it asks first), Back leads
+	/// to the hub; the main menu's Load game lists it and loads it into its campaign's hub (another campaign picked since); Librarium
+	/// and Load game open from the hub and Back returns; on Custom with saving disabled, Save game is inactive.</summary>
+	[Fact]
+	public void HubSavesUnderATypedNameAndLoadsIt()
+	{
+		string dir = Directory.CreateTempSubdirectory("hubsave").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string output = StartTests.Run(dir, ToHub.Concat(new[] { "key Escape", "show", "click SaveGameButton", "click SaveLoadButton", "type Wolf Hunt",
+			"key Return", "wait 1", "show", "click SaveGameSlot(Clone)", "click SaveLoadButton", "show", "click YesButton", "click BackButton", "wait 1", "show",
+			"click ResumeButton", "click 3 CampaignButton", "wait 1", "click FallOfJotunheim", "click ConfirmButton", "wait 1", "key Escape", "click MainMenuButton",
+			"wait 3", "click LoadGameButton", "key DownArrow", "show", "click SaveLoadButton", "wait 5", "show", "key Escape", "click LibrariumButton", "show",
+			"click BackButton", "show", "click LoadGameButton", "show", "click BackButton", "show", "click MainMenuButton", "wait 3", "click NewGameButton",
+			"click UltraMarinesButton", "click Custom", "click DisableSaveCheckbox", "click ContinueButton", "wait 3", "click SinOfDamnation",
+			"click ConfirmButton", "wait 1", "key Escape", "click SaveGameButton", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "> key Escape", "EscapeMenu", "button ResumeButton", "button SaveGameButton: Save game", "button LoadGameButton: Load game",
+			"button LibrariumButton: Librarium", "> key Return", "SaveGameScreen", "label titleLabel: Save game", "button SaveGameSlot(Clone): Wolf Hunt",
+			"> click SaveLoadButton", "label popupPanelLabel: Overwrite the selected save? /  / \"Wolf Hunt\"", "> click BackButton", "> show", "MissionSelectScreenSOD",
+			"button ResumeButton", "> click LoadGameButton", "LoadGameScreen", "button SaveGameSlot(Clone): Autosave", "button SaveGameSlot(Clone): Wolf Hunt [Selected]",
+			"> click SaveLoadButton", "> show", "GameScreen", "MissionSelectScreenSOD", "> click LibrariumButton", "LibrariumScreen", "> click BackButton", "> show",
+			"button ResumeButton", "> click LoadGameButton", "LoadGameScreen", "> click BackButton", "> show", "button ResumeButton",
+			"> click SaveGameButton", "nothing named SaveGameButton to click", "> show", "button SaveGameButton: Save game [Inactive]");
+		Assert.DoesNotContain("SaveGameScreen", output.Substring(output.LastIndexOf("> click SaveGameButton")));
+	}
 }

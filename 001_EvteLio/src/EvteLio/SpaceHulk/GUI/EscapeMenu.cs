@@ -105,20 +105,19 @@ namespace EvteLio.SpaceHulk.GUI
 				if (IngameGUIManager.Instance != null)
 				{
 					IngameGUIManager.Instance.Hide(false);
+				}
 
-					// Saving is blocked on Impossible difficulty or when the custom option
-					// disables it. The button is only ever set inactive here and never restored.
-					bool saveGameDisabled = WorldModel.Instance.GameDifficulty == GameDifficulty.Impossible || WorldModel.Instance.GameDifficultySavingDisabled;
-					if (saveGameDisabled)
+				// Saving is blocked on Impossible difficulty or when the custom option
+				// disables it. The button is only ever set inactive here and never restored.
+				bool saveGameDisabled = WorldModel.Instance.GameDifficulty == GameDifficulty.Impossible || WorldModel.Instance.GameDifficultySavingDisabled;
+				if (saveGameDisabled)
+				{
+					// disable savegame button.
+					Transform saveGameButton = this.transform.FindChild("SaveGameButton");
+					if (saveGameButton)
 					{
-						// disable savegame button.
-						Transform saveGameButton = this.transform.FindChild("SaveGameButton");
-						if (saveGameButton)
-						{
-							saveGameButton.gameObject.GetComponent<MenuButton>().State = MenuButton.ButtonState.Inactive;
-						}
+						saveGameButton.gameObject.GetComponent<MenuButton>().State = MenuButton.ButtonState.Inactive;
 					}
-
 				}
 				
 				Show();
