@@ -70,14 +70,16 @@ public class NewGameTests
 			"wait 3", "click LoadGameButton", "key DownArrow", "show", "click SaveLoadButton", "wait 5", "show", "key Escape", "click LibrariumButton", "show",
 			"click BackButton", "show", "click LoadGameButton", "show", "click BackButton", "show", "click MainMenuButton", "wait 3", "click NewGameButton",
 			"click UltraMarinesButton", "click Custom", "click DisableSaveCheckbox", "click ContinueButton", "wait 3", "click SinOfDamnation",
-			"click ConfirmButton", "wait 1", "key Escape", "click SaveGameButton", "show", "quit" }).ToArray());
+			"click ConfirmButton", "wait 1", "key Escape", "click SaveGameButton", "show", "click MainMenuButton", "wait 3", "click LoadGameButton", "key DownArrow",
+			"click SaveLoadButton", "wait 5", "key Escape", "show", "quit" }).ToArray());
 		StartTests.AssertInOrder(output, "> key Escape", "EscapeMenu", "button ResumeButton", "button SaveGameButton: Save game", "button LoadGameButton: Load game",
 			"button LibrariumButton: Librarium", "> key Return", "SaveGameScreen", "label titleLabel: Save game", "button SaveGameSlot(Clone): Wolf Hunt",
 			"> click SaveLoadButton", "label popupPanelLabel: Overwrite the selected save? /  / \"Wolf Hunt\"", "> click BackButton", "> show", "MissionSelectScreenSOD",
 			"button ResumeButton", "> click LoadGameButton", "LoadGameScreen", "button SaveGameSlot(Clone): Autosave", "button SaveGameSlot(Clone): Wolf Hunt [Selected]",
 			"> click SaveLoadButton", "> show", "GameScreen", "MissionSelectScreenSOD", "> click LibrariumButton", "LibrariumScreen", "> click BackButton", "> show",
 			"button ResumeButton", "> click LoadGameButton", "LoadGameScreen", "> click BackButton", "> show", "button ResumeButton",
-			"> click SaveGameButton", "nothing named SaveGameButton to click", "> show", "button SaveGameButton: Save game [Inactive]");
-		Assert.DoesNotContain("SaveGameScreen", output.Substring(output.LastIndexOf("> click SaveGameButton")));
+			"> click SaveGameButton", "nothing named SaveGameButton to click", "> show", "button SaveGameButton: Save game [Inactive]", "> key Escape", "> show",
+			"button SaveGameButton: Save game\n");
+		Assert.DoesNotContain("SaveGameScreen", output.Substring(output.LastIndexOf("> click SaveGameButton"), output.LastIndexOf("> key Escape") - output.LastIndexOf("> click SaveGameButton")));
 	}
 }

@@ -108,16 +108,12 @@ namespace EvteLio.SpaceHulk.GUI
 				}
 
 				// Saving is blocked on Impossible difficulty or when the custom option
-				// disables it. The button is only ever set inactive here and never restored.
+				// disables it; another game loaded since gets the button back.
 				bool saveGameDisabled = WorldModel.Instance.GameDifficulty == GameDifficulty.Impossible || WorldModel.Instance.GameDifficultySavingDisabled;
-				if (saveGameDisabled)
+				Transform saveGameButton = this.transform.FindChild("SaveGameButton");
+				if (saveGameButton)
 				{
-					// disable savegame button.
-					Transform saveGameButton = this.transform.FindChild("SaveGameButton");
-					if (saveGameButton)
-					{
-						saveGameButton.gameObject.GetComponent<MenuButton>().State = MenuButton.ButtonState.Inactive;
-					}
+					saveGameButton.gameObject.GetComponent<MenuButton>().State = saveGameDisabled ? MenuButton.ButtonState.Inactive : MenuButton.ButtonState.Active;
 				}
 				
 				Show();
