@@ -74,4 +74,24 @@ public class HotseatTests
 			"last action SHMoveAction: MoveOKEvent", "unit 1001 ", " tile 23 ");
 		Assert.DoesNotContain("Exception", output);
 	}
+
+	[Fact]
+	public void Job3_AGenestealerTurnEndedWithABlipLeftToPlaceLeavesTheMarinesTheirDeploy()
+	{
+		string dir = Directory.CreateTempSubdirectory("hotseat").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		// the genestealer player places one of the two starting blips and ends the turn
+		string output = StartTests.Run(dir, ToGame.Concat(new[] { "click ConfirmButton", "wait 10", "click tile 22", "wait 1", "click lurk_7", "wait 2", "key T",
+			"click YesButton", "wait 5", "click tile 22", "wait 3", "show", "click tile 22", "click Squad1/Unit 2", "click tile 21", "click Squad1/Unit 3", "click tile 20",
+			"click Squad1/Unit 4", "click tile 31", "click Squad1/Unit 5", "click tile 30", "wait 2", "show", "click Squad1/Unit 1", "key T", "click YesButton", "wait 5",
+			"click tile 22", "wait 2", "click lurk_7", "wait 2", "click lurk_39", "wait 1", "click buttonContainer/exitLurk", "click buttonContainer/exitLurk", "wait 3",
+			"click ConfirmButton", "wait 2", "click tile 38", "click tile 38", "click tile 38", "wait 3", "show", "quit" }).ToArray());
+		// the turn's end ends the placement: the marines deploy on their tiles, and the genestealers' next turn is a mission turn that plays
+		int deploy = output.IndexOf("> click Squad1/Unit 2");
+		StartTests.AssertInOrder(output.Substring(0, deploy), "> key T", "> show", "turn 2, Faction1 to play", "action PlaceUnitActionView: tiles 20 21 22 30 31",
+			"lurk zone tile 7: 1 blips", "lurk zone tile 39: 0 blips");
+		StartTests.AssertInOrder(output.Substring(deploy), "> show", "unit 1001 ", " tile 22 ", "unit 1005 ", " tile 30 ", "> show", "turn 3, Faction2 to play",
+			"last action SHMoveAction: MoveOKEvent", ", Faction2) tile 38 ", "label label: [00ff00]Terminators' turn[-] / [00ff00]Genestealers' turn[-]");
+		Assert.DoesNotContain("Exception", output);
+	}
 }

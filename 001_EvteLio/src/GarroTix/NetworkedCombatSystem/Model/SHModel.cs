@@ -2633,7 +2633,15 @@ namespace GarroTix.NetworkedCombatSystem.Model
 		{
 			// A genestealer brought out of its lurk zone and not yet confirmed stays on its entry tile: the
 			// turn's end confirms it (as PlaceUnitAction's confirm does), so the next player plays in the game phase.
-			if (IsPhase<EnterFromLurkZonePhase>())
+			// A genestealer turn ended with blips still to place ends their placement as its last blip does
+			// (PlaceUnitAction.GSToZonesPlace: the mission's starting placement also starts the mission turns); the blips
+			// not placed stay in the stack. A placement set for the genestealers' coming turn (TerminatorsDeployFinished) stays.
+			PlaceBlipsFromStackPhase placeBlips = oldPlayer.Faction == UnitFaction.Faction2 ? GetPhase<PlaceBlipsFromStackPhase>() : null;
+			if (placeBlips != null && placeBlips.Start)
+			{
+				SHTurnController.Instance.MissionTurn = Combat.PlayerManager.Players.Count;
+			}
+			if (IsPhase<EnterFromLurkZonePhase>() || placeBlips != null)
 			{
 				SetPhase(new GamePhase());
 			}
