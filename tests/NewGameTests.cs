@@ -70,16 +70,19 @@ public class NewGameTests
 			"wait 3", "click LoadGameButton", "key DownArrow", "show", "click SaveLoadButton", "wait 5", "show", "key Escape", "click LibrariumButton", "show",
 			"click BackButton", "show", "click LoadGameButton", "show", "click BackButton", "show", "click MainMenuButton", "wait 3", "click NewGameButton",
 			"click UltraMarinesButton", "click Custom", "click DisableSaveCheckbox", "click ContinueButton", "wait 3", "click SinOfDamnation",
-			"click ConfirmButton", "wait 1", "key Escape", "click SaveGameButton", "show", "click MainMenuButton", "wait 3", "click LoadGameButton", "key DownArrow",
-			"click SaveLoadButton", "wait 5", "key Escape", "show", "quit" }).ToArray());
+			"click ConfirmButton", "wait 1", "key Escape", "click SaveGameButton", "show", "click LoadGameButton", "key DownArrow", "click SaveLoadButton", "wait 5",
+			"show", "key Alpha2", "wait 1", "key Escape", "show", "click ResumeButton", "show", "quit" }).ToArray());
+		string sergeant = Regex.Match(output, @"button Unit1: (.+?)( \[Selected\])?\n").Groups[1].Value;
 		StartTests.AssertInOrder(output, "> key Escape", "EscapeMenu", "button ResumeButton", "button SaveGameButton: Save game", "button LoadGameButton: Load game",
 			"button LibrariumButton: Librarium", "> key Return", "SaveGameScreen", "label titleLabel: Save game", "button SaveGameSlot(Clone): Wolf Hunt",
 			"> click SaveLoadButton", "label popupPanelLabel: Overwrite the selected save? /  / \"Wolf Hunt\"", "> click BackButton", "> show", "MissionSelectScreenSOD",
 			"button ResumeButton", "> click LoadGameButton", "LoadGameScreen", "button SaveGameSlot(Clone): Autosave", "button SaveGameSlot(Clone): Wolf Hunt [Selected]",
 			"> click SaveLoadButton", "> show", "GameScreen", "MissionSelectScreenSOD", "> click LibrariumButton", "LibrariumScreen", "> click BackButton", "> show",
 			"button ResumeButton", "> click LoadGameButton", "LoadGameScreen", "> click BackButton", "> show", "button ResumeButton",
-			"> click SaveGameButton", "nothing named SaveGameButton to click", "> show", "button SaveGameButton: Save game [Inactive]", "> key Escape", "> show",
-			"button SaveGameButton: Save game\n");
+			"> click SaveGameButton", "nothing named SaveGameButton to click", "> show", "button SaveGameButton: Save game [Inactive]", "> click SaveLoadButton", "> show",
+			"MainButtons", "SquadButtons", "button Unit1: " + sergeant + "\n", "MissionSelectScreenSOD", "> key Escape", "> show", "EscapeMenu",
+			"button SaveGameButton: Save game\n", "UnitScreen", "> click ResumeButton", "> show", "MainButtons");
+		Assert.DoesNotContain("EscapeMenu", output.Substring(output.LastIndexOf("> click ResumeButton")));
 		Assert.DoesNotContain("SaveGameScreen", output.Substring(output.LastIndexOf("> click SaveGameButton"), output.LastIndexOf("> key Escape") - output.LastIndexOf("> click SaveGameButton")));
 	}
 }

@@ -205,7 +205,8 @@ public class SaveGameController
 
     /// <summary>
     /// Makes the saved world model the current one. A game saved in a mission continues in the
-    /// game scene; any other save opens the campaign screen of the main menu.
+    /// game scene; any other save opens the campaign screen of the main menu, in a main menu scene
+    /// loaded afresh when it comes from a mission or from the campaign screen's Escape menu.
     /// </summary>
     public void LoadGame(int slotId)
     {
@@ -217,12 +218,13 @@ public class SaveGameController
             GameStartData.LevelName = WorldModel.Instance.SHModel.LevelName;
             Scenes.LoadLevelWithEmpty(Scenes.Game);
         }
-        else if (MainMenuController.Instance != null)
+        else if (MainMenuController.Instance != null && (GameScreen.Instance == null || GameScreen.Instance.State == ScreenStates.Out))
         {
             MainMenuController.Instance.GoToGameScreen();
         }
         else
         {
+            MainMenuController.StartGameScreen = true;
             Scenes.LoadLevelWithEmpty(Scenes.MainMenu);
         }
     }

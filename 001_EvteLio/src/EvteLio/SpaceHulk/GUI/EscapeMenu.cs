@@ -54,6 +54,11 @@ namespace EvteLio.SpaceHulk.GUI
 		private void OnDestroy()
 		{
 			TutorialManager.Instance.OnDisplayMessage -= HideMenu;
+			// A save loaded from the menu leaves the scene with the menu's keys disabled.
+			if (Open)
+			{
+				cInput.DISABLE_KEYS = false;
+			}
 		}
 		
 		private void HideMenu()

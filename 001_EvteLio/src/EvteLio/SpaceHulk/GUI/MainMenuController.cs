@@ -30,6 +30,12 @@ namespace EvteLio.SpaceHulk.GUI
         public static string StartBriefingThisMission;
         public static GameDifficulty StartBriefingDifficulty;
 
+        /// <summary>
+        /// Set by SaveGameController.LoadGame for a save loaded outside the main menu: the main menu
+        /// opens its campaign screen when it starts.
+        /// </summary>
+        public static bool StartGameScreen;
+
         public AudioClip MainMenuMusic;
         public AudioClip victoryMusic;
         public AudioClip failureMusic;
@@ -82,10 +88,11 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 StartBriefing();
             }
-            else if (WorldModel.IsInitialized && WorldModel.Instance.SHModel == null && WorldModel.Instance.CurrentCampaignHasBeenSelected()
-                && WorldModel.Instance.CurrentCampaignKey != "EndlessModeCampaign")
+            else if (StartGameScreen || (WorldModel.IsInitialized && WorldModel.Instance.SHModel == null && WorldModel.Instance.CurrentCampaignHasBeenSelected()
+                && WorldModel.Instance.CurrentCampaignKey != "EndlessModeCampaign"))
             {
-                // back from a finished campaign mission (not an endless run's): its campaign screen
+                // a loaded save, or back from a finished campaign mission (not an endless run's): its campaign screen
+                StartGameScreen = false;
                 GoToGameScreen();
             }
             else
