@@ -12,12 +12,6 @@ public static partial class GameScenes
 		AddButton(menu, "SaveLoadButton", "GAME_BUTTON_OPTIONS_" + state.ToUpperInvariant(), menu, "OnSaveLoadButtonPressed");
 		AddButton(menu, "DeleteButton", "MENU_BUTTON_DELETE", menu, "OnDeleteButtonPressed");
 		AddButton(menu, "BackButton", "MENU_BUTTON_BACK", menu, "OnBackButtonPressed");
-		SaveLoadSlots(menu, state);
-		return menu;
-	}
-
-	static void SaveLoadSlots(SaveLoadGameMenu menu, string state)
-	{
 		Set(menu, "state", System.Enum.Parse(typeof(SaveLoadGameMenu).GetNestedType("MenuState", System.Reflection.BindingFlags.NonPublic), state));
 		Label(menu, "titleLabel", null);
 		Child(menu, "scrollView", typeof(UIPanel), typeof(UIScrollView));
@@ -26,7 +20,7 @@ public static partial class GameScenes
 		GameObject templates = Child(menu, "Templates");
 		templates.SetActive(false);
 		SaveGameSlot slot = Child(templates, "SaveGameSlot", typeof(BoxCollider), typeof(MenuButton), typeof(SaveGameSlot)).GetComponent<SaveGameSlot>();
-		foreach (string name in new[] { "nameLabel", "dateLabel", "difficultyLabel", "campaignNamesLabel", "campaignProgressLabel" }) Label(slot, name, null);
+		foreach (string label in new[] { "nameLabel", "dateLabel", "difficultyLabel", "campaignNamesLabel", "campaignProgressLabel" }) Label(slot, label, null);
 		Child(slot, "chapterSprite", typeof(UISprite));
 		Set(slot.GetComponent<MenuButton>(), "label", slot.transform.Find("nameLabel").GetComponent<UILabel>());
 		Set(slot.GetComponent<MenuButton>(), "onReleased", new ForwardEvent { IncludeParameter = false });
@@ -36,6 +30,7 @@ public static partial class GameScenes
 		Label(popup, "popupPanelInputField", null).gameObject.AddComponent<UIInput>();
 		AddButton(popup.transform, "YesButton", "MENU_BUTTON_YES", menu, "OnPopupYesButtonPressed");
 		AddButton(popup.transform, "NoButton", "MENU_BUTTON_NO", menu, "OnPopupNoButtonPressed");
+		return menu;
 	}
 
 	/// <summary>The notice that slides in for an unlock or a message.</summary>

@@ -31,8 +31,8 @@ namespace EvteLio.SpaceHulk.GUI
         public static GameDifficulty StartBriefingDifficulty;
 
         /// <summary>
-        /// Set by SaveGameController.LoadGame for a save loaded outside the main menu: the main menu
-        /// opens its campaign screen when it starts.
+        /// Set by SaveGameController.LoadGame for a save loaded in a mission or on the campaign screen:
+        /// the main menu scene, loaded afresh, opens its campaign screen when it starts.
         /// </summary>
         public static bool StartGameScreen;
 
