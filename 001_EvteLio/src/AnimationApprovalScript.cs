@@ -469,7 +469,12 @@ public class AnimationApprovalScript : MonoBehaviour {
 	protected IEnumerator WaitUntilAnimationIsDone()
 	{
 		// Iteration order follows the Animation component's clip list.
-		foreach(AnimationState anim in Character.animation)
+		ArrayList clipStates = new ArrayList();
+		foreach(AnimationState state in Character.animation)
+		{
+			clipStates.Add(state);
+		}
+		foreach(AnimationState anim in clipStates)
 		{
 			AnimationLabel = anim.name;
 			// Length is in seconds at the clip's own speed.
