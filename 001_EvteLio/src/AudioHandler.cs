@@ -68,7 +68,10 @@ public class AudioHandler : MonoBehaviour
 
     protected void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     /* Audio play with lottsa possible paramaters to specify ***/
