@@ -83,8 +83,8 @@ public abstract class BaseCamera : MonoBehaviour {
         if (!AllowInput) {
             return;
         }
-        // The bounds check uses the current pan target, not the new position.
-        if (!Bounds.Contains(new Vector2(targetPanPosition.x, targetPanPosition.z))) {
+        // The bounds check uses the new position.
+        if (!Bounds.Contains(new Vector2(absolutePosition.x, absolutePosition.z))) {
             return;
         }
         absolutePosition.y = 0;   
