@@ -512,6 +512,7 @@ public class DoorComp : SceneComponent, GarroTix.IIDObject, IEditableComponent
 		else
 		{
 			ApplyOpenClose(open);
+			if (destroyed) { SetDoorCollider(false); ApplyDestroy(true); }
 		}
 
 		if(!door.Opened && !door.Crashed && door.IsSustainedByCurrentUnit())
