@@ -55,6 +55,7 @@ public class EndlessModeEditor
         if (go == null)
         {
             Debug.LogError ("Cannot load prefab for the level piece: " + fullName);
+            pieceName = string.Empty;
             return;
         }
         piece = UnityEngine.Object.Instantiate(go) as GameObject;
