@@ -403,12 +403,17 @@ public class EndlessModeStarter : MonoBehaviour
 	private void TestConnect(EndlessModeModel model)
 	{
 		PieceModel piece1 = model.Pieces[0] ;
+		// The stored connector indices may belong to an earlier piece, so they are checked before
+		// anything is added.
+		if (connector1 >= piece1.Definition.AllConnectors.Count || connector2 >= connectPiece.AllConnectors.Count)
+		{
+			Debug.LW("Cannot connect because a selected connector is out of range !") ;
+			return ;
+		}
 		// The second piece is added before the connection attempt and taken out again on failure,
 		// so the list holds only connected pieces.
 		PieceModel piece2 = model.AddPiece(connectPiece, "Gang") ;
 		
-		// The stored connector indices may belong to an earlier piece; an index beyond the list
-		// throws.
 		PieceTileDefinition def1 = piece1.Definition.AllConnectors[connector1] ;
 		PieceTileDefinition def2 = piece2.Definition.AllConnectors[connector2] ;
 		
