@@ -49,7 +49,10 @@ namespace EvteLio.MissionControlSystem
 			}
 
 			// Every later write from scripts shows or hides the object; near-zero means off.
+			var previousValueSet = enabledEntity.CustomValueSet;
 			enabledEntity.CustomValueSet = delegate (EntityValue sender, float value) {
+				if (previousValueSet != null)
+					value = previousValueSet (sender, value);
 				if (Mathf.Approximately (value, 0f))
 					IngameGUIManager.SetActive (this.rootObject, false);
 				else
