@@ -243,10 +243,10 @@ namespace EvteLio.MissionControlSystem
                 }
                 // "LastSpawn" is matched before the children dictionary because the last-spawn
                 // entity is stored under the id "Last", not "LastSpawn". The remainder of the path
-                // is not forwarded here, so "LastSpawn.X" returns the unit entity itself.
+                // is resolved by the unit entity, so "LastSpawn.X" returns its child X.
                 if (id == "LastSpawn")
                 {
-                    return lastSpawnUnitEntity;
+                    return (indexOfSplit > 0 && lastSpawnUnitEntity != null) ? lastSpawnUnitEntity.GetChild(path.Substring(indexOfSplit + 1)) : lastSpawnUnitEntity;
                 }
                 // Only Entity children are walked into; anything else resolves to null.
                 if (children.ContainsKey(id))
