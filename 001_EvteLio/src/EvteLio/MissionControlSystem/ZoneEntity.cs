@@ -178,7 +178,7 @@ namespace EvteLio.MissionControlSystem
 
             EntityValue electrified = new EntityValue("Electrified");
             AddChild(electrified);
-            electrified.CustomValueGet = value => this.Tiles.Count > 0 && this.Tiles[0].Flamed ? 1 : 0;
+            electrified.CustomValueGet = value => this.Tiles.Count > 0 && this.Tiles[0].Flamed && this.Tiles[0].FlameType == FlameType.ZoneElectricity ? 1 : 0;
             electrified.CustomValueSet = (entityValue, value) => this.SetZoneFlamed(FlameType.ZoneElectricity, value > 0);
             
             EntityValue zoneBlocked = new EntityValue("ZoneBlocked");
@@ -245,7 +245,7 @@ namespace EvteLio.MissionControlSystem
         private float onGetIsAtLeastOneBurningHandler(EntityValue sender)
         {
             // Outside a game no tile models exist, so the zone never reports burning.
-            if (!Manager.SceneManager.IsInGame)
+            if (Manager.SceneManager != null && !Manager.SceneManager.IsInGame)
             {
                 return 0f;
             }
