@@ -60,6 +60,14 @@ namespace EvteLio.SpaceHulk.GUI
             attributeAddButton.gameObject.SetActive(false);
         }
 
+        private void OnEnable()
+        {
+            if (animator != null)
+            {
+                StartCoroutine(animator);
+            }
+        }
+
         private void OnHover(bool isOver)
         {
             if (allowHighlight)
@@ -81,8 +89,8 @@ namespace EvteLio.SpaceHulk.GUI
             }
             animator = AnimateAttributeCircle(attributeValue, increaseStat);
             // StartCoroutine fails on an inactive object, so the coroutine is created but only
-            // started while active.
-            if (gameObject.activeSelf)
+            // started while active in the hierarchy; otherwise OnEnable starts it.
+            if (gameObject.activeInHierarchy)
             {
                 StartCoroutine(animator);
             }
