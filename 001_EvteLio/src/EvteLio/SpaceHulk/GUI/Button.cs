@@ -29,13 +29,16 @@ namespace EvteLio.SpaceHulk.GUI
 					
 			// The modifiers must match exactly, so a combination without Ctrl is rejected while
 			// Ctrl is held.
-			if (Event.current.alt != AltDown)
+			bool altHeld = Event.current != null ? Event.current.alt : (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt));
+			if (altHeld != AltDown)
 				return false;
 			
-			if (Event.current.control != CtrlDown)
+			bool ctrlHeld = Event.current != null ? Event.current.control : (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl));
+			if (ctrlHeld != CtrlDown)
 				return false;
 			
-			if (Event.current.shift != ShiftDown)
+			bool shiftHeld = Event.current != null ? Event.current.shift : (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift));
+			if (shiftHeld != ShiftDown)
 				return false;
 			
 			if (!Manager.GUIManager.RecievesKeyboardInput)
