@@ -144,7 +144,7 @@ namespace EvteLio.SpaceHulk.GUI
 			int ownerId = LobbyManagerUtils.GetMatchRoomOwnerID( matchRoom);
 			bool isItMeOwner = LobbyManagerUtils.IsItMe( ownerId);
 			bool missionSelected = !string.IsNullOrEmpty( LobbyManagerUtils.GetMatchRoomMissionKey( matchRoom));
-			selectMissionButton.State = missionSelected ? MenuButton.ButtonState.Inactive : MenuButton.ButtonState.Active;
+			selectMissionButton.State = isItMeOwner ? MenuButton.ButtonState.Active : MenuButton.ButtonState.Inactive;
 
 			int squadCount = LobbyManagerUtils.GetMatchRoomSquadCount( matchRoom);
 
