@@ -31,11 +31,14 @@ namespace EvteLio.SpaceHulk.GUI
         }
 
         /// <summary>
-        /// This clears Instance even when a newer instance has already replaced this one.
+        /// This clears Instance only when this object is still the current instance.
         /// </summary>
         private void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
     }
 }
