@@ -98,7 +98,7 @@ namespace EvteLio.SpaceHulk.GUI {
                }
 
                debriefingPanelBottomRight.gameObject.SetActive(true);
-               IngameGUIManager.SetActive(BattleLogPanel.Instance.gameObject, false);
+               IngameGUIManager.SetActive(BattleLogPanel.Instance.gameObject, true);
                // The battle log is reparented into the debriefing corner. ScaleUI is disabled
                // before the scale and position are set so it cannot override these fixed values.
                BattleLogPanel.Instance.transform.parent = debriefingPanelBottomRight;
