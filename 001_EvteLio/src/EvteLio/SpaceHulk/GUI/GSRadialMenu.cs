@@ -77,9 +77,9 @@ namespace EvteLio.SpaceHulk.GUI
                         {
                             primaryWeaponExtendedModeButton.APCost = this.extendedWeapon.ApCost;
                             primaryWeaponExtendedModeButton.ToolTipText = this.extendedWeapon.Name;
-                            // The hit chance is worked out from primaryWeapon, which in combi mode
-                            // is the secondary weapon, not extendedWeapon.
-                            primaryWeaponExtendedModeButton.IncludeTargetDataInTooltip(this.primaryWeapon, currentEnemyUnit);
+                            // The hit chance is worked out from extendedWeapon, the weapon this
+                            // button fires in combi mode.
+                            primaryWeaponExtendedModeButton.IncludeTargetDataInTooltip(this.extendedWeapon, currentEnemyUnit);
                         }
                     }
                     else
