@@ -41,7 +41,8 @@ namespace EvteLio.SpaceHulk.GUI
 
         protected void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }        
     }
 }
