@@ -97,6 +97,7 @@ namespace EvteLio.SpaceHulk.GUI
             headingLabel.text = heading;
             descriptionLabel.text = description;
             this.autofade = autofade;
+            fadeoutTime = Time.time + displayDuration;
 
         }
 
