@@ -43,6 +43,7 @@ namespace EvteLio.SpaceHulk.GUI
 
             // Focus is back in the row, so the down button loses its hover.
             SelectButton(downButton, false);
+            selectedDownButton = false;
 
             if (selectedButton != null)
                 return SelectButton(selectedButton);
@@ -70,6 +71,7 @@ namespace EvteLio.SpaceHulk.GUI
                 return DownButton();
 
             SelectButton(downButton, false);
+            selectedDownButton = false;
 
             if (selectedButton != null)
                 return SelectButton(selectedButton);
