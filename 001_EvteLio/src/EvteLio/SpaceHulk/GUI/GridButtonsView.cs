@@ -23,10 +23,11 @@ namespace EvteLio.SpaceHulk.GUI
 
         public void Clear()
         {
-            // Object.Destroy waits until the end of the frame, so the grid reposition below can
-            // still see the old children.
+            // Object.Destroy waits until the end of the frame, so the old children are detached
+            // first to keep them out of the grid reposition below.
             buttons.ForEach(gameObject =>
             {
+                gameObject.transform.parent = null;
                 Object.Destroy(gameObject);
             });
 
