@@ -613,9 +613,12 @@ namespace EvteLio.SpaceHulk.GUI
                 return;
             }
 
-            // A missing entry is only logged; the indexer below will still throw for it.
+            // A missing entry is only logged and no XP is added for that unit.
             if (!unitXpBars.ContainsKey(unit))
+            {
                 Debug.LW("Unit xp bar not set");
+                return;
+            }
 
             unitXpBars[unit].AddXp(xp);
         }
@@ -767,8 +770,7 @@ namespace EvteLio.SpaceHulk.GUI
                         xpBar.SetStats(data.XpBefore, data.LvlBefore, data.MaxLvlBefore);
                         xpBar.transform.position = unitButton.transform.position + Vector3.up * 0.06f;
 
-                        // Only units with a bar are added here; AddXpFor relies on this for every
-                        // unit it is given.
+                        // Only units with a bar are added here; AddXpFor skips the others.
                         unitXpBars.Add(unitButton.ShUnit, xpBar);
                     }
                     else
