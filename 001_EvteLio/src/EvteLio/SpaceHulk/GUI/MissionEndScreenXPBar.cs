@@ -104,6 +104,7 @@ namespace EvteLio.SpaceHulk.GUI {
 
         public void Hide() {
             this.gameObject.SetActive(false);
+            this.addCoroutine = null;
         }
 
         /// <summary>
