@@ -200,7 +200,7 @@ namespace EvteLio.SpaceHulk.GUI
             {
                 // Flash buttons left without a flash mission get no lines, since lines are keyed
                 // by the target's model.
-                if (button.Model == null) continue;
+                if (button == null || button.Model == null) continue;
 
                 AddLines(button);
                 button.CreateLinesFlashMission();
