@@ -117,6 +117,11 @@ namespace EvteLio.SpaceHulk.GUI
                 SquadsPanel.SetActive(false);
                 expandedContentHeight = 0;
             }
+            else
+            {
+                SquadsPanel.SetActive(true);
+                expandedContentHeight = 100;
+            }
 
             ShowTooltip();
             missionData = model.Data;
