@@ -164,11 +164,11 @@ namespace EvteLio.SpaceHulk.GUI
 			{
 				OnDeleteButtonPressed();
 			}
-			if (Input.GetKeyDown(KeyCode.UpArrow))
+			if (popupPanelState == PopupPanelState.Closed && Input.GetKeyDown(KeyCode.UpArrow))
 			{
 				MoveSelection(-1);
 			}
-			if (Input.GetKeyDown(KeyCode.DownArrow))
+			if (popupPanelState == PopupPanelState.Closed && Input.GetKeyDown(KeyCode.DownArrow))
 			{
 				MoveSelection(1);
 			}
