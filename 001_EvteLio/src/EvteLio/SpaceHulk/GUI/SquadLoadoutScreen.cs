@@ -130,6 +130,7 @@ namespace EvteLio.SpaceHulk.GUI
                         }
                         else if (button.GenUnit == selectedUnit)
                         {
+                            selectedButton.Menubutton.State = MenuButton.ButtonState.Active;
                             button.Menubutton.State = MenuButton.ButtonState.Selected;
                             selectedButton = button;
                         }
