@@ -139,9 +139,9 @@ namespace EvteLio.SpaceHulk.GUI
             this.State = SquadPanelState.Active;
             this.RedrawCommandPoints();
 
-            // Set to 0 after the first draw, so NumberOfUnitsInSelectedSquad triggers ShowSquad
+            // Set after the first draw, so NumberOfUnitsInSelectedSquad triggers ShowSquad
             // only once.
-            this.numberOfUnitsInSelectedSquad = 0;
+            this.numberOfUnitsInSelectedSquad = this.selectedSquad != null ? this.selectedSquad.Units.Count : 0;
 
             if (selectedUnit != null)
                 unitButtons.SetHighlightedButton(selectedUnit.GeneratedUnit);
