@@ -109,6 +109,7 @@ namespace EvteLio.SpaceHulk.GUI
 			// Stops any running move so it cannot pull the token away from the new position.
 			if (moveCoroutine != null)
 				StopCoroutine(moveCoroutine);
+			Moving = false;
 			transform.position = target.position;
 		}
 
