@@ -333,7 +333,7 @@ namespace EvteLio.SpaceHulk.GUI
                 return;
             }
 
-            List<UnitLoadoutSlot> slots = new List<UnitLoadoutSlot>();
+            List<UnitLoadoutSlot> slots = new List<UnitLoadoutSlot>{ rightHandSlot, leftHandSlot, shoulderSlot };
 
             for (int index = 0; index < slots.Count; ++index)
             {
