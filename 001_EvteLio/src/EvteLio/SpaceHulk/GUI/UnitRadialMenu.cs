@@ -177,7 +177,7 @@ namespace EvteLio.SpaceHulk.GUI
 
         private bool PsiAndApothecaryActionsAvailable(SHUnit unit)
         {
-            for (int i = 0; i < unit.GeneratedUnit.SelectedPsiAbilitiesNotEmpty.Length; i++)
+            for (int i = 0; i < expandedMenuButtons.Count; i++)
             {
                 SkillData ability = currentUnit.GeneratedUnit.GetSelectedPsiOrAptAbility(i);
 
