@@ -57,7 +57,7 @@ namespace EvteLio.SpaceHulk.GamePad
             switch (message)
             {
                 // left
-                case GUIMessages.LeftButton: angle = 240; break;
+                case GUIMessages.LeftButton: angle = 270; break;
                 // right
                 case GUIMessages.RightButton: angle = 90; break;
                 // down
@@ -96,6 +96,10 @@ namespace EvteLio.SpaceHulk.GamePad
                 {
                     turnObject = ViewManager.Instance.TurnObject.turnPlane;
                 }
+            }
+            else
+            {
+                holdTile = null;
             }
         }
 
