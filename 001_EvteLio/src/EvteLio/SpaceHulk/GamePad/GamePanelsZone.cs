@@ -32,9 +32,9 @@ namespace EvteLio.SpaceHulk.GamePad
             {
                 PanelItem panelUnit = new PanelItem(IngameGUIManager.Instance.faction1Elements.UnitPanel);
                 PanelItem panelTools = new PanelItem(IngameGUIManager.Instance.toolsPanel);
-                // The tools panel points left and right at the unit panel, but the unit panel gets
-                // no siblings, so moving focus away from it leaves it at null.
+                // The tools panel and the unit panel point left and right at each other.
                 panelTools.SetSiblings(panelUnit, panelUnit, null, null);
+                panelUnit.SetSiblings(panelTools, panelTools, null, null);
 
                 // allways is faction1Elements.UnitPanel
                 rootPanel = panelUnit;
@@ -125,10 +125,11 @@ namespace EvteLio.SpaceHulk.GamePad
 
         public void OnHandle(GUIMessages message)
         {
-            // Only logs; the handlers below still reach through selectedPanel.
+            // Logs and ignores the message, since the handlers below reach through selectedPanel.
             if (rootPanel == null)
             {
                 Debug.LogError("GamePanelsZone:GetNextPanel => rootPanel is null!");
+                return;
             }
 
             if (message == GUIMessages.LeftButton
