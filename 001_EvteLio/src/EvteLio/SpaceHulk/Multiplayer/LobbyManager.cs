@@ -135,14 +135,17 @@ namespace EvteLio.SpaceHulk.Multiplayer
 				MultiplayerManager.Instance.LobbyRoomJoined();
 			} else {
 				// Raising an event with no subscriber throws NullReferenceException; only
-				// MatchRoomUpdate is null-checked, so these handlers need a listener attached.
+				// MatchRoomUpdate, failed joins and ConnectionLost are null-checked, so the other
+				// handlers need a listener attached.
 				RoomJoinResult.Invoke(true, room, null);
 			}
 		}
 
 		public void HandleJoinRoomFailed(string errorMessage)
 		{
-			RoomJoinResult.Invoke(false, null, errorMessage);
+			if(RoomJoinResult != null) {
+				RoomJoinResult.Invoke(false, null, errorMessage);
+			}
 		}
 
 		public void HandleLobbyMessage(bool isPrivate, User sender, Room room, string msg)
@@ -172,7 +175,9 @@ namespace EvteLio.SpaceHulk.Multiplayer
 
 		public void HandleConnectionLost(string errorMsg)
 		{
-			ConnectionLost.Invoke(errorMsg);
+			if(ConnectionLost != null) {
+				ConnectionLost.Invoke(errorMsg);
+			}
 		}
 
 		public void HandleRoomVariablesUpdate(Room room, System.Collections.ArrayList changedVars)
@@ -229,7 +234,8 @@ namespace EvteLio.SpaceHulk.Multiplayer
 
 		/// <summary>
 		/// Drops every subscriber at once, so after this call any handler except
-		/// HandleUpdateMatchRoom throws until listeners are attached again.
+		/// HandleUpdateMatchRoom, HandleJoinRoomFailed and HandleConnectionLost throws until
+		/// listeners are attached again.
 		/// </summary>
 		public void RemoveCallbacks()
 		{
