@@ -249,9 +249,9 @@ namespace EvteLio.SpaceHulk.Multiplayer
 		}
 
 		/// <summary>
-		/// Each non-zero unit overwrites the previous one, so only the smallest non-zero unit is
-		/// returned, e.g. 1500 minutes (1 day, 1 hour) gives the hour text. Zero gives an empty
-		/// string.
+		/// Each non-zero unit is appended after the previous ones, separated by a space, e.g.
+		/// 1500 minutes (1 day, 1 hour) gives the day text followed by the hour text. Zero gives
+		/// an empty string.
 		/// </summary>
 		public static string ConvertRevokeTime(int revokeMinutes)
 		{
@@ -265,9 +265,9 @@ namespace EvteLio.SpaceHulk.Multiplayer
 			if(days > 0) {
 				res = String.Format(days == 1 ? Localizer.GetText("MENU_TEXT_MP_DAY") : Localizer.GetText("MENU_TEXT_MP_DAYS"), days);
 			} if(hours > 0) {
-				res = String.Format(hours == 1 ? Localizer.GetText("MENU_TEXT_MP_HOUR") : Localizer.GetText("MENU_TEXT_MP_HOURS"), hours);
+				res += (res.Length > 0 ? " " : string.Empty) + String.Format(hours == 1 ? Localizer.GetText("MENU_TEXT_MP_HOUR") : Localizer.GetText("MENU_TEXT_MP_HOURS"), hours);
 			} if(min > 0) {
-				res = String.Format(min == 1 ? Localizer.GetText("MENU_TEXT_MP_MINUTE") : Localizer.GetText("MENU_TEXT_MP_MINUTES"), min);
+				res += (res.Length > 0 ? " " : string.Empty) + String.Format(min == 1 ? Localizer.GetText("MENU_TEXT_MP_MINUTE") : Localizer.GetText("MENU_TEXT_MP_MINUTES"), min);
 			}
 
 			return res;
