@@ -408,6 +408,8 @@ namespace EvteLio.SpaceHulk.Multiplayer
 			stateMachine.ApplyTransition(NetworkTransitions.JoinGameFailure);
 			stateMachine.ApplyTransition(NetworkTransitions.JoinLobbyFailure);
 			stateMachine.ApplyTransition(NetworkTransitions.GameFailure);
+			stateMachine.ApplyTransition(NetworkTransitions.RemoveBuddyFailure);
+			stateMachine.ApplyTransition(NetworkTransitions.LobbyFailure);
 			stateMachine.ApplyTransition(NetworkTransitions.SendToCloudFailure);
 			stateMachine.ApplyTransition(NetworkTransitions.ReceiveFromCloudFailure);
 		}
