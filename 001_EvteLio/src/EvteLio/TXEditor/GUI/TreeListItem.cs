@@ -138,6 +138,8 @@ public class TreeListItem
 	  
 	  	if (Renderer != null)
 		    Object.Destroy(Renderer);
+	  
+	  _folded = true;
 	}
 
     public List<TreeListItem> Children
