@@ -115,6 +115,7 @@ namespace EvteLio.TXEditor.Viewport {
 				}
 				else
 				{
+					UnityEngine.Object.Destroy(sceneAsset.GetContainer().gameObject);
 					ViewportToolManager.Instance.SetViewportTool(ViewportToolManager.Tools.Selector);
 				}
 				
@@ -147,6 +148,10 @@ namespace EvteLio.TXEditor.Viewport {
 					// Cleared only for existing assets; a new asset stays assigned after
 					// cancelling.
 					sceneAsset = null;
+				}
+				else
+				{
+					UnityEngine.Object.Destroy(sceneAsset.GetContainer().gameObject);
 				}
 				ViewportToolManager.Instance.SetViewportTool(ViewportToolManager.Tools.Selector);
 			}
