@@ -175,7 +175,8 @@ public class FileBrowser : MonoBehaviour
 		if (currentFileName == "/..")
 		{
 			// one directory up
-			filePath = filePath.Substring(0, filePath.LastIndexOf('/'));
+			int slash = filePath.LastIndexOf('/');
+			if (slash >= 0) filePath = filePath.Substring(0, slash);
 			OpenDirectory(filePath);
 			return;
 		}
