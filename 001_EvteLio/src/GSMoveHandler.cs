@@ -28,6 +28,7 @@ public class GSMoveHandler : MonoBehaviour
     private static readonly float broodLordSpeed = 1.25f;
     private bool playAsync;
     private bool syncOverwatch;
+    private int pendingOverwatch;
     private static readonly float HiddenGenestealerAnimationSpeed = 1000f;
     private List<GamePathNode> moveNodes;
     private List<GamePathNode> checkedOWNodesMove;
@@ -532,9 +533,9 @@ public class GSMoveHandler : MonoBehaviour
         CalculateSpeed();
         moving = true;
         finishingMovement = false;
-        // All three flags must be false. Otherwise the next command would start while the unit is
+        // All of these must be clear. Otherwise the next command would start while the unit is
         // still turning to face its end direction or an overwatch volley is still playing.
-        while (moving || finishingMovement || syncOverwatch)
+        while (moving || finishingMovement || syncOverwatch || pendingOverwatch > 0)
         {
             yield return 1;
         }
@@ -683,7 +684,7 @@ public class GSMoveHandler : MonoBehaviour
         {
             checkedOWNodesTurn.Add(node);
             syncOverwatch = true;
-            StartCoroutine(ProcessOverwatch(node.OverwatchEventsAfterTurn));
+            StartCoroutine(TrackOverwatch(node.OverwatchEventsAfterTurn));
         }
         // This runs on every frame spent on this node. ProcessUnjam's busy flag is what keeps the
         // sound from stacking.
@@ -695,7 +696,7 @@ public class GSMoveHandler : MonoBehaviour
         {
             checkedOWNodesMove.Add(node);
             syncOverwatch = true;
-            StartCoroutine(ProcessOverwatch(node.OverwatchEventsAfterMove));
+            StartCoroutine(TrackOverwatch(node.OverwatchEventsAfterMove));
         }
         if (node.UnjamAfterMove)
         {
@@ -705,6 +706,13 @@ public class GSMoveHandler : MonoBehaviour
         // length 1.28, one second of frames covers 2 segments, so this one takes 0.5 s.
         currentMoveLerpValue += ms*Time.deltaTime/moveDistance;
         unitTransform.position = Vector3.Lerp(startMovePosition, movePoints[currentMovePoint], currentMoveLerpValue);
+    }
+
+    private IEnumerator TrackOverwatch(List<AttackEvent> events)
+    {
+        pendingOverwatch++;
+        yield return StartCoroutine(ProcessOverwatch(events));
+        pendingOverwatch--;
     }
 
     public void InterruptMovement()
@@ -724,6 +732,8 @@ public class GSMoveHandler : MonoBehaviour
         InterruptMovement();
         StopAllCoroutines();
         processingUnjam = false;
+        syncOverwatch = false;
+        pendingOverwatch = 0;
     }
 
     /// <summary>
