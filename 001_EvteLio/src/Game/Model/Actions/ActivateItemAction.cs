@@ -93,7 +93,9 @@ namespace Game.Model.Actions
             action.AutoFireMode = true;
             action.sendEvents = sendEvents;
             action.ExecuteNested();
-            return sendEvents ? null : action.SavedEvents[0];
+            if (sendEvents || action.SavedEvents == null || action.SavedEvents.Count == 0)
+                return null;
+            return action.SavedEvents[0];
         }
 
         /// <summary>
