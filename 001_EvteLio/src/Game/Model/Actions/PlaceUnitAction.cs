@@ -218,7 +218,7 @@ namespace Game.Model.Actions
 
 				foreach (SHTileModel t in deploy.Tiles)
 				{
-					if (t.IsEmpty())
+					if (t.IsEmpty() && t.UnitToDeploy == null)
 					{
 						tilesfree.Add(t);
 					}
@@ -665,7 +665,7 @@ namespace Game.Model.Actions
 				bool allPlaced = false;
 
 				//	was it the last one ?
-				if (phase.BlipsCount == 0)
+				if (phase.BlipsCount == 0 && gs == blipUnits[blipUnits.Count - 1])
 				{
 					allPlaced = true;
 					
