@@ -533,7 +533,7 @@ namespace GarroTix.NetworkedCombatSystem
             {
                 if (burnFloor)
                 {
-                    at.SetTileFlamed(flameType, attackEvent.Attacker.Id);
+                    tile.SetTileFlamed(flameType, attackEvent.Attacker.Id);
                 }
                 SHDoor thisDoor = tile.GetLevelObject<SHDoor>();
                 if (!tile.IsEmpty())
