@@ -188,7 +188,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
                 return Int32.MaxValue;
             }
 
-            if (TileIsAttackZone(tile))
+            if (TileIsWaitingZone(tile))
             {
                 return 0.5;
             }
