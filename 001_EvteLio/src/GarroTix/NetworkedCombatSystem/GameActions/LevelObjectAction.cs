@@ -87,9 +87,13 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 					}
 
 					Boolean involuntaryRevealingHappened;
+					Int32 apBefore = unit.AP;
 					Perform(unit, obj, false, out involuntaryRevealingHappened);
 
-					this.AfterUsed(unit, obj);
+					if (unit.AP != apBefore)
+					{
+						this.AfterUsed(unit, obj);
+					}
 				}
 			}
 			else
@@ -114,8 +118,7 @@ namespace GarroTix.NetworkedCombatSystem.GameActions
 				global::Debug.LogError("Object usage was impossible: " + obj.Id + " " + obj);
 
 				Combat.ActionResolver.ResultEvents.Add(new ActionIllegalEvent());
-				// A failed use adds an illegal event and costs no AP; Execute still runs AfterUsed
-				// afterwards.
+				// A failed use adds an illegal event and costs no AP; Execute then skips AfterUsed.
 				return; // do not remove AP if the action is illegal
 			}
 
