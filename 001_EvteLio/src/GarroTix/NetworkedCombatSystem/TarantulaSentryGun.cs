@@ -76,7 +76,7 @@ namespace GarroTix.NetworkedCombatSystem
                 }
                 if (!tile.IsGame)
                 {
-                    return standardTiles;
+                    continue;
                 }
                 var door = tile.GetDoor();
                 if (door != null)
