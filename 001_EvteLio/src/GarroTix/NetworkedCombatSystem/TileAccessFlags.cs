@@ -14,6 +14,6 @@ namespace GarroTix.NetworkedCombatSystem
 		TestFlame		= 4,
 		TestDoors		= 8,
 		
-		TestAll = 21
+		TestAll = 15
 	}
 }
