@@ -126,7 +126,7 @@ public class GenestealerSkinSwitcher : MonoBehaviour
 			MaterialPropertyBlock eyesPropertyBlock = new MaterialPropertyBlock ();
 			// The highlight takes the eye light's colour from before the new eyeColor is set
 			// below, so eyes show the previous colour until SetSkin runs again.
-			eyesPropertyBlock.AddColor ("_HighlightColor", EyeLight1.color);
+			if (EyeLight1 != null) eyesPropertyBlock.AddColor ("_HighlightColor", EyeLight1.color);
 			eyesPropertyBlock.AddTexture ("_MainTex", config.skinTexture);
 			eyesPropertyBlock.AddTexture ("_EmissionTex", config.skinTexture);
 
