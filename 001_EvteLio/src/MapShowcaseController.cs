@@ -21,6 +21,7 @@ public class MapShowcaseController : MonoBehaviour {
 	private Dictionary<string, List<GameObject>> objectivesDictionary;
 	private bool initialized;
 	private Bounds objectBounds;
+	private bool objectBoundsSet;
 	IEnumerator showCaseAnimationCoroutine;
 
 	/// <summary>
@@ -36,6 +37,7 @@ public class MapShowcaseController : MonoBehaviour {
 		initialized = true;
 
 		objectBounds = new Bounds();
+		objectBoundsSet = false;
 		objectivesDictionary = new Dictionary<string, List<GameObject>>();
 		deployTiles = new List<SHTileModel>();
 
@@ -81,7 +83,7 @@ public class MapShowcaseController : MonoBehaviour {
 			}
 			// The pan bounds below cover every tile, but this framing covers only objectives and
 			// deploy tiles.
-			objectBounds.Encapsulate(tile.View.GetWorldCenter());
+			encapsulateBounds(new Bounds(tile.View.GetWorldCenter(), Vector3.zero));
 		}
 
 		Vector3 centerPos = objectBounds.center;
@@ -174,11 +176,24 @@ public class MapShowcaseController : MonoBehaviour {
 		// only their pivot point.
 		if(go.collider)
 		{
-			objectBounds.Encapsulate(go.collider.bounds);
+			encapsulateBounds(go.collider.bounds);
 		}
 		else
 		{
-			objectBounds.Encapsulate(go.transform.position);
+			encapsulateBounds(new Bounds(go.transform.position, Vector3.zero));
+		}
+	}
+
+	private void encapsulateBounds(Bounds bounds)
+	{
+		if(!objectBoundsSet)
+		{
+			objectBounds = bounds;
+			objectBoundsSet = true;
+		}
+		else
+		{
+			objectBounds.Encapsulate(bounds);
 		}
 	}
 
