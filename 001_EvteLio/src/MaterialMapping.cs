@@ -53,7 +53,8 @@ public class MaterialMapping : MonoBehaviour {
 				
 				if(variation == Variation.Normal) {
 					if(materialName == variationDef.defaultMaterial.name) {
-						return;
+						if(replacementMaterial == null) replacementMaterial = materials[materialIndex];
+						break;
 					}
 					if(materialName == variationDef.frozenMaterial.name) {
 						replacementMaterial = variationDef.defaultMaterial;
@@ -61,7 +62,8 @@ public class MaterialMapping : MonoBehaviour {
 					}
 				} else if(variation == Variation.Frozen) {
 					if(materialName == variationDef.frozenMaterial.name) {
-						return;
+						if(replacementMaterial == null) replacementMaterial = materials[materialIndex];
+						break;
 					}
 					
 					if(materialName == variationDef.defaultMaterial.name) {
