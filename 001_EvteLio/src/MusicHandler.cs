@@ -87,7 +87,7 @@ public class MusicHandler : MonoBehaviour {
             if (fadingChannel == null || fadingChannel.IsPlaying() == false || fadingChannel.Type != AudioClipType.Music) {
                 StopFadeMusic();
             } else {
-                float value = Mathf.Lerp(startFadeVolume, 0.0f, elapsedTime);
+                float value = Mathf.Lerp(startFadeVolume, 0.0f, elapsedTime / musicFadeDuration);
                 // The faded value is scaled by the user's music volume setting.
                 fadingChannel.SetVolume(value * SystemSettings.Instance.MusicVolume);
                 elapsedTime += Time.deltaTime;
