@@ -199,7 +199,7 @@ public class OverviewCamera : BaseCamera
 			}
 			// Snaps to the target and stops once it is within 0.05 degrees, since the slerp alone
 			// keeps shrinking the gap without closing it.
-			if (EvteLio.Helpers.AngleHelper.NormalizeDegrees(targetRotation.eulerAngles.y - Container.rotation.eulerAngles.y) < angleThreshold)
+			if (Mathf.Abs(EvteLio.Helpers.AngleHelper.CenterDegrees(targetRotation.eulerAngles.y - Container.rotation.eulerAngles.y)) < angleThreshold)
 			{
 				Container.rotation = targetRotation;
 				rotationDone = true;
