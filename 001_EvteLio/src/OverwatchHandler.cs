@@ -74,8 +74,6 @@ public class OverwatchHandler : MonoBehaviour{
 				yield return StartCoroutine(ProcessExplosion(attackEvent));
 			}			
 		}
-		// If Interrupt stops this coroutine before this line, playingKill stays true and
-		// PlayingAnimation never returns false.
 		playingKill = false; 		
 	}
 	
@@ -157,11 +155,8 @@ public class OverwatchHandler : MonoBehaviour{
 			yield return StartCoroutine(ExecuteExplosion(attackEvent));             
         } else if (attackEvent.Jammed) {			
 			yield return StartCoroutine(ExecuteJam(attackEvent));             
-        } 
-		
-		// This runs after the kill, explosion or jam branch, so every attack also plays a hit or a
-		// miss.
-		if (attackEvent.MainTarget != null && attackEvent.MainTarget.Wounded) { 			
+		// When no kill, explosion or jam happened, the attack plays a hit or a miss.
+        } else if (attackEvent.MainTarget != null && attackEvent.MainTarget.Wounded) { 			
 			yield return StartCoroutine(ExecuteHit(attackEvent));                      
 		} else {
 			yield return StartCoroutine(ExecuteMiss(attackEvent));                      
@@ -186,6 +181,9 @@ public class OverwatchHandler : MonoBehaviour{
         // This stops every coroutine on this handler, including any kill, jam or explosion flag
         // reset that was still pending.
         StopAllCoroutines();
+        playingKill = false;
+        playingJam = false;
+        playingExplosion = false;
     }
 
 	void ShowPOVCamera() {
