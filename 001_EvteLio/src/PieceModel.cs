@@ -673,12 +673,12 @@ public class PieceModel : ISerializable
     #region Private methods
 
     /**
-     * Overrides the a specific connector type. Connectors of none type
-     * are not overriden.
+     * Overrides the a specific connector type. Only connectors of none type
+     * are overriden.
      */
     private void OverrideConnectorType(PieceTileDefinition connector, ConnectorType connectorType)
     {
-        if(connector.Connector == ConnectorType.None)
+        if(connector.Connector != ConnectorType.None)
         {
             return;
         }
