@@ -91,9 +91,9 @@ public abstract class SectionDefinition<T> : MonoBehaviour
 		{
 			foreach (Transform child in Root.transform)
 			{
-				// Uses the raw quaternion x and z components as Euler angles; only the y angle
+				// Keeps the existing x and z Euler angles; only the y angle
 				// comes from the facing list, for example index 2 gives 180.
-				child.localRotation = Quaternion.Euler(child.localRotation.x, facingList[index], child.localRotation.z);
+				child.localRotation = Quaternion.Euler(child.localEulerAngles.x, facingList[index], child.localEulerAngles.z);
 			}
 		}
 	}
@@ -105,16 +105,16 @@ public abstract class SectionDefinition<T> : MonoBehaviour
 		{
 			return this.selectedIndex;
 		}
-		// On a change the setter only destroys the children under the root; the stored
-		// selectedIndex itself is left unchanged.
+		// On a change the setter stores the new index and destroys the children under the root.
 		set
 		{
 			if (this.selectedIndex != value || forceChange)
 			{
                 forceChange = false;
-                foreach (Transform trans in Root.transform)
+                this.selectedIndex = value;
+                for (int i = Root.childCount - 1; i >= 0; i--)
 				{
-					DestroyImmediate(trans.gameObject);
+					DestroyImmediate(Root.GetChild(i).gameObject);
 				}
 			}
 		}
