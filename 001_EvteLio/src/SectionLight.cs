@@ -24,6 +24,16 @@ class LightContainer
     /// </summary>
     public bool running;
 
+    /// <summary>
+    /// The idle loop currently running for this light, if any
+    /// </summary>
+    public Coroutine idleCoroutine;
+
+    /// <summary>
+    /// The idle curve currently playing for this light, if any
+    /// </summary>
+    public Coroutine idleCurveCoroutine;
+
     public LightContainer(Light light, float initialIntensity, bool shouldIdle)
     {
         this.light = light;
@@ -293,6 +303,8 @@ public class SectionLight : SectionAsset
             {
                 return;
             }
+
+            this.StopIdle();
                 
             foreach (LightContainer light in this.lights)
             {
@@ -302,7 +314,7 @@ public class SectionLight : SectionAsset
                 }
 
                 // Each idle light gets its own loop, so the lights flicker independently.
-                this.StartCoroutine(this.PlayIdleCoroutine(light));
+                light.idleCoroutine = this.StartCoroutine(this.PlayIdleCoroutine(light));
             }
         }
     }
@@ -319,7 +331,17 @@ public class SectionLight : SectionAsset
             {
                 continue;
             }
-            this.StopCoroutine(this.PlayIdleCoroutine(light));
+            if (light.idleCoroutine != null)
+            {
+                this.StopCoroutine(light.idleCoroutine);
+                light.idleCoroutine = null;
+            }
+            if (light.idleCurveCoroutine != null)
+            {
+                this.StopCoroutine(light.idleCurveCoroutine);
+                light.idleCurveCoroutine = null;
+                light.running = false;
+            }
         }
     }
 
@@ -342,29 +364,33 @@ public class SectionLight : SectionAsset
         // Still not running another sequence?
         if (!this.runningSequence)
         {
-            if (this.specificLightsFlickerClip == null)
+            if (LightsAudioManager.Instance != null)
             {
-                LightsAudioManager.Instance.PlayRandomLightsFlicker(this);
-            }
-            else
-            {
-                LightsAudioManager.Instance.PlayClip(this.specificLightsFlickerClip, this);
+                if (this.specificLightsFlickerClip == null)
+                {
+                    LightsAudioManager.Instance.PlayRandomLightsFlicker(this);
+                }
+                else
+                {
+                    LightsAudioManager.Instance.PlayClip(this.specificLightsFlickerClip, this);
+                }
             }
 
-            this.StartCoroutine(this.PlayCurveCoroutine(curve, this.currentDirection, light, true));
+            light.idleCurveCoroutine = this.StartCoroutine(this.PlayCurveCoroutine(curve, this.currentDirection, light, true));
 
             // Wait for light to finish playing the curve
             while (light.running)
             {
                 yield return 0;
             }
+            light.idleCurveCoroutine = null;
         }
 
         // Still not running another sequence?
         if (!this.runningSequence)
         {
             // Play again
-            this.StartCoroutine(this.PlayIdleCoroutine(light));
+            light.idleCoroutine = this.StartCoroutine(this.PlayIdleCoroutine(light));
         }
     }
     #endregion
@@ -487,17 +513,19 @@ public class SectionLight : SectionAsset
                 break;
             case LightSwitchSequence.Random:
                 List<int> randomLightsIndices = new List<int>();
-                // The guard caps the random draws at about 100. With many lights some may be left
-                // out of the order and never switched.
+                List<int> remainingLightsIndices = Enumerable.Range(0, this.lights.Count).ToList();
+                // Each draw picks from the indices not yet taken, so every light is included once.
+                // The guard caps the random draws at the light count.
                 int loopGuard = 0;
                 while (randomLightsIndices.Count != this.lights.Count)
                 {
-                    int rand = UnityEngine.Random.Range(0, this.lights.Count);
+                    int rand = remainingLightsIndices[UnityEngine.Random.Range(0, remainingLightsIndices.Count)];
                     if (randomLightsIndices.IndexOf(rand) == -1)
                     {
                         randomLightsIndices.Add(rand);
                     }
-                    if (loopGuard++ > 100)
+                    remainingLightsIndices.Remove(rand);
+                    if (loopGuard++ > this.lights.Count)
                     {
                         break;
                     }
