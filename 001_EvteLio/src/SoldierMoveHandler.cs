@@ -723,8 +723,8 @@ public class SoldierMoveHandler : MonoBehaviour
 		{
 	        UnitDirections startDirection = moveEvent.LastNode.Direction;
 	        // lastMoveCommand is still null when no walk command ran, for example on a path made
-	        // only of turns or ladders, and this line would then throw.
-	        if(lastMoveCommand.TurnInstantly)
+	        // only of turns or ladders, and then no soft-turn stop is played.
+	        if(lastMoveCommand != null && lastMoveCommand.TurnInstantly)
 	        {
 	            TurnUnitEventView.TurnInstantly(this.unitManager, lastMoveCommand.TurnInstantlyType, startDirection);
 					
