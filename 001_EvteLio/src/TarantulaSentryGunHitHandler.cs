@@ -81,11 +81,11 @@ public class TarantulaSentryGunHitHandler : MonoBehaviour, UnitHitHandler
     {
         var unit = unitManager.Unit;
 
-        // Above one Life the bar is set straight to TarantulaSentryGunLifes. fillAmount is a 0 to
-        // 1 ratio, so any constant above 1 shows as a full bar.
+        // Above one Life the bar is set to the remaining share of TarantulaSentryGunLifes.
+        // fillAmount is a 0 to 1 ratio.
         if (unit.Life > 1)
         {
-            icon.sprite.fillAmount = GameConstants.TarantulaSentryGunLifes;
+            icon.sprite.fillAmount = ((float)unit.Life / (float)GameConstants.TarantulaSentryGunLifes);
         }
         else if (unit.Life == 1)
         {
@@ -94,9 +94,9 @@ public class TarantulaSentryGunHitHandler : MonoBehaviour, UnitHitHandler
             var skullExplosionVfx = Instantiate(skullExplosionVfxPrefab, transform.position, transform.rotation) as GameObject;
             skullExplosionVfx.transform.parent = transform;
 
-            // This divides the constant by the remaining Life, which is 1 here, so the bar gets
-            // the same value as in the branch above.
-            icon.sprite.fillAmount = ((float)GameConstants.TarantulaSentryGunLifes / (float)unit.Life);
+            // This divides the remaining Life, which is 1 here, by the constant, as in the branch
+            // above.
+            icon.sprite.fillAmount = ((float)unit.Life / (float)GameConstants.TarantulaSentryGunLifes);
         }
         else if (unit.Life == 0)
         {
