@@ -468,6 +468,7 @@ public class TerminatorCustomizer : MonoBehaviour
         }
 
         GUILayout.EndVertical();
+        GUILayout.EndVertical();
 
         //End the GUI area
         GUILayout.EndArea();
