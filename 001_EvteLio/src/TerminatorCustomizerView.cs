@@ -446,12 +446,12 @@ public class TerminatorCustomizerView : MonoBehaviour
 					
 			spawnedLeftWeapon = UnitWeaponManager.InstantiateWeaponPrefab(weaponId2, LeftHandMountNode, chapter);
 			
-			// The left hand and left VFX depend on whether a right weapon was spawned, not the
-			// left one.
-			if (spawnedRightWeapon != null)
+			// The left hand is set from the class and left weapon; left VFX needs a spawned left
+			// weapon.
+			ActivateLeftHand(classID, showLeftHand);
+			
+			if (spawnedLeftWeapon != null)
 			{
-			   	ActivateLeftHand(classID, showLeftHand);
-				
 				if (ShowVfx)
 				{
 					spawnedLeftWeapon.SendMessage("ActivateField", SendMessageOptions.DontRequireReceiver);
