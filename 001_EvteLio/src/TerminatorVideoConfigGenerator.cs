@@ -58,7 +58,7 @@ public class TerminatorVideoConfigGenerator : MonoBehaviour
 
         // The body is rerolled on every step, so the bound it is checked against can change
         // between steps.
-        if (currentAdornment < view.NumAdornmentsForBody(config.Body))
+        if (currentAdornment + 1 < view.NumAdornmentsForBody(config.Body))
         {
             currentAdornment++;
         }
