@@ -97,7 +97,9 @@ public class TextfieldInput : MonoBehaviour
 		// Password fields start empty instead of editing the masked text.
 		if (this.passwordField)
 		{
+			string previousText = this.textToEdit;
 			this.ShowInput(string.Empty);
+			this.originalText = previousText;
 		}
 		else
 		{
