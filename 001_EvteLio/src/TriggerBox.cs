@@ -76,12 +76,13 @@ public class TriggerBox : MonoBehaviour
 		UnitManager unitMgr = target.GetComponent<UnitManager>();
 		if (unitMgr == null) return;
 		
-		// instant is always false here, so only the entering branch below changes boxEntered and
+		// instant is always false here, so only the non-instant branches below change boxEntered and
 		// the instant branches never run.
 		bool instant = false;
 		
 		if (instant && !entering) boxEntered--;
 		if (!instant && entering) boxEntered++;
+		if (!instant && !entering) boxEntered = 0;
 		
 		if (instant && boxEntered <= 0)
 		{
