@@ -330,7 +330,7 @@ public class TurnUnitObject : MonoBehaviour
             else
             {
                 show = true;
-                if (turnType != TurnType.None)
+                if (turnType != TurnType.None && turnType != TurnType.Forward)
                 {
                     if (!moveMode)
                     {
@@ -448,9 +448,8 @@ public class TurnUnitObject : MonoBehaviour
         if (!ClickMode)
             ShowArrow(turnType);
 
-        // This passes the field, not the argument, so the highlight is the turn stored by the
-        // previous call.
-        ShowHighlight(this.turnType, ClickMode);
+        // This passes the argument, so the highlight is the turn requested by this call.
+        ShowHighlight(turnType, ClickMode);
 
         if (turnType == TurnType.None)
         {
