@@ -121,10 +121,10 @@ using EvteLio.SpaceHulk.GUI;
 			
 			GameObject prefab = GetTutorialPrefab(tutorialKey);
 						
-			// A missing prefab leaves the key at the head of the queue and isTutorialShowing
-			// unchanged, so later keys stay queued until CloseTutorial removes it.
+			// A missing prefab is dropped from the queue as if closed, so later keys still show.
 			if(prefab == null) 
 			{
+				CloseTutorial();
 				return;
 			}
 			
