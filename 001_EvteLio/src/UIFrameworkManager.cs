@@ -142,6 +142,8 @@ public class UIFrameworkManager : MonoBehaviour
 			pos.z = -i*20-100;
 			panelTransform.localPosition = pos;
 		}
+
+		setModalPreventer();
 	}
 
 	private void setModalPreventer()
