@@ -299,7 +299,9 @@ public class TurnController : ISerializable
       {
         currentPlayerNum = 0;
       }
-      currentUnitNum = 0;
+      currentUnitNum = -1;
+      if( !SwitchToNextUnit())
+        currentUnitNum = 0;
    }
 
 
