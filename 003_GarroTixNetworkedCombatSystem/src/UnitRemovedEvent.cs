@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 
 namespace GarroTix.NetworkedCombatSystem
 {
+	[System.Serializable]
 	public class UnitRemovedEvent : BaseEvent, IResultEvent
 	{
 		
