@@ -89,7 +89,7 @@ public class OnlineTests : IDisposable
 		{
 			a.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "click CreateGame", "click CreateNewGame", "wait 1", "click 998_AnyButton", "wait 1", "show", "wait 0.1");
 			StartTests.AssertInOrder(a.Until("> wait 0.1"), "> click CreateNewGame", "> show", "CreateGameScreen", "label modeLabel: Versus",
-				"label campaignLabel: Random mission", "button StartGame: Start [Inactive]", "label Name: *Anonymous#", "label Name: Empty");
+				"label campaignLabel: Random mission", "button MissionButton: Random mission\n", "button StartGame: Start [Inactive]", "label Name: *Anonymous#", "label Name: Empty");
 			b.Send("click LanguageButtonUS", "click MultiplayerButton", "wait 1", "show", "wait 0.1");
 			StartTests.AssertInOrder(b.Until("> wait 0.1"), "LobbyScreen", "button PendingGameButton(Clone): Random mission");
 			b.Send("click PendingGameButton(Clone)", "wait 1", "click Player2Button", "click GenestealerButton", "wait 1", "click StartGame", "wait 1", "show", "wait 0.2");
