@@ -85,4 +85,18 @@ public class NewGameTests
 		Assert.DoesNotContain("EscapeMenu", output.Substring(output.LastIndexOf("> click ResumeButton")));
 		Assert.DoesNotContain("SaveGameScreen", output.Substring(output.LastIndexOf("> click SaveGameButton"), output.LastIndexOf("> key Escape") - output.LastIndexOf("> click SaveGameButton")));
 	}
+
+	/// <summary>The save screen's arrow keys leave the selection alone while a popup is open: Delete asks for the
+	/// selected save and Return deletes that one.</summary>
+	[Fact]
+	public void DeletePopupDeletesTheSaveItNamesDespiteArrowKeys()
+	{
+		string dir = Directory.CreateTempSubdirectory("hubdelete").FullName;
+		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
+		string output = StartTests.Run(dir, ToHub.Concat(new[] { "key Escape", "click SaveGameButton", "click SaveLoadButton", "type Wolf Hunt",
+			"key Return", "wait 1", "key DownArrow", "key UpArrow", "key Delete", "show", "key DownArrow", "key Return", "wait 1", "show", "quit" }).ToArray());
+		StartTests.AssertInOrder(output, "label popupPanelLabel: Delete the selected save? /  / \"Wolf Hunt\"", "> key Return", "> show",
+			"button SaveGameSlot(Clone): Autosave");
+		Assert.DoesNotContain("Wolf Hunt", output.Substring(output.LastIndexOf("> show")));
+	}
 }
