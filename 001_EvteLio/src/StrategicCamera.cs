@@ -180,7 +180,7 @@ public class StrategicCamera : BaseCamera
             {
                 Container.rotation = targetRotation;
             }
-            if (EvteLio.Helpers.AngleHelper.NormalizeDegrees(targetRotation.eulerAngles.y - Container.rotation.eulerAngles.y) < angleThreshold)
+            if (Mathf.Abs(EvteLio.Helpers.AngleHelper.CenterDegrees(targetRotation.eulerAngles.y - Container.rotation.eulerAngles.y)) < angleThreshold)
             {
                 Container.rotation = targetRotation;
                 rotationDone = true;
