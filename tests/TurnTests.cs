@@ -74,6 +74,20 @@ public class TurnTests
     }
 
     [Fact]
+    public void ANewTurnStartsWithThePlayersFirstLivingUnit()
+    {
+        var c = new Combat2();
+        var tc = Combat.TurnController;
+        tc.Start(c.B);
+        c.A1.KillUnit();
+
+        Combat.ActionResolver.PerformAction(new TestAction(c.B, () => tc.EndTurn()));
+        Assert.Same(c.A, tc.GetCurrentPlayer());
+        Assert.Same(c.A2, tc.GetCurrentUnit());
+        Assert.True(tc.UnitCanGo(c.A2));
+    }
+
+    [Fact]
     public void KilledUnitLeavesTheBoardAndItsSideLosesAfterTheAction()
     {
         var c = new Combat2();
