@@ -40,6 +40,7 @@ public class MissionHudTests
 		Deploy(1001, 20);
 		Deploy(1002, 30);
 		Deploy(1003, 21);
+		Assert.True(SquadPanel.Instance.NumberOfUnitsInSelectedSquad() > 1); // the unit panel shows its arrows for a squad of several
 		Do(new NextTurnAction());
 		RunAI();
 		Assert.Equal(0f, Expression.Parse("Var2").Value); // nobody came in the first genestealer turn
