@@ -53,7 +53,7 @@ public class AbilitiesTests
 	}
 
 	[Fact]
-	public void Job1_ALibrarianSmitesAChosenTargetThenPrays()
+	public void ALibrarianSmitesAChosenTargetThenPrays()
 	{
 		string smite = SmiteInAGame(out PlayMissionTests.Session game);
 		using var s = game;
@@ -65,11 +65,11 @@ public class AbilitiesTests
 		Assert.True(Psi(prayer) > Psi(smite));
 	}
 
-	/// <summary>Job 1's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
+	/// <summary>The librarian's second power: in the first turn the librarian raises a force barrier on a tile its view highlights (2 psi points spent,
 	/// the barrier on the board, the tile no longer open to moves; gone from the board once the turns go on; the attack list then shows no psi
 	/// cost); Smite in a later turn (one power a turn; at most three games).</summary>
 	[Fact]
-	public void Job1_AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
+	public void AForceBarrierOnAChosenTileThenSmiteTheNextTurn()
 	{
 		for (int game = 0; ; game++)
 		{
@@ -104,11 +104,11 @@ public class AbilitiesTests
 		"click tile 21", "wait 1", "click tile 21", "click tile 21", "click tile 22", "wait 1", "click Squad1/Unit 3", "click tile 30", "click Squad1/Unit 4",
 		"click tile 23", "click Squad1/Unit 5", "click tile 20", "wait 2", "click Squad1/Unit 1", "show" }).ToArray();
 
-	/// <summary>Job 2: the apothecary leads Mission 2's squad (its skills button in the radial menu); the genestealers' first turn stuns the assault
+	/// <summary>The apothecary leads Mission 2's squad (its skills button in the radial menu); the genestealers' first turn stuns the assault
 	/// marine (the level's trigger), and the apothecary revives it from the radial menu's Revive on the tile its view highlights (1 AP). At most
 	/// three games (the apothecary may fall first).</summary>
 	[Fact]
-	public void Job2_TheApothecaryRevivesAStunnedMarine()
+	public void TheApothecaryRevivesAStunnedMarine()
 	{
 		for (int game = 0; ; game++)
 		{
@@ -128,11 +128,11 @@ public class AbilitiesTests
 		}
 	}
 
-	/// <summary>Job 4: in Mission 2 the sergeant walks onto the vital component (picked up), passes it from the radial menu to the ranged marine it
+	/// <summary>In Mission 2 the sergeant walks onto the vital component (picked up), passes it from the radial menu to the ranged marine it
 	/// faces, who fits it into the console from the action zone's button: the level's trigger sets the third objective. The sergeant's AP come
 	/// from rolls: a new game (at most three) until it has the two it needs.</summary>
 	[Fact]
-	public void Job4_AnObjectPickedUpPassedAndUsedInTheActionZone()
+	public void AnObjectPickedUpPassedAndUsedInTheActionZone()
 	{
 		for (int game = 0; ; game++)
 		{
@@ -163,11 +163,11 @@ public class AbilitiesTests
 		"click tile 22", "click tile 23", "wait 1", "click Squad1/Unit 3", "click tile 20", "click Squad1/Unit 4", "click tile 31", "wait 1", "click tile 31",
 		"click tile 31", "click tile 32", "wait 1", "click Squad1/Unit 2", "click tile 30", "wait 2", "click Squad1/Unit 5" }).ToArray();
 
-	/// <summary>Job 3: the assault marine's sentry gun from the radial menu's equipment, placed on a tile its view highlights (an overwatch object
+	/// <summary>The assault marine's sentry gun from the radial menu's equipment, placed on a tile its view highlights (an overwatch object
 	/// on the board); the ranged marine's servo skull sent to the tile it faces, scanning 8 tiles (no genestealer there stays hidden); the alien turns until the sentry's heavy bolter fires at a
 	/// genestealer (at most three).</summary>
 	[Fact]
-	public void Job3_ASentryGunPlacedFiresInTheAlienTurnAndAServoSkullSent()
+	public void ASentryGunPlacedFiresInTheAlienTurnAndAServoSkullSent()
 	{
 		using var s = new PlayMissionTests.Session();
 		string view = s.Send(ToKits.Concat(new[] { "click Equipment", "wait 1", "show", "click 0", "wait 1", "show" }).ToArray());
@@ -189,11 +189,11 @@ public class AbilitiesTests
 		Assert.NotNull(fired);
 	}
 
-	/// <summary>Job 3's proximity mine (the Blood Angels sergeant's first-level kit): deployed on 22 facing the corridor, the sergeant sets it on 23,
+	/// <summary>The proximity mine (the Blood Angels sergeant's first-level kit): deployed on 22 facing the corridor, the sergeant sets it on 23,
 	/// the tile its view offers (1 AP); armed from the next turn, it blasts when a genestealer comes next to it in an alien turn (at most three):
 	/// its attack played, the mine gone from the board.</summary>
 	[Fact]
-	public void Job3_AProximityMineBlastsInTheAlienTurn()
+	public void AProximityMineBlastsInTheAlienTurn()
 	{
 		using var s = new PlayMissionTests.Session();
 		string view = s.Send(PlayMissionTests.ToDeploy.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).Concat(PlayMissionTests.DeployFacingEast)
@@ -212,10 +212,10 @@ public class AbilitiesTests
 		Assert.DoesNotContain("object 1002 ", blast);
 	}
 
-	/// <summary>Job 3's flamer: the Blood Angels' heavy marine takes the heavy flamer at the hub (its wargear), deployed on 22 facing the corridor it
+	/// <summary>The flamer: the Blood Angels' heavy marine takes the heavy flamer at the hub (its wargear), deployed on 22 facing the corridor it
 	/// burns a tile its attack view highlights (2 AP): the flames on the board.</summary>
 	[Fact]
-	public void Job3_TheHeavyFlamerBurnsATile()
+	public void TheHeavyFlamerBurnsATile()
 	{
 		string[] hub = NewGameTests.ToHub.Select(c => c == "click UltraMarinesButton" ? "click BloodAngelsButton" : c).ToArray();
 		using var s = new PlayMissionTests.Session();
@@ -251,7 +251,7 @@ public class AbilitiesTests
 	/// <summary>In the marines' turn the squad's command points are shown; attacks are played until one fails (at most six), then the squad panel's
 	/// re-roll asks for the command points again: the RetryCPAction regenerates them, back to those the turn began with (nobody moved).</summary>
 	[Fact]
-	public void Job5_AFailedRollThenTheCommandPointsReRolled()
+	public void AFailedRollThenTheCommandPointsReRolled()
 	{
 		using var s = new PlayMissionTests.Session();
 		string start = s.Send(PlayMissionTests.ToDeploy.Concat(PlayMissionTests.DeployFacingEast).Concat(new[] { "key T", "click YesButton", "wait 60", "show" }).ToArray());

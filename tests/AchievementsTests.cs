@@ -19,7 +19,7 @@ public class AchievementsTests
 	}
 
 	[Fact]
-	public void Job1_AWonMissionIsStoredInTheStoreAndKeptAfterARestartButTheTutorialDoesNotCount()
+	public void AWonMissionIsStoredInTheStoreAndKeptAfterARestartButTheTutorialDoesNotCount()
 	{
 		string dir = Directory.CreateTempSubdirectory("achievements").FullName;
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");

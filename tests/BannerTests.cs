@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Job 3, the banner: in the campaign hub the configurator steps the guidon and is left by a hub button (hiding it
+/// <summary>The banner: in the campaign hub the configurator steps the guidon and is left by a hub button (hiding it
 /// saves); the hub's banner shows the new guidon, and after a restart (Continue) so do the hub and the configurator.</summary>
 public class BannerTests
 {

@@ -32,7 +32,7 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job1_AMarineInTheExitZoneWinsAndTheCampaignUnlocksTheNextMission()
+	public void AMarineInTheExitZoneWinsAndTheCampaignUnlocksTheNextMission()
 	{
 		// on the map: a locked mission hovered fades the other paths, a completed one then a marine fade them back
 		string output = StartTests.Run(NewDir(), Win.Concat(new[] { "click Mission3/StoryMission(Clone)", "click Mission1/StoryMission(Clone)", "click Unit1",
@@ -53,7 +53,7 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job5_FallOfJotunheimsFirstMissionIsPlayedFromTheHubToItsWin()
+	public void FallOfJotunheimsFirstMissionIsPlayedFromTheHubToItsWin()
 	{
 		// its own level and scene: the squad deployed on 10-12/21-22, the marine on 22 walks into the lift (tile 32)
 		string output = StartTests.Run(NewDir(), NewGameTests.ToHub.Select(c => c == "click SinOfDamnation" ? "click FallOfJotunheim" : c).Concat(new[] {
@@ -75,7 +75,7 @@ public class EndgameTests
 		"click tile " + tile, "wait 1", "click tile " + tile, "click tile " + (tile < 30 ? tile - 10 : tile + 10), "wait 1" })).ToArray();
 
 	[Fact]
-	public void Job2_EveryMarineDeadShowsTheDefeatAndContinueLeavesTheMissionOpen()
+	public void EveryMarineDeadShowsTheDefeatAndContinueLeavesTheMissionOpen()
 	{
 		// the marines end their turns until the genestealers have killed them all (two or three of their turns; ten are allowed)
 		string output = StartTests.Run(NewDir(), FacingWalls.Concat(new[] { "show" }).Concat(Enumerable.Repeat(new[] { "key T", "click YesButton", "wait 25" }, 10)
@@ -110,7 +110,7 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job3_ASaveInTheMissionIsListedLoadedAsItWasAndDeleted()
+	public void ASaveInTheMissionIsListedLoadedAsItWasAndDeleted()
 	{
 		// the quick load key with no quick save does nothing; the quick save key, a move, the quick load key: the mission as quick saved
 		string[] move = { "click Squad1/Unit 1", "click tile 23", "click tile 23", "click tile 23", "wait 3" };
@@ -142,7 +142,7 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job6_TheEndScreensCompletionTimeIsTheMissionsPlayTimeKeptInASave()
+	public void TheEndScreensCompletionTimeIsTheMissionsPlayTimeKeptInASave()
 	{
 		// a minute played, quick saved and quick loaded, then won: the time counts on from the save's
 		string output = StartTests.Run(NewDir(), ToDeploy.Concat(new[] { "wait 60", "key F5", "key F9", "wait 8" }).Concat(Win.Skip(ToDeploy.Length))
@@ -154,7 +154,7 @@ public class EndgameTests
 	}
 
 	[Fact]
-	public void Job4_AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
+	public void AfterARestartContinueBringsBackTheCampaignItsSquadAndTheBannerProgress()
 	{
 		string dir = NewDir();
 		// a quick save before the winning move (a won mission is not offered again on the map)

@@ -14,7 +14,7 @@ public class HotseatTests
 		"click 998_SinOfDamnation", "wait 1", "click 999_SinOfDamnation_SE/Mission 1", "wait 1", "click ContinueButton", "wait 4", "click PlayButton", "wait 2" };
 
 	[Fact]
-	public void Job3_TwoPlayersTakeTurnsOnOneMachineAndTheGameResumesFromItsSlot()
+	public void TwoPlayersTakeTurnsOnOneMachineAndTheGameResumesFromItsSlot()
 	{
 		string dir = Directory.CreateTempSubdirectory("hotseat").FullName;
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
@@ -58,7 +58,7 @@ public class HotseatTests
 	}
 
 	[Fact]
-	public void Job3_ATurnEndedBeforeAGenestealersEntryIsConfirmedLeavesTheMarinesTheirTurn()
+	public void ATurnEndedBeforeAGenestealersEntryIsConfirmedLeavesTheMarinesTheirTurn()
 	{
 		string dir = Directory.CreateTempSubdirectory("hotseat").FullName;
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
@@ -76,7 +76,7 @@ public class HotseatTests
 	}
 
 	[Fact]
-	public void Job3_AGenestealerTurnEndedWithABlipLeftToPlaceLeavesTheMarinesTheirDeploy()
+	public void AGenestealerTurnEndedWithABlipLeftToPlaceLeavesTheMarinesTheirDeploy()
 	{
 		string dir = Directory.CreateTempSubdirectory("hotseat").FullName;
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");

@@ -55,7 +55,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J13_SergeantReachingRank2UnlocksItsAchievementAndTheStoreStat()
+    public void SergeantReachingRank2UnlocksItsAchievementAndTheStoreStat()
     {
         Marine(UnitClassID.Sergeant).SetLevel(4);
 
@@ -67,7 +67,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J13_NoAchievementProgressOnCustomOrEasyDifficultyOrEasyOutsideAMission()
+    public void NoAchievementProgressOnCustomOrEasyDifficultyOrEasyOutsideAMission()
     {
         // every level-up from level 7 on is a rank 3 sergeant's
         GeneratedUnit sergeant = Marine(UnitClassID.Sergeant);
@@ -87,7 +87,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J14_CampaignsLoadInOrderWithNextMissionsAndDefaultUnlocks()
+    public void CampaignsLoadInOrderWithNextMissionsAndDefaultUnlocks()
     {
         MissionController missions = MissionController.Instance;
 
@@ -102,7 +102,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J14_DLCCampaignStaysLockedUntilTheStoreReportsThePackOwned()
+    public void DLCCampaignStaysLockedUntilTheStoreReportsThePackOwned()
     {
         DLCSystem.Instance.HandleOuterDLCPurchase();
         Assert.False(DLCSystem.Instance.IsUsed(ATAPack.ID));
@@ -125,7 +125,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J19_CampaignSaveSlotRoundTripsTheWorldModelAfterAFreshStart()
+    public void CampaignSaveSlotRoundTripsTheWorldModelAfterAFreshStart()
     {
         WorldModel saved = WorldModel.Instance;
         saved.Chapter = UnitChapter.SpaceWolves;
@@ -147,7 +147,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J19_ProfileKeepsUnlockedCampaignsAcrossARestart()
+    public void ProfileKeepsUnlockedCampaignsAcrossARestart()
     {
         MissionController.Instance.UnlockCampaign("BorrowedShield", true);
         MissionController.Instance.CampaignUnlocks.Clear();
@@ -174,7 +174,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J4_SlotsReplyIsReadIntoGamesInvitesAndBuddies()
+    public void SlotsReplyIsReadIntoGamesInvitesAndBuddies()
     {
         ISFSArray games = SFSArray.NewInstance(), invites = SFSArray.NewInstance(), buddies = SFSArray.NewInstance();
         for (int id = 1; id <= 5; id++) games.AddClass(Server<GameData>("id", id, "mission", "SinOfDamnation_SE/Mission " + id));
@@ -198,7 +198,7 @@ public class MetaJobsTests : IDisposable
     }
 
     [Fact]
-    public void J16_XPOverALevelRaisesLevelAndSkillPointsAndRankComesAtLevel4()
+    public void XPOverALevelRaisesLevelAndSkillPointsAndRankComesAtLevel4()
     {
         GeneratedUnit marine = Trooper();
         marine.SetLevel(1);

@@ -15,7 +15,7 @@ public class MissionActionsTests
 	static void TurnBack(string board) { Assert.True(board.Contains("Faction1 to play") && board.Contains("input: UserInput") || board.Contains(": Finished, turn"), board); }
 
 	[Fact]
-	public void Job2_MarinesOnOverwatchFireAtTheGenestealersMovingInSight()
+	public void MarinesOnOverwatchFireAtTheGenestealersMovingInSight()
 	{
 		string fired = null;
 		for (int attempt = 0; attempt < 3 && fired == null; attempt++)
@@ -44,7 +44,7 @@ public class MissionActionsTests
 	}
 
 	[Fact]
-	public void Job1_AMarineFightsAGenestealerInCloseCombat()
+	public void AMarineFightsAGenestealerInCloseCombat()
 	{
 		string melee = null;
 		for (int attempt = 0; attempt < 4 && melee == null; attempt++)
@@ -81,7 +81,7 @@ public class MissionActionsTests
 	/// Attack offers the hammer beside the shield, and the hammer strikes the door. A new game (at most four) while its deploy facing (West) leaves
 	/// it no AP for the blow.</summary>
 	[Fact]
-	public void Job1_TheThunderHammerIsOfferedUnderAttackAndStrikes()
+	public void TheThunderHammerIsOfferedUnderAttackAndStrikes()
 	{
 		for (int game = 0; ; game++)
 		{
@@ -104,7 +104,7 @@ public class MissionActionsTests
 	}
 
 	[Fact]
-	public void Job1_TheAssaultCannonIsUnjammedByKeyCAndReloadedByKeyR()
+	public void TheAssaultCannonIsUnjammedByKeyCAndReloadedByKeyR()
 	{
 		using Session s = new Session();
 		try

@@ -3,7 +3,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>Mission 1 played from the start through the game's own input: the cameras' hotkeys and buttons, the sounds and the result
-/// events the views play (job 4); the level's reinforcements trigger firing in play (job 3). Rolls are unseeded: the tests assert
+/// events the views play; the level's reinforcements trigger firing in play. Rolls are unseeded: the tests assert
 /// what is certain.</summary>
 public class MissionViewsTests
 {
@@ -25,7 +25,7 @@ public class MissionViewsTests
 	static string Line(string show, string start) { return show.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(start)) ?? ""; }
 
 	[Fact]
-	public void Job4_TheCamerasFollowTheirKeysAndTheViewsPlayTheEventsWithTheirSounds()
+	public void TheCamerasFollowTheirKeysAndTheViewsPlayTheEventsWithTheirSounds()
 	{
 		string[] shows = Shows(Play("show", "key D", "key W", "show", "key Tab", "show", "key Q", "wait 1", "show", "click StrategicViewButton", "show",
 			"click toggleCamButton", "show", "click tile 23", "click tile 23", "click tile 23", "wait 3", "show", "key T", "click YesButton", "wait 60", "show"));
@@ -50,7 +50,7 @@ public class MissionViewsTests
 	}
 
 	[Fact]
-	public void Job3_TheSecondGenestealerTurnBringsTheReinforcementsIntoPlay()
+	public void TheSecondGenestealerTurnBringsTheReinforcementsIntoPlay()
 	{
 		string[] shows = Shows(Play(EndTurn.Concat(EndTurn).ToArray()));
 		Assert.Equal(2, shows.Length);

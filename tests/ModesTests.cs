@@ -25,7 +25,7 @@ public class ModesTests
 	/// (the level-up forced in phase 3 shows its unlock notices one after the other) up to the closing message after Intro 4, which
 	/// returns to the main menu; the settings applied, after a restart New game brings no first-game popup.</summary>
 	[Fact]
-	public void Job1_TheTutorialPlayedToItsEndAndNoFirstGamePopupAfterARestart()
+	public void TheTutorialPlayedToItsEndAndNoFirstGamePopupAfterARestart()
 	{
 		string dir = Directory.CreateTempSubdirectory("modes").FullName;
 		File.WriteAllText(Path.Combine(dir, "no_movie"), "");
@@ -66,7 +66,7 @@ public class ModesTests
 
 	/// <summary>The Game mode button opens the endless mode screen, which takes a seed and offers a new squad.</summary>
 	[Fact]
-	public void Job2_GameModeOpensTheEndlessModeScreenWhichTakesASeed()
+	public void GameModeOpensTheEndlessModeScreenWhichTakesASeed()
 	{
 		string output = Run("click LanguageButtonUS", "click GameMode", "show", "click SeedInput", "type 12345", "show", "click BackButton", "show", "quit");
 		StartTests.AssertInOrder(output, "> show", "EndlessModeScreen", "label Title: Endless mode", "button SeedInput: ",
@@ -87,7 +87,7 @@ public class ModesTests
 	/// <summary>A typed seed generates the endless level from the shipped profile and pieces and plays it in the game scene: the same
 	/// seed gives the same level, another seed another one.</summary>
 	[Fact]
-	public void Job2_TheSeedGeneratesTheEndlessLevelPlayedInTheGameScene()
+	public void TheSeedGeneratesTheEndlessLevelPlayedInTheGameScene()
 	{
 		string first = EndlessLevel("12345");
 		Assert.Contains("EntranceRoom", first);
@@ -108,7 +108,7 @@ public class ModesTests
 	/// Continue returns to the main menu; Game mode lists the run's save, whose squads are offered once it is picked (squad 2 is deployed
 	/// under its own name); a second run with a new squad starts again from the first profile.</summary>
 	[Fact]
-	public void Job2_AnEndlessRunPlayedToItsEndAndItsScoreOnTheLeaderboard()
+	public void AnEndlessRunPlayedToItsEndAndItsScoreOnTheLeaderboard()
 	{
 		string output = Run(new[] { "click LanguageButtonUS", "click GameMode", "click SeedInput", "type 999", "click RandomSquadButton", "wait 3",
 			"click PlayButton", "wait 3" }.Concat(EndlessMission("2 1 0 7 6", "4")).Concat(new[] { "click ContinueButton", "wait 8", "show",
@@ -131,7 +131,7 @@ public class ModesTests
 
 	/// <summary>The leaderboard, ready on its first use, takes a score only for a seed of Profiles/LeaderboardSeeds; the store keeps the best and it is read back.</summary>
 	[Fact]
-	public void Job2_TheLeaderboardRefusesASeedNotInItsListAndKeepsTheBestScoreOfAListedOne()
+	public void TheLeaderboardRefusesASeedNotInItsListAndKeepsTheBestScoreOfAListedOne()
 	{
 		// the leaderboard inits itself on its first use
 		EndlessModeLeaderboard board = EndlessModeLeaderboard.Instance;

@@ -28,7 +28,7 @@ public class PlayMissionTests
 	}
 
 	[Fact]
-	public void Job1_DeployThenMoveAMarineThenEndTheTurn()
+	public void DeployThenMoveAMarineThenEndTheTurn()
 	{
 		string output = Play(new[] { "show" }.Concat(Deploy).Concat(new[] { "show", "click tile 23", "show", "click tile 23", "click tile 23", "wait 3",
 			"show", "click EndTurnButton", "show", "click YesButton", "wait 1", "show" }).ToArray());
@@ -40,7 +40,7 @@ public class PlayMissionTests
 	}
 
 	[Fact]
-	public void Job2_TheAlienTurnPlaysAndTheMarinesGetTheirTurnBack()
+	public void TheAlienTurnPlaysAndTheMarinesGetTheirTurnBack()
 	{
 		string output = Play(Deploy.Concat(new[] { "key T", "click YesButton", "wait 60", "show" }).ToArray());
 		int last = output.LastIndexOf("> show");
@@ -53,7 +53,7 @@ public class PlayMissionTests
 	}
 
 	[Fact]
-	public void Job4_TheMovesEventsArePlayedAndInputComesBack()
+	public void TheMovesEventsArePlayedAndInputComesBack()
 	{
 		string output = Play(Deploy.Concat(new[] { "show", "click tile 23", "click tile 23", "click tile 23", "wait 3", "show" }).ToArray());
 		StartTests.AssertInOrder(output, "> show", "camera OVERVIEW", "unit 1001 ", " tile 22 ", "> click tile 23", "> show", "input: UserInput",
@@ -157,7 +157,7 @@ public class PlayMissionTests
 	}
 
 	[Fact]
-	public void Job5_TurnOpenADoorOverwatchAndAttack()
+	public void TurnOpenADoorOverwatchAndAttack()
 	{
 		using Session s = AtFirstTurn(4);
 		try
@@ -225,7 +225,7 @@ public class PlayMissionTests
 	}
 
 	[Fact]
-	public void Job6_AfterAMarinesDeathTheTurnStartsWithALivingMarineSelected()
+	public void AfterAMarinesDeathTheTurnStartsWithALivingMarineSelected()
 	{
 		// the genestealers' turns go on (three rounds, a new session at most five times) until a marine has died; each marines' turn
 		// that follows starts with input back and a living marine selected (from the third marine turn on the model selects none)

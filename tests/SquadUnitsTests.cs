@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 2 from the campaign hub: a squad sergeant's name panel and kit, the left hand kit changed on the tab the screen
+/// <summary>From the campaign hub: a squad sergeant's name panel and kit, the left hand kit changed on the tab the screen
 /// opens on, then his attributes and skills; the name typed in the appearance tab, then swapped with the reserve sergeant; reopened
 /// from the campaign screen, the reserve holds the renamed sergeant with his power fist and the squad slot the former reserve.</summary>
 public class SquadUnitsTests

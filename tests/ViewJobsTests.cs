@@ -10,8 +10,8 @@ using UnityEngine;
 using Xunit;
 using static Mission;
 
-/// <summary>The in-game view jobs: a tile click through ActionManager and the move view (J7), the result events
-/// played by EventManager through their EventViews on the stand-in clock (J8).</summary>
+/// <summary>The in-game view jobs: a tile click through ActionManager and the move view, the result events
+/// played by EventManager through their EventViews on the stand-in clock.</summary>
 public class ViewJobsTests : System.IDisposable
 {
     /// <summary>The unit views go with the test; the game scene stays for the fixture.</summary>
@@ -48,7 +48,7 @@ public class ViewJobsTests : System.IDisposable
     }
 
     [Fact]
-    public void J7_TileClickIsConfirmedByTheMoveViewAndMovesTheMarine()
+    public void TileClickIsConfirmedByTheMoveViewAndMovesTheMarine()
     {
         SHUnit unit = MarineReadyToMove();
         ActionManager actions = (ActionManager)ActionManager.Instance;
@@ -64,7 +64,7 @@ public class ViewJobsTests : System.IDisposable
     }
 
     [Fact]
-    public void J8_MoveEventsArePlayedByTheirViewsAndTheQueueEnds()
+    public void MoveEventsArePlayedByTheirViewsAndTheQueueEnds()
     {
         SHUnit unit = MarineReadyToMove();
         Assert.IsType<MoveOKEventView>(EventView.CreateInstance("MoveOK"));

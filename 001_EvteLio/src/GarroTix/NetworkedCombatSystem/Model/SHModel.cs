@@ -2241,7 +2241,7 @@ namespace GarroTix.NetworkedCombatSystem.Model
 						continue;
 					}
 					
-					// See #2104: if we haven't placed all our squad yet, we don't mind walking over an encumbering tile.
+					// If we haven't placed all our squad yet, we don't mind walking over an encumbering tile.
 					if ((tile.UnitToDeploy == null) && (allPlaced))
 					{
 						continue;
