@@ -77,9 +77,9 @@ public class HideIfFacingAway : MonoBehaviour {
     public void SetAbsoluteFacing(int direction) {
         Debug.L(direction);
         // This is the inverse of GetAbsoluteFacing, removing the object's own Y rotation.
-        float erg = AngleHelper.NormalizeDegrees((direction * 45) - transform.eulerAngles.y);
-        Debug.L(erg);
-        FaceTowards = (Direction)Mathf.RoundToInt(erg / 45);
+        float relativeAngle = AngleHelper.NormalizeDegrees((direction * 45) - transform.eulerAngles.y);
+        Debug.L(relativeAngle);
+        FaceTowards = (Direction)Mathf.RoundToInt(relativeAngle / 45);
         Debug.L(FaceTowards);
     }
 }

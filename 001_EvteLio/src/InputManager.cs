@@ -119,10 +119,10 @@ public class InputManager : MonoBehaviour
         controlsEnabled = false;
 
         // reset hover 
-        ActionManager ationMrg = ActionManager.Instance as ActionManager;
-        if (ationMrg != null)
+        ActionManager actionManager = ActionManager.Instance as ActionManager;
+        if (actionManager != null)
         {
-            ationMrg.ClearTileToConfirm();
+            actionManager.ClearTileToConfirm();
             GameInputHelper.Instance.ResetLastOverTile();
         }
     }

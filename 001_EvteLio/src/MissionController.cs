@@ -80,11 +80,11 @@ public class MissionController
 		xmlDocument.XmlResolver = null;
 		xmlDocument.LoadXml(textAsset.text);
 		// Ids follow document order from 0, and the sorted map keeps campaigns in that order.
-		int num = 0;
+		int campaignIndex = 0;
 		XmlNodeList xmlNodeList = xmlDocument.DocumentElement.SelectNodes("./campaign");
 		foreach (XmlNode node in xmlNodeList)
 		{
-			CampaignData campaignData = this.AddCampaign(num++, node);
+			CampaignData campaignData = this.AddCampaign(campaignIndex++, node);
 			XmlNode xmlNode = node.SelectSingleNode("./missions");
 			// A campaign without a missions element is still registered, with no missions.
 			if (xmlNode == null)
@@ -155,79 +155,79 @@ public class MissionController
 	public bool UnlockCampaignBanner(MissionData mission)
 	{
 		string[] split = PlayerProfile.Instance.CampaignBannerConfig.Split(new char[] { '_' });
-		int num = 0;
+		int firstField = 0;
 		// A non-numeric or empty first field becomes 0.
-		int.TryParse(split[0], out num);
-		int num2 = 0;
+		int.TryParse(split[0], out firstField);
+		int storedStep = 0;
 		// With fewer than seven fields the stored step counts as 0, so any known mission writes.
 		if (split.Length >= 7)
 		{
-			int.TryParse(split[6], out num2);
+			int.TryParse(split[6], out storedStep);
 		}
-		string text = string.Empty;
-		int num3 = 0;
+		string newConfig = string.Empty;
+		int missionStep = 0;
 		string missionKey = mission.MissionKey;
 		switch (missionKey)
 		{
 		case "SinOfDamnation_SE/Mission 1":
-			text = num + "_1_0_0_0_0";
-			num3 = 1;
+			newConfig = firstField + "_1_0_0_0_0";
+			missionStep = 1;
 			break;
 		case "SinOfDamnation_SE/Mission 2":
-			text = num + "_1_0_1_0_0";
-			num3 = 2;
+			newConfig = firstField + "_1_0_1_0_0";
+			missionStep = 2;
 			break;
 		case "SinOfDamnation_SE/Mission 3":
-			text = num + "_1_1_1_0_0";
-			num3 = 3;
+			newConfig = firstField + "_1_1_1_0_0";
+			missionStep = 3;
 			break;
 		case "SinOfDamnation_SE/Mission 4":
-			text = num + "_1_1_1_1_0";
-			num3 = 4;
+			newConfig = firstField + "_1_1_1_1_0";
+			missionStep = 4;
 			break;
 		case "SinOfDamnation_SE/Mission 5":
-			text = num + "_1_1_1_2_0";
-			num3 = 5;
+			newConfig = firstField + "_1_1_1_2_0";
+			missionStep = 5;
 			break;
 		case "SinOfDamnation_SE/Mission 6":
-			text = num + "_2_1_1_2_0";
-			num3 = 6;
+			newConfig = firstField + "_2_1_1_2_0";
+			missionStep = 6;
 			break;
 		case "SinOfDamnation_SE/Mission 7":
-			text = num + "_2_1_1_2_1";
-			num3 = 7;
+			newConfig = firstField + "_2_1_1_2_1";
+			missionStep = 7;
 			break;
 		case "SinOfDamnation_SE/Mission 8":
-			text = num + "_2_1_2_2_1";
-			num3 = 8;
+			newConfig = firstField + "_2_1_2_2_1";
+			missionStep = 8;
 			break;
 		case "SinOfDamnation_SE/Mission 9":
-			text = num + "_2_1_2_3_1";
-			num3 = 9;
+			newConfig = firstField + "_2_1_2_3_1";
+			missionStep = 9;
 			break;
 		case "SinOfDamnation_SE/Mission 10":
-			text = num + "_3_1_2_3_1";
-			num3 = 10;
+			newConfig = firstField + "_3_1_2_3_1";
+			missionStep = 10;
 			break;
 		case "SinOfDamnation_SE/Mission 11":
-			text = num + "_3_1_3_3_1";
-			num3 = 11;
+			newConfig = firstField + "_3_1_3_3_1";
+			missionStep = 11;
 			break;
 		case "SinOfDamnation_SE/Mission 12":
-			text = num + "_3_2_3_4_1";
-			num3 = 12;
+			newConfig = firstField + "_3_2_3_4_1";
+			missionStep = 12;
 			break;
 		case "SinOfDamnation_SE/Mission 13":
-			text = num + "_4_3_3_4_1";
-			num3 = 13;
+			newConfig = firstField + "_4_3_3_4_1";
+			missionStep = 13;
 			break;
 		case "SinOfDamnation_SE/Mission 14":
-			text = num + "_4_4_4_4_1";
-			num3 = 14;
+			newConfig = firstField + "_4_4_4_4_1";
+			missionStep = 14;
 			break;
 		case "SinOfDamnation_SE/Mission 15":
-			text = num + "_5_5_5_5_2";
-			num3 = 15;
+			newConfig = firstField + "_5_5_5_5_2";
+			missionStep = 15;
 			break;
 		default:
 			Debug.LW("Campaign banner - unknown mission " + mission.MissionKey);
@@ -235,9 +235,9 @@ public class MissionController
 		}
 		// Progress only moves forward. Replaying an earlier mission leaves the banner and the save
 		// untouched and returns false.
-		if (num3 > num2)
+		if (missionStep > storedStep)
 		{
-			PlayerProfile.Instance.CampaignBannerConfig = text + "_" + num3;
+			PlayerProfile.Instance.CampaignBannerConfig = newConfig + "_" + missionStep;
 			GarroTix.SaveGameSystem.SaveGameSystem.Instance.Save();
 			return true;
 		}

@@ -148,23 +148,23 @@ public class ScrollListController : MonoBehaviour
 	
 	public int GetNearestIndex(Vector3 position)
 	{
-		float num = float.MaxValue;
+		float nearestDistance = float.MaxValue;
 		// Returns -1 when there are no objects.
 		int result = -1;
 		for (int i = 0; i < this.objects.Length; i++)
 		{
-			Vector3 vector = position;
+			Vector3 flatPosition = position;
 			// x is dropped from both points, so only their y and z positions along the axis decide
 			// which item is nearest.
-			vector[0] = 0f;
+			flatPosition[0] = 0f;
 			Vector3 localPosition = (this.objTransforms[i] as Transform).localPosition;
 			localPosition[0] = 0f;
-			Vector3 vector2 = Vector3.Project(vector, this.movingAxis);
-			Vector3 vector3 = Vector3.Project(localPosition, this.movingAxis);
-			float num2 = Vector3.Distance(vector2, vector3);
-			if (num2 < num)
+			Vector3 positionOnAxis = Vector3.Project(flatPosition, this.movingAxis);
+			Vector3 itemOnAxis = Vector3.Project(localPosition, this.movingAxis);
+			float distance = Vector3.Distance(positionOnAxis, itemOnAxis);
+			if (distance < nearestDistance)
 			{
-				num = num2;
+				nearestDistance = distance;
 				result = i;
 			}
 		}
@@ -295,12 +295,12 @@ public class ScrollListController : MonoBehaviour
 			}
 			// While moving, items scale around whichever one is nearest the centre, but
 			// currentIndex stays unchanged.
-			int num2 = this.GetNearestIndex();
-			int num3 = 0;
-			foreach (GameObject obj2 in this.objects)
+			int nearestIndex = this.GetNearestIndex();
+			int itemIndex = 0;
+			foreach (GameObject itemObject in this.objects)
 			{
-				(this.items[num3] as IScrollListItem).AjustView(this, num2, num3, false);
-				num3++;
+				(this.items[itemIndex] as IScrollListItem).AjustView(this, nearestIndex, itemIndex, false);
+				itemIndex++;
 			}
 		}
 	}

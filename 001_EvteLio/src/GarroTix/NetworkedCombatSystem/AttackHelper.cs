@@ -783,11 +783,11 @@ namespace GarroTix.NetworkedCombatSystem
             int index = 0;
             while (x != a || y != b)
             {
-                float num = a - x;
-                float num2 = b - y;
+                float dx = a - x;
+                float dy = b - y;
 
-                x += (Mathf.Approximately(num, 0f) ? 0 : (int)Mathf.Sign(num));
-                y += (Mathf.Approximately(num2, 0f) ? 0 : (int)Mathf.Sign(num2));
+                x += (Mathf.Approximately(dx, 0f) ? 0 : (int)Mathf.Sign(dx));
+                y += (Mathf.Approximately(dy, 0f) ? 0 : (int)Mathf.Sign(dy));
 
                 index++;
 

@@ -266,19 +266,19 @@ namespace EvteLio.SpaceHulk.GUI
                 useLadderButton.Visible = false;
             }
 
-            bool flag = UnitManager.GetInstance(currentUnit).AsyncEvent != null;
+            bool asyncEventPending = UnitManager.GetInstance(currentUnit).AsyncEvent != null;
             // While the unit has a pending async event or the game is not taking input, every
             // visible button is forced inactive; this overrides the per-button states set above.
-            bool flag2 = StateManager.State != GameStates.UserInput;
-            float num = 0f;
+            bool notTakingInput = StateManager.State != GameStates.UserInput;
+            float rowWidth = 0f;
             foreach (ActionButton actionButton in actionButtons)
             {
                 if (actionButton.Visible)
                 {
-                    actionButton.transform.localPosition = new Vector3(num, 0f, 0f);
+                    actionButton.transform.localPosition = new Vector3(rowWidth, 0f, 0f);
 
-                    num += 46f;
-                    if (flag || flag2)
+                    rowWidth += 46f;
+                    if (asyncEventPending || notTakingInput)
                     {
                         actionButton.Inactive = true;
                     }
@@ -286,9 +286,9 @@ namespace EvteLio.SpaceHulk.GUI
             }
             // Same layout as DeployPanel: 46 units per visible button, minus 10 for the last gap,
             // then centered.
-            num -= 10f;
+            rowWidth -= 10f;
             Vector3 localPosition = buttonContainer.localPosition;
-            localPosition.x = -Mathf.Round(num / 2f);
+            localPosition.x = -Mathf.Round(rowWidth / 2f);
             buttonContainer.localPosition = localPosition;
         }
 

@@ -908,9 +908,9 @@ namespace EvteLio.SpaceHulk.GUI
                             // The container is shifted left by half of the row width minus a
                             // 10-unit trailing gap, rounded. With three buttons: x = 138, 138 - 10
                             // = 128, so the offset is -64.
-                            float num7 = x - 10f;
+                            float rowWidth = x - 10f;
                             Vector3 localPosition = this.buttonContainer.localPosition;
-                            localPosition.x = -Mathf.Round(num7 / 2f);
+                            localPosition.x = -Mathf.Round(rowWidth / 2f);
                             this.buttonContainer.localPosition = localPosition;
                         }
                     }
@@ -927,11 +927,11 @@ namespace EvteLio.SpaceHulk.GUI
             set
             {
                 this.nameLabel.text = value.ToUpper();
-                float num = this.nameLabel.width * this.nameLabel.transform.localScale.x;
+                float labelWidth = this.nameLabel.width * this.nameLabel.transform.localScale.x;
                 if (SquadPanel.Instance.NumberOfUnitsInSelectedSquad() > 1)
                 {
                     this.prevNextButtons.Visible = true;
-                    this.prevNextButtons.SetWidth(num + 15f);
+                    this.prevNextButtons.SetWidth(labelWidth + 15f);
                 }
                 else
                 {
@@ -940,7 +940,7 @@ namespace EvteLio.SpaceHulk.GUI
                 Vector3 localScale = this.nameLabelBack.transform.localScale;
                 // The backing sprite is 70 units wider than the label. For example, a label width
                 // of 100 gives a sprite width of 170.
-                localScale.x = num + 70f;
+                localScale.x = labelWidth + 70f;
                 this.nameLabelBack.width = (int) localScale.x;
             }
         }

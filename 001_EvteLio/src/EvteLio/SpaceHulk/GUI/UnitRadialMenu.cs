@@ -357,10 +357,8 @@ namespace EvteLio.SpaceHulk.GUI
             // Revive
             bool activateObject = false;
             bool interactShown = false;
+            // Revive and pass-object each compare their button cost against this AP snapshot.
             int apLeft = unit.AP;
-            // Both locals hold the same AP snapshot; revive and pass-object each compare their
-            // button cost against it.
-            int aptPeft = unit.AP;
 
             if (ActionManager.Instance.IsActionAvailable<UnitReviveActionView>())
             {
@@ -423,7 +421,7 @@ namespace EvteLio.SpaceHulk.GUI
                 if (ActionManager.Instance.IsActionAvailable<PassObjectActionView>())
                 {
                     passObjectButton.Visible = true;
-                    passObjectButton.Inactive = UnitPanel.GetButtonCost(passObjectButton) > aptPeft;
+                    passObjectButton.Inactive = UnitPanel.GetButtonCost(passObjectButton) > apLeft;
                 }
                 else
                 {

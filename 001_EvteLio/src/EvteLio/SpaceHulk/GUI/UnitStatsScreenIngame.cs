@@ -70,53 +70,53 @@ namespace EvteLio.SpaceHulk.GUI
 			TransformHelper.DestroyAllChildren(skillHudItemStartPos);
 			TransformHelper.DestroyAllChildren(equipmentHudItemStartPos);
 			TransformHelper.DestroyAllChildren(psychicHudItemStartPos);
-			List<SkillData> list = new List<SkillData>();
+			List<SkillData> skills = new List<SkillData>();
 			string[] selectedSkillsNotEmpty = unit.GeneratedUnit.SelectedSkillsNotEmpty;
-			foreach (string iD in selectedSkillsNotEmpty)
+			foreach (string skillID in selectedSkillsNotEmpty)
 			{
-				SkillData skill = SkillDataLoader.Instance.GetSkill(iD);
-				list.Add(skill);
+				SkillData skill = SkillDataLoader.Instance.GetSkill(skillID);
+				skills.Add(skill);
 			}
-			List<WeaponKit> list2 = new List<WeaponKit>();
+			List<WeaponKit> equipment = new List<WeaponKit>();
 			// Units that cannot use equipment get the panel hidden and no equipment icons.
 			if (unit.GeneratedUnit.CanUseEquipment())
 			{
 				equipmentPanel.SetActive(true);
 				string[] selectedEquipmentNotEmpty = unit.GeneratedUnit.SelectedEquipmentNotEmpty;
-				foreach (string iD2 in selectedEquipmentNotEmpty)
+				foreach (string equipmentID in selectedEquipmentNotEmpty)
 				{
-					WeaponKit weaponKit = WeaponKitsLoader.Instance.GetWeaponKit(iD2);
-					list2.Add(weaponKit);
+					WeaponKit weaponKit = WeaponKitsLoader.Instance.GetWeaponKit(equipmentID);
+					equipment.Add(weaponKit);
 				}
 			}
 			else
 			{
 				equipmentPanel.SetActive(false);
 			}
-			List<SkillData> list3 = new List<SkillData>();
+			List<SkillData> psiAbilities = new List<SkillData>();
 			// Only Librarians show psychic powers.
 			if (unit.ClassID == UnitClassID.Librarian)
 			{
 				psychicPanel.SetActive(true);
 				string[] selectedPsiAbilitiesNotEmpty = unit.GeneratedUnit.SelectedPsiAbilitiesNotEmpty;
-				foreach (string iD3 in selectedPsiAbilitiesNotEmpty)
+				foreach (string psiAbilityID in selectedPsiAbilitiesNotEmpty)
 				{
-					SkillData skill2 = SkillDataLoader.Instance.GetSkill(iD3);
-					list3.Add(skill2);
+					SkillData skill2 = SkillDataLoader.Instance.GetSkill(psiAbilityID);
+					psiAbilities.Add(skill2);
 				}
 			}
 			else
 			{
 				psychicPanel.SetActive(false);
 			}
-			List<SkillData> list4 = new List<SkillData>();
+			List<SkillData> statuses = new List<SkillData>();
 			if (unit.OverwatchMode)
 			{
-				list4.Add(SkillDataLoader.Instance.GetSkill("OverwatchStatus"));
+				statuses.Add(SkillDataLoader.Instance.GetSkill("OverwatchStatus"));
 			}
 			if (unit.Tendrilled)
 			{
-				list4.Add(SkillDataLoader.Instance.GetSkill("StunnedStatus"));
+				statuses.Add(SkillDataLoader.Instance.GetSkill("StunnedStatus"));
 			}
 			GarroTix.NetworkedCombatSystem.SHTileModel safeTile = unit.SafeTile;
 			if (safeTile != null && safeTile.Flamed)
@@ -125,15 +125,15 @@ namespace EvteLio.SpaceHulk.GUI
 				// flame types add no status icon.
 				if (safeTile.FlameType == FlameType.Normal || safeTile.FlameType == FlameType.NormalSalamaders)
 				{
-					list4.Add(SkillDataLoader.Instance.GetSkill("FlamesStatus"));
+					statuses.Add(SkillDataLoader.Instance.GetSkill("FlamesStatus"));
 				}
 				else if (safeTile.FlameType == FlameType.AcidMaw)
 				{
-					list4.Add(SkillDataLoader.Instance.GetSkill("AcidStatus"));
+					statuses.Add(SkillDataLoader.Instance.GetSkill("AcidStatus"));
 				}
 			}
-			int num = 0;
-			foreach (SkillData item in list)
+			int iconIndex = 0;
+			foreach (SkillData item in skills)
 			{
 				StatHudItem statHudItem = Object.Instantiate(statHudItemPrefab) as StatHudItem;
 				statHudItem.SetStat(item.DefaultIcon, item.NameKey, item.Description);
@@ -144,41 +144,41 @@ namespace EvteLio.SpaceHulk.GUI
 				statHudItem.transform.localScale = Vector3.one;
 				// Skill and status icons run rightward 52 units apart; equipment and psychic icons
 				// run leftward 48 apart, e.g. the third skill icon sits at x = 104.
-				statHudItem.transform.localPosition = Vector3.right * (num * 52);
-				num++;
+				statHudItem.transform.localPosition = Vector3.right * (iconIndex * 52);
+				iconIndex++;
 			}
-			num = 0;
-			foreach (WeaponKit item2 in list2)
+			iconIndex = 0;
+			foreach (WeaponKit kit in equipment)
 			{
-				StatHudItem statHudItem2 = Object.Instantiate(statHudItemPrefab) as StatHudItem;
-				statHudItem2.SetStat(item2.DefaultIcon, item2.NameKey, item2.Description);
-				statHudItem2.SetEvents(base.gameObject, "OnStatItemHover", "OnStatItemLeave");
-				statHudItem2.transform.parent = equipmentHudItemStartPos;
-				statHudItem2.transform.localScale = Vector3.one;
-				statHudItem2.transform.localPosition = Vector3.right * (num * -48);
-				num++;
+				StatHudItem equipmentHudItem = Object.Instantiate(statHudItemPrefab) as StatHudItem;
+				equipmentHudItem.SetStat(kit.DefaultIcon, kit.NameKey, kit.Description);
+				equipmentHudItem.SetEvents(base.gameObject, "OnStatItemHover", "OnStatItemLeave");
+				equipmentHudItem.transform.parent = equipmentHudItemStartPos;
+				equipmentHudItem.transform.localScale = Vector3.one;
+				equipmentHudItem.transform.localPosition = Vector3.right * (iconIndex * -48);
+				iconIndex++;
 			}
-			num = 0;
-			foreach (SkillData item3 in list3)
+			iconIndex = 0;
+			foreach (SkillData psiAbility in psiAbilities)
 			{
-				StatHudItem statHudItem3 = Object.Instantiate(statHudItemPrefab) as StatHudItem;
-				statHudItem3.SetStat(item3.DefaultIcon, item3.NameKey, item3.Description);
-				statHudItem3.SetEvents(base.gameObject, "OnStatItemHover", "OnStatItemLeave");
-				statHudItem3.transform.parent = psychicHudItemStartPos;
-				statHudItem3.transform.localScale = Vector3.one;
-				statHudItem3.transform.localPosition = Vector3.right * (num * -48);
-				num++;
+				StatHudItem psychicHudItem = Object.Instantiate(statHudItemPrefab) as StatHudItem;
+				psychicHudItem.SetStat(psiAbility.DefaultIcon, psiAbility.NameKey, psiAbility.Description);
+				psychicHudItem.SetEvents(base.gameObject, "OnStatItemHover", "OnStatItemLeave");
+				psychicHudItem.transform.parent = psychicHudItemStartPos;
+				psychicHudItem.transform.localScale = Vector3.one;
+				psychicHudItem.transform.localPosition = Vector3.right * (iconIndex * -48);
+				iconIndex++;
 			}
-			num = 0;
-			foreach (SkillData item4 in list4)
+			iconIndex = 0;
+			foreach (SkillData status in statuses)
 			{
-				StatHudItem statHudItem4 = Object.Instantiate(statHudItemPrefab) as StatHudItem;
-				statHudItem4.SetStat(item4.DefaultIcon, item4.NameKey, item4.Description);
-				statHudItem4.SetEvents(base.gameObject, "OnStatItemHover", "OnStatItemLeave");
-				statHudItem4.transform.parent = statusHudItemStartPos;
-				statHudItem4.transform.localScale = Vector3.one;
-				statHudItem4.transform.localPosition = Vector3.right * (num * 52);
-				num++;
+				StatHudItem statusHudItem = Object.Instantiate(statHudItemPrefab) as StatHudItem;
+				statusHudItem.SetStat(status.DefaultIcon, status.NameKey, status.Description);
+				statusHudItem.SetEvents(base.gameObject, "OnStatItemHover", "OnStatItemLeave");
+				statusHudItem.transform.parent = statusHudItemStartPos;
+				statusHudItem.transform.localScale = Vector3.one;
+				statusHudItem.transform.localPosition = Vector3.right * (iconIndex * 52);
+				iconIndex++;
 			}
 			baseStatsScreen.SetTerminator(unit);
 			// Terminator still holds the previous unit here, so the name screen is refreshed only
