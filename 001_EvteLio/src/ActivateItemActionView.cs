@@ -49,9 +49,8 @@ public class ActivateItemActionView : ActionView
 		if (sHWeapon != null)
 		{
 			// A missing or non-int second argument falls back to -1, the normal mode.
-			int num = (args.Length >= 2 && args[1] is int ? (int)args[1] : -1);
-			bool flag = this.CheckWeapon(sHUnit, sHWeapon, num);
-			return flag;
+			int requestedMode = (args.Length >= 2 && args[1] is int ? (int)args[1] : -1);
+			return this.CheckWeapon(sHUnit, sHWeapon, requestedMode);
 		}
 		SHKit sHKit = sHUnitItem as SHKit;
 		if (sHKit != null)

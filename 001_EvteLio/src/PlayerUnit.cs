@@ -146,16 +146,14 @@ public class PlayerUnit
 	{
 		get
 		{
-			WeaponKit ret = WeaponKitsLoader.Instance.GetWeaponKit(WeaponKitId1);
-			return ret;
+			return WeaponKitsLoader.Instance.GetWeaponKit(WeaponKitId1);
 		}
 	}
 	public WeaponKit WeaponKit2
 	{
 		get
 		{
-			WeaponKit ret = WeaponKitsLoader.Instance.GetWeaponKit(WeaponKitId2);
-			return ret;
+			return WeaponKitsLoader.Instance.GetWeaponKit(WeaponKitId2);
 		}
 	}
 

@@ -106,13 +106,11 @@ public class ScrollListController : MonoBehaviour
 		{
 			this.axisIndex = 2;
 		}
-		int num = 0;
 		foreach (GameObject gameObject in this.objects)
 		{
 			gameObject.SendMessage("UpdateIcon", null, SendMessageOptions.DontRequireReceiver);
 			this.objTransforms.Add(gameObject.transform);
 			this.items.Add(gameObject.GetComponent(typeof(IScrollListItem)));
-			num++;
 		}
 		this.currentIndex = ind;
 		this.speed = this.scrollSpeed;

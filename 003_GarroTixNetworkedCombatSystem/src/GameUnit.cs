@@ -337,7 +337,7 @@ namespace GarroTix.NetworkedCombatSystem
         /// </summary>
         public static UnitDirections8 DirToDir8(UnitDirections dir)
         {
-            return (UnitDirections8)(int)dir;
+            return (UnitDirections8)dir;
         }
 
         public virtual string Dump()

@@ -743,8 +743,7 @@ namespace EvteLio.SpaceHulk.GUI
         {
             // Screen-space Y of the squad panel's top edge, taken from the main camera.
             Vector3 pos = Camera.main.WorldToScreenPoint(SquadPanelUpperBorder.position);
-            float y = pos.y;
-            return y;
+            return pos.y;
         }
 
         public void CallTerminatorAppearanceChanged(GeneratedUnit unit)

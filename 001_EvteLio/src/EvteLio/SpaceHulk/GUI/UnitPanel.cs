@@ -836,13 +836,12 @@ namespace EvteLio.SpaceHulk.GUI
                         {
                             // Both cost checks below compare against the unit's current AP. A
                             // button whose cost is greater than that AP is shown as inactive.
-                            int num3 = unit.AP;
-                            int num4 = unit.AP;
+                            int apLeft = unit.AP;
                             if (ActionManager.Instance.IsActionAvailable<UnitReviveActionView>(new object[0]))
                             {
                                 IngameGUIManager.SetActive(this.reviveButton.gameObject, true);
                                 this.reviveButton.Selected = false;
-                                this.reviveButton.Inactive = GetButtonCost(this.reviveButton) > num3;
+                                this.reviveButton.Inactive = GetButtonCost(this.reviveButton) > apLeft;
                                 IngameGUIManager.SetActive(this.interactButton.gameObject, false);
                             }
                             else
@@ -873,7 +872,7 @@ namespace EvteLio.SpaceHulk.GUI
                                 this._objectButton.Visible = true;
                                 if (ActionManager.Instance.IsActionAvailable<PassObjectActionView>(new object[0]))
                                 {
-                                    this._objectButton.Inactive = GetButtonCost(this._objectButton) > num4;
+                                    this._objectButton.Inactive = GetButtonCost(this._objectButton) > apLeft;
                                 }
                                 else
                                 {

@@ -109,8 +109,7 @@ namespace EvteLio.SpaceHulk.GUI
 				UnitStatsBase.Willpower
 			};
 			int num = 0;
-			AttributeCircle[] array2 = attributeCircles;
-			foreach (AttributeCircle attributeCircle in array2)
+			foreach (AttributeCircle attributeCircle in attributeCircles)
 			{
 				attributeCircle.SetTerminator(unit, array[num]);
 				attributeCircle.StatAdded = new Action(UpdateStats);
@@ -133,8 +132,7 @@ namespace EvteLio.SpaceHulk.GUI
 				UnitStatsBase.Willpower
 			};
 			int num = 0;
-			AttributeCircle[] array2 = attributeCircles;
-			foreach (AttributeCircle attributeCircle in array2)
+			foreach (AttributeCircle attributeCircle in attributeCircles)
 			{
 				// Circles bind to the in-game unit here, while skill points below still read its
 				// GeneratedUnit.
@@ -161,8 +159,7 @@ namespace EvteLio.SpaceHulk.GUI
 				{
 					skillPointsSprite.SetActive(false);
 				}
-				AttributeCircle[] array = attributeCircles;
-				foreach (AttributeCircle attributeCircle in array)
+				foreach (AttributeCircle attributeCircle in attributeCircles)
 				{
 					if (attributeCircle.HasSkillPointsRequiredForNextLevel())
 					{

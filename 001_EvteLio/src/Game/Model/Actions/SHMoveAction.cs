@@ -68,8 +68,7 @@ namespace Game.Model.Actions
         public static int GetNeededAP(ArrayList apath)
         {
             GamePathNode lastNode = (GamePathNode)apath[apath.Count - 1];
-            int ap0 = lastNode.AP;
-            return ap0;
+            return lastNode.AP;
         }
 
         public bool HasAttack()
