@@ -277,7 +277,7 @@ public class EndlessModeManager
         level.transform.rotation = Quaternion.identity;
 
         GameObject gridPlane = new GameObject("gridPlane");
-        gridPlane.layer = 8;
+        gridPlane.layer = (int)GameLayers.GridLayer;
         gridPlane.transform.parent = level.transform;
         gridPlane.transform.localEulerAngles = new Vector3(270, angle, 0);
 

@@ -37,7 +37,7 @@ public class GameInputHelper {
 		RaycastHit hit;
 		// Layer 19 is checked first, so an in-scene interface object takes priority over any tile
 		// behind it.
-		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 19)) // Then we have hit a scene ui element
+		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.SceneUI)) // Then we have hit a scene ui element
 		{
 			// Cast as a scene UI element
 			GameObject clickedObj = hit.collider.gameObject;
@@ -51,12 +51,12 @@ public class GameInputHelper {
 				ObjectOut();
 			}
 			// Try to raycast on the special tile
-			if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 9))
+			if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.UnitsLayer))
 			{
 				GridTile clickedTile = GameManager.Instance.Grid.GetTile(hit.collider.transform.position);
 				return HandleClickedTile(mb, type, clickedTile);
 			}
-			else if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 8))
+			else if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.GridLayer))
 			{
 				GridTile clickedTile = GameManager.Instance.Grid.GetTile(hit.point);
 				return HandleClickedTile(mb, type, clickedTile);
@@ -76,12 +76,12 @@ public class GameInputHelper {
 		Ray ray = cam.ScreenPointToRay(position);
 		RaycastHit hit;
 		// Try to raycast on the special tile
-		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 9))
+		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.UnitsLayer))
 		{
 			GridTile clickedTile = GameManager.Instance.Grid.GetTile(hit.collider.transform.position);
 			return clickedTile;
 		}
-		else if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 8))
+		else if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.GridLayer))
 		{
 			GridTile clickedTile = GameManager.Instance.Grid.GetTile(hit.point);
 			return clickedTile;
@@ -93,7 +93,7 @@ public class GameInputHelper {
 		Camera cam = CameraManager.Instance.GetActiveCamera(); 
 		Ray ray = cam.ScreenPointToRay(position);
 		RaycastHit hit;
-		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 19)) // Then we have hit a scene ui element
+		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.SceneUI)) // Then we have hit a scene ui element
 		{
 			GameObject clickedObj = hit.collider.gameObject;
 			return clickedObj;

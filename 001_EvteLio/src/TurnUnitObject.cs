@@ -268,8 +268,8 @@ public class TurnUnitObject : MonoBehaviour
 
             RaycastHit hit;
 
-            // The mask limits the ray to layer 19. Only a hit on turnPlane selects a direction.
-            if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << 19))
+            // The mask limits the ray to the SceneUI layer. Only a hit on turnPlane selects a direction.
+            if (Physics.Raycast(ray, out hit, float.PositiveInfinity, 1 << (int)GameLayers.SceneUI))
             {
                 GameObject go = hit.collider.gameObject;
                 if (go == turnPlane)

@@ -78,7 +78,7 @@ namespace GarroTix.NetworkedCombatSystem
             environment.transform.rotation = Quaternion.identity;
 
             GameObject gridPlane = new GameObject("gridPlane");
-            gridPlane.layer = 8;
+            gridPlane.layer = (int)GameLayers.GridLayer;
             gridPlane.transform.parent = environment.transform;
             gridPlane.transform.localEulerAngles = new Vector3(270, tilt, 0);
 
