@@ -101,8 +101,8 @@ namespace EvteLio.SpaceHulk.GUI {
             }
 
             // The unit is read from the terminator field, not from the unit parameter, so a call
-            // must pass the current terminator. The psi count adds one to the capacity: with
-            // PsiAmount 2 and 1 ability filled it shows 2 where the other formulas would show 1.
+            // must pass the current terminator. The psi count adds one back for the "Prayer" entry
+            // that SelectedPsiAbilitiesNotEmpty always lists.
             int availablePsiAbilityslots = terminator.PsiAmount - terminator.SelectedPsiAbilitiesNotEmpty.Length + 1;
             int availableEquipmentSlots = terminator.EquipmentAmount - terminator.SelectedEquipmentNotEmpty.Length;
             int availableSkillSlots = terminator.SkillAmount - terminator.SelectedSkillsNotEmpty.Length;

@@ -307,7 +307,7 @@ namespace EvteLio.SpaceHulk.GUI {
             }
 
             // Needs the slot's GameObject name to end in its 1-based number, for example
-            // "SkillSlot3" gives index 2. Any other name makes int.Parse throw.
+            // "Slot3" gives index 2. Any other name makes int.Parse throw.
             itemIndex = int.Parse(slot.name.Replace("Slot", string.Empty)) - 1;
 
             // UpdateLoadout rebuilds the slots, so the selected-slot highlight has to be set after

@@ -52,8 +52,6 @@ namespace GarroTix.NetworkedCombatSystem.Model
         public LurkPlace(string entityPath)
         {
             this.entityPath = entityPath;
-            // BlipsCount has no backing field that the serializer sees, so after loading it starts
-            // at zero rather than the count of blips in units.
             BlipsCount = 0;
             discovered = false;
         }
