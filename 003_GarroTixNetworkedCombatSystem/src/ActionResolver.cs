@@ -107,6 +107,7 @@ public class ActionResolver : ISerializable
      Stream stream = new  MemoryStream( data);
      stream.Position = 0;
      BinaryFormatter binFormat = new BinaryFormatter();
+     binFormat.Binder = new GameTypesBinder();
      var action  = binFormat.Deserialize( stream) as IAction;
      SerializationHelper.CompleteLists();
      stream.Close();

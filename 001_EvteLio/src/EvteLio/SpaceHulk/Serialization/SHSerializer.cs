@@ -96,6 +96,7 @@ namespace EvteLio.SpaceHulk.Serialization
 			var stream = new System.IO.MemoryStream(data);
 			stream.Position = 0;
 			var formatter = new BinaryFormatter();
+			formatter.Binder = new GarroTix.NetworkedCombatSystem.GameTypesBinder();
 			var result = formatter.Deserialize(stream);
 			GarroTix.NetworkedCombatSystem.SerializationHelper.CompleteLists();
 			stream.Close();
