@@ -41,6 +41,7 @@ namespace EvteLio.SpaceHulk.GUI {
 			loaded = true;
 
 			List<XmlDocument> xmlDocs = Storage.LoadXmlResources( Folder );
+			int i = 0;
 			foreach ( XmlDocument doc in xmlDocs ) {
 
 				XmlNode root = doc.DocumentElement;
@@ -55,7 +56,6 @@ namespace EvteLio.SpaceHulk.GUI {
 				}
 
 				// Gather Items
-				int i = 0;
 				XmlNodeList itemNodes = root.SelectNodes( ItemNodes );
 				foreach ( XmlNode node in itemNodes ) {
 					string librariumTypeId = XmlHelper.GetAttribute<string>( node, LibrariumTypeID );
@@ -65,9 +65,8 @@ namespace EvteLio.SpaceHulk.GUI {
 					string hintKey = XmlHelper.GetAttribute<string>( node, HintKey, "HINT_KEY" );
 					string prefab = XmlHelper.GetAttribute<string>( node, Prefab );
 
-					// An item's id is its position within its own file; the counter restarts for
-					// each document, so items from different files can share an id and GetItem
-					// returns the first loaded.
+					// An item's id is its position among the items of all files, in load order,
+					// so ids are unique across files.
 					items.Add( new LibrariumItem( ( i++ ).ToString(), librariumTypeId, nameKey, titleKey, hintKey, prefab ) );
 				}
 			}
