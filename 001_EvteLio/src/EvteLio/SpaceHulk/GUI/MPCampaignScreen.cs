@@ -35,7 +35,7 @@ namespace EvteLio.SpaceHulk.GUI
 			{
 				case CampaignScreen.MPMode.Hotseat: gameModeLabel.text = Localizer.GetText("MENU_HINT_CAMPAIGN_MPCAMPAIGN_HOTSEAT");
 					break;
-				case CampaignScreen.MPMode.Friend: gameModeLabel.text = Localizer.GetText("MENU_HINT_CAMPAIGN_MPCAMPAIGN_HOTSEAT");
+				case CampaignScreen.MPMode.Friend: gameModeLabel.text = Localizer.GetText("MENU_HINT_CAMPAIGN_MPCAMPAIGN_VSFRIEND");
 					break;
 				case CampaignScreen.MPMode.Random: gameModeLabel.text = Localizer.GetText("MENU_HINT_CAMPAIGN_MPCAMPAIGN_VSRANDOM");
 					break;
