@@ -165,10 +165,11 @@ namespace EvteLio.SpaceHulk.GUI
 				// through their buttons.
 				if(userInterruptable && pressAnyKeyLabel.enabled)
 				{
+                    // Hidden before the handler runs, so a notice the handler shows stays shown.
+                    IngameGUIManager.SetActive(gameObject, false);
+
                     if (onContinueHandler != null)
 					    onContinueHandler();
-
-                    IngameGUIManager.SetActive(gameObject, false);
                 }
 
                 Event.current.Use();
@@ -180,17 +181,17 @@ namespace EvteLio.SpaceHulk.GUI
 			// Matches the button GameObject names; a renamed button is silently ignored.
 			if (sender.name == "BackButton" || sender.name == "YesButton")
 			{
+                IngameGUIManager.SetActive(gameObject, false);
+
                 if (onContinueHandler != null)
 				    onContinueHandler();
-
-                IngameGUIManager.SetActive(gameObject, false);
             }
 			else if( sender.name == "NoButton")
 			{
+                IngameGUIManager.SetActive(gameObject, false);
+
 				if (onCancelHandler != null)
 				    onCancelHandler();
-
-                IngameGUIManager.SetActive(gameObject, false);
             }
 		}
 
