@@ -55,11 +55,11 @@ namespace GarroTix.NetworkedCombatSystem
       public UnitDirections MoveDirection { get { return moveDirection; } }
 
       /// <summary>
-      /// Up and None return the grid's M size, every other direction returns N.
+      /// South, North and None return the grid's M size, East and West return N.
       /// </summary>
       public int GetWallLength()
       {
-         if (moveDirection == UnitDirections.South || moveDirection == UnitDirections.None)
+         if (moveDirection == UnitDirections.South || moveDirection == UnitDirections.North || moveDirection == UnitDirections.None)
          {
             return m;
          }
