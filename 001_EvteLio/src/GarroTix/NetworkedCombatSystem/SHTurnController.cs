@@ -233,14 +233,15 @@ namespace GarroTix.NetworkedCombatSystem
 
 		/// <summary>
 		/// Walks the current player's units cyclically from the current index and returns null
-		/// after a full circle or when nothing is selected.
+		/// after a full circle or when nothing is selected (-1, or the list's size when no unit was
+		/// selectable).
 		/// </summary>
 		public SHUnit GetNextUnit(bool forward)
 		{
 	      ArrayList units = SHModel.Instance.GetGameUnitsByPlayer(GetCurrentPlayer());
 	      if (units.Count == 0)
 	         return null;
-	      if (currentUnitNum == -1)
+	      if (currentUnitNum == -1 || currentUnitNum >= units.Count)
 	      {
 	         return null;
 	      }
@@ -271,10 +272,9 @@ namespace GarroTix.NetworkedCombatSystem
 		         continue;
 		      }
 
-		      // An off-board non-Blip enemy is skipped. currentUnitNum is also moved here, which
-		      // shifts the point where the loop stops.
+		      // An off-board non-Blip enemy is skipped.
 		      if (newSel.Faction == UnitFaction.Faction2 && newSel.ClassID != UnitClassID.Blip && newSel.IsOutOfPlay())
-		      {	currentUnitNum++;
+		      {
                   continue;
 		      }
 
@@ -292,7 +292,7 @@ namespace GarroTix.NetworkedCombatSystem
 	      ArrayList units = SHModel.Instance.GetGameUnitsByPlayer(GetCurrentPlayer());
 	      if (units.Count == 0)
 	         return null;
-	      if (currentUnitNum == -1)
+	      if (currentUnitNum == -1 || currentUnitNum >= units.Count)
 	      {
 	         return null;
 	      }
@@ -324,7 +324,7 @@ namespace GarroTix.NetworkedCombatSystem
 		      }
 
 		      if (newSel.Faction == UnitFaction.Faction2 && newSel.ClassID != UnitClassID.Blip && newSel.IsOutOfPlay())
-		      {	currentUnitNum++;
+		      {
                   continue;
 		      }
 
@@ -344,9 +344,9 @@ namespace GarroTix.NetworkedCombatSystem
 		}
 
 		/// <summary>
-		/// The player's last unit is preferred if it is still in range and selectable; otherwise
-		/// the first selectable unit is taken. If none qualifies, currentUnitNum ends at
-		/// units.Count.
+		/// The player's last unit is preferred if one was selected (-1 is none), it is still in
+		/// range and selectable; otherwise the first selectable unit is taken. If none qualifies,
+		/// currentUnitNum ends at units.Count.
 		/// </summary>
 		private void SelectUnitForTurn(bool checkAP)
       {
@@ -355,7 +355,7 @@ namespace GarroTix.NetworkedCombatSystem
          if(lastPlayerUnitId.ContainsKey(currentPlayerNum))
          {
             currentUnitNum = lastPlayerUnitId[currentPlayerNum];
-            if(currentUnitNum < units.Count)
+            if(currentUnitNum >= 0 && currentUnitNum < units.Count)
             {
                SHUnit unit = units[currentUnitNum] as SHUnit;
                if(IsSelectable(unit, checkAP))
