@@ -168,8 +168,8 @@ namespace GarroTix.NetworkedCombatSystem
         }
 
         /// <summary>
-        /// N and Random keep the offset. Otherwise, for offset (1,0): S gives (0,-1), E gives
-        /// (0,1), W gives (-1,0).
+        /// N and Random keep the offset. Otherwise S turns it half round and E and W a quarter
+        /// each way: for offset (1,0), S gives (-1,0), E gives (0,1), W gives (0,-1).
         /// </summary>
         private void RotateTileOffsets(int i, int j, out int newI, out int newJ)
         {
@@ -182,8 +182,8 @@ namespace GarroTix.NetworkedCombatSystem
 
             if (direction == UnitDirections.South)
             {
-                newI = j;
-                newJ = -i;
+                newI = -i;
+                newJ = -j;
                 return;
             }
 
@@ -196,8 +196,8 @@ namespace GarroTix.NetworkedCombatSystem
 
             if (direction == UnitDirections.West)
             {
-                newI = -i;
-                newJ = -j;
+                newI = j;
+                newJ = -i;
                 return;
             }
         }            
