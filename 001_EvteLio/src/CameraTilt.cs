@@ -18,14 +18,11 @@ public class CameraTilt : MonoBehaviour
     /// </summary>
     public void PositionReset()
     {
-        // Only the first call records the rotation; later calls change nothing. Until then the
-        // original rotation is zero.
-        if (!isInitialized)
-        {
-            originalBackgroundRotation = permanentCameraBackground.transform.rotation.eulerAngles;
+        // Each call records the current rotation. Until the first call the original rotation is
+        // zero.
+        originalBackgroundRotation = permanentCameraBackground.transform.rotation.eulerAngles;
 
-            isInitialized = true;
-        }
+        isInitialized = true;
     }
 
     void Update()

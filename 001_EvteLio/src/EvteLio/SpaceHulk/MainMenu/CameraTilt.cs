@@ -27,16 +27,13 @@ namespace EvteLio.SpaceHulk.MainMenu
         private float yTiltOld;
 
         /// <summary>
-        /// Stores the base rotation only once; later calls change nothing. Until it runs the base
-        /// is all zeros.
+        /// Stores the target's current rotation as the base; call it again after the rotation has
+        /// changed. Until it runs the base is all zeros.
         /// </summary>
         public void PositionReset()
         {
-            if (!this.isInitialized)
-            {
-                this.originalBackgroundRotation = this.targetGameObject.transform.rotation.eulerAngles;
-                this.isInitialized = true;
-            }
+            this.originalBackgroundRotation = this.targetGameObject.transform.rotation.eulerAngles;
+            this.isInitialized = true;
         }
 
         private void Update()
