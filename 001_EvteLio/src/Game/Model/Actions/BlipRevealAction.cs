@@ -46,7 +46,7 @@ namespace Game.Model.Actions
 
 		/// <summary>
 		/// Voluntary reveal with a client-chosen placement; a null list yields an empty tileIds,
-		/// which AreTilesPlaceableVoluntary accepts as valid with nothing to place.
+		/// which AreTilesPlaceableVoluntary refuses, as there is no tile to place the units on.
 		/// </summary>
 		public BlipRevealAction(GameUnit unit, List<SHTileModel> tilesToPlace)
 			: base(unit.OwnerId)
@@ -277,7 +277,7 @@ namespace Game.Model.Actions
 		/// </summary>
 		private bool AreTilesPlaceableVoluntary(SHTileModel blipTile)
 		{
-			if (tileIds == null || blipTile == null)
+			if (tileIds == null || tileIds.Count == 0 || blipTile == null)
 			{
 				return false;
 			}
