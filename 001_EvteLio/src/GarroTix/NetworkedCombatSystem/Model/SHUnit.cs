@@ -1202,11 +1202,11 @@ namespace GarroTix.NetworkedCombatSystem.Model
                     continue;
                 if (!wp.CanDoOverwatchAttack(this))
                     continue;
-                // Attack events are only collected when sendEvents is false. With true, the method
-                // only reports whether some overwatch applies.
+                // With sendEvents the attack's events go to the result events; without, they are
+                // collected in overwatchEvents.
+                List<AttackEvent> events = Game.Model.Actions.ActivateItemAction.ProcessOverwatchAttack(pl, this, sendEvents);
                 if (!sendEvents)
                 {
-                    List<AttackEvent> events = Game.Model.Actions.ActivateItemAction.ProcessOverwatchAttack(pl, this, sendEvents);
                     overwatchEvents.AddRange(events);
                 }
                 foundOverwatch = true;
@@ -1919,12 +1919,11 @@ namespace GarroTix.NetworkedCombatSystem.Model
         }
 
         /// <summary>
-        /// The old modifier is cleared before the baseline is read, so the AP delta measures the
-        /// new effect against unmodified stats and not against a previous one-turn effect.
+        /// The baseline is read with the old modifier still in place, so the AP delta measures
+        /// the new effect against the one it replaces and AP already granted is not given again.
         /// </summary>
         public void SetOneTurnStatsEffect(UnitStatsBase modifiedStats)
         {
-            oneTurnModifiedStats = null;
             int maxap = MaxAP; // max ap before update
             oneTurnModifiedStats = modifiedStats.Clone();
             int maxap2 = MaxAP; // max ap after update
