@@ -131,6 +131,35 @@ public class MissionRulesTests
     }
 
     [Fact]
+    public void AGenestealerTurningInSightOfAMarineOnOverwatchIsShotAt()
+    {
+        SHModel model = MarineTurn();
+        SHUnit marine = Deploy(1003, 22);
+        marine.Direction = UnitDirections.East;
+        Do(new OverwatchAction(marine, false));
+        SHUnit gs = model.SpawnUnit(UnitSHID.Genestealer_Small, Tile(24));
+
+        Do(new NextTurnAction());
+        var events = Do(new TurnUnitAction(gs, TurnType.Left));
+        Assert.Contains(events.OfType<AttackEvent>(), attack => attack.Attacker.Id == marine.Id);
+    }
+
+    [Fact]
+    public void AOneTurnAPEffectThatReplacesTheSameEffectGivesItsAPOnce()
+    {
+        MarineTurn();
+        SHUnit marine = Deploy(1001, 22);
+        int ap = marine.AP, maxAP = marine.MaxAP;
+        var stimulant = new UnitStatsBase();
+        stimulant.SetValue(UnitStatsBase.Agility, 1);
+
+        marine.SetOneTurnStatsEffect(stimulant);
+        marine.SetOneTurnStatsEffect(stimulant);
+        Assert.Equal(maxAP + 1, marine.MaxAP);
+        Assert.Equal(ap + 1, marine.AP);
+    }
+
+    [Fact]
     public void AssaultCannonFiringSpendsAmmoAndHeatUnjamCoolsReloadRefills()
     {
         SHModel model = MarineTurn();
